@@ -1,0 +1,20 @@
+using SBUtils;
+using SBASN1;
+using SBASN1Tree;
+using SBStrUtils;
+using SBPointers;
+using SBConstants;
+
+
+namespace SBCMSUtils
+{
+/// <summary>
+/// Empty holder type.
+/// </summary>
+public class __Global {
+}
+
+	public class Unit : __Global
+	{
+	}
+}

@@ -1,0 +1,20 @@
+using System.Runtime.InteropServices;
+using SBChSConvService;
+using SBChSConvBase;
+using SBUtils;
+namespace csCP1257 {
+  [StructLayout(LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+  public static class __Global {
+    internal const string SCP1257 = "Baltic (Windows-1257)";
+    internal static bool bIsInit = false;
+    /// <summary>
+    /// Guarded by bIsInit so the Windows-1257 charset is registered at most once per process.
+    /// </summary>
+    public static void Initialize() {
+      if (!bIsInit) {
+        SBChSConvBase.__Global.RegisterCharset(TPlCP1257.MetaClass.Instance);
+        bIsInit = true;
+      }
+    }
+  }
+}

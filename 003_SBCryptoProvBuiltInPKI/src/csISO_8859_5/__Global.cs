@@ -1,0 +1,19 @@
+using System.Runtime.InteropServices;
+using SBChSConvService;
+using SBChSConvBase;
+using SBUtils;
+namespace csISO_8859_5 {
+  [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+  public static class __Global {
+    internal const string SISO_8859_5 = "Cyrillic (ISO-8859-5)";
+
+    internal static bool bIsInit = false;
+    /// <summary>
+    /// Guarded by bIsInit so the ISO-8859-5 charset is registered at most once per process.
+    /// </summary>
+    public static void  Initialize(){if (!bIsInit) {
+          SBChSConvBase.__Global.RegisterCharset(TPlISO_8859_5.MetaClass.Instance);
+          bIsInit = true;
+        }}
+  }
+}

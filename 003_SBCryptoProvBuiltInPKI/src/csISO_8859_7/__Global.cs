@@ -1,0 +1,18 @@
+using System.Runtime.InteropServices;
+using SBChSConvService;
+using SBChSConvBase;
+using SBUtils;
+namespace csISO_8859_7 {
+  [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+  public static class __Global {
+    internal const string SISO_8859_7 = "Greek (ISO-8859-7)";
+    internal static bool bIsInit = false;
+    /// <summary>
+    /// Guarded by bIsInit so the ISO-8859-7 charset is registered at most once per process.
+    /// </summary>
+    public static void  Initialize(){if (!bIsInit) {
+          SBChSConvBase.__Global.RegisterCharset(TPlISO_8859_7.MetaClass.Instance);
+          bIsInit = true;
+        }}
+  }
+}
