@@ -1,8 +1,5 @@
 using SBMath;
 using SBStrUtils;
-using SBDateTime;
-using ElInternalResources;
-using SBPort;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -609,6 +606,14 @@ namespace SBUtils
 		/// (error code is 5)".
 		/// </summary>
 		public ESecureBlackboxError(string Message, int Code, int Fake = 0) : base(Message + " (error code is " + Code.ToString() + ")")
+		{
+			FCode = Code;
+		}
+
+		/// <summary>
+		/// The code is appended to the message only when InsertCodeToErrorMessage is set.
+		/// </summary>
+		public ESecureBlackboxError(string Message, int Code, bool InsertCodeToErrorMessage, int Fake = 0) : base(InsertCodeToErrorMessage ? Message + " (error code is " + Code.ToString() + ")" : Message)
 		{
 			FCode = Code;
 		}
