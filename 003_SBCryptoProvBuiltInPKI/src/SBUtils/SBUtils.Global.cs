@@ -110,6 +110,26 @@ namespace SBUtils
 			Array.Resize(ref Arr, Length);
 		}
 
+		/// <summary>
+		/// Resizes an array held in an object variable, keeping its element type. A null
+		/// reference carries no element type and stays null.
+		/// </summary>
+		public static void SetLength(ref object Arr, int Length)
+		{
+			Array Source = Arr as Array;
+			if (Source == null)
+			{
+				return;
+			}
+			if (Length < 0)
+			{
+				Length = 0;
+			}
+			Array Result = Array.CreateInstance(Source.GetType().GetElementType(), Length);
+			Array.Copy(Source, Result, Math.Min(Source.Length, Length));
+			Arr = Result;
+		}
+
 		public static void SetLength(ref string Str, int Length)
 		{
 			if (Str == null)
@@ -147,6 +167,24 @@ namespace SBUtils
 		}
 
 		/// <summary>
+		/// Copies Count bytes of memory between arrays of primitive elements, which may be of
+		/// different types (e.g. 64 bytes into a uint[16] block). The indexes count elements of
+		/// their own array; the bytes keep the machine (little-endian) order.
+		/// </summary>
+		public static void Move(Array Source, int SourceIndex, Array Dest, int DestIndex, int Count)
+		{
+			if (Count > 0)
+			{
+				Buffer.BlockCopy(Source, SourceIndex * ElementSize(Source), Dest, DestIndex * ElementSize(Dest), Count);
+			}
+		}
+
+		private static int ElementSize(Array Arr)
+		{
+			return (Arr.Length == 0) ? 1 : Buffer.ByteLength(Arr) / Arr.Length;
+		}
+
+		/// <summary>
 		/// Frees the object (disposing it when it is disposable) and clears the reference.
 		/// </summary>
 		public static void FreeAndNil<T>(ref T Obj) where T : class
@@ -160,6 +198,11 @@ namespace SBUtils
 		}
 
 		public static void ReleaseArray<T>(ref T[] Arr)
+		{
+			Arr = null;
+		}
+
+		public static void ReleaseArray(ref Array Arr)
 		{
 			Arr = null;
 		}
@@ -439,12 +482,22 @@ namespace SBUtils
 			return (A < B) ? A : B;
 		}
 
+		public static uint Min(uint A, uint B)
+		{
+			return (A < B) ? A : B;
+		}
+
 		public static int Max(int A, int B)
 		{
 			return (A > B) ? A : B;
 		}
 
 		public static long Max(long A, long B)
+		{
+			return (A > B) ? A : B;
+		}
+
+		public static uint Max(uint A, uint B)
 		{
 			return (A > B) ? A : B;
 		}
