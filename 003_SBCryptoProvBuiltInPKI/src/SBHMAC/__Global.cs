@@ -274,8 +274,8 @@ namespace SBHMAC
             if (Key != null && ((Key).Length > 64))
             {
                 /* NKey := MD5(Key^); */
-                var tmp_state__ = SBMD.__Global.HashMD5(Key, (uint)((Key) == null ? 0 : (Key).Length));
-                byte[] tmpDg = SBUtils.__Global.DigestToByteArray128(tmp_state__);
+                var key_state__ = SBMD.__Global.HashMD5(Key, (uint)((Key) == null ? 0 : (Key).Length));
+                byte[] tmpDg = SBUtils.__Global.DigestToByteArray128(key_state__);
                 SBUtils.__Global.Move(tmpDg, 0, cKey, 0, (tmpDg).Length);
 
             }

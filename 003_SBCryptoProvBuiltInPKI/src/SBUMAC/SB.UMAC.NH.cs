@@ -3,6 +3,16 @@ using System.Buffers.Binary;
 
 namespace SBUMAC
 {
+	/// <summary>
+	/// The pad-derivation state: the AES key, the last nonce block encrypted and its output.
+	/// </summary>
+	public struct TPDFContext
+	{
+		public byte[] Cache;
+		public byte[] Nonce;
+		public uint[] PRF_Key;
+	}
+
 	// The word access, NH and polynomial steps of UHASH (RFC 4418) that SB.UMAC.cs and
 	// SBUMAC.cs call.
 	public partial class __Global

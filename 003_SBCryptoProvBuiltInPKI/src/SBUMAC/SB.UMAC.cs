@@ -491,7 +491,7 @@ namespace SBUMAC
 				i1++;
 				do
 				{
-					Buf[Idx + i] = SwapUInt64 (Buf[Idx + i]);
+					Buf[Idx + i] = SBUtils.__Global.SwapUInt64 (Buf[Idx + i]);
 					++i;
 				} while (i != i1);
 			}
