@@ -1,0 +1,7 @@
+namespace SBCRL
+{
+	public enum TSBRevocationReason
+	{
+		crRemoveFromCRL
+	}
+}

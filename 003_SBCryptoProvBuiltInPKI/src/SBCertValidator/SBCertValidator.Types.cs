@@ -1,0 +1,9 @@
+namespace SBCertValidator
+{
+	public enum TSBX509RevocationCheckPreference
+	{
+		rcpCheckBoth,
+		rcpCheckOCSPFirst,
+		rcpCheckCRLFirst
+	}
+}

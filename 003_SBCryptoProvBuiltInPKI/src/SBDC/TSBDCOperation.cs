@@ -1,0 +1,7 @@
+namespace SBDC
+{
+	public enum TSBDCOperation
+	{
+		dcUnknown
+	}
+}

@@ -1,0 +1,10 @@
+namespace SBJSON
+{
+	public enum TSBJsonType
+	{
+		jsonNull,
+		jsonBoolean,
+		jsonNumber,
+		jsonString
+	}
+}

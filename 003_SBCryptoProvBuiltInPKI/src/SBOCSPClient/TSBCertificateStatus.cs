@@ -1,0 +1,8 @@
+namespace SBOCSPClient
+{
+	public enum TSBCertificateStatus
+	{
+		csGood,
+		csRevoked
+	}
+}

@@ -1,0 +1,9 @@
+namespace SBTypes
+{
+	public enum TSBHostRole
+	{
+		hrServer,
+		hrClient,
+		hrBoth
+	}
+}

@@ -1,0 +1,15 @@
+namespace SBCustomFSAdapter
+{
+	public enum TSBFileShareMode
+	{
+		ssmDenyWrite
+	}
+
+	public enum TSBFileType
+	{
+	}
+
+	public enum TSBFileSeekOrigin
+	{
+	}
+}
