@@ -759,6 +759,27 @@ namespace SBUtils
 		}
 
 		/// <summary>
+		/// Reads an 8-byte block as two words, each least significant byte first (the layout
+		/// of the block ciphers' UIntsToBlock8).
+		/// </summary>
+		public static void BlockToUInts8(byte[] Buf, ref uint B0, ref uint B1)
+		{
+			B0 = GetUInt32LE(Buf, 0);
+			B1 = GetUInt32LE(Buf, 4);
+		}
+
+		/// <summary>
+		/// Reads a 16-byte block as four words, each least significant byte first.
+		/// </summary>
+		public static void BlockToUints16(byte[] Buf, ref uint B0, ref uint B1, ref uint B2, ref uint B3)
+		{
+			B0 = GetUInt32LE(Buf, 0);
+			B1 = GetUInt32LE(Buf, 4);
+			B2 = GetUInt32LE(Buf, 8);
+			B3 = GetUInt32LE(Buf, 12);
+		}
+
+		/// <summary>
 		/// Places the four bytes of Value at Index, least significant first.
 		/// </summary>
 		public static void PlaceIntToByteArray(ref byte[] Buffer, int Index, uint Value)
