@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using SysUtils;
 using SBUtils;
 using SBBzip2Utils;
 using SBBzip2Types;

@@ -2,7 +2,6 @@ using SBUtils;
 using SBASN1;
 using SBASN1Tree;
 using SBStrUtils;
-using SBPointers;
 using SBConstants;
 
 

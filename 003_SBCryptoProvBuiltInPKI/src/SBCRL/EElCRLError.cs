@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using SBConstants;
-using SBStructures;
 using SBUtils;
 using SBX509;
 

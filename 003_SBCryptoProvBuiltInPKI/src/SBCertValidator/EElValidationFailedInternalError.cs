@@ -1,14 +1,8 @@
 using System.Runtime.InteropServices;
-using SBArrayList;
 using SBCryptoProv;
-using SBTSPAsn1;
-using SBPKICommon;
 using SBConstants;
-using SBStructures;
 using SBUtils;
 using SBX509;
-using SBPKCS11;
-using SBDN;
 using SBPublicKeyCrypto;
 using SBCRL;
 

@@ -3,8 +3,6 @@ using System.Text;
 using System.Runtime;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using SBTypedObj;
-using SBSystem;
 
 namespace SBChSConv {
 [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]

@@ -2,9 +2,7 @@ using System;
 using System.Runtime;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using SBTypedObj;
 using SBUtils;
-using SBSystem;
 using SBChSConvBase;
 
 namespace SBChSConv {

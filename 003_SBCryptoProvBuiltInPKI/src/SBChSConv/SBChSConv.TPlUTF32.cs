@@ -3,9 +3,7 @@ using System.IO;
 using System.Runtime;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using SBTypedObj;
 using SBUtils;
-using SBSystem;
 
 namespace SBChSConv {
 [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]

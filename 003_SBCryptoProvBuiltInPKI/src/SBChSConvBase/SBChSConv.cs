@@ -1126,7 +1126,6 @@ namespace SBPortKnock
 	using System;
 	using System.Collections.Generic;
 
-	using SBSecurityCore;
 	using SBStrUtils;
 	using SBUtils;
 	using System.Runtime.InteropServices;

@@ -7,6 +7,7 @@ using SBSHA2;
 using SBRIPEMD;
 using SBWhirlpool;
 using SBUMAC;
+using static SBConstants.__Global;
 using SBGOSTCommon;
 using SBGOST2814789;
 using SBGOST341194;
@@ -15,31 +16,6 @@ namespace SBCryptoProvBuiltInHash;
 
 public partial class TElBuiltInHashFunction : SBUtils.TSBDisposableBase
 {
-	private const int SB_ALGORITHM_DGST_SHA1 = 28929;
-	private const int SB_ALGORITHM_DGST_MD5 = 28930;
-	private const int SB_ALGORITHM_DGST_MD2 = 28931;
-	private const int SB_ALGORITHM_DGST_SHA256 = 28932;
-	private const int SB_ALGORITHM_DGST_SHA384 = 28933;
-	private const int SB_ALGORITHM_DGST_SHA512 = 28934;
-	private const int SB_ALGORITHM_DGST_SHA224 = 28935;
-	private const int SB_ALGORITHM_DGST_RIPEMD160 = 28937;
-	private const int SB_ALGORITHM_DGST_CRC32 = 28938;
-	private const int SB_ALGORITHM_DGST_ANYHASH = 28939;
-	private const int SB_ALGORITHM_DGST_GOSTR3411_1994 = 28940;
-	private const int SB_ALGORITHM_DGST_WHIRLPOOL = 28941;
-	private const int SB_ALGORITHM_MAC_HMACSHA1 = 29441;
-	private const int SB_ALGORITHM_MAC_HMACSHA224 = 29442;
-	private const int SB_ALGORITHM_MAC_HMACSHA256 = 29443;
-	private const int SB_ALGORITHM_MAC_HMACSHA384 = 29444;
-	private const int SB_ALGORITHM_MAC_HMACSHA512 = 29445;
-	private const int SB_ALGORITHM_MAC_HMACMD5 = 29446;
-	private const int SB_ALGORITHM_MAC_HMACRIPEMD = 29447;
-	private const int SB_ALGORITHM_MAC_UMAC32 = 29456;
-	private const int SB_ALGORITHM_MAC_UMAC64 = 29457;
-	private const int SB_ALGORITHM_MAC_UMAC96 = 29458;
-	private const int SB_ALGORITHM_MAC_UMAC128 = 29459;
-	private const int SB_ALGORITHM_MAC_GOST2814789MAC = 29460;
-	private const int SB_ALGORITHM_UNKNOWN = 32767;
 
 	private int FAlgorithm;
 	private TMD2Context FCtxMD2;

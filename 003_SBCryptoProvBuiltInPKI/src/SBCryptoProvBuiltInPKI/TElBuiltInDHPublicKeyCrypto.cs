@@ -6,16 +6,12 @@ using SBCryptoProvBuiltIn;
 using static SBUtils.__Global;
 using static SBMath.__Global;
 using static SBCryptoProv.__Global;
+using static SBConstants.__Global;
 namespace SBCryptoProvBuiltInPKI{
 	
 	// DH public key algorithm
 	public class TElBuiltInDHPublicKeyCrypto: TElBuiltInPublicKeyCrypto
 	{
-		/// <summary>
-		/// Algorithm identifier for DH; it is the only one this class accepts.
-		/// </summary>
-		private const int SB_ALGORITHM_PK_DH = 29703;
-
 		public class MetaClass: TElBuiltInPublicKeyCrypto.MetaClass 
 		{
 			internal static readonly MetaClass fInstance;

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 using SBASN1Tree;
-using SBConverter;
 using SBCRL;
 using SBCryptoProv;
 using SBCustomCertStorage;

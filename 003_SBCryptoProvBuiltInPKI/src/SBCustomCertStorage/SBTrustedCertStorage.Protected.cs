@@ -1,6 +1,5 @@
 using System;
 
-using SBConverter;
 using SBCRL;
 using SBCryptoProv;
 using SBCustomCertStorage;

@@ -117,9 +117,4 @@ namespace SBHMAC
     public class Unit : __Global
     {
     }
-
-    [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-    public class __Global
-    {
-    }
 }

@@ -1,5 +1,4 @@
 using SBUtils;
-using SBLicenseKey;
 
 
 namespace SBLicenseManager

@@ -6,22 +6,15 @@ using SBRDN;
 using SBASN1Tree;
 using SBConstants;
 using SBX509;
-using SBX520Attributes;
 using SBRSA;
 using SBDSA;
 using SBGOST2814789;
 using SBMath;
 using SBRandom;
 using SBStrUtils;
-using SBLDAPUtils;
-using SBGOST34311;
-using SBDHCommon;
-using SBDSAUtils;
 using SBCryptoProv;
-using SBEncryptedPKIProc;
 using SBPEM;
 using SBTypes;
-using SBTypes2;
 using SBAlgorithmIdentifier;
 namespace SBMSKeyBlob
 {

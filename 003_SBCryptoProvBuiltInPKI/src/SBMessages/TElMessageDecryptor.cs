@@ -18,6 +18,7 @@ using SBStrUtils;
 using static SBUtils.__Global;
 using static SBConstants.__Global;
 using static SBASN1.__Global;
+using static SBASN1Tree.__Global;
 using static SBPKCS7.__Global;
 using static SBMessages.__Global;
 

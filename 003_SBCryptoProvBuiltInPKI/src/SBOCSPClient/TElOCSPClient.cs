@@ -1,5 +1,6 @@
 using System;
 using SBConstants;
+using static SBConstants.__Global;
 using SBCustomCertStorage;
 using SBX509;
 using SBUtils;
@@ -1171,14 +1172,6 @@ namespace SBOCSPClient
 		private const int SB_LOOKUP_CRITERIA_SUBJECT = 2;
 		private const int SB_LOOKUP_CRITERIA_PUBLIC_KEY_HASH = 2048;
 		private const int SB_LOOKUP_OPTIONS = 3;
-
-		private const int SB_ALGORITHM_DGST_SHA1 = 28929;
-		private const int SB_ALGORITHM_UNKNOWN = 32767;
-		private const int SB_CERT_ALGORITHM_RSA_SIGN_SHA1 = 3;
-		private const int SB_CERT_ALGORITHM_DSA_SIGN_SHA1 = 5;
-		private const int SB_CERT_ALGORITHM_RSA_SSAPSS = 11;
-		private const int SB_CERT_ALGORITHM_ELGAMAL_SIGN_SHA1 = 14;
-		private const int SB_ALGORITHM_SIGN_ECDSA = 15;
 
 		private int GetSigningAlgorithm(TElX509Certificate Cert)
 		{

@@ -33,6 +33,7 @@ using static SBMath.__Global;
 using static SBSHA.__Global;
 using static SBMD.__Global;
 using static SBASN1.__Global;
+using static SBASN1Tree.__Global;
 using static SBPKCS12.__Global;
 
 namespace SBPKCS12

@@ -6,13 +6,6 @@ using SBASN1Tree;
 using SBUtils;
 using SBConstants;
 
-	using RealSHA1 = SBSHA.SBSHA1;
-	using RealSHA224 = SBSHA.SBSHA224;
-	using RealSHA256 = SBSHA.SBSHA256;
-	using RealSHA384 = SBSHA.SBSHA384;
-	using RealSHA512 = SBSHA.SBSHA512;
-	using RealMD5 = SBMD.SBMD5;
-
 public partial class __Global {
 	/* const */
 	public const int

@@ -1,6 +1,5 @@
 namespace SBPKCS5 {
 using SBSHA1 = SBSHA;
-using RealSBSHA1 = SBSHA.SBSHA1;
 using SBUtils;
 
 	public class EElPKCS5Error:SBUtils.ESecureBlackboxError {

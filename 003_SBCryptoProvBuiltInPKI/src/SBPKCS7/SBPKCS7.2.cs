@@ -4,7 +4,6 @@ using SBConstants;
 using System.Runtime.InteropServices;
 using SBUtils;
 using SBASN1Tree;
-using SBDateTime;
 using SBSharedResource;
 
 namespace SBPKCS7

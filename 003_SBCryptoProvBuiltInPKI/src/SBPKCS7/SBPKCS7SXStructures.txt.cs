@@ -4,7 +4,6 @@ using SBUtils;
 
 namespace SBPKCS7
 {
-	using SBInternal;
 	using SBPublicKeyCrypto;
 	
     using SBCustomCertStorage;

@@ -7,11 +7,8 @@ using SBPublicKeyCrypto;
 
 namespace SBPKCS7
 {
-    using SBInternal;
-    using SBX509Extensions;
     using SBPKCS8;
     using SBCustomCertStorage;
-    using SBCRLCommon;
     using SBCRLStorage;
 
     /// <summary>

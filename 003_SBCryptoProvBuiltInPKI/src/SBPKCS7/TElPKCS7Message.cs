@@ -7,7 +7,6 @@ using SBSymmetricCrypto;
 using SBX509;
 using SBASN1Tree;
 using SBAlgorithmIdentifier;
-using SBAttributes;
 using SBCustomCertStorage;
 using SBCMSUtils;
 using SBPKCS7Utils;

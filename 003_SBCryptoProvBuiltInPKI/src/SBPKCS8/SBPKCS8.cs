@@ -97,7 +97,7 @@ namespace SBPKCS8 {
                 // The buffer must decode to exactly one top-level element, and that element must
                 // be a constructed SEQUENCE. A second concatenated structure or trailing element
                 // gives INVALID_FORMAT, not a partial load.
-                if (!Sequence.GetField(0).IsConstrained || Sequence.GetField(0).TagId != SBASN1.__Global.SB_ASN1_SEQUENCE) {
+                if (!Sequence.GetField(0).IsConstrained || Sequence.GetField(0).TagId != SBASN1Tree.__Global.SB_ASN1_SEQUENCE) {
                     return SBPKCS8.__Global.SB_PKCS8_ERROR_INVALID_FORMAT;
                 }
                 PrivateKeyInfo = Sequence.GetField(0) as SBASN1Tree.TElASN1ConstrainedTag;
@@ -191,7 +191,7 @@ namespace SBPKCS8 {
         public int LoadFromTag(SBASN1Tree.TElASN1ConstrainedTag Tag) {
             int Result;
             Result = SBPKCS8.__Global.SB_PKCS8_ERROR_INVALID_FORMAT;
-            if ((Tag.Count != 2) || !Tag.GetField(0).IsConstrained || Tag.GetField(1).IsConstrained || (Tag.GetField(0).TagId != SBASN1.__Global.SB_ASN1_SEQUENCE) || (Tag.GetField(1).TagId != SBASN1.__Global.SB_ASN1_OCTETSTRING)) {
+            if ((Tag.Count != 2) || !Tag.GetField(0).IsConstrained || Tag.GetField(1).IsConstrained || (Tag.GetField(0).TagId != SBASN1Tree.__Global.SB_ASN1_SEQUENCE) || (Tag.GetField(1).TagId != SBASN1Tree.__Global.SB_ASN1_OCTETSTRING)) {
                 return Result;
             }
             // A non-OK code from the algorithm identifier parser is passed straight back to the
@@ -214,11 +214,11 @@ namespace SBPKCS8 {
             SBASN1Tree.TElASN1ConstrainedTag AlgorithmIdentifier;
             SBASN1Tree.TElASN1SimpleTag PrivateKey;
             bool result_ = false;
-            Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+            Tag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
             AlgorithmIdentifier = Tag.GetField(Tag.AddField(true)) as SBASN1Tree.TElASN1ConstrainedTag;
             SBPKCS7.__Global.SaveAlgorithmIdentifier(AlgorithmIdentifier, this.FEncryptionAlgorithm, this.FEncryptionAlgorithmParams, 0, true);
             PrivateKey = Tag.GetField(Tag.AddField(false)) as SBASN1Tree.TElASN1SimpleTag;
-            PrivateKey.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
+            PrivateKey.TagId = SBASN1Tree.__Global.SB_ASN1_OCTETSTRING;
             PrivateKey.Content = this.FEncryptedData;
             result_ = true;
             return result_;
@@ -288,7 +288,7 @@ namespace SBPKCS8 {
                 if (!Sequence.LoadFromBuffer(Buffer, StartIndex, Count)) {
                     return SBPKCS8.__Global.SB_PKCS8_ERROR_INVALID_ASN_DATA;
                 }
-                if ((Sequence.Count != 1) || !Sequence.GetField(0).IsConstrained || (Sequence.GetField(0).TagId != SBASN1.__Global.SB_ASN1_SEQUENCE)) {
+                if ((Sequence.Count != 1) || !Sequence.GetField(0).IsConstrained || (Sequence.GetField(0).TagId != SBASN1Tree.__Global.SB_ASN1_SEQUENCE)) {
                     return SBPKCS8.__Global.SB_PKCS8_ERROR_INVALID_FORMAT;
                 }
                 PrivateKeyInfo = Sequence.GetField(0) as SBASN1Tree.TElASN1ConstrainedTag;
@@ -297,7 +297,7 @@ namespace SBPKCS8 {
                 if (PrivateKeyInfo.Count < 3 || PrivateKeyInfo.Count > 4) {
                     return SBPKCS8.__Global.SB_PKCS8_ERROR_INVALID_FORMAT;
                 }
-                if (PrivateKeyInfo.GetField(0).IsConstrained || (PrivateKeyInfo.GetField(0).TagId != SBASN1.__Global.SB_ASN1_INTEGER)) {
+                if (PrivateKeyInfo.GetField(0).IsConstrained || (PrivateKeyInfo.GetField(0).TagId != SBASN1Tree.__Global.SB_ASN1_INTEGER)) {
                     return SBPKCS8.__Global.SB_PKCS8_ERROR_INVALID_FORMAT;
                 }
                 VersionData = (PrivateKeyInfo.GetField(0) as SBASN1Tree.TElASN1SimpleTag).Content;
@@ -313,7 +313,7 @@ namespace SBPKCS8 {
                 }
                 // The key field is checked only after the algorithm identifier has parsed, so a
                 // bad algorithm reports its own code first.
-                if (PrivateKeyInfo.GetField(2).IsConstrained || (PrivateKeyInfo.GetField(2).TagId != SBASN1.__Global.SB_ASN1_OCTETSTRING)) {
+                if (PrivateKeyInfo.GetField(2).IsConstrained || (PrivateKeyInfo.GetField(2).TagId != SBASN1Tree.__Global.SB_ASN1_OCTETSTRING)) {
                     return SBPKCS8.__Global.SB_PKCS8_ERROR_INVALID_FORMAT;
                 }
                 this.FPrivateKey = ((SBASN1Tree.TElASN1SimpleTag)(PrivateKeyInfo.GetField(2))).Content;
@@ -338,16 +338,16 @@ namespace SBPKCS8 {
                 SBASN1Tree.TElASN1SimpleTag PrivateKey;
                 byte[] Tmp = null;
                 int TmpSize;
-                Sequence.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+                Sequence.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
                 Version = Sequence.GetField(Sequence.AddField(false)) as SBASN1Tree.TElASN1SimpleTag;
-                Version.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
+                Version.TagId = SBASN1Tree.__Global.SB_ASN1_INTEGER;
                 // Writes version 0, the only version LoadFromBuffer accepts, so saved output can
                 // be reloaded. No fourth field is ever written.
                 Version.Content = (byte[])(SBConstants.TBufferTypeConst)'\0';
                 AlgorithmIdentifier = Sequence.GetField(Sequence.AddField(true)) as SBASN1Tree.TElASN1ConstrainedTag;
                 SBPKCS7.__Global.SaveAlgorithmIdentifier(AlgorithmIdentifier, this.FPrivateKeyAlgorithm, this.FPrivateKeyAlgorithmParams, 0, true);
                 PrivateKey = Sequence.GetField(Sequence.AddField(false)) as SBASN1Tree.TElASN1SimpleTag;
-                PrivateKey.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
+                PrivateKey.TagId = SBASN1Tree.__Global.SB_ASN1_OCTETSTRING;
                 PrivateKey.Content = this.FPrivateKey;
                 TmpSize = 0;
                 Sequence.SaveToBuffer(ref Tmp, ref TmpSize);

@@ -1,9 +1,6 @@
 using SBUtils;
-using SBBlockCipher;
 using SBConstants;
 using SBRandom;
-using SBBlockCipherPaddings;
-using SBGmp;
 using SBTypes;
 
 namespace SBPKIAsync {

@@ -102,8 +102,6 @@ namespace SBSocket
 		protected long FTotalSendTime;
 		protected Exception FLastWinRTSocketError;
 		public int LastNetError;
-		static readonly byte[] CRLFCRLFByteArray = new byte[] { 0x0D, 0x0A, 0x0D, 0x0A, };
-		static readonly byte[] LFLFByteArray = new byte[] { 0x0A, 0x0A, };
 		/// <summary>
 		/// Each header line ends in CRLF. An empty list gives an empty string, so the request goes
 		/// straight to its final blank line.
@@ -912,14 +910,14 @@ namespace SBSocket
 						// going until one of them appears or the timeout expires.
 						for (i = 0; i <= wasRead - 4; ++i)
 						{
-							if (SBUtils.__Global.CompareMem(readBuf, i, CRLFCRLFByteArray, 0, CRLFCRLFByteArray?.Length ?? 0))
+							if (SBUtils.__Global.CompareMem(readBuf, i, SBConstants.__Global.CRLFCRLFByteArray, 0, SBConstants.__Global.CRLFCRLFByteArray?.Length ?? 0))
 							{
 								return true;
 							}
 						}
 						for (i = 0; i <= wasRead - 2; ++i)
 						{
-							if (SBUtils.__Global.CompareMem(readBuf, i, LFLFByteArray, 0, LFLFByteArray?.Length ?? 0))
+							if (SBUtils.__Global.CompareMem(readBuf, i, SBConstants.__Global.LFLFByteArray, 0, SBConstants.__Global.LFLFByteArray?.Length ?? 0))
 							{
 								return true;
 							}

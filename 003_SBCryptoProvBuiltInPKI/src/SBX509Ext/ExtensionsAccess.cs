@@ -1,7 +1,5 @@
 using System;
-using Element.CRT;
 using SBUtils;
-using SBPKCS7Core;
 using SBPKCS7Utils;
 using SBASN1;
 

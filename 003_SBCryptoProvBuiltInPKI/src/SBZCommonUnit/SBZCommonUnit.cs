@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 
 using Windows.Foundation.Metadata;
 using SBUtils;
-using SBPortabilityPCL;
 
 
 

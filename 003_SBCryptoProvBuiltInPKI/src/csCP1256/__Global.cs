@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using SBChSConvService;
 using SBChSConvBase;
 using SBUtils;
 namespace csCP1256{

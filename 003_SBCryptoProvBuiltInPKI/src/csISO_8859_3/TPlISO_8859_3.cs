@@ -1,5 +1,4 @@
 using System;
-using SBStreamHighLevel;
 
 namespace csISO_8859_3
 {

@@ -1,0 +1,6 @@
+namespace SBZUncompressUnit
+{
+	public enum inflate_mode
+	{
+	}
+}
