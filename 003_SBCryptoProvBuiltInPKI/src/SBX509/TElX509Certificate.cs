@@ -1,0 +1,307 @@
+using System;
+using System.Formats.Asn1;
+using System.Runtime.InteropServices;
+
+namespace SBX509
+{
+	/// <summary>
+	/// Result of validating a certificate or a chain.
+	/// </summary>
+	public enum TSBCertificateValidity
+	{
+		cvOk,
+		cvSelfSigned,
+		cvInvalid,
+		cvStorageError,
+		cvChainUnvalidated,
+		cvNotValidated
+	}
+
+	/// <summary>
+	/// An X.509 certificate held as its DER encoding. LoadFromBuffer reads the fields of the
+	/// TBSCertificate (version, serial number, issuer, validity, subject, public key info) with
+	/// the DER reader of System.Formats.Asn1; signature checks and key sizes are handed to
+	/// BouncyCastle.
+	/// </summary>
+	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+	public class TElX509Certificate
+	{
+		protected byte[] FCertificateBinary;
+		protected int FVersion;
+		protected byte[] FSerialNumber;
+		protected bool FNegativeSerial;
+		protected byte[] FIssuerBinary;
+		protected byte[] FSubjectBinary;
+		protected byte[] FSubjectPublicKeyInfo;
+		protected DateTime FValidFrom;
+		protected DateTime FValidTo;
+		protected string FSignatureAlgorithmOID;
+
+		public TElX509Certificate(object Owner)
+		{
+			FCertificateBinary = new byte[0];
+			FSerialNumber = new byte[0];
+			FIssuerBinary = new byte[0];
+			FSubjectBinary = new byte[0];
+			FSubjectPublicKeyInfo = new byte[0];
+		}
+
+		public TElX509Certificate() : this(null)
+		{
+		}
+
+		public void LoadFromBuffer(byte[] Buffer)
+		{
+			LoadFromBuffer(Buffer, 0, (Buffer != null) ? Buffer.Length : 0);
+		}
+
+		/// <summary>
+		/// Reads one DER certificate starting at Offset; bytes after its end are ignored.
+		/// Raises an error on data that is not a certificate, leaving the object as it was.
+		/// </summary>
+		public void LoadFromBuffer(byte[] Buffer, int Offset, int Size)
+		{
+			byte[] binary;
+			int version = 1;
+			byte[] serial;
+			byte[] issuer;
+			byte[] subject;
+			byte[] spki;
+			DateTime validFrom;
+			DateTime validTo;
+			string sigAlg;
+			try
+			{
+				AsnReader outer = new AsnReader(new ReadOnlyMemory<byte>(Buffer, Offset, Size), AsnEncodingRules.DER);
+				binary = outer.ReadEncodedValue().ToArray();
+
+				AsnReader cert = new AsnReader(binary, AsnEncodingRules.DER).ReadSequence();
+				AsnReader tbs = cert.ReadSequence();
+				Asn1Tag versionTag = new Asn1Tag(TagClass.ContextSpecific, 0, true);
+				if (tbs.HasData && tbs.PeekTag().HasSameClassAndValue(versionTag))
+				{
+					AsnReader v = tbs.ReadSequence(versionTag);
+					version = (int)(v.ReadInteger() + 1);
+				}
+				serial = tbs.ReadIntegerBytes().ToArray();
+				tbs.ReadEncodedValue(); // signature, repeated by the outer signatureAlgorithm
+				issuer = tbs.ReadEncodedValue().ToArray();
+				AsnReader validity = tbs.ReadSequence();
+				validFrom = ReadTime(validity);
+				validTo = ReadTime(validity);
+				subject = tbs.ReadEncodedValue().ToArray();
+				spki = tbs.ReadEncodedValue().ToArray();
+				sigAlg = cert.ReadSequence().ReadObjectIdentifier();
+			}
+			catch (Exception E) when (E is AsnContentException || E is ArgumentException || E is NullReferenceException)
+			{
+				throw new System.Security.Cryptography.CryptographicException("No X.509 certificate data found", E);
+			}
+
+			FCertificateBinary = binary;
+			FVersion = version;
+			// A serial whose first bit is set reads as negative; it is kept with a leading zero
+			// byte so that it compares as the unsigned number it was meant to be.
+			FNegativeSerial = serial.Length > 0 && (serial[0] & 0x80) != 0;
+			if (FNegativeSerial)
+			{
+				FSerialNumber = new byte[serial.Length + 1];
+				Array.Copy(serial, 0, FSerialNumber, 1, serial.Length);
+			}
+			else
+				FSerialNumber = serial;
+			FIssuerBinary = issuer;
+			FSubjectBinary = subject;
+			FSubjectPublicKeyInfo = spki;
+			FValidFrom = validFrom;
+			FValidTo = validTo;
+			FSignatureAlgorithmOID = sigAlg;
+		}
+
+		private static DateTime ReadTime(AsnReader Reader)
+		{
+			if (Reader.PeekTag().HasSameClassAndValue(Asn1Tag.UtcTime))
+				return Reader.ReadUtcTime().UtcDateTime;
+			return Reader.ReadGeneralizedTime().UtcDateTime;
+		}
+
+		/// <summary>
+		/// Copies the DER encoding into Buffer. When Buffer is too small, nothing is copied, Size
+		/// is set to the length needed and the result is false; otherwise Size is set to the
+		/// length written.
+		/// </summary>
+		public bool SaveToBuffer(ref byte[] Buffer, ref int Size)
+		{
+			int length = FCertificateBinary.Length;
+			if (Buffer == null || Size < length || Buffer.Length < length)
+			{
+				Size = length;
+				return false;
+			}
+			Array.Copy(FCertificateBinary, 0, Buffer, 0, length);
+			Size = length;
+			return true;
+		}
+
+		/// <summary>
+		/// Makes Dest a copy of this certificate. Only the certificate is copied: this class
+		/// holds no private key, so CopyPrivateKey has nothing to add.
+		/// </summary>
+		public void Clone(TElX509Certificate Dest, bool CopyPrivateKey)
+		{
+			Dest.LoadFromBuffer(FCertificateBinary);
+		}
+
+		public bool Equals(TElX509Certificate Cert)
+		{
+			if (Cert == null)
+				return false;
+			return FCertificateBinary.AsSpan().SequenceEqual(Cert.FCertificateBinary);
+		}
+
+		/// <summary>
+		/// The serial number as a DER INTEGER, as it stands in the certificate.
+		/// </summary>
+		public byte[] WriteSerialNumber()
+		{
+			AsnWriter writer = new AsnWriter(AsnEncodingRules.DER);
+			if (FNegativeSerial)
+				writer.WriteInteger(FSerialNumber.AsSpan(1));
+			else
+				writer.WriteInteger(FSerialNumber);
+			return writer.Encode();
+		}
+
+		private Org.BouncyCastle.X509.X509Certificate GetBCCertificate()
+		{
+			return new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(FCertificateBinary);
+		}
+
+		/// <summary>
+		/// Checks the certificate's signature with its own public key (for self-signed ones).
+		/// </summary>
+		public bool Validate()
+		{
+			return ValidateWithCA(this);
+		}
+
+		/// <summary>
+		/// Checks the certificate's signature with the public key of CACertificate.
+		/// </summary>
+		public bool ValidateWithCA(TElX509Certificate CACertificate)
+		{
+			if (CACertificate == null || FCertificateBinary.Length == 0 || CACertificate.FCertificateBinary.Length == 0)
+				return false;
+			try
+			{
+				GetBCCertificate().Verify(CACertificate.GetBCCertificate().GetPublicKey());
+				return true;
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// Size of the public key in bits: the modulus for RSA, the prime P for DSA and
+		/// Diffie-Hellman, the field for elliptic curves; 0 when unknown.
+		/// </summary>
+		public int GetPublicKeySize()
+		{
+			if (FSubjectPublicKeyInfo.Length == 0)
+				return 0;
+			Org.BouncyCastle.Crypto.AsymmetricKeyParameter key;
+			try
+			{
+				key = Org.BouncyCastle.Security.PublicKeyFactory.CreateKey(FSubjectPublicKeyInfo);
+			}
+			catch (Exception)
+			{
+				return 0;
+			}
+			if (key is Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters rsa)
+				return rsa.Modulus.BitLength;
+			if (key is Org.BouncyCastle.Crypto.Parameters.DsaPublicKeyParameters dsa)
+				return dsa.Parameters.P.BitLength;
+			if (key is Org.BouncyCastle.Crypto.Parameters.ECPublicKeyParameters ec)
+				return ec.Parameters.Curve.FieldSize;
+			if (key is Org.BouncyCastle.Crypto.Parameters.DHPublicKeyParameters dh)
+				return dh.Parameters.P.BitLength;
+			return 0;
+		}
+
+		public byte[] CertificateBinary
+		{
+			get
+			{
+				return FCertificateBinary;
+			}
+		}
+
+		public int CertificateSize
+		{
+			get
+			{
+				return FCertificateBinary.Length;
+			}
+		}
+
+		public int Version
+		{
+			get
+			{
+				return FVersion;
+			}
+		}
+
+		public byte[] SerialNumber
+		{
+			get
+			{
+				return FSerialNumber;
+			}
+		}
+
+		public bool NegativeSerial
+		{
+			get
+			{
+				return FNegativeSerial;
+			}
+		}
+
+		/// <summary>
+		/// Start of the validity period, in UTC.
+		/// </summary>
+		public DateTime ValidFrom
+		{
+			get
+			{
+				return FValidFrom;
+			}
+		}
+
+		/// <summary>
+		/// End of the validity period, in UTC.
+		/// </summary>
+		public DateTime ValidTo
+		{
+			get
+			{
+				return FValidTo;
+			}
+		}
+
+		/// <summary>
+		/// True when the issuer name is the subject name.
+		/// </summary>
+		public bool SelfSigned
+		{
+			get
+			{
+				return FSubjectBinary.Length > 0 && FSubjectBinary.AsSpan().SequenceEqual(FIssuerBinary);
+			}
+		}
+	}
+}
