@@ -24,7 +24,7 @@ namespace SBX509
 	/// BouncyCastle.
 	/// </summary>
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class TElX509Certificate
+	public class TElX509Certificate : SBUtils.TSBControlBase
 	{
 		protected byte[] FCertificateBinary;
 		protected int FVersion;
@@ -37,7 +37,7 @@ namespace SBX509
 		protected DateTime FValidTo;
 		protected string FSignatureAlgorithmOID;
 
-		public TElX509Certificate(object Owner)
+		public TElX509Certificate(SBUtils.TSBComponentBase Owner)
 		{
 			FCertificateBinary = new byte[0];
 			FSerialNumber = new byte[0];
@@ -57,7 +57,7 @@ namespace SBX509
 
 		/// <summary>
 		/// Reads one DER certificate starting at Offset; bytes after its end are ignored.
-		/// Raises an error on data that is not a certificate, leaving the object as it was.
+		/// Raises EElCertificateError on data that is not a certificate, leaving the object as it was.
 		/// </summary>
 		public void LoadFromBuffer(byte[] Buffer, int Offset, int Size)
 		{
@@ -93,9 +93,9 @@ namespace SBX509
 				spki = tbs.ReadEncodedValue().ToArray();
 				sigAlg = cert.ReadSequence().ReadObjectIdentifier();
 			}
-			catch (Exception E) when (E is AsnContentException || E is ArgumentException || E is NullReferenceException)
+			catch (Exception E) when (E is AsnContentException || E is ArgumentException)
 			{
-				throw new System.Security.Cryptography.CryptographicException("No X.509 certificate data found", E);
+				throw new SBUtils.EElCertificateError("No X.509 certificate data found");
 			}
 
 			FCertificateBinary = binary;

@@ -99,7 +99,7 @@ namespace Security.Tests.Ssl
             var cert = new TElX509Certificate(null);
             cert.LoadFromBuffer(made.RawData);
 
-            Assert.ThrowsAny<Exception>(() => cert.LoadFromBuffer(new byte[] { 0x30, 0x03, 0x02, 0x01, 0x05 }));
+            Assert.Throws<SBUtils.EElCertificateError>(() => cert.LoadFromBuffer(new byte[] { 0x30, 0x03, 0x02, 0x01, 0x05 }));
             Assert.Equal(made.RawData, cert.CertificateBinary);
         }
     }
