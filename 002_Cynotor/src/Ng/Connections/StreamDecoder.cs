@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using Cynotor.Ng.LogTrace;
 
 namespace Cynotor.Ng.Connections

@@ -1,5 +1,4 @@
 using Cynotor.Ng.ThreadPool;
-using Cynotor.Ng.Monitor;
 using Cynotor.Ng.LogTrace;
 
 namespace Cynotor.Ng.Dependency

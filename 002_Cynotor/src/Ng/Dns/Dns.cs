@@ -1,4 +1,3 @@
-using Cynotor.Ng.Util;
 using Cynotor.Ng.Dns.Private;
 
 namespace Cynotor.Ng.Dns

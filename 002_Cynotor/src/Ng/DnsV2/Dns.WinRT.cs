@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Cynotor.Ng.ThreadPool;
-using Cynotor.Ng.Monitor;
 using Cynotor.Ng.LogTrace;
 
 using System.Threading.Tasks;
-using System.Diagnostics;
 
 
 using Windows.Storage;

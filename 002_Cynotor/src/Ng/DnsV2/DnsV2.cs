@@ -10,6 +10,8 @@ namespace Cynotor.Ng.DnsV2
 		eDnsType_MX,
 		eDnsType_PTR,
 		eDnsType_TXT,
+		// Host name lookup, which is the address (A) query.
+		HOST = eDnsType_A,
 	};
 
 	public interface Dns

@@ -1,6 +1,6 @@
 namespace Cynotor.Ng.Fcr
 {
-    public class StatusInterfaceData
+    public partial class StatusInterfaceData
     {
         /// <summary>
         /// Every member has an explicit value, so inserting, removing or reordering members never

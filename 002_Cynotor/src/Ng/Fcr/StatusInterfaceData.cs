@@ -2,7 +2,6 @@ using System;
 
 
 
-using SecureBlackbox;
 
 using System.Net.Http;
 using System.Net.Http.Headers;

@@ -10,7 +10,7 @@ namespace Cynotor.Ng.LogTrace
    /// Public tracing facade; the Fw methods are for framework code and check the framework switch
    /// before formatting arguments.
    /// </summary>
-   public class CLogTrace
+   public class CLogTrace : IDisposable
    {
       private static readonly CLogTrace instance = new CLogTrace();
 
@@ -65,6 +65,36 @@ namespace Cynotor.Ng.LogTrace
          this.AddEmptyLineAfterEventInTrace = true;
       }
 
+      /// <summary>
+      /// Function scope: using (new CLogTrace()) traces the calling method and indents until the
+      /// end of the block, as FunctionEntry() does.
+      /// </summary>
+      private IDisposable _FunctionEntry;
+
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      public CLogTrace([CallerMemberName] string callingMethod = null)
+      {
+         _FunctionEntry = FunctionEntry(0, null, callingMethod);
+      }
+
+      public void Dispose()
+      {
+         if (_FunctionEntry != null)
+         {
+            _FunctionEntry.Dispose();
+            _FunctionEntry = null;
+         }
+      }
+
+      /// <summary>
+      /// Trace levels, reached through the instance: cynotor.ng.logtrace.eTraceLevels.Method.
+      /// </summary>
+      public sealed class TraceLevels
+      {
+         public readonly int Method = 0;
+      }
+      public readonly TraceLevels eTraceLevels = new TraceLevels();
+
       ~CLogTrace()
       {
       }
@@ -110,6 +140,30 @@ namespace Cynotor.Ng.LogTrace
             // Only the hash code identifies the object; different objects can share a hash code.
             return new Cynotor.Ng.LogTrace._Private.FunctionEntry(ApplicationPart.Application, (Activity)activity, callingMethod, string.Format("{0}", hashcodeObject.GetHashCode()), null);
          }
+      }
+
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      public static IDisposable FunctionEntry(Enum activity, object hashcodeObject = null, [CallerMemberName] string callingMethod = null)
+      {
+         return FunctionEntry(System.Convert.ToInt32(activity), hashcodeObject, callingMethod);
+      }
+
+      /// <summary>
+      /// Without an activity: the application's activity 0. A string argument names the method.
+      /// </summary>
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      public static IDisposable FunctionEntry([CallerMemberName] string callingMethod = null)
+      {
+         return FunctionEntry(0, null, callingMethod);
+      }
+
+      /// <summary>
+      /// The same through the instance: cynotor.ng.logtrace.FunctionEntry().
+      /// </summary>
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      public IDisposable FunctionEntry(object hashcodeObject = null, [CallerMemberName] string callingMethod = null)
+      {
+         return FunctionEntry(0, hashcodeObject, callingMethod);
       }
 
       [MethodImpl(MethodImplOptions.NoInlining)]
@@ -170,6 +224,10 @@ namespace Cynotor.Ng.LogTrace
          trace.Trace(ApplicationPart, Activity, format, Args);
       }
 
+      public static void TraceFunctionParameter(string Name, object Value)
+      {
+         instance.TraceFunctionParameter(0, Name, Value);
+      }
       public void TraceFunctionParameter(Enum activity, string Name, object Value)
       {
          TraceFunctionParameter(System.Convert.ToInt32(activity), Name, Value);

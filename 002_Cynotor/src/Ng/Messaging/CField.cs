@@ -481,4 +481,404 @@ namespace Cynotor.Ng.Messaging
 
     public UInt32 Value { get; set; }
   }
+
+  /// <summary>
+  /// Enumeration field, sent as its numeric value like CIntField (4 bytes big-endian).
+  /// </summary>
+  public class CEnumField<T> : IField, IClearable where T : struct, Enum
+  {
+    public static implicit operator CEnumField<T>(T value)
+    {
+      return new CEnumField<T>() { Value = value };
+    }
+
+    public static implicit operator T(CEnumField<T> value)
+    {
+      return value.Value;
+    }
+
+    public override string ToString()
+    {
+      return this.Value.ToString();
+    }
+
+    public void Clear()
+    {
+      this.Value = default(T);
+    }
+
+    public Boolean Encode(ref Byte[] aBuffer, ref Int32 iBufferPos)
+    {
+      if (aBuffer.Length < iBufferPos + 4)
+      {
+        return false;
+      }
+      Int32 iValue = System.Convert.ToInt32(Value);
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(iValue >> 24));
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(iValue >> 16));
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(iValue >> 8));
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(iValue & 0xFF));
+      return true;
+    }
+
+    public Boolean Decode(ref Byte[] aBuffer, ref Int32 iBufferPos)
+    {
+      if (aBuffer.Length - iBufferPos < 4)
+      {
+        return false;
+      }
+      Int32 iValue = (aBuffer[iBufferPos++] & 0xFF) << 24
+        | (aBuffer[iBufferPos++] & 0xFF) << 16
+        | (aBuffer[iBufferPos++] & 0xFF) << 8
+        | (aBuffer[iBufferPos++] & 0xFF);
+      Value = (T)Enum.ToObject(typeof(T), iValue);
+      return true;
+    }
+
+    public T Value { get; set; }
+  }
+
+  /// <summary>
+  /// Boolean field, sent as one byte: 1 for true, 0 for false.
+  /// </summary>
+  public class CBoolField : IField, IClearable
+  {
+    public static implicit operator CBoolField(bool value)
+    {
+      return new CBoolField() { Value = value };
+    }
+
+    public static implicit operator bool(CBoolField value)
+    {
+      return value.Value;
+    }
+
+    public override string ToString()
+    {
+      return this.Value.ToString();
+    }
+
+    public void Clear()
+    {
+      this.Value = false;
+    }
+
+    public Boolean Encode(ref Byte[] aBuffer, ref Int32 iBufferPos)
+    {
+      if (aBuffer.Length < iBufferPos + 1)
+      {
+        return false;
+      }
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(Value ? 1 : 0));
+      return true;
+    }
+
+    public Boolean Decode(ref Byte[] aBuffer, ref Int32 iBufferPos)
+    {
+      if (aBuffer.Length - iBufferPos < 1)
+      {
+        return false;
+      }
+      Value = aBuffer[iBufferPos++] != 0;
+      return true;
+    }
+
+    public Boolean Value { get; set; }
+  }
+
+  /// <summary>
+  /// Signed 64-bit field, 8 bytes big-endian.
+  /// </summary>
+  public class CInt64Field : IField, IClearable
+  {
+    public static implicit operator CInt64Field(Int64 value)
+    {
+      return new CInt64Field() { Value = value };
+    }
+
+    public static implicit operator Int64(CInt64Field value)
+    {
+      return value.Value;
+    }
+
+    public override string ToString()
+    {
+      return this.Value.ToString();
+    }
+
+    public void Clear()
+    {
+      this.Value = 0;
+    }
+
+    public Boolean Encode(ref Byte[] aBuffer, ref Int32 iBufferPos)
+    {
+      if (aBuffer.Length < iBufferPos + 8)
+      {
+        return false;
+      }
+      for (int iShift = 56; iShift >= 0; iShift -= 8)
+      {
+        Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(Value >> iShift));
+      }
+      return true;
+    }
+
+    public Boolean Decode(ref Byte[] aBuffer, ref Int32 iBufferPos)
+    {
+      if (aBuffer.Length - iBufferPos < 8)
+      {
+        return false;
+      }
+      Int64 i64Value = 0;
+      for (int i = 0; i < 8; i++)
+      {
+        i64Value = (i64Value << 8) | aBuffer[iBufferPos++];
+      }
+      Value = i64Value;
+      return true;
+    }
+
+    public Int64 Value { get; set; }
+  }
+
+  /// <summary>
+  /// Unsigned 64-bit field, 8 bytes big-endian.
+  /// </summary>
+  public class CUInt64Field : IField, IClearable
+  {
+    public static implicit operator CUInt64Field(UInt64 value)
+    {
+      return new CUInt64Field() { Value = value };
+    }
+
+    public static implicit operator UInt64(CUInt64Field value)
+    {
+      return value.Value;
+    }
+
+    public override string ToString()
+    {
+      return this.Value.ToString();
+    }
+
+    public void Clear()
+    {
+      this.Value = 0;
+    }
+
+    public Boolean Encode(ref Byte[] aBuffer, ref Int32 iBufferPos)
+    {
+      if (aBuffer.Length < iBufferPos + 8)
+      {
+        return false;
+      }
+      for (int iShift = 56; iShift >= 0; iShift -= 8)
+      {
+        Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(Value >> iShift));
+      }
+      return true;
+    }
+
+    public Boolean Decode(ref Byte[] aBuffer, ref Int32 iBufferPos)
+    {
+      if (aBuffer.Length - iBufferPos < 8)
+      {
+        return false;
+      }
+      UInt64 ui64Value = 0;
+      for (int i = 0; i < 8; i++)
+      {
+        ui64Value = (ui64Value << 8) | aBuffer[iBufferPos++];
+      }
+      Value = ui64Value;
+      return true;
+    }
+
+    public UInt64 Value { get; set; }
+  }
+
+  /// <summary>
+  /// Binary field: 4-byte big-endian length, then the bytes. Value may be longer than the data;
+  /// BufferLength counts the bytes that belong to the field.
+  /// </summary>
+  public class CBinaryField : IField, IClearable
+  {
+    /// <summary>
+    /// A message put into a binary field travels as its encoded bytes.
+    /// </summary>
+    public static implicit operator CBinaryField(CMessage message)
+    {
+      message.Encode();
+      CBinaryField cField = new CBinaryField();
+      cField.Set(message.EncodedBuffer, message.EncodedBufferSize);
+      return cField;
+    }
+
+    public override string ToString()
+    {
+      return string.Format("{0} bytes", BufferLength);
+    }
+
+    public void Clear()
+    {
+      Value = new Byte[0];
+      BufferLength = 0;
+    }
+
+    /// <summary>
+    /// Copies the first length bytes of buffer into the field.
+    /// </summary>
+    public void Set(Byte[] buffer, Int32 length)
+    {
+      Byte[] aCopy = new Byte[length];
+      Buffer.BlockCopy(buffer, 0, aCopy, 0, length);
+      Value = aCopy;
+      BufferLength = length;
+    }
+
+    public Boolean Encode(ref Byte[] aBuffer, ref Int32 iBufferPos)
+    {
+      Int32 iLength = (Value == null) ? 0 : BufferLength;
+      if (aBuffer.Length < iBufferPos + 4 + iLength)
+      {
+        return false;
+      }
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(iLength >> 24));
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(iLength >> 16));
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(iLength >> 8));
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(iLength & 0xFF));
+      if (iLength > 0)
+      {
+        Buffer.BlockCopy(Value, 0, aBuffer, iBufferPos, iLength);
+        iBufferPos += iLength;
+      }
+      return true;
+    }
+
+    public Boolean Decode(ref Byte[] aBuffer, ref Int32 iBufferPos)
+    {
+      if (aBuffer.Length - iBufferPos < 4)
+      {
+        return false;
+      }
+      Int32 iLength = (aBuffer[iBufferPos] << 24)
+        + (aBuffer[iBufferPos + 1] << 16)
+        + (aBuffer[iBufferPos + 2] << 8)
+        + (aBuffer[iBufferPos + 3]);
+      if (iLength < 0 || iLength > aBuffer.Length - iBufferPos - 4)
+      {
+        return false;
+      }
+      iBufferPos += 4;
+      Byte[] aValue = new Byte[iLength];
+      Buffer.BlockCopy(aBuffer, iBufferPos, aValue, 0, iLength);
+      iBufferPos += iLength;
+      Value = aValue;
+      BufferLength = iLength;
+      return true;
+    }
+
+    public Byte[] Value { get; set; }
+
+    public Int32 BufferLength { get; private set; }
+  }
+
+  /// <summary>
+  /// Field holding a whole message, sent like a binary field: 4-byte big-endian length, then the
+  /// encoded message. The message is created on first use.
+  /// </summary>
+  public class CMessageField<T> : IField, IClearable where T : CMessage, new()
+  {
+    private T _Value;
+
+    public static implicit operator CMessageField<T>(T value)
+    {
+      return new CMessageField<T>() { Value = value };
+    }
+
+    public static implicit operator T(CMessageField<T> value)
+    {
+      return value.Value;
+    }
+
+    public override string ToString()
+    {
+      return (null != _Value) ? _Value.ToString() : string.Empty;
+    }
+
+    public void Clear()
+    {
+      if (_Value != null)
+      {
+        _Value.Clear();
+      }
+    }
+
+    public Boolean Encode(ref Byte[] aBuffer, ref Int32 iBufferPos)
+    {
+      // The enclosing message may be encoding into the shared buffer; the inner message then
+      // gets a buffer of its own, so its encoding does not overwrite the outer one.
+      if (ReferenceEquals(Value.EncodedBuffer, aBuffer))
+      {
+        Value.DisableSharedEncodeBuffer = true;
+      }
+      Value.Encode();
+      Int32 iLength = Value.EncodedBufferSize;
+      if (aBuffer.Length < iBufferPos + 4 + iLength)
+      {
+        return false;
+      }
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(iLength >> 24));
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(iLength >> 16));
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(iLength >> 8));
+      Buffer.SetByte(aBuffer, iBufferPos++, (Byte)(iLength & 0xFF));
+      Buffer.BlockCopy(Value.EncodedBuffer, 0, aBuffer, iBufferPos, iLength);
+      iBufferPos += iLength;
+      return true;
+    }
+
+    public Boolean Decode(ref Byte[] aBuffer, ref Int32 iBufferPos)
+    {
+      if (aBuffer.Length - iBufferPos < 4)
+      {
+        return false;
+      }
+      Int32 iLength = (aBuffer[iBufferPos] << 24)
+        + (aBuffer[iBufferPos + 1] << 16)
+        + (aBuffer[iBufferPos + 2] << 8)
+        + (aBuffer[iBufferPos + 3]);
+      if (iLength < 0 || iLength > aBuffer.Length - iBufferPos - 4)
+      {
+        return false;
+      }
+      iBufferPos += 4;
+      if (iLength == 0)
+      {
+        // A message without any present IE encodes to nothing.
+        Value.Clear();
+        return true;
+      }
+      Byte[] aMessage = new Byte[iLength];
+      Buffer.BlockCopy(aBuffer, iBufferPos, aMessage, 0, iLength);
+      iBufferPos += iLength;
+      return Value.Decode(aMessage, iLength);
+    }
+
+    public T Value
+    {
+      get
+      {
+        if (_Value == null)
+        {
+          _Value = new T();
+        }
+        return _Value;
+      }
+      set
+      {
+        _Value = value;
+      }
+    }
+  }
 }

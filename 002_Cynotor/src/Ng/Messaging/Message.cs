@@ -38,21 +38,6 @@ namespace Cynotor.Ng.Messaging
 		/// <remarks>Upon failure, target structure may have have been written to. May be restored by
 		/// a clear followed by data wrt buffer.</remarks>
 		bool Decode(ref byte[] Buffer, ref int BufferPos);
-		/// <summary>
-		/// Encode contigious region into object.
-		/// </summary>
-		/// <param name="Data">Input data to encode</param>
-		/// <param name="Offset">Offset in Input data of data for this field</param>
-		/// <param name="Count">Size in bytes of data for this field</param>
-		void EncodeV2(byte[] Data, ref int Offset, ref int Count);
-		/// <summary>
-		/// Decode contigious region of encoding object, and check it's of the correct format.
-		/// If it is of the correct form, then update field contents to represent it.
-		/// </summary>
-		/// <param name="Data">Input data to decode</param>
-		/// <param name="Offset">Offset in Input data of data for this field</param>
-		/// <param name="Count">Size in bytes of data for this field</param>
-		void DecodeV2(byte[] Data, ref int Offset, ref int Count);
 	}
 	/// <summary>
 	/// Interface for Information Element definitions

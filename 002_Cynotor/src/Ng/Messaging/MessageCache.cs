@@ -4,7 +4,6 @@ using System.Linq;
 
 using Cynotor.Ng;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.Exceptions;
 
 namespace Cynotor.Ng.Messaging
 {

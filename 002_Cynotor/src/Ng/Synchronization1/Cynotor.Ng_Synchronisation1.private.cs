@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Runtime.CompilerServices;
-using System.Diagnostics;
 
 namespace Cynotor.Ng.Synchronization1
 {

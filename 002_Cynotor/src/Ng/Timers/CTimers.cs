@@ -1,7 +1,6 @@
 using Cynotor;
 using Cynotor.Ng.LogTrace;
 using System.Threading;
-using System.Diagnostics;
 
 
 

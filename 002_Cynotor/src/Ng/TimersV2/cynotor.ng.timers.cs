@@ -1,11 +1,8 @@
 using System;
-using Cynotor.Ng.Persist;
 using Cynotor.Ng.Safetickcount;
 using Cynotor.Ng.Timers;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Ng;
-using Cynotor.Ng.Timers._Private;
-using Cynotor.Ng.PV;
 
 namespace Cynotor.Ng.TimersV2
 {

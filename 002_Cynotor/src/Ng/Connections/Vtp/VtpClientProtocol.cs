@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Cynotor.Ng.LogTrace;
-using cynotor.ng;
-using cynotor.ng.connections.ssl;
 using Cynotor.Ng.Messaging;
 using Cynotor.Ng.Connections.Vtp.messages;
 using Cynotor.Ng.Connections.Vtp.Private;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Collections.Concurrent;
 using Cynotor.Ng.ThreadPool;
-using Cynotor.Ng.Monitor;
 using Cynotor.Ng.LogTrace;
 
 namespace Cynotor.Ng.DependencyV2.Private

@@ -1,4 +1,3 @@
-using Cynotor.Ng.EndPoint;
 using Cynotor.Ng.Messaging;
 
 namespace Cynotor.Ng.Portal.Private

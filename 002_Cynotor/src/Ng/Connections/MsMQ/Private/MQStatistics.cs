@@ -1,6 +1,5 @@
 using System;
 #if !NETFX_CORE
-using System.Messaging;
 #endif
 
 namespace Cynotor.Ng.Connections.MsMQ.Private

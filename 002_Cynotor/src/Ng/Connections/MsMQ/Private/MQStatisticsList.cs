@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 #if !NETFX_CORE && !NETFRAMEWORK
-using System.Messaging;
 #endif
 
 namespace Cynotor.Ng.Connections.MsMQ.Private

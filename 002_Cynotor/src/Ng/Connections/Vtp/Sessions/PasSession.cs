@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using cynotor.ng;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Ng.Connections.Vtp.Private;
 using Cynotor.Ng.Connections.Vtp.proxy;

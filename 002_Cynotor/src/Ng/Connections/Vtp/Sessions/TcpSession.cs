@@ -1,4 +1,3 @@
-using cynotor.ng;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Ng.Connections.Vtp;
 using Cynotor.Ng.Connections.Vtp.Private;

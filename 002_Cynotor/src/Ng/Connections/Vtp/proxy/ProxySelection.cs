@@ -1,16 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Windows.System;
-using cynotor.ng.abstraction.Connections.Vtp.messages.wan.json;
-using cynotor.utils;
 
 using Cynotor.Ng.Connections.Vtp.messages;
 using Cynotor.Ng.Connections.Vtp.Private;
-using Cynotor.Ng.Connections.Vtp.Private.Log;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.LogTrace.Abstraction;
-using PrimitiveTypes;
-using static cynotor.ng.logtrace;
 
 namespace Cynotor.Ng.Connections.Vtp.proxy {
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using Cynotor.Ng.LogTrace;
-using System.Diagnostics;
 using Cynotor.Ng.Connections.Vtp.messages;
 namespace Cynotor.Ng.Connections.Vtp.proxy
 {

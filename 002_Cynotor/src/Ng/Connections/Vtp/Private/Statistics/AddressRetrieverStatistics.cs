@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using cynotor.ng;
 using Cynotor.Ng.LogTrace;
 
 namespace Cynotor.Ng.Connections.Vtp.Private.Statistics

@@ -1,6 +1,5 @@
 using Cynotor.Ng;
 using Cynotor.Ng.LogTrace;
-using System.Diagnostics;
 namespace Cynotor.Ng.Connections.Vtp.proxy.emergency
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using Cynotor.Ng.LogTrace;
-using System.Diagnostics;
 namespace Cynotor.Ng.Connections.Vtp.proxy.emergency
 {
     /// <summary>

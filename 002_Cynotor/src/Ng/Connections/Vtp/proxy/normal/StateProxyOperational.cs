@@ -1,6 +1,5 @@
 using Cynotor.Ng.Connections.Vtp.messages;
 using Cynotor.Ng.LogTrace;
-using System.Diagnostics;
 namespace Cynotor.Ng.Connections.Vtp.proxy.normal
 {
     /// <summary>

@@ -1,6 +1,4 @@
-using cynotor.ng.abstraction.Connections.Vtp.messages.wan.json;
 
-using Cynotor.Ng.Connections.Vtp.Abstraction.Log;
 using Cynotor.Ng.LogTrace;
 
 

@@ -1,9 +1,6 @@
-using cynotor.ng.abstraction.Connections.Vtp.messages.wan.json;
 
-using Cynotor.Ng.Connections.Vtp.Abstraction.Log;
 using Cynotor.Ng.Connections.Vtp.messages;
 using Cynotor.Ng.LogTrace;
-using static cynotor.ng.logtrace;
 
 
 namespace Cynotor.Ng.Connections.Vtp.proxy.normal {
