@@ -26,7 +26,7 @@ namespace Cynotor.Ng.Messaging
             public T Claim<T>() where T : CMessage ,new()
             {
                 bool bLockTaken = false;
-                Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+                Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
                 try
                 {
                     syncInstance = cynotor.ng.synchronization;
@@ -64,7 +64,7 @@ namespace Cynotor.Ng.Messaging
             public void Release(CMessage message)
             {
                 bool bLockTaken = false;
-                Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+                Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
                 try
                 {
                     syncInstance = cynotor.ng.synchronization;
@@ -109,7 +109,7 @@ namespace Cynotor.Ng.Messaging
             internal void Clear()
             {
                 bool bLockTaken = false;
-                Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+                Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
                 try
                 {
                     syncInstance = cynotor.ng.synchronization;
@@ -201,7 +201,7 @@ namespace Cynotor.Ng.Messaging
         {
             bool bLockTaken = false;
             T retVal;
-            Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+            Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
             try
             {
                 syncInstance = cynotor.ng.synchronization;
@@ -224,7 +224,7 @@ namespace Cynotor.Ng.Messaging
         public void Release(CMessage message)
         {
             bool bLockTaken = false;
-            Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+            Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
             try
             {
                 syncInstance = cynotor.ng.synchronization;
@@ -250,7 +250,7 @@ namespace Cynotor.Ng.Messaging
         public void Release(ref CMessage message)
         {
             bool bLockTaken = false;
-            Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+            Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
             try
             {
                 syncInstance = cynotor.ng.synchronization;
@@ -271,7 +271,7 @@ namespace Cynotor.Ng.Messaging
         public void Clear()
         {
             bool bLockTaken = false;
-            Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+            Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
             try
             {
                 syncInstance = cynotor.ng.synchronization;
@@ -295,7 +295,7 @@ namespace Cynotor.Ng.Messaging
         {
             bool bLockTaken = false;
             CachedMessageContainerList retVal;
-            Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+            Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
             try
             {
                 syncInstance = cynotor.ng.synchronization;
@@ -325,7 +325,7 @@ namespace Cynotor.Ng.Messaging
         {
             List<Statistics> result = new List<Statistics>();
             bool bLockTaken = false;
-            Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+            Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
             try
             {
                 // The lock is taken but nothing is gathered; the result is always an empty list.

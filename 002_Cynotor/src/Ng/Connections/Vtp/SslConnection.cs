@@ -9,7 +9,7 @@ namespace Cynotor.Ng.Connections.Vtp
     /// SSL link to a relay on port 443. It keeps a handle for the pending connect attempt and
     /// another for the established connection, so either one can be cancelled.
     /// </summary>
-    public class SslConnection : IClient, IConnection
+    public class SslConnection : Ssl.IClient, IConnection
     {
         VtpPrivate context;
         object _systemReferenceClient;
@@ -60,7 +60,7 @@ namespace Cynotor.Ng.Connections.Vtp
             }
         }
 
-        void IClient.Success(object systemReferenceClient, object clientReferenceClient, object systemReferenceConnection, out IConnection interFace, ref object clientReferenceConnection)
+        void Ssl.IClient.Success(object systemReferenceClient, object clientReferenceClient, object systemReferenceConnection, out IConnection interFace, ref object clientReferenceConnection)
         {
             using (CLogTrace.FwFunctionEntry (Activity.Vtp, this)) {
                 // The pending-client handle is no longer valid once the attempt has finished,
@@ -73,7 +73,7 @@ namespace Cynotor.Ng.Connections.Vtp
             }
         }
 
-        void IClient.Failed(object systemReferenceClient, object clientReferenceClient, string description)
+        void Ssl.IClient.Failed(object systemReferenceClient, object clientReferenceClient, string description)
         {
             using (CLogTrace.FwFunctionEntry (Activity.Vtp, this)) {
                 this._systemReferenceClient = null;

@@ -576,19 +576,19 @@ namespace Cynotor.Ng.Connections.Vtp
 					{
 						if (offset + MAX_LENGTH < size)
 						{
-							connection.Send(connectionReference, sendBuffer, offset, MAX_LENGTH);
+							cynotor.ng.connections.ssl.connection.Send(connectionReference, sendBuffer, offset, MAX_LENGTH);
 							offset += MAX_LENGTH;
 						}
 						else
 						{
-							connection.Send(connectionReference, sendBuffer, offset, size - offset);
+							cynotor.ng.connections.ssl.connection.Send(connectionReference, sendBuffer, offset, size - offset);
 							offset = size;
 						}
 					}
 				}
 				else
 				{
-					connection.Send(connectionReference, sendBuffer, 0, size);
+					cynotor.ng.connections.ssl.connection.Send(connectionReference, sendBuffer, 0, size);
 				}
 
 			}
@@ -899,7 +899,7 @@ namespace Cynotor.Ng.Connections.Vtp
 				sendBuffer[0] = (byte)channel.Channel;
 				// RTP Specific.
                 Array.Copy(buffer, offset, sendBuffer, 1, length);
-				connection.Send(channel.ConnectionReference, sendBuffer, 0, length + 1);
+				cynotor.ng.connections.ssl.connection.Send(channel.ConnectionReference, sendBuffer, 0, length + 1);
 			}
 		}
 
@@ -923,7 +923,7 @@ namespace Cynotor.Ng.Connections.Vtp
 				sendBuffer[1] = (byte)length;
                 sendBuffer[2] = (byte)(length >> 8);
                 Array.Copy(buffer, offset, sendBuffer, 3, length);
-				connection.Send(channel.ConnectionReference, sendBuffer, 0, length + 3);
+				cynotor.ng.connections.ssl.connection.Send(channel.ConnectionReference, sendBuffer, 0, length + 3);
 			}
 		}
 

@@ -232,7 +232,7 @@ namespace Cynotor.Ng.MemQueue.Private
                 // Blocks until an add, a stop or a re-signal sets the event.
                 _event.WaitOne();
                 bool bLockTaken = false;
-                Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+                Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
                 try
                 {
                     syncInstance = cynotor.ng.synchronization;

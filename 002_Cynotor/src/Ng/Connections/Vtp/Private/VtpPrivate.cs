@@ -162,6 +162,7 @@ namespace Cynotor.Ng.Connections.Vtp.Private
                 _SslConnection = new SslConnection(this);
                 VtpClientProtocol = new VtpClientProtocol(this);
                 ProxySelection = new ProxySelection(iSetting);
+                ProxyRetriever = ProxyRetriever.Instance;
                 _State = StateIdle.Instance;
                 CurrentProxy = null;
             }

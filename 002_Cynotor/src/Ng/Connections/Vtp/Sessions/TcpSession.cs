@@ -114,10 +114,10 @@ namespace Cynotor.Ng.Connections.Vtp.Sessions
         public override void handleData(byte[] buffer, int length)
         {
             using (CLogTrace.FwFunctionEntry (Activity.Vtp, this)) {
-                logtrace.Trace("Length = {0}", length);
+                cynotor.ng.logtrace.Trace("Length = {0}", length);
                 if (rxMessage.Decode(buffer, length))
                 {
-                    logtrace.Trace("Received VtpTcpProxyMessage:\n{0}", rxMessage.ToString ());
+                    cynotor.ng.logtrace.Trace("Received VtpTcpProxyMessage:\n{0}", rxMessage.ToString ());
 
                     if (rxMessage.ieMessageType.Present)
                     {
@@ -157,7 +157,7 @@ namespace Cynotor.Ng.Connections.Vtp.Sessions
                                 }
                                 else
                                 {
-                                    logtrace.Log("Missing IE: Data");
+                                    cynotor.ng.logtrace.Log("Missing IE: Data");
                                 }
                                 break;
                             default:
@@ -166,7 +166,7 @@ namespace Cynotor.Ng.Connections.Vtp.Sessions
                     }
                     else
                     {
-                        logtrace.Log("Missing IE: MessageType");
+                        cynotor.ng.logtrace.Log("Missing IE: MessageType");
                     }
                 }
             }

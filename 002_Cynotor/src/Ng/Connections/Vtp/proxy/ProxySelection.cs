@@ -157,18 +157,18 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                 //If our list is zero - just return null - we should attempt to use the policy server.
                 if (VtpSettings != null && VtpSettings.lNormalProxies != null && VtpSettings.lNormalProxies.Count == 0)
                 {
-                    Log("No known proxies");
+                    cynotor.ng.logtrace.Log("No known proxies");
                     return null;
                 }
 
                 Int64 currentTime = iSetting.GetTime();
-                FwTrace(Activity.Vtp, "CurrentTime             = {0}", currentTime);
-                FwTrace(Activity.Vtp, "ResetSearchPositionTime = {0}", resetSearchPositionTime);
+                cynotor.ng.logtrace.FwTrace(Activity.Vtp, "CurrentTime             = {0}", currentTime);
+                cynotor.ng.logtrace.FwTrace(Activity.Vtp, "ResetSearchPositionTime = {0}", resetSearchPositionTime);
 
                 // time in seconds since the last search time
                 if ((currentTime - resetSearchPositionTime)/1000 >= resetSearchPositionTimeoutSec)
                 {
-                    FwTrace(Activity.Vtp, "ResetSearchPositionTimeout. Too much time has passed since the previous attempt. Reset to SelectPosition 0.");
+                    cynotor.ng.logtrace.FwTrace(Activity.Vtp, "ResetSearchPositionTimeout. Too much time has passed since the previous attempt. Reset to SelectPosition 0.");
                     selectPosition = 0;
                 }
                 resetSearchPositionTime = currentTime;
@@ -177,18 +177,18 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                 if (VtpSettings.lNormalProxies != null && (timedStartPosition + selectPosition) < VtpSettings.lNormalProxies.Count)
                 {
                     selectedProxy = VtpSettings.lNormalProxies[timedStartPosition + selectPosition];
-                    FwTrace(Activity.Vtp, "Selected Proxy: {0}", selectedProxy.toString());
+                    cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Selected Proxy: {0}", selectedProxy.toString());
                 }
                 else
                 {
-                    Log("No proxy selected because we are at the end of the list");
+                    cynotor.ng.logtrace.Log("No proxy selected because we are at the end of the list");
                 }
 
 
                 selectPosition++;
 
 
-                FwTrace(Activity.Vtp, "SelectPosition: {0}; TimedStartPosition: {1}; GroupSize: {2};", selectPosition, timedStartPosition, groupSize);
+                cynotor.ng.logtrace.FwTrace(Activity.Vtp, "SelectPosition: {0}; TimedStartPosition: {1}; GroupSize: {2};", selectPosition, timedStartPosition, groupSize);
 
                 // With groupSize 2, calls return positions start+0, start+1 and then start+2,
                 // since <= lets groupSize+1 selections through. The next call decides whether to
@@ -196,7 +196,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                 if (selectPosition <= groupSize)
                 {
                     // Within the selection group
-                    FwTrace(Activity.Vtp, "Selection is OK");
+                    cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Selection is OK");
                     return selectedProxy;
                 }
                 else
@@ -206,7 +206,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                     if ((currentTime - timedStartTime)/1000 < slowdownTimeSec)
                     {
                         // Wait before selecting the next group
-                        FwTrace(Activity.Vtp, "Reached TimedStartPosition but we have to wait to enter this area (Elapsed: {0}sec Waittime: {1}sec)", (currentTime - timedStartTime)/1000, slowdownTimeSec);
+                        cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Reached TimedStartPosition but we have to wait to enter this area (Elapsed: {0}sec Waittime: {1}sec)", (currentTime - timedStartTime)/1000, slowdownTimeSec);
                         selectPosition = 0;
                         TimeLimited = true;
 
@@ -215,7 +215,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                     else
                     {
                         // Jump to the next group
-                        FwTrace(Activity.Vtp, "Enough time has passed. Enter the new group of proxies");
+                        cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Enough time has passed. Enter the new group of proxies");
                         // selectPosition is now 0, so the Count check below only fails on a null
                         // list. The proxy returned was chosen before the jump, not from the new
                         // group.
@@ -239,16 +239,16 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                         if (VtpSettings.lNormalProxies == null || selectPosition > VtpSettings.lNormalProxies.Count)
                         {
                             // At the end of list & none ok
-                            Log("We're at the end of the proxy list and none of them appear to be working");
+                            cynotor.ng.logtrace.Log("We're at the end of the proxy list and none of them appear to be working");
                             return null;
                         }
 
                         if (selectedProxy == null)
                         {
-                            Log("No valid proxy found");
+                            cynotor.ng.logtrace.Log("No valid proxy found");
                             return null;
                         }
-                        FwTrace(Activity.Vtp, "Return proxy at {0} with servicename {1}", IpAddress.IntToString(selectedProxy.Address), selectedProxy.ServiceName);
+                        cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Return proxy at {0} with servicename {1}", IpAddress.IntToString(selectedProxy.Address), selectedProxy.ServiceName);
 
                         return selectedProxy;
                     }
@@ -346,12 +346,12 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                 // effect.
                 if ((message.ieMessageType.Present == false))
                 {
-                    FwTrace(Activity.Vtp, "Missing IE: MessageType. Will not save response.");
+                    cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Missing IE: MessageType. Will not save response.");
                     return;
                 }
                 if (message.ieMessageType.m_eMessageType.Value != PasClientMessage.MessageType.EMessageType.PasInfoResponse)
                 {
-                    FwTrace(Activity.Vtp, "Invalid MessageType. Cannot save response.");
+                    cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Invalid MessageType. Cannot save response.");
                     return;
                 }
 
@@ -369,7 +369,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                     for (int p = 0; p < message.ieProxyList.Count; p++)
                     {
                         uint proxyAddress = IpAddress.StringToInt(message.ieProxyList[p].Address.Value);
-                        FwTrace(Activity.Vtp, "Supplied a proxy at [{0}] with service name [{1}]", message.ieProxyList[p].Address.Value,
+                        cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Supplied a proxy at [{0}] with service name [{1}]", message.ieProxyList[p].Address.Value,
                              message.ieProxyList[p].ServiceName.Value);
 
                         VtpSettings.Proxy newProxy = new VtpSettings.Proxy();
@@ -390,7 +390,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                         // present list changes nothing.
                         updated = true;
                         uint proxyAddress = IpAddress.StringToInt(message.ieEmergencyList[p].Address.Value);
-                        FwTrace(Activity.Vtp, "Supplied an emergency proxy at [{0}] with service name [{1}]", message.ieEmergencyList[p].Address.Value,
+                        cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Supplied an emergency proxy at [{0}] with service name [{1}]", message.ieEmergencyList[p].Address.Value,
                              message.ieEmergencyList[p].ServiceName.Value);
 
                         VtpSettings.Proxy newProxy = new VtpSettings.Proxy();
@@ -410,7 +410,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
 
                     for (int c = 0; c < message.ieDnsResponse.Count; c++)
                     {
-                        FwTrace(Activity.Vtp, "Supplied DNS name [{0}]", message.ieDnsResponse[c].Name.Value);
+                        cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Supplied DNS name [{0}]", message.ieDnsResponse[c].Name.Value);
 
                         DnsRecord record = new DnsRecord(message.ieDnsResponse[c].Name.Value, iSetting);
 
@@ -425,20 +425,20 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
 
                             if ((lastOctet <= 0) || (lastOctet >= 224) || firstOctet == 0)
                             {
-                                FwTrace(Activity.Vtp, "Supplied address '{0}' for DNS name '{1}'. Invalid, do not update.", address.IpAddress.Value, message.ieDnsResponse[c].Name.Value);
+                                cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Supplied address '{0}' for DNS name '{1}'. Invalid, do not update.", address.IpAddress.Value, message.ieDnsResponse[c].Name.Value);
                                 save = false;
                             }
 
                             // Ports 1 to 65534 are accepted; 65535 is rejected.
                             if ((address.Port.Value <=0) || (address.Port.Value >= 65535))
                             {
-                                FwTrace(Activity.Vtp, "Supplied port '{0}' for DNS name '{1}'. Invalid, do not update.", address.Port.Value, message.ieDnsResponse[c].Name.Value);
+                                cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Supplied port '{0}' for DNS name '{1}'. Invalid, do not update.", address.Port.Value, message.ieDnsResponse[c].Name.Value);
                                 save = false;
                             }
 
                             if (save)
                             {
-                                FwTrace(Activity.Vtp, "  {0}:{1}", address.IpAddress.Value, address.Port.Value);
+                                cynotor.ng.logtrace.FwTrace(Activity.Vtp, "  {0}:{1}", address.IpAddress.Value, address.Port.Value);
                                 VtpSettings.lDns.Add(new VtpSettings.Dns(message.ieDnsResponse[c].Name.Value, new VtpSettings.Dns.EndPoint(ip, (uint)address.Port.Value )));
                             }
                         }
@@ -451,7 +451,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                     tmpSettings.lOptions.Clear();
                     for (int o = 0; o < message.ieOptionsList.Count; o++)
                     {
-                        FwTrace(Activity.Vtp, "Supplied option: {0} = {1}", message.ieOptionsList[o].Name.Value, message.ieOptionsList[o].Value.Value);
+                        cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Supplied option: {0} = {1}", message.ieOptionsList[o].Name.Value, message.ieOptionsList[o].Value.Value);
 
                         tmpSettings.lOptions.Add(message.ieOptionsList[o].Name.Value, message.ieOptionsList[o].Value.Value);
                     }
@@ -459,7 +459,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
 
                 if (updated)
                 {
-                    FwTrace(Activity.Vtp, "Settings: {0}", tmpSettings.ToString());
+                    cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Settings: {0}", tmpSettings.ToString());
 
                     // Empty lists are not persisted, so storage keeps the previous list when the
                     // server sends none.
@@ -489,7 +489,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
         {
             using (CLogTrace.FwFunctionEntry(Activity.Vtp, this))
             {
-                FwTrace(Activity.Vtp, "ResetSearchWhenNew = {0}", resetSearchWhenNew);
+                cynotor.ng.logtrace.FwTrace(Activity.Vtp, "ResetSearchWhenNew = {0}", resetSearchWhenNew);
 
                 // if the proxy list is different than the current list of proxies
                 bool updatedProxies = true;
@@ -503,14 +503,14 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                         if ((n.Address != c.Address) || ! n.ServiceName.Equals(c.ServiceName))
                         {
                             updatedProxies = false;
-                            FwTrace(Activity.Vtp, "Proxy list is updated");
+                            cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Proxy list is updated");
                             break;
                         }
                     }
                 }
                 else
                 {
-                    FwTrace(Activity.Vtp, "Proxy list is updated (size is different)");
+                    cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Proxy list is updated (size is different)");
                     updatedProxies = false;
                 }
                 // An empty new list never replaces the current one, so the client keeps proxies to
@@ -526,10 +526,10 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                         selectPosition = 0;
                         iSetting.SetTimedStartTime(timedStartTime);
                         iSetting.SetTimedStartPosition(timedStartPosition);
-                        FwTrace(Activity.Vtp, "Reset timedStartPos to 0. New total proxies: {0}", newSettings.lNormalProxies.Count);
+                        cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Reset timedStartPos to 0. New total proxies: {0}", newSettings.lNormalProxies.Count);
                     }
 
-                    FwTrace(Activity.Vtp, "Using new proxy list for next request");
+                    cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Using new proxy list for next request");
                     VtpSettings = newSettings;
                 }
 

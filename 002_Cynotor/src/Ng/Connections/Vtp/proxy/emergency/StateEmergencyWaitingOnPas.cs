@@ -42,7 +42,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy.emergency
         {
             using (CLogTrace.FwFunctionEntry(Activity.Vtp, Name, "pasReject"))
             {
-                CLogTrace.FwTrace(Activity.Vtp, "Reason: {0}", reason);
+                cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Reason: {0}", reason);
                 Context.stopPasResponseTimer();
                 Context.reportDisconnectDuringPas(reason);
                 Context.disconnectFromProxy(reason);
@@ -103,7 +103,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy.emergency
         {
             using (CLogTrace.FwFunctionEntry(Activity.Vtp, Name, "pasResponseTimerFired"))
             {
-                CLogTrace.FwTrace(Activity.Vtp, "Pas request timed out");
+                cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Pas request timed out");
                 // The state stays WaitingOnPas; the session closing raises noMoreActiveSessions,
                 // which schedules a retry.
                 Context.disconnectPasSession();

@@ -75,7 +75,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy.emergency
                     // A failed connect parks in the report-timer idle state instead of restarting
                     // at once.
                     setState(StateIdleWaitReportTimer.Instance);
-                    CLogTrace.FwTrace(Activity.Vtp, "Could not connect to emergency proxy");
+                    cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Could not connect to emergency proxy");
                     Context.startIdleReportTimer("Could not connect to emergency proxy");
                 }
                 else

@@ -35,7 +35,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy.enforced
         {
             using (CLogTrace.FwFunctionEntry(Activity.Vtp, this, "pasReject"))
             {
-                CLogTrace.FwTrace(Activity.Vtp, "Reason: {0}", reason);
+                cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Reason: {0}", reason);
                 Context.stopPasResponseTimer();
                 Context.disconnectFromProxy(reason);
                 Context.reportDisconnectDuringPas(reason);

@@ -41,7 +41,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy.normal {
         {
             using (CLogTrace.FwFunctionEntry(Activity.Vtp, Name, "pasReject"))
             {
-                FwTrace(Activity.Vtp, "Reason: {0}", reason);
+                cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Reason: {0}", reason);
                 Context.stopPasResponseTimer();
                 Context.reportDisconnectDuringPas(reason);
                 Context.disconnectFromProxy(reason);
@@ -114,7 +114,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy.normal {
                 }
                 else
                 {
-                    FwTrace(Activity.Vtp, "Maximum number of PAS connect attempts retried");
+                    cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Maximum number of PAS connect attempts retried");
                     Context.setState(StateProxyOperational.Instance);
                     Context.notifyProxyConnect();
                     Context.notifyPreferredWan();
