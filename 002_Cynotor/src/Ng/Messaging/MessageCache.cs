@@ -4,7 +4,6 @@ using System.Linq;
 
 using Cynotor.Ng;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.Exceptions;
 
 namespace Cynotor.Ng.Messaging
 {
@@ -27,7 +26,7 @@ namespace Cynotor.Ng.Messaging
             public T Claim<T>() where T : CMessage ,new()
             {
                 bool bLockTaken = false;
-                Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+                Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
                 try
                 {
                     syncInstance = cynotor.ng.synchronization;
@@ -65,7 +64,7 @@ namespace Cynotor.Ng.Messaging
             public void Release(CMessage message)
             {
                 bool bLockTaken = false;
-                Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+                Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
                 try
                 {
                     syncInstance = cynotor.ng.synchronization;
@@ -110,7 +109,7 @@ namespace Cynotor.Ng.Messaging
             internal void Clear()
             {
                 bool bLockTaken = false;
-                Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+                Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
                 try
                 {
                     syncInstance = cynotor.ng.synchronization;
@@ -202,7 +201,7 @@ namespace Cynotor.Ng.Messaging
         {
             bool bLockTaken = false;
             T retVal;
-            Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+            Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
             try
             {
                 syncInstance = cynotor.ng.synchronization;
@@ -225,7 +224,7 @@ namespace Cynotor.Ng.Messaging
         public void Release(CMessage message)
         {
             bool bLockTaken = false;
-            Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+            Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
             try
             {
                 syncInstance = cynotor.ng.synchronization;
@@ -251,7 +250,7 @@ namespace Cynotor.Ng.Messaging
         public void Release(ref CMessage message)
         {
             bool bLockTaken = false;
-            Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+            Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
             try
             {
                 syncInstance = cynotor.ng.synchronization;
@@ -272,7 +271,7 @@ namespace Cynotor.Ng.Messaging
         public void Clear()
         {
             bool bLockTaken = false;
-            Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+            Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
             try
             {
                 syncInstance = cynotor.ng.synchronization;
@@ -296,7 +295,7 @@ namespace Cynotor.Ng.Messaging
         {
             bool bLockTaken = false;
             CachedMessageContainerList retVal;
-            Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+            Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
             try
             {
                 syncInstance = cynotor.ng.synchronization;
@@ -326,7 +325,7 @@ namespace Cynotor.Ng.Messaging
         {
             List<Statistics> result = new List<Statistics>();
             bool bLockTaken = false;
-            Cynotor.Ng.Synchronization.CSynchronization syncInstance = null;
+            Cynotor.Ng.Synchronization1.CSynchronization syncInstance = null;
             try
             {
                 // The lock is taken but nothing is gathered; the result is always an empty list.

@@ -1,4 +1,3 @@
-using cynotor.ng;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Ng.Connections.Vtp;
 using Cynotor.Ng.Connections.Vtp.Private;
@@ -115,10 +114,10 @@ namespace Cynotor.Ng.Connections.Vtp.Sessions
         public override void handleData(byte[] buffer, int length)
         {
             using (CLogTrace.FwFunctionEntry (Activity.Vtp, this)) {
-                logtrace.Trace("Length = {0}", length);
+                cynotor.ng.logtrace.Trace("Length = {0}", length);
                 if (rxMessage.Decode(buffer, length))
                 {
-                    logtrace.Trace("Received VtpTcpProxyMessage:\n{0}", rxMessage.ToString ());
+                    cynotor.ng.logtrace.Trace("Received VtpTcpProxyMessage:\n{0}", rxMessage.ToString ());
 
                     if (rxMessage.ieMessageType.Present)
                     {
@@ -158,7 +157,7 @@ namespace Cynotor.Ng.Connections.Vtp.Sessions
                                 }
                                 else
                                 {
-                                    logtrace.Log("Missing IE: Data");
+                                    cynotor.ng.logtrace.Log("Missing IE: Data");
                                 }
                                 break;
                             default:
@@ -167,7 +166,7 @@ namespace Cynotor.Ng.Connections.Vtp.Sessions
                     }
                     else
                     {
-                        logtrace.Log("Missing IE: MessageType");
+                        cynotor.ng.logtrace.Log("Missing IE: MessageType");
                     }
                 }
             }
