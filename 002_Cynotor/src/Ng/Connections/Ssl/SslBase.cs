@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using SecureBlackbox;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.Synchronization;
 
 namespace Cynotor.Ng.Connections.Ssl
 {

@@ -3,7 +3,7 @@ using Cynotor.Ng.LogTrace;
 
 namespace Cynotor.Ng.Connections.Ssl.Private
 {
-    internal class ClientImplementation : Ssl.Client
+    internal class ClientImplementation : Cynotor.Ng.Connections.Ssl.Client
     {
         public static readonly ClientImplementation Instance = new ClientImplementation();
 

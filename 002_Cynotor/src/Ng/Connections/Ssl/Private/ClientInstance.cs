@@ -1,7 +1,5 @@
-using SecureBlackbox;
 using Cynotor.Ng.Connections.Tcp;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.Synchronization;
 
 namespace Cynotor.Ng.Connections.Ssl.Private
 {
@@ -9,7 +7,7 @@ namespace Cynotor.Ng.Connections.Ssl.Private
     {
         internal static int _Counter;
         internal int TheCounter;
-        private Ssl.IClient _iClient;
+        private Cynotor.Ng.Connections.Ssl.IClient _iClient;
 
         private object _ClientReference;
 
@@ -29,7 +27,7 @@ namespace Cynotor.Ng.Connections.Ssl.Private
             }
         }
 
-        public void Start(Ssl.IClient itfClient, object ClientReference, string host, int port, DataProtocol dataprotocol, bool allowUntrustedServerCertificate, string displayName, string useClientCertificateWithName)
+        public void Start(Cynotor.Ng.Connections.Ssl.IClient itfClient, object ClientReference, string host, int port, DataProtocol dataprotocol, bool allowUntrustedServerCertificate, string displayName, string useClientCertificateWithName)
         {
             using (var trace = CLogTrace.FwFunctionEntry(Activity.SslClient, this))
             {

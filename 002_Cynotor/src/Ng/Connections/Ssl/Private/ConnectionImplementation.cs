@@ -3,7 +3,7 @@ using Cynotor.Ng.LogTrace;
 
 namespace Cynotor.Ng.Connections.Ssl.Private
 {
-    internal class ConnectionImplementation : Ssl.Connection
+    internal class ConnectionImplementation : Cynotor.Ng.Connections.Ssl.Connection
     {
         internal static readonly ConnectionImplementation Instance = new ConnectionImplementation();
 
