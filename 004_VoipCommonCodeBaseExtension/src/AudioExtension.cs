@@ -14,7 +14,7 @@ namespace VoipCommonCodeBase.Extension
 		,IEnvironment
 		,NativeAudio.ICapture
 		,IRender
-		,IPlayout
+		,NativeAudio.IPlayout
 	{
 		public static bool UseEchoCanceler = true;
 
@@ -332,26 +332,26 @@ namespace VoipCommonCodeBase.Extension
 				// A stop that arrives after StopCapture has cleared the interface is ignored.
 				if(_CaptureInterface != null) {
 					// The stop is turned into an EStopReason from the capture's last error. Any
-					// error other than denied access or a lost device is reported as EUnknown.
+					// error other than denied access or a lost device is reported as Unknown.
 					switch(NativeAudio.Capture.GetLastError(systemReference)) {
 						case	NativeAudio.EError.ErrorCaptureDenied:
 						{
 							cynotor.ng.logtrace.Trace("No Access to audio device -- {0}", description);
-							_CaptureInterface.Stopped(EStopReason.ENoAccess, description);
+							_CaptureInterface.Stopped(EStopReason.NoAccess, description);
 							break;
 						}
 
 						case	NativeAudio.EError.ErrorCaptureDeviceUnavailable:
 						{
 							cynotor.ng.logtrace.Trace("Audio device has become unavailable -- {0}", description);
-							_CaptureInterface.Stopped(EStopReason.ENotAvailable, description);
+							_CaptureInterface.Stopped(EStopReason.UnAvailable, description);
 							break;
 						}
 
 						default:
 						{
 							cynotor.ng.logtrace.Trace("Unknown audio device error -- {0}", description);
-							_CaptureInterface.Stopped(EStopReason.EUnknown, description);
+							_CaptureInterface.Stopped(EStopReason.Unknown, description);
 							break;
 						}
 					}
@@ -399,7 +399,7 @@ namespace VoipCommonCodeBase.Extension
 		/// <summary>
 		/// Playout quality is passed on as an Int32 before the quality-change event fires.
 		/// </summary>
-		void IPlayout.QualityChanged(UInt32 overallQuality)
+		void NativeAudio.IPlayout.QualityChanged(UInt32 overallQuality)
 		{
 			ExtensionInterfaceImplementor.Instance.CurrentQuality = (Int32)overallQuality;
 			ExtensionInterfaceImplementor.Instance.FireQualityChanged();

@@ -1,15 +1,16 @@
-namespace Cynotor.Alviza
+namespace Cynotor.Vccb
 {
 	using System;
 	using System.Collections.Generic;
 	using System.Text;
 	using Cynotor.Ng.LogTrace;
 	using Cynotor.Ng.Misc;
-	using Cynotor.Alviza.Account.Profile;
+	using Cynotor.Vccb.Account.Profile;
 	using Messages;
 
 	public class CAccount : Operation,
-						Cynotor.Ng.TimersV2.ITimers
+						Cynotor.Ng.TimersV2.ITimers,
+						Session.Account.LabelQuery.ILabelQuery
 	{
 		#region Private variables
 		private bool _EventHandlers;
@@ -61,8 +62,8 @@ namespace Cynotor.Alviza
 						if (oldstate == StateLoggedOn.Instance)
 						{
 							// Clear contacts
-							if( alviza._iContacts != null )
-								alviza._iContacts.ClearVoipClientContacts();
+							if( vccb._iContacts != null )
+								vccb._iContacts.ClearVoipClientContacts();
 
 							// Inform people that we signed out
 							if( this.SignedOut != null )
@@ -146,8 +147,8 @@ namespace Cynotor.Alviza
 							break;
 
 						case UserAccountMessage.EMessageType.eLastVoipClientContact:
-							if( alviza._iContacts != null )
-								alviza._iContacts.LastContactReceived();
+							if( vccb._iContacts != null )
+								vccb._iContacts.LastContactReceived();
 							break;
 
 						case UserAccountMessage.EMessageType.eAccessAllowed:
@@ -214,7 +215,7 @@ namespace Cynotor.Alviza
 									if( e.UserAccountMessage.ieCountry.Present )
 										eCountry = (NumberPlan.ECountry)e.UserAccountMessage.ieCountry.m_iCountry.Value;
 									else
-										eCountry = NumberPlan.ECountry.eUnknown;
+										eCountry = NumberPlan.ECountry.cUnknown;
 														
 									if ( e.UserAccountMessage.ieOptions.Present )
 										SupportedFeatures = new CAccount.SupportedFeaturesReadonly( e.UserAccountMessage.ieOptions.m_bVoipCall, e.UserAccountMessage.ieOptions.m_bLocalAccess,
@@ -267,10 +268,10 @@ namespace Cynotor.Alviza
 			using(CLogTrace.FunctionEntry()) {
 				if (!_EventHandlers) {
 					_EventHandlers = true;
-					alviza.connection.ConnectErrorEvent +=new Connection.ConnectErrorEventHandler(connection_ConnectError);
-					alviza.connection.ConnectedEvent += new EventHandler(Connection_Connected);
-					alviza.connection.DisconnectedEvent += new EventHandler(Connection_Disconnected);
-					alviza.connection.MessageEvent += new MessageEventHandler(Connection_Message);
+					vccb.connection.ConnectErrorEvent +=new Connection.ConnectErrorEventHandler(connection_ConnectError);
+					vccb.connection.ConnectedEvent += new EventHandler(Connection_Connected);
+					vccb.connection.DisconnectedEvent += new EventHandler(Connection_Disconnected);
+					vccb.connection.MessageEvent += new MessageEventHandler(Connection_Message);
 				}
 			}
 		}
@@ -280,10 +281,10 @@ namespace Cynotor.Alviza
 			using(CLogTrace.FunctionEntry()) {
 				if (_EventHandlers) {
 					_EventHandlers = false;
-					alviza.connection.ConnectErrorEvent -= new Connection.ConnectErrorEventHandler(connection_ConnectError);
-					alviza.connection.ConnectedEvent -= new EventHandler(Connection_Connected);
-					alviza.connection.DisconnectedEvent -= new EventHandler(Connection_Disconnected);
-					alviza.connection.MessageEvent -= new MessageEventHandler(Connection_Message);
+					vccb.connection.ConnectErrorEvent -= new Connection.ConnectErrorEventHandler(connection_ConnectError);
+					vccb.connection.ConnectedEvent -= new EventHandler(Connection_Connected);
+					vccb.connection.DisconnectedEvent -= new EventHandler(Connection_Disconnected);
+					vccb.connection.MessageEvent -= new MessageEventHandler(Connection_Message);
 				}
 			}
 		}
@@ -299,7 +300,7 @@ namespace Cynotor.Alviza
 				UserAccountMessage.Instance.ieMessageType.m_eMessageType.Value = UserAccountMessage.EMessageType.eLogRequest;
 
 				// Send it
-				alviza.connection.Send( UserAccountMessage.Instance );
+				vccb.connection.Send( UserAccountMessage.Instance );
 			}
 		}
 
@@ -320,48 +321,48 @@ namespace Cynotor.Alviza
 
 				// Prepare ieVersionInformation
 				UserAccountMessage.Instance.ieVersionInformation.Present = true;
-				UserAccountMessage.Instance.ieVersionInformation.m_sApplicationId = alviza.ApplicationName;
-				UserAccountMessage.Instance.ieVersionInformation.m_uiMajor = (uint)alviza.ApplicationMajorVersion;
-				UserAccountMessage.Instance.ieVersionInformation.m_uiMinor = (uint)alviza.ApplicationMinorVersion;
-				UserAccountMessage.Instance.ieVersionInformation.m_uiBuild = (uint)alviza.ApplicationBuildNumber;
-				UserAccountMessage.Instance.ieVersionInformation.m_ePlatform.Value = alviza._iMisc.Platform;
+				UserAccountMessage.Instance.ieVersionInformation.m_sApplicationId = vccb.ApplicationName;
+				UserAccountMessage.Instance.ieVersionInformation.m_uiMajor = (uint)vccb.ApplicationMajorVersion;
+				UserAccountMessage.Instance.ieVersionInformation.m_uiMinor = (uint)vccb.ApplicationMinorVersion;
+				UserAccountMessage.Instance.ieVersionInformation.m_uiBuild = (uint)vccb.ApplicationBuildNumber;
+				UserAccountMessage.Instance.ieVersionInformation.m_ePlatform.Value = vccb._iMisc.Platform;
 
 				// Prepare ieApplicationInfo
 				UserAccountMessage.Instance.ieApplicationInfo.Present = true;
-				UserAccountMessage.Instance.ieApplicationInfo.m_sName = alviza.ApplicationName;
-				UserAccountMessage.Instance.ieApplicationInfo.m_sVersion = alviza.ApplicationVersion;
+				UserAccountMessage.Instance.ieApplicationInfo.m_sName = vccb.ApplicationName;
+				UserAccountMessage.Instance.ieApplicationInfo.m_sVersion = vccb.ApplicationVersion;
 
 				// Prepare ieConnectionType
 				string s;
 				UserAccountMessage.Instance.ieConnectionType.Present = true;
-				UserAccountMessage.Instance.ieConnectionType.m_eConnectionType.Value = alviza._iMisc.GetConnectionType( out s );
+				UserAccountMessage.Instance.ieConnectionType.m_eConnectionType.Value = vccb._iMisc.GetConnectionType( out s );
 				UserAccountMessage.Instance.ieConnectionType.m_sDescription.Value = s;
 
 				// Prepare ieDeviceIdentifier
 				UserAccountMessage.Instance.ieDeviceIdentifier.Present = true;
-				UserAccountMessage.Instance.ieDeviceIdentifier.m_sDeviceIdentifier = (string)alviza._iMisc.GetDeviceId();
+				UserAccountMessage.Instance.ieDeviceIdentifier.m_sDeviceIdentifier = (string)vccb._iMisc.GetDeviceId();
 
 				// Prepare ieDevicePlatformInformation
 				UserAccountMessage.Instance.ieDevicePlatformInformation.Present = true;
-				UserAccountMessage.Instance.ieDevicePlatformInformation.m_sVersion = (string)alviza._iMisc.GetOsVersion();
+				UserAccountMessage.Instance.ieDevicePlatformInformation.m_sVersion = (string)vccb._iMisc.GetOsVersion();
 
 				// Prepare ieDeviceModelInformation
 				UserAccountMessage.Instance.ieDeviceModelInformation.Present = true;
 				UserAccountMessage.Instance.ieDeviceModelInformation.m_sModel = string.Format("{0} {1}",
-					(object)alviza._iMisc.GetDeviceManufacturer(),
-					(object)alviza._iMisc.GetDeviceModel() );
+					(object)vccb._iMisc.GetDeviceManufacturer(),
+					(object)vccb._iMisc.GetDeviceModel() );
 
 				// Prepare ieLanguage
 				UserAccountMessage.Language.ELanguageType eLanguageType;
 				string sAppLanguage, sDevLanguage;
-				alviza._iMisc.GetLanguages( out eLanguageType, out sAppLanguage, out sDevLanguage );
+				vccb._iMisc.GetLanguages( out eLanguageType, out sAppLanguage, out sDevLanguage );
 				UserAccountMessage.Instance.ieLanguage.Present = true;
 				UserAccountMessage.Instance.ieLanguage.m_eLanguageType.Value = eLanguageType;
 				UserAccountMessage.Instance.ieLanguage.m_sAppLanguage.Value = sAppLanguage;
 				UserAccountMessage.Instance.ieLanguage.m_sDeviceLanguage.Value = sDevLanguage;
 
 				// Send it
-				alviza.connection.Send( UserAccountMessage.Instance );
+				vccb.connection.Send( UserAccountMessage.Instance );
 			}
 		}
 
@@ -388,48 +389,48 @@ namespace Cynotor.Alviza
 
 				// Prepare ieVersionInformation
 				UserAccountMessage.Instance.ieVersionInformation.Present = true;
-				UserAccountMessage.Instance.ieVersionInformation.m_sApplicationId = alviza.ApplicationName;
-				UserAccountMessage.Instance.ieVersionInformation.m_uiMajor = (uint)alviza.ApplicationMajorVersion;
-				UserAccountMessage.Instance.ieVersionInformation.m_uiMinor = (uint)alviza.ApplicationMinorVersion;
-				UserAccountMessage.Instance.ieVersionInformation.m_uiBuild = (uint)alviza.ApplicationBuildNumber;
-				UserAccountMessage.Instance.ieVersionInformation.m_ePlatform.Value = alviza._iMisc.Platform;
+				UserAccountMessage.Instance.ieVersionInformation.m_sApplicationId = vccb.ApplicationName;
+				UserAccountMessage.Instance.ieVersionInformation.m_uiMajor = (uint)vccb.ApplicationMajorVersion;
+				UserAccountMessage.Instance.ieVersionInformation.m_uiMinor = (uint)vccb.ApplicationMinorVersion;
+				UserAccountMessage.Instance.ieVersionInformation.m_uiBuild = (uint)vccb.ApplicationBuildNumber;
+				UserAccountMessage.Instance.ieVersionInformation.m_ePlatform.Value = vccb._iMisc.Platform;
 
 				// Prepare ieApplicationInfo
 				UserAccountMessage.Instance.ieApplicationInfo.Present = true;
-				UserAccountMessage.Instance.ieApplicationInfo.m_sName = alviza.ApplicationName;
-				UserAccountMessage.Instance.ieApplicationInfo.m_sVersion = alviza.ApplicationVersion;
+				UserAccountMessage.Instance.ieApplicationInfo.m_sName = vccb.ApplicationName;
+				UserAccountMessage.Instance.ieApplicationInfo.m_sVersion = vccb.ApplicationVersion;
 
 				// Prepare ieConnectionType
 				string s;
 				UserAccountMessage.Instance.ieConnectionType.Present = true;
-				UserAccountMessage.Instance.ieConnectionType.m_eConnectionType.Value = alviza._iMisc.GetConnectionType( out s );
+				UserAccountMessage.Instance.ieConnectionType.m_eConnectionType.Value = vccb._iMisc.GetConnectionType( out s );
 				UserAccountMessage.Instance.ieConnectionType.m_sDescription.Value = s;
 
 				// Prepare ieDeviceIdentifier
 				UserAccountMessage.Instance.ieDeviceIdentifier.Present = true;
-				UserAccountMessage.Instance.ieDeviceIdentifier.m_sDeviceIdentifier = (string)alviza._iMisc.GetDeviceId();
+				UserAccountMessage.Instance.ieDeviceIdentifier.m_sDeviceIdentifier = (string)vccb._iMisc.GetDeviceId();
 
 				// Prepare ieDevicePlatformInformation
 				UserAccountMessage.Instance.ieDevicePlatformInformation.Present = true;
-				UserAccountMessage.Instance.ieDevicePlatformInformation.m_sVersion = (string)alviza._iMisc.GetOsVersion();
+				UserAccountMessage.Instance.ieDevicePlatformInformation.m_sVersion = (string)vccb._iMisc.GetOsVersion();
 
 				// Prepare ieDeviceModelInformation
 				UserAccountMessage.Instance.ieDeviceModelInformation.Present = true;
 				UserAccountMessage.Instance.ieDeviceModelInformation.m_sModel = string.Format("{0} {1}",
-					(object)alviza._iMisc.GetDeviceManufacturer(),
-					(object)alviza._iMisc.GetDeviceModel() );
+					(object)vccb._iMisc.GetDeviceManufacturer(),
+					(object)vccb._iMisc.GetDeviceModel() );
 				
 				// Prepare ieLanguage
 				UserAccountMessage.Language.ELanguageType eLanguageType;
 				string sAppLanguage, sDevLanguage;
-				alviza._iMisc.GetLanguages( out eLanguageType, out sAppLanguage, out sDevLanguage );
+				vccb._iMisc.GetLanguages( out eLanguageType, out sAppLanguage, out sDevLanguage );
 				UserAccountMessage.Instance.ieLanguage.Present = true;
 				UserAccountMessage.Instance.ieLanguage.m_eLanguageType.Value = eLanguageType;
 				UserAccountMessage.Instance.ieLanguage.m_sAppLanguage.Value = sAppLanguage;
 				UserAccountMessage.Instance.ieLanguage.m_sDeviceLanguage.Value = sDevLanguage;
 
 				// Send it
-				alviza.connection.Send( UserAccountMessage.Instance );
+				vccb.connection.Send( UserAccountMessage.Instance );
 			}
 		}
 
@@ -443,7 +444,7 @@ namespace Cynotor.Alviza
 				VoipClientAndConnectionServerMessage.Instance.ieAckRequest.Present = true;
 
 				// Send it
-				alviza.connection.Send( VoipClientAndConnectionServerMessage.Instance );
+				vccb.connection.Send( VoipClientAndConnectionServerMessage.Instance );
 			}
 		}
 
@@ -642,7 +643,7 @@ namespace Cynotor.Alviza
 		{
 			using (CLogTrace.FunctionEntry()) {
 				state.Logon( this, Username, PasswordHash );
-				alviza._iMisc.UpdateTileLogon();
+				vccb._iMisc.UpdateTileLogon();
 			}
 		}
 
@@ -652,7 +653,7 @@ namespace Cynotor.Alviza
 				// Only send cancel if not in null
 				if( state != StateNull.Instance )
 					this.state.Cancel( this );
-				alviza._iMisc.UpdateTileLogoff();
+				vccb._iMisc.UpdateTileLogoff();
 			}
 		}
 
@@ -666,15 +667,31 @@ namespace Cynotor.Alviza
 				if( state != StateNull.Instance )
 					this.state.Logoff( this );
 
-				alviza._iMisc.UpdateTileLogoff();
+				vccb._iMisc.UpdateTileLogoff();
 			}
 		}
 
+		/// <summary>
+		/// The labels arrive through LabelInfoEvent.
+		/// </summary>
 		public void GetLabels()
 		{
 			using (CLogTrace.FunctionEntry()) {
-				this.state.GetLabels(this);
+				new Session.Account.LabelQuery().Start(this);
 			}
+		}
+
+		public event LabelInfoEventHandler LabelInfoEvent;
+
+		void Session.Account.LabelQuery.ILabelQuery.Success( Cynotor.Vccb.Labels.LabelList labelList )
+		{
+			if( LabelInfoEvent != null )
+				LabelInfoEvent( this, new LabelInfoEventArgs( labelList ) );
+		}
+
+		void Session.Account.LabelQuery.ILabelQuery.Failed( string Error )
+		{
+			cynotor.ng.logtrace.Trace( "GetLabels failed: " + Error );
 		}
 		#endregion
 		#region FriendsAccounts connectivity. This is just to surpress FriendsAccounts from using the the friend directly.
@@ -682,7 +699,7 @@ namespace Cynotor.Alviza
 		{
 			using (CLogTrace.FunctionEntry()) {
 				state.FacebookLogon( this, AccessToken, UserId );
-				alviza._iMisc.UpdateTileLogon();
+				vccb._iMisc.UpdateTileLogon();
 			}
 		}
 		#endregion
@@ -760,7 +777,7 @@ namespace Cynotor.Alviza
 				throw new NotImplementedException();
 			}
 
-			internal virtual void Labels( CAccount context, Cynotor.Alviza.Labels.LabelList lstLabels )
+			internal virtual void Labels( CAccount context, Cynotor.Vccb.Labels.LabelList lstLabels )
 			{
 				throw new NotImplementedException();
 			}
@@ -787,7 +804,7 @@ namespace Cynotor.Alviza
 					context.state = StateLoggingOn.Instance;
 
 					// Update application state
-					alviza.state.AccountState = Cynotor.Alviza.State.AccountStateEnum.SigningIn;
+					vccb.state.AccountState = Cynotor.Vccb.State.AccountStateEnum.SigningIn;
 
 					// Add events handlers because state is different
 					context.AddEventHandlers();
@@ -797,10 +814,10 @@ namespace Cynotor.Alviza
 					context._PasswordHash = sPasswordHash;
 
 					// If connected send logonreq else reconnect
-					if( alviza.connection.IsConnected )
+					if( vccb.connection.IsConnected )
 						context.SendLogonRequest();
 					else
-						alviza.connection.Start();
+						vccb.connection.Start();
 				}
 			}
 
@@ -811,7 +828,7 @@ namespace Cynotor.Alviza
 					context.state = StateLoggingOn.Instance;
 
 					// Update application state
-					alviza.state.AccountState = Cynotor.Alviza.State.AccountStateEnum.SigningIn;
+					vccb.state.AccountState = Cynotor.Vccb.State.AccountStateEnum.SigningIn;
 					
 					// Add events handlers because state is different
 					context.AddEventHandlers();
@@ -824,10 +841,10 @@ namespace Cynotor.Alviza
 					context._Username = string.Empty;
 
 					// If connected send logonreq else reconnect
-					if( alviza.connection.IsConnected )
+					if( vccb.connection.IsConnected )
 						context.SendFacebookLogonRequest();
 					else
-						alviza.connection.Start();
+						vccb.connection.Start();
 				}
 			}
 
@@ -843,14 +860,14 @@ namespace Cynotor.Alviza
 			internal override void Cancel( CAccount context )
 			{
 				using (CLogTrace.FunctionEntry()) {
-					alviza.connection.Cancel();
+					vccb.connection.Cancel();
 					context._Username = "";
 					context._PasswordHash = "";
 					context.state = StateNull.Instance;
 					context.RemoveEventHandlers();
 
 					// State is null
-					alviza.state.AccountState = Cynotor.Alviza.State.AccountStateEnum.Null;
+					vccb.state.AccountState = Cynotor.Vccb.State.AccountStateEnum.Null;
 				}
 			}
 
@@ -859,10 +876,10 @@ namespace Cynotor.Alviza
 				using (CLogTrace.FunctionEntry()) {
 					context.state = StateNull.Instance;
 					context.RemoveEventHandlers();
-					alviza.state.AccountState = Cynotor.Alviza.State.AccountStateEnum.Null;
+					vccb.state.AccountState = Cynotor.Vccb.State.AccountStateEnum.Null;
 
 					if (string.IsNullOrEmpty(error))
-						alviza._iVisual.ConnectErrorMessageBox("Sign in failed", string.Format("Unable to connect\nPress OK to retry."));
+						vccb._iVisual.ConnectErrorMessageBox("Sign in failed", string.Format("Unable to connect\nPress OK to retry."));
 					else {
 						string emergencyError;
 
@@ -898,7 +915,7 @@ namespace Cynotor.Alviza
 						if( context.SignedOut != null )
 							context.SignedOut( this, new EventArgs() );
 
-						alviza._iVisual.ConnectErrorMessageBox("Sign in failed", string.Format("Unable to connect\nPress OK to retry.\n\n({0})", emergencyError.Trim()));
+						vccb._iVisual.ConnectErrorMessageBox("Sign in failed", string.Format("Unable to connect\nPress OK to retry.\n\n({0})", emergencyError.Trim()));
 					}
 				}
 			}
@@ -912,14 +929,14 @@ namespace Cynotor.Alviza
 					else
 						context.SendLogonRequest();
 
-					alviza.state.AccountState = Cynotor.Alviza.State.AccountStateEnum.SigningIn;
+					vccb.state.AccountState = Cynotor.Vccb.State.AccountStateEnum.SigningIn;
 				}
 			}
 
 			internal override void Disconnected( CAccount context )
 			{
 				using (CLogTrace.FunctionEntry()) {
-					alviza.connection.Start();
+					vccb.connection.Start();
 				}
 			}
 
@@ -927,7 +944,7 @@ namespace Cynotor.Alviza
 			{
 				using (CLogTrace.FunctionEntry()) {
 					// Show message box
-					alviza._iVisual.MessageBox( "Login failed", Error );
+					vccb._iVisual.MessageBox( "Login failed", Error );
 
 					// Reset info
 					context._Username = "";
@@ -938,8 +955,8 @@ namespace Cynotor.Alviza
 					// Back to null
 					context.state = StateNull.Instance;
 					context.RemoveEventHandlers();
-					alviza.state.AccountState = Cynotor.Alviza.State.AccountStateEnum.Null;
-					alviza.connection.Cancel();
+					vccb.state.AccountState = Cynotor.Vccb.State.AccountStateEnum.Null;
+					vccb.connection.Cancel();
 				}
 			}
 
@@ -957,11 +974,11 @@ namespace Cynotor.Alviza
 					context.CurrencySymbol = "€";
 
 
-					alviza.state.AccountState = Cynotor.Alviza.State.AccountStateEnum.Null;
+					vccb.state.AccountState = Cynotor.Vccb.State.AccountStateEnum.Null;
 					context.state = StateNull.Instance;
 					context.RemoveEventHandlers();
 					context.StopKeepAliveTimer();
-					alviza.connection.Cancel();
+					vccb.connection.Cancel();
 				}
 			}
 
@@ -999,13 +1016,13 @@ namespace Cynotor.Alviza
 					context.state = StateLoggedOn.Instance;
 
 					// Change state
-					alviza.state.AccountState = Cynotor.Alviza.State.AccountStateEnum.SignedIn;
+					vccb.state.AccountState = Cynotor.Vccb.State.AccountStateEnum.SignedIn;
 
 					// Clear remaining contacts we dont want to lose them for optimalization sake
 					// If we would the message that contains 1 logged on contact will only have 1 logged on contact
 					// we want to keep the other already existing logged on contacts
-					if( alviza._iContacts != null )
-						alviza._iContacts.ClearVoipClientContacts();
+					if( vccb._iContacts != null )
+						vccb._iContacts.ClearVoipClientContacts();
 
 					context.StartKeepAliveTimer();
 				}
@@ -1032,11 +1049,11 @@ namespace Cynotor.Alviza
 					context.StopKeepAliveTimer();
 
 					// Restart connection
-					alviza.connection.Start();
+					vccb.connection.Start();
 
 					// State is loggingon
 					context.state	= StateLoggingOn.Instance;
-					alviza.state.AccountState = Cynotor.Alviza.State.AccountStateEnum.SigningIn;
+					vccb.state.AccountState = Cynotor.Vccb.State.AccountStateEnum.SigningIn;
 				}
 			}
 
@@ -1054,11 +1071,11 @@ namespace Cynotor.Alviza
 					context.CurrencySymbol = "€";
 
 					// Back to null
-					alviza.state.AccountState = Cynotor.Alviza.State.AccountStateEnum.Null;
+					vccb.state.AccountState = Cynotor.Vccb.State.AccountStateEnum.Null;
 					context.state = StateNull.Instance;
 					context.RemoveEventHandlers();
 					context.StopKeepAliveTimer();
-					alviza.connection.Cancel();
+					vccb.connection.Cancel();
 				}
 			}
 
@@ -1066,8 +1083,8 @@ namespace Cynotor.Alviza
 			internal override void VoipClientContact( CAccount context, UserAccountMessage.VoipClientContact voipclientcontact )
 			{
 				using (CLogTrace.FunctionEntry()) {
-					if( alviza._iContacts != null )
-						alviza._iContacts.AddContact( voipclientcontact );
+					if( vccb._iContacts != null )
+						vccb._iContacts.AddContact( voipclientcontact );
 				}
 			}
 
@@ -1140,9 +1157,9 @@ namespace Cynotor.Alviza
 
 		public class LabelInfoEventArgs : EventArgs
 		{
-			public Cynotor.Alviza.Labels.LabelList lstLabels;
+			public Cynotor.Vccb.Labels.LabelList lstLabels;
 
-			public LabelInfoEventArgs( Cynotor.Alviza.Labels.LabelList lst )
+			public LabelInfoEventArgs( Cynotor.Vccb.Labels.LabelList lst )
 			{
 				lstLabels = lst;
 			}

@@ -8,9 +8,8 @@ using Cynotor.Ng.Connections.Tcp;
 using Cynotor.Ng.Connections.Ssl;
 using Cynotor.Ng.Connections.Vtp;
 using System.Net.NetworkInformation;
-using cynotor.ng;
 
-namespace Cynotor.Alviza
+namespace Cynotor.Vccb
 {
     using Messages;
 
@@ -95,7 +94,7 @@ namespace Cynotor.Alviza
                     {
                         // connections type is set in configuration, just connect
                         context.BeginConnect();
-                        alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Connecting;
+                        vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Connecting;
                         // Status = connecting
                         context.state = StateConnecting.Instance;
                     }
@@ -103,7 +102,7 @@ namespace Cynotor.Alviza
                     {
                         // connection type is not set in configuration, perform connection selector test
                         context.StartTesting(false);
-                        alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Testing;
+                        vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Testing;
                         context.state = StateTesting.Instance;
                     }
                 }
@@ -113,7 +112,7 @@ namespace Cynotor.Alviza
             {
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
-                    logtrace.Trace(0, "Do nothing in state null");
+                    cynotor.ng.logtrace.Trace(0, "Do nothing in state null");
                 }
             }
 
@@ -121,7 +120,7 @@ namespace Cynotor.Alviza
             {
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
-                    logtrace.Trace(0, "Do nothing in state null");
+                    cynotor.ng.logtrace.Trace(0, "Do nothing in state null");
                 }
             }
 
@@ -145,7 +144,7 @@ namespace Cynotor.Alviza
                     {
                         // ALVIZA has special connection type, skip testing
                         context.BeginConnect();
-                        alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Connecting;
+                        vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Connecting;
                         context.state = StateConnecting.Instance;
                     }
                 }
@@ -156,7 +155,7 @@ namespace Cynotor.Alviza
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
                     context.CancelTesting();
-                    alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Null;
+                    vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Null;
                     context.state = StateNull.Instance;
                 }
             }
@@ -197,7 +196,7 @@ namespace Cynotor.Alviza
                             return;
                     }
                     context.BeginConnect();
-                    alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Connecting;
+                    vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Connecting;
                     context.state = StateConnecting.Instance;
                 }
             }
@@ -212,7 +211,7 @@ namespace Cynotor.Alviza
             {
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
-                    logtrace.Trace("Do nothing, already connecting");
+                    cynotor.ng.logtrace.Trace("Do nothing, already connecting");
                 }
             }
 
@@ -221,7 +220,7 @@ namespace Cynotor.Alviza
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
                     context.CancelConnect();
-                    alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Null;
+                    vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Null;
                     context.state = StateNull.Instance;
                 }
             }
@@ -234,13 +233,13 @@ namespace Cynotor.Alviza
                     if (_CustomConnectionType == null)
                     {
                         context.StartTesting(false);
-                        alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Testing;
+                        vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Testing;
                         context.state = StateTesting.Instance;
                     }
                     else
                     {
                         context.BeginConnect();
-                        alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Connecting;
+                        vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Connecting;
                         context.state = Instance;
                     }
                 }
@@ -291,7 +290,7 @@ namespace Cynotor.Alviza
                         // throws on a same-state change.
                         if ((_CustomConnectionType == null) && (_VtpSelectorChoice != null) && (_VtpSelectorChoice == VtpConnectionSelector.eResult.SSL) && (context.SslConnectionAttempts < _MaxSslConnectionAttempts))
                         {
-                            logtrace.Trace(0, "SSL connection attempt {0} failed, retrying", context.SslConnectionAttempts);
+                            cynotor.ng.logtrace.Trace(0, "SSL connection attempt {0} failed, retrying", context.SslConnectionAttempts);
                             context.BeginConnect();
                         }
                         else
@@ -302,12 +301,12 @@ namespace Cynotor.Alviza
                             // failed" branch instead of looping.
                             if ((_CustomConnectionType == null) && (_VtpSelectorChoice != null) && (_VtpSelectorChoice == VtpConnectionSelector.eResult.SSL))
                             {
-                                logtrace.Trace(0, "SSL connection failed, trying VTP");
+                                cynotor.ng.logtrace.Trace(0, "SSL connection failed, trying VTP");
                                 _VtpSelectorChoice = VtpConnectionSelector.eResult.VTP;
                                 context.BeginConnect();
                                 return;
                             }
-                            logtrace.Trace(0, "All connection attempts failed");
+                            cynotor.ng.logtrace.Trace(0, "All connection attempts failed");
                             context.state = StateNull.Instance;
                             if (context.ConnectErrorEvent != null)
                             {
@@ -342,13 +341,13 @@ namespace Cynotor.Alviza
                     if (_CustomConnectionType == null)
                     {
                         context.StartTesting(false);
-                        alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Testing;
+                        vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Testing;
                         context.state = StateTesting.Instance;
                     }
                     else
                     {
                         context.BeginConnect();
-                        alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Connecting;
+                        vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Connecting;
                         context.state = StateConnecting.Instance;
                     }
                     if (context.DisconnectedEvent != null)
@@ -367,7 +366,7 @@ namespace Cynotor.Alviza
                     // reuses that instance.
                     if (VoipClientAndConnectionServerMessage.Instance.Decode(Data, Offset, Count))
                     {
-                        logtrace.TraceMultiLineFunctionParameter(0, "VoipClientAndConnectionServerMessage", VoipClientAndConnectionServerMessage.Instance);
+                        cynotor.ng.logtrace.TraceMultiLineFunctionParameter(0, "VoipClientAndConnectionServerMessage", VoipClientAndConnectionServerMessage.Instance);
                         if (VoipClientAndConnectionServerMessage.Instance.ieErrorServerMessage.Present)
                         {
                             ErrorServerInfo.Instance.StoreErrorServerMessage(VoipClientAndConnectionServerMessage.Instance.ieErrorServerMessage.mMessage.Value);
@@ -387,7 +386,7 @@ namespace Cynotor.Alviza
                                 else
                                 {
                                     // Just ignore it
-                                    logtrace.Trace(0, "Ignore inbound sessions");
+                                    cynotor.ng.logtrace.Trace(0, "Ignore inbound sessions");
                                 }
 
                                 if ((sess != null) && (VoipClientAndConnectionServerMessage.Instance.iePortalMessage.Message.Value.ieMessageType.Present))
@@ -452,7 +451,7 @@ namespace Cynotor.Alviza
                         // The ack is sent last because it clears the shared message instance.
                         if (VoipClientAndConnectionServerMessage.Instance.ieAckRequest.Present)
                         {
-                            logtrace.Trace("Ack request received... answer it");
+                            cynotor.ng.logtrace.Trace("Ack request received... answer it");
                             context.SendAckResponse();
                         }
                     }
@@ -471,7 +470,7 @@ namespace Cynotor.Alviza
             {
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
-                    alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Null;
+                    vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Null;
                     context.state = StateNull.Instance;
                     if (context.DisconnectedEvent != null)
                     {
@@ -492,7 +491,7 @@ namespace Cynotor.Alviza
                     }
                     else
                     {
-                        logtrace.Trace("Calls busy, do not start a test restest in a few moments");
+                        cynotor.ng.logtrace.Trace("Calls busy, do not start a test restest in a few moments");
                         context.StartConnectRetryWhenCallActiveTimer();
                     }
                 }
@@ -507,7 +506,7 @@ namespace Cynotor.Alviza
                     switch (testResult)
                     {
                         case VtpConnectionSelector.eResult.VTP:
-                            logtrace.Trace("Already connected to VTP, no need to reconnect");
+                            cynotor.ng.logtrace.Trace("Already connected to VTP, no need to reconnect");
                             // _TestIfTcpPossibleCount is static and counts finished retests while
                             // connected over VTP. With _VtpTryConnectTcpMaxRetries at 2, the first
                             // result (count 1) schedules one more retest, and the second (count 2)
@@ -528,7 +527,7 @@ namespace Cynotor.Alviza
                             {
                                 context.CancelEverything();
                                 context.BeginConnect();
-                                alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Connecting;
+                                vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Connecting;
                                 context.state = StateConnecting.Instance;
                                 if (context.DisconnectedEvent != null)
                                 {
@@ -552,7 +551,7 @@ namespace Cynotor.Alviza
                     {
                         context.CancelEverything();
                         context.BeginConnect();
-                        alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Connecting;
+                        vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Connecting;
                         context.state = StateConnecting.Instance;
                         if (context.DisconnectedEvent != null)
                         {
@@ -578,11 +577,11 @@ namespace Cynotor.Alviza
                 {
                     if (context._SystemReferenceReconnectTimer != null)
                     {
-                        timersv2.Cancel(context._SystemReferenceReconnectTimer);
+                        cynotor.ng.timersv2.Cancel(context._SystemReferenceReconnectTimer);
                     }
                     if (context._SystemReferenceVtpTimer != null)
                     {
-                        timersv2.Cancel(context._SystemReferenceVtpTimer);
+                        cynotor.ng.timersv2.Cancel(context._SystemReferenceVtpTimer);
                     }
                     // The static retest counter is reset so a later VTP connection gets its full
                     // retest allowance.
@@ -600,14 +599,14 @@ namespace Cynotor.Alviza
                     if (_CustomConnectionType == null)
                     {
                         context.StartTesting(false);
-                        alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Testing;
+                        vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Testing;
                         context.state = StateTesting.Instance;
                     }
                     else
                     {
                         // ALVIZA has special connection type, skip testing
                         context.BeginConnect();
-                        alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Connecting;
+                        vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Connecting;
                         context.state = StateConnecting.Instance;
                     }
                 }
@@ -619,11 +618,11 @@ namespace Cynotor.Alviza
                 {
                     if (context._SystemReferenceReconnectTimer != null)
                     {
-                        timersv2.Cancel(context._SystemReferenceReconnectTimer);
+                        cynotor.ng.timersv2.Cancel(context._SystemReferenceReconnectTimer);
                     }
                     if (context._SystemReferenceVtpTimer != null)
                     {
-                        timersv2.Cancel(context._SystemReferenceVtpTimer);
+                        cynotor.ng.timersv2.Cancel(context._SystemReferenceVtpTimer);
                     }
                     _TestIfTcpPossibleCount = 0;
                     context._SystemReferenceReconnectTimer = null;
@@ -631,14 +630,14 @@ namespace Cynotor.Alviza
                     if (_CustomConnectionType == null)
                     {
                         context.StartTesting(false);
-                        alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Testing;
+                        vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Testing;
                         context.state = StateTesting.Instance;
                     }
                     else
                     {
                         // ALVIZA has special connection type, skip testing
                         context.BeginConnect();
-                        alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Connecting;
+                        vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Connecting;
                         context.state = StateConnecting.Instance;
                     }
                 }
@@ -710,11 +709,11 @@ namespace Cynotor.Alviza
             // This must be set in the right order, because if _CustomConectionType is set, the connection selector test is not started
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                logtrace.TraceFunctionParameter(0, "ConnectionServerAddress", ConnectionServerAddress);
-                logtrace.TraceFunctionParameter(0, "ConnectionServerPort   ", ConnectionServerPort);
-                logtrace.TraceFunctionParameter(0, "ConnectionType         ", ConnectionType);
-                logtrace.TraceFunctionParameter(0, "CustomVtpProxy         ", CustomVtpProxy);
-                logtrace.TraceFunctionParameter(0, "CustomServiceProcessor ", CustomServiceProcessor);
+                cynotor.ng.logtrace.TraceFunctionParameter(0, "ConnectionServerAddress", ConnectionServerAddress);
+                cynotor.ng.logtrace.TraceFunctionParameter(0, "ConnectionServerPort   ", ConnectionServerPort);
+                cynotor.ng.logtrace.TraceFunctionParameter(0, "ConnectionType         ", ConnectionType);
+                cynotor.ng.logtrace.TraceFunctionParameter(0, "CustomVtpProxy         ", CustomVtpProxy);
+                cynotor.ng.logtrace.TraceFunctionParameter(0, "CustomServiceProcessor ", CustomServiceProcessor);
                 // Reconnect runs only when a value actually changed. The fields are assigned
                 // before it because the states read _CustomConnectionType to decide between
                 // testing and connecting directly.
@@ -739,7 +738,7 @@ namespace Cynotor.Alviza
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                logtrace.TraceFunctionParameter(0, "DefaultConnectionServerAddress", DefaultConnectionServerAddress);
+                cynotor.ng.logtrace.TraceFunctionParameter(0, "DefaultConnectionServerAddress", DefaultConnectionServerAddress);
                 _DefaultConnectionServerAddress = DefaultConnectionServerAddress;
             }
         }
@@ -971,11 +970,11 @@ namespace Cynotor.Alviza
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                message.ieALVIZAVersion.Present = true;
-                message.ieALVIZAVersion.m_iVersionMax = Convert.ToInt32(alviza.EVCCBVersion.VersionMax);
-                message.ieALVIZAVersion.m_iVersionMin = Convert.ToInt32(alviza.EVCCBVersion.VersionMin);
+                message.ieVCCBVersion.Present = true;
+                message.ieVCCBVersion.m_iVersionMax = Convert.ToInt32(vccb.EVCCBVersion.VersionMax);
+                message.ieVCCBVersion.m_iVersionMin = Convert.ToInt32(vccb.EVCCBVersion.VersionMin);
 
-                logtrace.TraceMultiLineFunctionParameter(0, "VoipClientAndConnectionServerMessage", message);
+                cynotor.ng.logtrace.TraceMultiLineFunctionParameter(0, "VoipClientAndConnectionServerMessage", message);
                 message.Encode();
                 Send(message.EncodedBuffer, message.EncodedBufferSize);
                 return;
@@ -986,7 +985,7 @@ namespace Cynotor.Alviza
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                timersv2.Start(_VtpTryConnectRetryWhenCallTimeoutMs, this, null, ref _SystemReferenceVtpTimer);
+                cynotor.ng.timersv2.Start(_VtpTryConnectRetryWhenCallTimeoutMs, this, null, ref _SystemReferenceVtpTimer);
                 return;
             }
         }
@@ -995,7 +994,7 @@ namespace Cynotor.Alviza
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                timersv2.Start(_VtpTryConnectTcpTimeoutMilliSeconds, this, null, ref _SystemReferenceVtpTimer);
+                cynotor.ng.timersv2.Start(_VtpTryConnectTcpTimeoutMilliSeconds, this, null, ref _SystemReferenceVtpTimer);
                 return;
             }
         }
@@ -1005,7 +1004,7 @@ namespace Cynotor.Alviza
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
                 // Reconnect delay of 10000 ms, i.e. 10 seconds.
-                timersv2.Start(10000, this, null, ref _SystemReferenceReconnectTimer);
+                cynotor.ng.timersv2.Start(10000, this, null, ref _SystemReferenceReconnectTimer);
                 return;
             }
         }
@@ -1014,24 +1013,24 @@ namespace Cynotor.Alviza
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                logtrace.TraceFunctionParameter(0, "datasize      ", dataSize);
+                cynotor.ng.logtrace.TraceFunctionParameter(0, "datasize      ", dataSize);
                 // Transports are tried in the order TCP, SSL, VTP; only one is expected to be set
                 // at a time. With none set, this throws.
                 if (_TcpConnection != null)
                 {
-                    logtrace.Trace("Via TCP");
+                    cynotor.ng.logtrace.Trace("Via TCP");
                     cynotor.ng.connections.tcp.connection.Send(_TcpConnection, data, 0, dataSize);
                     return;
                 }
                 if (_SslConnection != null)
                 {
-                    logtrace.Trace("Via SSL");
+                    cynotor.ng.logtrace.Trace("Via SSL");
                     cynotor.ng.connections.ssl.connection.Send(_SslConnection, data, 0, dataSize);
                     return;
                 }
                 if (_VtpConnection != null)
                 {
-                    logtrace.Trace("Via VTP");
+                    cynotor.ng.logtrace.Trace("Via VTP");
                     cynotor.ng.connections.vtp.connectionserver.Send(_VtpConnection, data, 0, dataSize);
                     return;
                 }
@@ -1052,15 +1051,15 @@ namespace Cynotor.Alviza
             {
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
-                    logtrace.TraceFunctionParameter(0, "Old state", _State);
-                    logtrace.TraceFunctionParameter(0, "New state", value);
+                    cynotor.ng.logtrace.TraceFunctionParameter(0, "Old state", _State);
+                    cynotor.ng.logtrace.TraceFunctionParameter(0, "New state", value);
                     _previousState = _State;
                     if (_State != value)
                     {
                         _State = value;
                         if (_State == StateConnecting.Instance)
                         {
-                            alviza.state.ConnectionState = Cynotor.Alviza.State.ConnectionStateEnum.Connecting;
+                            vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Connecting;
                         }
                     }
                     else
@@ -1107,8 +1106,8 @@ namespace Cynotor.Alviza
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                logtrace.TraceFunctionParameter(0, "bAbnormal", bAbnormal);
-                logtrace.TraceFunctionParameter(0, "reason   ", abnormalReason);
+                cynotor.ng.logtrace.TraceFunctionParameter(0, "bAbnormal", bAbnormal);
+                cynotor.ng.logtrace.TraceFunctionParameter(0, "reason   ", abnormalReason);
 
                 // Only the stream that matches the closed reference is cleared, so a stale stop
                 // from an older connection does not wipe the current one.
@@ -1276,7 +1275,7 @@ namespace Cynotor.Alviza
                 VtpConnectionSelector.Cancel(ref _SystemReferenceVtpSelector);
                 if (_SystemReferenceVtpTimer != null)
                 {
-                    timersv2.Cancel(ref _SystemReferenceVtpTimer);
+                    cynotor.ng.timersv2.Cancel(ref _SystemReferenceVtpTimer);
                 }
                 _TestIfTcpPossibleCount = 0;
             }
@@ -1294,24 +1293,24 @@ namespace Cynotor.Alviza
                 {
                     case ConnectionTypeEnum.Ssl:
                         SslConnectionAttempts++;
-                        logtrace.Trace("Starting SSL connection");
+                        cynotor.ng.logtrace.Trace("Starting SSL connection");
                         cynotor.ng.connections.ssl.client.Start(this, null, ref _SslClient, ConnectionServerAddress, ConnectionServerPort, DataProtocol.Binary, true, "", "");
                         break;
 
                     case ConnectionTypeEnum.Tcp:
-                        logtrace.Trace("Starting TCP connection");
+                        cynotor.ng.logtrace.Trace("Starting TCP connection");
                         cynotor.ng.connections.tcp.client.Start(this, null, ref _TcpClient, ConnectionServerAddress, ConnectionServerPort, DataProtocol.Binary, "");
                         break;
 
                     case ConnectionTypeEnum.Vtp:
-                        logtrace.Trace("Starting VTP connection");
+                        cynotor.ng.logtrace.Trace("Starting VTP connection");
                         if (_CustomVTPProxy != null)
                         {
-                            cynotor.ng.connections.vtp.client.Start(this, null, ref _VtpClient, alviza._iVtpSettings, _CustomVTPProxy);
+                            cynotor.ng.connections.vtp.client.Start(this, null, ref _VtpClient, vccb._iVtpSettings, _CustomVTPProxy);
                         }
                         else
                         {
-                            cynotor.ng.connections.vtp.client.Start(this, null, ref _VtpClient, alviza._iVtpSettings, null);
+                            cynotor.ng.connections.vtp.client.Start(this, null, ref _VtpClient, vccb._iVtpSettings, null);
                         }
                         break;
 
@@ -1354,7 +1353,7 @@ namespace Cynotor.Alviza
                 }
                 if (_SystemReferenceVtpTimer != null)
                 {
-                    timersv2.Cancel(_SystemReferenceVtpTimer);
+                    cynotor.ng.timersv2.Cancel(_SystemReferenceVtpTimer);
                 }
                 _SystemReferenceVtpTimer = null;
                 _TestIfTcpPossibleCount = 0;
@@ -1373,33 +1372,33 @@ namespace Cynotor.Alviza
                 {
                     cynotor.ng.connections.ssl.connection.Cancel(_SslConnection);
                     _SslConnection = null;
-                    logtrace.Trace("ssl connection canceled");
+                    cynotor.ng.logtrace.Trace("ssl connection canceled");
                 }
                 if (_TcpConnection != null)
                 {
                     cynotor.ng.connections.tcp.connection.Cancel(_TcpConnection);
                     _TcpConnection = null;
-                    logtrace.Trace("tcp connection canceled");
+                    cynotor.ng.logtrace.Trace("tcp connection canceled");
                 }
                 if (_VtpClient != null)
                 {
                     cynotor.ng.connections.vtp.client.Cancel(ref _VtpClient);
-                    logtrace.Trace("vtp client canceled");
+                    cynotor.ng.logtrace.Trace("vtp client canceled");
                 }
                 if (_VtpConnection != null)
                 {
                     cynotor.ng.connections.vtp.connectionserver.Cancel(ref _VtpConnection);
-                    logtrace.Trace("vtp connection server session canceled");
+                    cynotor.ng.logtrace.Trace("vtp connection server session canceled");
                 }
                 if (_SystemReferenceVtpTimer != null)
                 {
-                    timersv2.Cancel(ref _SystemReferenceVtpTimer);
-                    logtrace.Trace("vtp retest timer canceled");
+                    cynotor.ng.timersv2.Cancel(ref _SystemReferenceVtpTimer);
+                    cynotor.ng.logtrace.Trace("vtp retest timer canceled");
                 }
                 if (_SystemReferenceReconnectTimer != null)
                 {
-                    timersv2.Cancel(ref _SystemReferenceReconnectTimer);
-                    logtrace.Trace("reconnect timer canceled");
+                    cynotor.ng.timersv2.Cancel(ref _SystemReferenceReconnectTimer);
+                    cynotor.ng.logtrace.Trace("reconnect timer canceled");
                 }
                 _TestIfTcpPossibleCount = 0;
 

@@ -10,7 +10,7 @@ namespace Cynotor.Vccb
     /// Wraps one media stream that runs either over UDP with a hand-built RTP header or over the
     /// tunnelled Vtp media channel, chosen by the global connection type.
     /// </summary>
-    class MediaConnection : IUdp, IMedia
+    class MediaConnection : IUdp, Cynotor.Ng.Connections.Vtp.IMedia
     {
         internal class MediaDataReceivedEventArgs : EventArgs
         {
@@ -280,7 +280,7 @@ namespace Cynotor.Vccb
             }
         }
 
-        void IMedia.RtpData(object systemReference, object clientReference, byte[] data, int offset, int count, short sequenceNumber, int timestamp)
+        void Cynotor.Ng.Connections.Vtp.IMedia.RtpData(object systemReference, object clientReference, byte[] data, int offset, int count, short sequenceNumber, int timestamp)
         {
             using (CLogTrace.FunctionEntry())
             {
@@ -297,7 +297,7 @@ namespace Cynotor.Vccb
             }
         }
 
-        void IMedia.Failed(object systemReference, object clientReference, string description)
+        void Cynotor.Ng.Connections.Vtp.IMedia.Failed(object systemReference, object clientReference, string description)
         {
             using (CLogTrace.FunctionEntry())
             {

@@ -1,6 +1,6 @@
 using System;
 
-using Cynotor.Messages;
+using Messages;
 using Cynotor.Ng.Messaging;
 
 namespace Cynotor.Vccb {

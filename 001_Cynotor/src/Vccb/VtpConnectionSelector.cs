@@ -1,9 +1,6 @@
 namespace Cynotor.Vccb
 {
     using System;
-    using cynotor.vccb;
-    using cynotor.ng.connections.ssl;
-    using cynotor.ng.connections;
     using Cynotor.Vccb.Private;
 
     /// <summary>

@@ -2,7 +2,6 @@ namespace Cynotor.Vccb
 {
     using Cynotor.Ng;
     using Cynotor.Vccb.Account.Profile;
-    using Cynotor.Vccb.Call;
     using VoipCommonCodeBase.Extendable;
 
     /// <summary>

@@ -15,7 +15,7 @@ namespace Cynotor.Vccb.Portal
 		/// Returns false and a null systemReference if the session does not start; the interface is
 		/// set only on success.
 		/// </summary>
-		public static bool Start(IConnectionServer interFace, object clientReference, out object systemReference, Cynotor.Vccb.Portal.Messages.ConnectionServerMessage message)
+		public static bool Start(IConnectionServer interFace, object clientReference, out object systemReference, Messages.ConnectionServerMessage message)
 		{
 			using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry(0, null, "Start")) {
 				cynotor.ng.logtrace.TraceMultiLineFunctionParameter(0, "ConnectionServerMessage", message);
@@ -67,10 +67,10 @@ namespace Cynotor.Vccb.Portal
 			using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry(0, null, "ISessionMessage")) {
 				// Decoding uses the shared message instance, so its contents are only valid until
 				// the next decode.
-				if (Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance.Decode(data)) {
-					cynotor.ng.logtrace.TraceMultiLineFunctionParameter(0, "ConnectionServerMessage", Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance);
+				if (Messages.ConnectionServerMessage.Instance.Decode(data)) {
+					cynotor.ng.logtrace.TraceMultiLineFunctionParameter(0, "ConnectionServerMessage", Messages.ConnectionServerMessage.Instance);
 
-					_Interface.IMessage(this, clientReference, Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance);
+					_Interface.IMessage(this, clientReference, Messages.ConnectionServerMessage.Instance);
 				} else {
 					// An undecodable message ends the whole session before the client is told of
 					// the failure.
@@ -85,18 +85,18 @@ namespace Cynotor.Vccb.Portal
 		void ISession.ISessionStopped(object systemReference, object clientReference, CBinaryField data)
 		{
 			using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry(0, null, "ISessionStopped")) {
-				if (Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance.Decode(data)) {
-					cynotor.ng.logtrace.TraceMultiLineFunctionParameter(0, "ConnectionServerMessage", Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance);
+				if (Messages.ConnectionServerMessage.Instance.Decode(data)) {
+					cynotor.ng.logtrace.TraceMultiLineFunctionParameter(0, "ConnectionServerMessage", Messages.ConnectionServerMessage.Instance);
 
 					// A stop without a result element counts as a failure; only a present, true
 					// result reports success.
-					if (Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance.ieResult.Present) {
-						if ((bool)Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance.ieResult.m_bSuccess) {
-							_Interface.ISuccess(this, clientReference, Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance);
+					if (Messages.ConnectionServerMessage.Instance.ieResult.Present) {
+						if ((bool)Messages.ConnectionServerMessage.Instance.ieResult.m_bSuccess) {
+							_Interface.ISuccess(this, clientReference, Messages.ConnectionServerMessage.Instance);
 							_Interface = null;
 							_Session = null;
 						} else {
-							_Interface.IFailed(this, clientReference, (string)Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance.ieResult.m_sDescription);
+							_Interface.IFailed(this, clientReference, (string)Messages.ConnectionServerMessage.Instance.ieResult.m_sDescription);
 							_Interface = null;
 							_Session = null;
 						}

@@ -1,4 +1,3 @@
-using Messages = cynotor.messages.WinRT;
 using Cynotor.Vccb;
 
 namespace Cynotor.Vccb.Private

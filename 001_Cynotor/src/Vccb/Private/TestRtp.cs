@@ -3,8 +3,6 @@ using Windows.ApplicationModel;
 using System.Collections.Generic;
 using System.Linq;
 
-using cynotor.ng;
-using cynotor.vccb;
 
 namespace Cynotor.Vccb.Private
 {

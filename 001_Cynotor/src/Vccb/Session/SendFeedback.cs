@@ -1,5 +1,5 @@
 using System;
-using Cynotor.Vccb.Messages;
+using Messages;
 using Cynotor.Ng.LogTrace;
 
 namespace Cynotor.Vccb.Session
@@ -175,7 +175,7 @@ namespace Cynotor.Vccb.Session
                 {
                     // A reply is handled only if its request number equals the _RequestId set by
                     // the last Start.
-                    if (Messages.UserAccountMessage.Instance.ieClientReference.Present && Messages.UserAccountMessage.Instance.ieClientReference.m_uiRequestNr.Value == _RequestId)
+                    if (e.UserAccountMessage.ieClientReference.Present && e.UserAccountMessage.ieClientReference.m_uiRequestNr.Value == _RequestId)
                     {
                         if (e.UserAccountMessage.ieMessageType.Present)
                         {

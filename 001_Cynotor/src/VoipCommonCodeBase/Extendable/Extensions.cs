@@ -2,9 +2,6 @@ using System.Runtime;
 
 using Windows.UI.Xaml.Resources;
 
-using cynotor.framework.WinRT;
-using cynotor.framework.WinRT.Extendable;
-using cynotor.framework.WinRT.Extendable.Agents;
 
 namespace VoipCommonCodeBase.Extendable
 {

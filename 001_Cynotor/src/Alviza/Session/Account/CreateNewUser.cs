@@ -1,9 +1,7 @@
-namespace Cynotor.Alviza.Session.Account
+namespace Cynotor.Vccb.Session.Account
 {
   using Cynotor.Ng.LogTrace;
-  using LogTrace;
   using System;
-  using Cynotor.Ng.Secure;
 
   public class CreateNewUser
   {
@@ -76,11 +74,11 @@ namespace Cynotor.Alviza.Session.Account
           context.AddEventHandlers();
           context._NewUser = newuser;
           context._iCreateNewUser = iCreateNewUser;
-          if (alviza.account.IsLoggedOn) {
+          if (vccb.account.IsLoggedOn) {
             context.Logoff();
             context.state = StateAccountLogoff.Instance;
             return true;
-          } else if (alviza.connection.IsConnected) {
+          } else if (vccb.connection.IsConnected) {
             context.Create();
             context.state = StateCreateNewUser.Instance;
             return true;
@@ -109,7 +107,7 @@ namespace Cynotor.Alviza.Session.Account
       internal override void ConnectionSuccess(CreateNewUser context)
       {
         using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
-          if (alviza.account.IsLoggedOn) {
+          if (vccb.account.IsLoggedOn) {
             context.Logoff();
             context.state = StateAccountLogoff.Instance;
           } else {
@@ -136,7 +134,7 @@ namespace Cynotor.Alviza.Session.Account
       internal override void AccountLogoffSuccess(CreateNewUser context)
       {
         using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
-          if (alviza.connection.IsConnected) {
+          if (vccb.connection.IsConnected) {
             context.Create();
             context.state = StateCreateNewUser.Instance;
           } else {
@@ -210,7 +208,7 @@ namespace Cynotor.Alviza.Session.Account
           switch (e.UserAccountMessage.ieMessageType.m_eMessageType.Value) {
             case Messages.UserAccountMessage.EMessageType.CREATE_USER_RESPONSE: {
                 if (e.UserAccountMessage.ieUserResponse.Present &&
-                    (e.UserAccountMessage.ieUserResponse.m_eResponse.Value == Messages.UserAccountMessage.UserResponse.EResponse.USER_RESPONSE_OK)) {
+                    (e.UserAccountMessage.ieUserResponse.m_eResponse.Value == Messages.UserAccountMessage.UserResponse.EResponse.eOk)) {
                   _State.CreateNewUserSuccess(this);
                 } else {
                   _State.CreateNewUserFailed(this, string.Format("error {0}", Convert.ToInt32(e.UserAccountMessage.ieUserResponse.m_eResponse.Value)));
@@ -225,28 +223,28 @@ namespace Cynotor.Alviza.Session.Account
     private void AddEventHandlers()
     {
       using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
-        alviza.connection.MessageEvent += new MessageEventHandler(Connection_Message);
+        vccb.connection.MessageEvent += new MessageEventHandler(Connection_Message);
       }
     }
 
     private void RemoveEventHandlers()
     {
       using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
-        alviza.connection.MessageEvent -= new MessageEventHandler(Connection_Message);
+        vccb.connection.MessageEvent -= new MessageEventHandler(Connection_Message);
       }
     }
 
     private void Connect()
     {
       lock (cynotor.ng.synchronization) {
-        alviza.connection.Start();
+        vccb.connection.Start();
       }
     }
 
     private void Logoff()
     {
       lock (cynotor.ng.synchronization) {
-        alviza.account.Logoff();
+        vccb.account.Logoff();
       }
     }
 
@@ -255,7 +253,7 @@ namespace Cynotor.Alviza.Session.Account
       lock (cynotor.ng.synchronization) {
         using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
           if ((_NewUser._Username != string.Empty) && (_NewUser._Password != string.Empty)) {
-            alviza.account.Logon(_NewUser._Username, cynotor.ng.encryption.md5.Get(_NewUser._Password).Hash.ToLower());
+            vccb.account.Logon(_NewUser._Username, cynotor.ng.encryption.md5.Get(_NewUser._Password).Hash.ToLower());
           }
         }
       }
@@ -265,7 +263,7 @@ namespace Cynotor.Alviza.Session.Account
     {
       using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
         if ((_NewUser._Username != string.Empty) && (_NewUser._Password != string.Empty) && (_NewUser._Country > 0) &&
-            alviza.connection.IsConnected) {
+            vccb.connection.IsConnected) {
           Messages.UserAccountMessage.Instance.Clear();
           Messages.UserAccountMessage.Instance.ieMessageType.Present = true;
           Messages.UserAccountMessage.Instance.ieMessageType.m_eMessageType.Value = Messages.UserAccountMessage.EMessageType.CREATE_USER_REQUEST;
@@ -284,23 +282,23 @@ namespace Cynotor.Alviza.Session.Account
           Messages.UserAccountMessage.Instance.ieEmailAddress.Present = true;
           Messages.UserAccountMessage.Instance.ieEmailAddress.m_sEmailAddress.Value = _NewUser._EmailAddress;
           Messages.UserAccountMessage.Instance.ieVersionInformation.Present = true;
-          Messages.UserAccountMessage.Instance.ieVersionInformation.m_sApplicationId = alviza.ApplicationName;
-          Messages.UserAccountMessage.Instance.ieVersionInformation.m_uiMajor = (uint)alviza.ApplicationMajorVersion;
-          Messages.UserAccountMessage.Instance.ieVersionInformation.m_uiMinor = (uint)alviza.ApplicationMinorVersion;
-          Messages.UserAccountMessage.Instance.ieVersionInformation.m_uiBuild = (uint)alviza.ApplicationBuildNumber;
+          Messages.UserAccountMessage.Instance.ieVersionInformation.m_sApplicationId = vccb.ApplicationName;
+          Messages.UserAccountMessage.Instance.ieVersionInformation.m_uiMajor = (uint)vccb.ApplicationMajorVersion;
+          Messages.UserAccountMessage.Instance.ieVersionInformation.m_uiMinor = (uint)vccb.ApplicationMinorVersion;
+          Messages.UserAccountMessage.Instance.ieVersionInformation.m_uiBuild = (uint)vccb.ApplicationBuildNumber;
           Messages.UserAccountMessage.Instance.ieVersionInformation.m_ePlatform.Value = Messages.UserAccountMessage.VersionInformation.EPlatform.WINDOWS_PHONE_8;
           Messages.UserAccountMessage.Instance.ieConnectionType.Present = true;
           string sDescription;
-          Messages.UserAccountMessage.Instance.ieConnectionType.m_eConnectionType.Value = alviza._iMisc.GetConnectionType(out sDescription);
+          Messages.UserAccountMessage.Instance.ieConnectionType.m_eConnectionType.Value = vccb._iMisc.GetConnectionType(out sDescription);
           Messages.UserAccountMessage.Instance.ieConnectionType.m_sDescription.Value = sDescription;
           Messages.UserAccountMessage.Instance.ieDeviceIdentifier.Present = true;
-          Messages.UserAccountMessage.Instance.ieDeviceIdentifier.m_sDeviceIdentifier = alviza._iMisc.GetDeviceId();
+          Messages.UserAccountMessage.Instance.ieDeviceIdentifier.m_sDeviceIdentifier = vccb._iMisc.GetDeviceId();
           Messages.UserAccountMessage.Instance.ieDevicePlatformInformation.Present = true;
-          Messages.UserAccountMessage.Instance.ieDevicePlatformInformation.m_sVersion = alviza._iMisc.GetOsVersion();
+          Messages.UserAccountMessage.Instance.ieDevicePlatformInformation.m_sVersion = vccb._iMisc.GetOsVersion();
           Messages.UserAccountMessage.Instance.ieDeviceModelInformation.Present = true;
-          Messages.UserAccountMessage.Instance.ieDeviceModelInformation.m_sModel = string.Format("{0} {1}", alviza._iMisc.GetDeviceManufacturer(), alviza._iMisc.GetDeviceModel());
+          Messages.UserAccountMessage.Instance.ieDeviceModelInformation.m_sModel = string.Format("{0} {1}", vccb._iMisc.GetDeviceManufacturer(), vccb._iMisc.GetDeviceModel());
           lock (cynotor.ng.synchronization) {
-            alviza.connection.Send(Messages.UserAccountMessage.Instance);
+            vccb.connection.Send(Messages.UserAccountMessage.Instance);
           }
         }
       }

@@ -1,10 +1,8 @@
-namespace Cynotor.Alviza.Session.Account
+namespace Cynotor.Vccb.Session.Account
 {
   using Cynotor.Ng.LogTrace;
-  using LogTrace;
   using System;
-  using Cynotor.Ng.Secure;
-  using Alviza.Labels;
+  using Cynotor.Vccb.Labels;
 
   public class LabelQuery
   {
@@ -65,7 +63,7 @@ namespace Cynotor.Alviza.Session.Account
       {
         using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
           context.AddEventHandlers();
-          if (alviza.connection.IsConnected) {
+          if (vccb.connection.IsConnected) {
             context._iLabelQuery = iLabelQuery;
             context.Query();
             context.state = StateLabelQuery.Instance;
@@ -163,7 +161,7 @@ namespace Cynotor.Alviza.Session.Account
           switch (e.UserAccountMessage.ieMessageType.m_eMessageType.Value) {
             case Messages.UserAccountMessage.EMessageType.LABEL_INFO_REQUEST: {
                 if (e.UserAccountMessage.ieLabelInfo.Present) {
-                  LabelList LabelList = new Cynotor.Alviza.Labels.LabelList();
+                  LabelList LabelList = new Cynotor.Vccb.Labels.LabelList();
                   foreach (Messages.UserAccountMessage.LabelInfo LabelInfo in e.UserAccountMessage.ieLabelInfo) {
                     LabelList.Add(LabelInfo.Convert());
                   }
@@ -181,20 +179,20 @@ namespace Cynotor.Alviza.Session.Account
     private void AddEventHandlers()
     {
       using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
-        alviza.connection.ConnectErrorEvent += new Connection.ConnectErrorEventHandler(Connection_ConnectError);
-        alviza.connection.ConnectedEvent += new EventHandler(Connection_Connected);
-        alviza.connection.DisconnectedEvent += new EventHandler(Connection_Disconnected);
-        alviza.connection.MessageEvent += new MessageEventHandler(Connection_Message);
+        vccb.connection.ConnectErrorEvent += new Connection.ConnectErrorEventHandler(Connection_ConnectError);
+        vccb.connection.ConnectedEvent += new EventHandler(Connection_Connected);
+        vccb.connection.DisconnectedEvent += new EventHandler(Connection_Disconnected);
+        vccb.connection.MessageEvent += new MessageEventHandler(Connection_Message);
       }
     }
 
     private void RemoveEventHandlers()
     {
       using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
-        alviza.connection.ConnectErrorEvent -= new Connection.ConnectErrorEventHandler(Connection_ConnectError);
-        alviza.connection.ConnectedEvent -= new EventHandler(Connection_Connected);
-        alviza.connection.DisconnectedEvent -= new EventHandler(Connection_Disconnected);
-        alviza.connection.MessageEvent -= new MessageEventHandler(Connection_Message);
+        vccb.connection.ConnectErrorEvent -= new Connection.ConnectErrorEventHandler(Connection_ConnectError);
+        vccb.connection.ConnectedEvent -= new EventHandler(Connection_Connected);
+        vccb.connection.DisconnectedEvent -= new EventHandler(Connection_Disconnected);
+        vccb.connection.MessageEvent -= new MessageEventHandler(Connection_Message);
       }
     }
 
@@ -202,7 +200,7 @@ namespace Cynotor.Alviza.Session.Account
     {
       lock (cynotor.ng.synchronization) {
         using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
-          alviza.connection.Start();
+          vccb.connection.Start();
         }
       }
     }
@@ -210,12 +208,12 @@ namespace Cynotor.Alviza.Session.Account
     private void Query()
     {
       using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
-        if (alviza.connection.IsConnected) {
+        if (vccb.connection.IsConnected) {
           Messages.UserAccountMessage.Instance.Clear();
           Messages.UserAccountMessage.Instance.ieMessageType.Present = true;
           Messages.UserAccountMessage.Instance.ieMessageType.m_eMessageType.Value = Messages.UserAccountMessage.EMessageType.LABEL_INFO_REQUEST;
           lock (cynotor.ng.synchronization) {
-            alviza.connection.Send(Messages.UserAccountMessage.Instance);
+            vccb.connection.Send(Messages.UserAccountMessage.Instance);
           }
         }
       }

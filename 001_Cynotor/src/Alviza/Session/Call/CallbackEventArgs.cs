@@ -1,4 +1,4 @@
-namespace Cynotor.Alviza.Session.Call
+namespace Cynotor.Vccb.Session.Call
 {
   using System;
 

@@ -10,7 +10,7 @@ namespace Cynotor.Vccb.Portal.ConnectionServer
 	{
 		private IErrorServer _Interface;
 
-		public static bool Start(IErrorServer interFace, object clientReference, out object systemReference, Cynotor.Vccb.Portal.Messages.ErrorServerMessage message)
+		public static bool Start(IErrorServer interFace, object clientReference, out object systemReference, Messages.ErrorServerMessage message)
 		{
 			using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry(0, null, "Start")) {
 				systemReference = null;
@@ -21,17 +21,17 @@ namespace Cynotor.Vccb.Portal.ConnectionServer
 
 				// The shared instance is cleared first so fields left over from an earlier message
 				// are not sent again.
-				Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance.Clear();
+				Messages.ConnectionServerMessage.Instance.Clear();
 
-				Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance.ieMessageType.Present = true;
-				Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance.ieMessageType.m_eMessageType.Value = Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.MessageType.EMessageType.ErrorServer;
+				Messages.ConnectionServerMessage.Instance.ieMessageType.Present = true;
+				Messages.ConnectionServerMessage.Instance.ieMessageType.m_eMessageType.Value = Messages.ConnectionServerMessage.MessageType.EMessageType.ErrorServer;
 
-				Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance.iePayload.Present = true;
+				Messages.ConnectionServerMessage.Instance.iePayload.Present = true;
 				// Message type and payload must both be marked present, otherwise they are left
 				// out of the encoded message.
-				Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance.iePayload.Data = (CBinaryField)message;
+				Messages.ConnectionServerMessage.Instance.iePayload.Data = (CBinaryField)message;
 
-				if (CConnectionServer.Start(statemachine, clientReference, out systemReference, Cynotor.Vccb.Portal.Messages.ConnectionServerMessage.Instance)) {
+				if (CConnectionServer.Start(statemachine, clientReference, out systemReference, Messages.ConnectionServerMessage.Instance)) {
 					// The client interface is kept only when the session starts; on failure no
 					// callbacks are expected.
 					statemachine._Interface = interFace;
@@ -57,16 +57,16 @@ namespace Cynotor.Vccb.Portal.ConnectionServer
 			}
 		}
 
-		void IConnectionServer.IMessage(object systemReference, object clientReference, Cynotor.Vccb.Portal.Messages.ConnectionServerMessage message)
+		void IConnectionServer.IMessage(object systemReference, object clientReference, Messages.ConnectionServerMessage message)
 		{
 			using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry(0, null, "IMessage")) {
 				// A message with no payload or one that cannot be decoded ends the session,
 				// because the reply cannot be handed on.
 				if (message.iePayload.Present) {
-					if (Cynotor.Vccb.Portal.Messages.ErrorServerMessage.Instance.Decode(message.iePayload.Data)) {
-						cynotor.ng.logtrace.TraceMultiLineFunctionParameter(0, "ErrorServerMessage", Cynotor.Vccb.Portal.Messages.ErrorServerMessage.Instance);
+					if (Messages.ErrorServerMessage.Instance.Decode(message.iePayload.Data)) {
+						cynotor.ng.logtrace.TraceMultiLineFunctionParameter(0, "ErrorServerMessage", Messages.ErrorServerMessage.Instance);
 
-						_Interface.IMessage(systemReference, clientReference, Cynotor.Vccb.Portal.Messages.ErrorServerMessage.Instance);
+						_Interface.IMessage(systemReference, clientReference, Messages.ErrorServerMessage.Instance);
 					} else {
 						_Interface.IFailed(systemReference, clientReference, "Undecodable Payload in ConnectionServerMessage");
 						// The client is notified before the session is cancelled, while
@@ -82,7 +82,7 @@ namespace Cynotor.Vccb.Portal.ConnectionServer
 			}
 		}
 
-		void IConnectionServer.ISuccess(object systemReference, object clientReference, Cynotor.Vccb.Portal.Messages.ConnectionServerMessage message)
+		void IConnectionServer.ISuccess(object systemReference, object clientReference, Messages.ConnectionServerMessage message)
 		{
 			using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry(0, null, "ISuccess")) {
 				// A stop counts as success only with a result element that is true and a payload
@@ -90,12 +90,12 @@ namespace Cynotor.Vccb.Portal.ConnectionServer
 				if (message.ieResult.Present) {
 					if ((bool)message.ieResult.m_bSuccess) {
 						if (message.iePayload.Present) {
-							if (Cynotor.Vccb.Portal.Messages.ErrorServerMessage.Instance.Decode(message.iePayload.Data)) {
-								cynotor.ng.logtrace.TraceMultiLineFunctionParameter(0, "ErrorServerMessage", Cynotor.Vccb.Portal.Messages.ErrorServerMessage.Instance);
+							if (Messages.ErrorServerMessage.Instance.Decode(message.iePayload.Data)) {
+								cynotor.ng.logtrace.TraceMultiLineFunctionParameter(0, "ErrorServerMessage", Messages.ErrorServerMessage.Instance);
 
 								// The interface is kept after IStopped; the session itself has
 								// already cleared its references.
-								_Interface.IStopped(systemReference, clientReference, Cynotor.Vccb.Portal.Messages.ErrorServerMessage.Instance);
+								_Interface.IStopped(systemReference, clientReference, Messages.ErrorServerMessage.Instance);
 							} else {
 								_Interface.IFailed(systemReference, clientReference, "Undecodable Payload in ConnectionServerMessage");
 								_Interface = null;

@@ -1,4 +1,3 @@
-using Messages = cynotor.messages.WinRT;
 
 namespace Cynotor.Vccb.Portal.ConnectionServer
 {

@@ -1,8 +1,6 @@
 using System;
 using Cynotor.Ng;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.SystemUtilities;
-using Messages = Messages.WinRT.Cynotor.Vccb.ConnectionServer.UserServer;
 
 namespace Cynotor.Vccb.Session.Account
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using Messages;
-using cynotor.ng;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Ng.Messaging;
 
@@ -604,9 +603,9 @@ namespace Cynotor.Vccb.Session.Call
             }
             set
             {
-                logtrace.TraceFunctionParameter(0, "Old state   ", _State);
-                logtrace.TraceFunctionParameter(0, "New state   ", value);
-                logtrace.TraceFunctionParameter(0, "StateChanged", StateChanged == null ? "null" : "valid");
+                cynotor.ng.logtrace.TraceFunctionParameter(0, "Old state   ", _State);
+                cynotor.ng.logtrace.TraceFunctionParameter(0, "New state   ", value);
+                cynotor.ng.logtrace.TraceFunctionParameter(0, "StateChanged", StateChanged == null ? "null" : "valid");
 
                 // Setting the same state twice throws, so a handler must only assign state when
                 // the target differs from the current one; repeated notices are absorbed by empty

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using cynotor.ng;
 
 namespace Cynotor.Vccb.Session.Call
 {
@@ -391,7 +390,7 @@ namespace Cynotor.Vccb.Session.Call
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry(0, null, "AddEventHandlers"))
             {
-                _Account.StateChanged += new Cynotor.Vccb.Session.CAccount.StateChangedEventHandler(_Account_StateChanged);
+                _Account.StateChanged += new Cynotor.Vccb.CAccount.StateChangedEventHandler(_Account_StateChanged);
                 _Connection.MessageEvent += new MessageEventHandler(_Connection_Message);
                 _Connection.DisconnectedEvent += new EventHandler(_Connection_Disconnected);
             }
@@ -401,7 +400,7 @@ namespace Cynotor.Vccb.Session.Call
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry(0, null, "RemoveEventHandlers"))
             {
-                _Account.StateChanged -= new Cynotor.Vccb.Session.CAccount.StateChangedEventHandler(_Account_StateChanged);
+                _Account.StateChanged -= new Cynotor.Vccb.CAccount.StateChangedEventHandler(_Account_StateChanged);
                 _Connection.MessageEvent -= new MessageEventHandler(_Connection_Message);
                 _Connection.DisconnectedEvent -= new EventHandler(_Connection_Disconnected);
             }

@@ -274,7 +274,7 @@ namespace Cynotor.Vccb.Session.Call
             {
                 using (CLogTrace.FunctionEntry())
                 {
-                    Logtrace.Trace("Dtmf ignored in this state");
+                    cynotor.ng.logtrace.Trace("Dtmf ignored in this state");
                 }
             }
 
@@ -421,7 +421,7 @@ namespace Cynotor.Vccb.Session.Call
             {
                 using (CLogTrace.FunctionEntry())
                 {
-                    Logtrace.Trace("Dtmf ignored in this state");
+                    cynotor.ng.logtrace.Trace("Dtmf ignored in this state");
                 }
             }
 
@@ -682,7 +682,7 @@ namespace Cynotor.Vccb.Session.Call
             {
                 using (CLogTrace.FunctionEntry())
                 {
-                    Logtrace.Trace("Dtmf ignored in this state");
+                    cynotor.ng.logtrace.Trace("Dtmf ignored in this state");
                 }
             }
 
@@ -1051,7 +1051,7 @@ namespace Cynotor.Vccb.Session.Call
         /// </summary>
         void ICapture.Data(byte[] data, int offset, int count)
         {
-            state.OnMicrophoneData(this, data, 0, count);
+            state.OnMicrophoneData(this, data, offset, count);
         }
 
         /// <summary>
@@ -1093,7 +1093,7 @@ namespace Cynotor.Vccb.Session.Call
                     // with no reference is processed.
                     if (e.AdditionalCynotorVoipSignalingMessage.ieReference.Present && (e.AdditionalCynotorVoipSignalingMessage.ieReference.m_bReferenceOwner == false) && (e.AdditionalCynotorVoipSignalingMessage.ieReference.m_uiReference != CallReference))
                     {
-                        Logtrace.Trace("Received reference {0} is not for this call with reference {1}, message will be ignored", e.AdditionalCynotorVoipSignalingMessage.ieReference.m_uiReference.Value, CallReference);
+                        cynotor.ng.logtrace.Trace("Received reference {0} is not for this call with reference {1}, message will be ignored", e.AdditionalCynotorVoipSignalingMessage.ieReference.m_uiReference.Value, CallReference);
                         return;
                     }
 
@@ -1348,21 +1348,21 @@ namespace Cynotor.Vccb.Session.Call
                 // Clearing the call control singleton drops fields left over from an earlier
                 // message. The other two singletons are not cleared as a whole here; their fields
                 // are set below.
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.Clear();
+                Messages.SimpleCallControlMessage.Instance.Clear();
 
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.ieMessageType.Present = true;
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.ieMessageType.m_eMessageType.Value = Messages.SimpleCallControlMessage.MessageType.EMessageType.CallStart;
+                Messages.SimpleCallControlMessage.Instance.ieMessageType.Present = true;
+                Messages.SimpleCallControlMessage.Instance.ieMessageType.m_eMessageType.Value = Messages.SimpleCallControlMessage.MessageType.EMessageType.CallStart;
 
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.ieANumber.Present = true;
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.ieANumber.m_sNumber = vccb.account.CallerId;
+                Messages.SimpleCallControlMessage.Instance.ieANumber.Present = true;
+                Messages.SimpleCallControlMessage.Instance.ieANumber.m_sNumber = vccb.account.CallerId;
                 // When no caller id is configured, presentation of the A number is flagged as not
                 // allowed.
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.ieANumberPresentationNotAllowed.Present = String.IsNullOrEmpty(vccb.account.CallerId);
+                Messages.SimpleCallControlMessage.Instance.ieANumberPresentationNotAllowed.Present = String.IsNullOrEmpty(vccb.account.CallerId);
 
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.ieBNumber.Present = true;
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.ieBNumber.m_sNumber = this.Number;
+                Messages.SimpleCallControlMessage.Instance.ieBNumber.Present = true;
+                Messages.SimpleCallControlMessage.Instance.ieBNumber.m_sNumber = this.Number;
 
-                Cynotor.Ng.Messaging.Messages.AdditionalCallControlVoipBearerMessage.Instance.iePayLoadInfo.Clear();
+                Messages.AdditionalCallControlVoipBearerMessage.Instance.iePayLoadInfo.Clear();
                 
                 // The offered list is kept. Incoming bearer messages are matched against exactly
                 // this set, on codec and frame size.
@@ -1376,23 +1376,23 @@ namespace Cynotor.Vccb.Session.Call
                     // entry.
                     pli.m_btPayloadType = Cynotor.Ng.Codecs.Codecs.GetRtpPayloadType(pli.m_eCodec.Value);
                     pli.m_uiFrameSize = c.FrameSize;
-                    Cynotor.Ng.Messaging.Messages.AdditionalCallControlVoipBearerMessage.Instance.iePayLoadInfo.Add(pli);
+                    Messages.AdditionalCallControlVoipBearerMessage.Instance.iePayLoadInfo.Add(pli);
                 }
 
                 if (!String.IsNullOrWhiteSpace(Connection.ServiceProcessor))
                 {
-                    Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieServiceProcessor.Present = true;
-                    Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieServiceProcessor.m_sServiceProcessor = Connection.ServiceProcessor;
+                    Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieServiceProcessor.Present = true;
+                    Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieServiceProcessor.m_sServiceProcessor = Connection.ServiceProcessor;
                 }
 
-                Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.Present = true;
+                Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.Present = true;
                 // Owner true marks this side as the creator of the reference. Incoming messages
                 // are only screened when the owner flag is false.
-                Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_bReferenceOwner = true;
-                Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_uiReference = CallReference;
+                Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_bReferenceOwner = true;
+                Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_uiReference = CallReference;
                 
                 
-                vccb.connection.Send(Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance, Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance, Cynotor.Ng.Messaging.Messages.AdditionalCallControlVoipBearerMessage.Instance);
+                vccb.connection.Send(Messages.AdditionalCynotorVoipSignalingMessage.Instance, Messages.SimpleCallControlMessage.Instance, Messages.AdditionalCallControlVoipBearerMessage.Instance);
             }
         }
 
@@ -1404,19 +1404,19 @@ namespace Cynotor.Vccb.Session.Call
         {
             using (CLogTrace.FunctionEntry())
             {
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.Clear();
+                Messages.SimpleCallControlMessage.Instance.Clear();
 
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.ieMessageType.Present = true;
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.ieMessageType.m_eMessageType.Value = Messages.SimpleCallControlMessage.MessageType.EMessageType.CallEnd;
+                Messages.SimpleCallControlMessage.Instance.ieMessageType.Present = true;
+                Messages.SimpleCallControlMessage.Instance.ieMessageType.m_eMessageType.Value = Messages.SimpleCallControlMessage.MessageType.EMessageType.CallEnd;
 
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.ieEndCause.Present = true;
-                Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance.ieEndCause.m_eEndCause.Value = Messages.SimpleCallControlMessage.EndCause.EEndCause.NormalClearing;
+                Messages.SimpleCallControlMessage.Instance.ieEndCause.Present = true;
+                Messages.SimpleCallControlMessage.Instance.ieEndCause.m_eEndCause.Value = Messages.SimpleCallControlMessage.EndCause.EEndCause.NormalClearing;
 
-                Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.Present = true;
-                Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_bReferenceOwner = true;
-                Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_uiReference = CallReference;
+                Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.Present = true;
+                Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_bReferenceOwner = true;
+                Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_uiReference = CallReference;
 
-                vccb.connection.Send(Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance, Cynotor.Ng.Messaging.Messages.SimpleCallControlMessage.Instance);
+                vccb.connection.Send(Messages.AdditionalCynotorVoipSignalingMessage.Instance, Messages.SimpleCallControlMessage.Instance);
             }
         }
 
@@ -1429,20 +1429,20 @@ namespace Cynotor.Vccb.Session.Call
             {
                 if ((state != StateNull.Instance) && (state != StateEnded.Instance))
                 {
-                    Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.Clear();
-                    Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieMessageType.Present = true;
-                    Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieMessageType.m_eMessageType = Messages.AdditionalCynotorVoipSignalingMessage.MessageType.EMessageType.Dtmf;
+                    Messages.AdditionalCynotorVoipSignalingMessage.Instance.Clear();
+                    Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieMessageType.Present = true;
+                    Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieMessageType.m_eMessageType = Messages.AdditionalCynotorVoipSignalingMessage.MessageType.EMessageType.Dtmf;
 
-                    Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieDtmf.Present = true;
-                    Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieDtmf.m_sDtmf = Dtmf;
+                    Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieDtmf.Present = true;
+                    Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieDtmf.m_sDtmf = Dtmf;
 
-                    Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.Present = true;
-                    Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_bReferenceOwner = true;
-                    Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_uiReference = CallReference;
+                    Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.Present = true;
+                    Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_bReferenceOwner = true;
+                    Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_uiReference = CallReference;
 
                     // The B-side-only flag is present exactly when PlayOnASide is false.
-                    Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieDtmfGenerationBSideOnly.Present = !PlayOnASide;
-                    vccb.connection.Send(Cynotor.Ng.Messaging.Messages.AdditionalCynotorVoipSignalingMessage.Instance);
+                    Messages.AdditionalCynotorVoipSignalingMessage.Instance.ieDtmfGenerationBSideOnly.Present = !PlayOnASide;
+                    vccb.connection.Send(Messages.AdditionalCynotorVoipSignalingMessage.Instance);
                 }
             }
         }
@@ -1547,7 +1547,7 @@ namespace Cynotor.Vccb.Session.Call
                 }
                 else
                 {
-                    Logtrace.Trace("Speaker was not started");
+                    cynotor.ng.logtrace.Trace("Speaker was not started");
                 }
                 
                 if (_MicrophoneStarted)
@@ -1557,7 +1557,7 @@ namespace Cynotor.Vccb.Session.Call
                 }
                 else
                 {
-                    Logtrace.Trace("Microphone was not started");
+                    cynotor.ng.logtrace.Trace("Microphone was not started");
                 }
 
                 if(_MediaConnection != null)
@@ -1566,7 +1566,7 @@ namespace Cynotor.Vccb.Session.Call
                 }
                 else
                 {
-                    Logtrace.Trace("The medialink was not started");
+                    cynotor.ng.logtrace.Trace("The medialink was not started");
                 }
             }
         }

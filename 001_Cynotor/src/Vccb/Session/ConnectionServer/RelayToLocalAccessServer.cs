@@ -9,7 +9,7 @@ namespace Cynotor.Vccb.Session.ConnectionServer
 	/// singleton state object, and all per-relay data lives on this instance, so an instance serves
 	/// exactly one request.
 	/// </summary>
-	public class RelayToLocalAccessServer
+	public class RelayToLocalAccessServer : Cynotor.Vccb.Portal.IConnectionServer
 	{
 		public RelayToLocalAccessServer(Connection connection)
 		{
@@ -199,8 +199,25 @@ namespace Cynotor.Vccb.Session.ConnectionServer
 				Messages.ConnectionServerMessage.Instance.ieMessageType.m_eMessageType = Messages.ConnectionServerMessage.MessageType.EMessageType.MESSAGE_RELAY_REQUEST;
 				Messages.ConnectionServerMessage.Instance.iePayload.Present = true;
 				Messages.ConnectionServerMessage.Instance.iePayload.Data.Set(lam.EncodedBuffer, lam.EncodedBufferSize);
+				Cynotor.Vccb.Portal.CConnectionServer.Start(this, null, out _SystemReferenceConnectionServer, Messages.ConnectionServerMessage.Instance);
 			}
 		}
+
+		void Cynotor.Vccb.Portal.IConnectionServer.IFailed(object systemReference, object clientReference, string description)
+		{
+			_State.RelayFailed(this, description);
+		}
+
+		void Cynotor.Vccb.Portal.IConnectionServer.IMessage(object systemReference, object clientReference, Messages.ConnectionServerMessage message)
+		{
+		}
+
+		void Cynotor.Vccb.Portal.IConnectionServer.ISuccess(object systemReference, object clientReference, Messages.ConnectionServerMessage message)
+		{
+			_State.RelaySuccess(this, message);
+		}
+
+		private object _SystemReferenceConnectionServer;
 
 		private State _State = StateNull.Instance;
 		private IRelayToLocalAccessServer _IRelayToLocalAccessServer;

@@ -329,7 +329,7 @@ namespace Cynotor.Vccb.Session.Messaging
 				{
 					switch (e.SmsMessage.ieMessageType.m_eMessageType.Value)
 					{
-						case Vccb.Session.Messages.SmsMessage.MessageType.EMessageType.MESSAGE_SEND_SMS_RESPONSE:
+						case Messages.SmsMessage.MessageType.EMessageType.MESSAGE_SEND_SMS_RESPONSE:
 							{
 								// The tag is this object's hash code as sent in the request, so
 								// replies meant for other Sms instances on the same connection are
@@ -339,7 +339,7 @@ namespace Cynotor.Vccb.Session.Messaging
 								// SendingSmsRequest.
 								if (e.SmsMessage.ieResult.Present)
 								{
-									if (e.SmsMessage.ieResult.m_eResult == Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_OK)
+									if (e.SmsMessage.ieResult.m_eResult == Messages.SmsMessage.Result.ESmsResult.RESULT_OK)
 									{
 										state.SmsSent(this);
 									}
@@ -360,37 +360,37 @@ namespace Cynotor.Vccb.Session.Messaging
 		/// Unknown, so ExtractResultError, DatabaseError, MissingMandatoryParameter and ServerError
 		/// never come out of this mapping.
 		/// </summary>
-		private static SmsResultEnum Convert(Vccb.Session.Messages.SmsMessage.Result.ESmsResult result)
+		private static SmsResultEnum Convert(Messages.SmsMessage.Result.ESmsResult result)
 		{
 			switch (result)
 			{
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_SYSTEM:
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_EXTRACT_RESULT:
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_DATABASE:
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_MISSING_MANDATORY_PARAMETER:
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_SERVER_ERROR:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_SYSTEM:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_EXTRACT_RESULT:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_DATABASE:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_MISSING_MANDATORY_PARAMETER:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_SERVER_ERROR:
 					return SmsResultEnum.SystemError;
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_BALANCE_TOO_LOW:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_BALANCE_TOO_LOW:
 					return SmsResultEnum.BalanceTooLow;
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_CONNECTION_FAIL:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_CONNECTION_FAIL:
 					return SmsResultEnum.ConnectionFail;
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_OPERATOR_FAIL:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_OPERATOR_FAIL:
 					return SmsResultEnum.OperatorFail;
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_UNSUPPORTED_OPERATOR:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_UNSUPPORTED_OPERATOR:
 					return SmsResultEnum.UnsupportedOperator;
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_NO_ROUTE:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_NO_ROUTE:
 					return SmsResultEnum.NoRoute;
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_OPERATOR_DELIVERY_REPORT_FAIL:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_OPERATOR_DELIVERY_REPORT_FAIL:
 					return SmsResultEnum.OperatorDeliveryReportFail;
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_SYSTEM_IN_MAINTENANCE:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_SYSTEM_IN_MAINTENANCE:
 					return SmsResultEnum.SystemInMaintenance;
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_INVALID_TIMEZONE:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_INVALID_TIMEZONE:
 					return SmsResultEnum.InvalidTimezone;
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_MAX_SCHEDULE_TIME_EXCEEDED:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_MAX_SCHEDULE_TIME_EXCEEDED:
 					return SmsResultEnum.MaxScheduleTimeExceeded;
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_CARRIER_NOT_SUPPORTED:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_CARRIER_NOT_SUPPORTED:
 					return SmsResultEnum.CarrierNotSupported;
-				case Vccb.Session.Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_SERVICE_NOT_ALLOWD_FOR_THIS_LABEL:
+				case Messages.SmsMessage.Result.ESmsResult.RESULT_ERROR_SERVICE_NOT_ALLOWD_FOR_THIS_LABEL:
 					return SmsResultEnum.ServiceNotAllowdForThisLabel;
 				default:
 					return SmsResultEnum.Unknown;
@@ -445,28 +445,28 @@ namespace Cynotor.Vccb.Session.Messaging
 		{
 			using (logtrace.CLogTrace.FunctionEntry(0))
 			{
-				Vccb.Session.Messages.SmsMessage.Instance.Clear();
-				Vccb.Session.Messages.SmsMessage.Instance.ieMessageType.Present = true;
-				Vccb.Session.Messages.SmsMessage.Instance.ieMessageType.m_eMessageType.Value = Vccb.Session.Messages.SmsMessage.MessageType.EMessageType.MESSAGE_SEND_SMS_REQUEST;
+				Messages.SmsMessage.Instance.Clear();
+				Messages.SmsMessage.Instance.ieMessageType.Present = true;
+				Messages.SmsMessage.Instance.ieMessageType.m_eMessageType.Value = Messages.SmsMessage.MessageType.EMessageType.MESSAGE_SEND_SMS_REQUEST;
 				// When CallerId is empty, the A-number element is left absent.
 				if (_Account.CallerId.Length > 0)
 				{
-					Vccb.Session.Messages.SmsMessage.Instance.ieANr.Present = true;
-					Vccb.Session.Messages.SmsMessage.Instance.ieANr.m_sNumber = _Account.CallerId;
+					Messages.SmsMessage.Instance.ieANr.Present = true;
+					Messages.SmsMessage.Instance.ieANr.m_sNumber = _Account.CallerId;
 				}
-				Vccb.Session.Messages.SmsMessage.Instance.ieBNr.Present = true;
-				Vccb.Session.Messages.SmsMessage.Instance.ieBNr.m_sNumber = bnr;
-				Vccb.Session.Messages.SmsMessage.Instance.ieText.Present = true;
-				Vccb.Session.Messages.SmsMessage.Instance.ieText.m_sText = text;
-				Vccb.Session.Messages.SmsMessage.Instance.ieCharacterCount.Present = true;
+				Messages.SmsMessage.Instance.ieBNr.Present = true;
+				Messages.SmsMessage.Instance.ieBNr.m_sNumber = bnr;
+				Messages.SmsMessage.Instance.ieText.Present = true;
+				Messages.SmsMessage.Instance.ieText.m_sText = text;
+				Messages.SmsMessage.Instance.ieCharacterCount.Present = true;
 				// This is the count of UTF-16 code units: "é" counts 1, and a character outside
 				// the BMP counts 2.
-				Vccb.Session.Messages.SmsMessage.Instance.ieCharacterCount.m_uiCharacterCount = (UInt32)text.Length;
-				Vccb.Session.Messages.SmsMessage.Instance.ieGuid.Present = true;
+				Messages.SmsMessage.Instance.ieCharacterCount.m_uiCharacterCount = (UInt32)text.Length;
+				Messages.SmsMessage.Instance.ieGuid.Present = true;
 				// The same value is compared against the reply's guid in _Connection_Message. Both
 				// sides must use the same form.
-				Vccb.Session.Messages.SmsMessage.Instance.ieGuid.m_sGuid = GetHashCode().ToString();
-				_Connection.Send(Vccb.Session.Messages.SmsMessage.Instance);
+				Messages.SmsMessage.Instance.ieGuid.m_sGuid = GetHashCode().ToString();
+				_Connection.Send(Messages.SmsMessage.Instance);
 			}
 		}
 

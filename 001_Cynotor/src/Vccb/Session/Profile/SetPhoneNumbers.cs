@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Vccb.Messages;
+using Messages;
 using Cynotor.Vccb.Account.Profile;
 
 namespace Cynotor.Vccb.Session.Profile
@@ -293,7 +293,7 @@ namespace Cynotor.Vccb.Session.Profile
                     // Slots with no number get an empty string and the UNKNOWN type rather than
                     // keeping old values.
                     UserAccountMessage.Instance.iePhoneNrs[y].m_sPhoneNr = "";
-                    UserAccountMessage.Instance.iePhoneNrs[y].m_ePhoneNrType = UserAccountMessage.VoipClientContact.EPhoneNrType.V2_PHONE_NR_TYPE_UNKNOWN;
+                    UserAccountMessage.Instance.iePhoneNrs[y].m_ePhoneNrType = UserAccountMessage.VoipClientContact.EPhoneNrType.Unspecified;
                 }
 
                 _Connection.Send(UserAccountMessage.Instance);
@@ -309,7 +309,7 @@ namespace Cynotor.Vccb.Session.Profile
         /// <summary>
         /// The constructor subscribes to nothing; handlers are attached only while a request runs.
         /// </summary>
-        public SetPhoneNumbers(Connection connection, Cynotor.Vccb.Session.CAccount account)
+        public SetPhoneNumbers(Connection connection, Cynotor.Vccb.CAccount account)
         {
             using (new CLogTrace())
             {
@@ -325,9 +325,9 @@ namespace Cynotor.Vccb.Session.Profile
         /// <summary>
         /// Holds the enum's default value until the first StateChanged event is received.
         /// </summary>
-        private Cynotor.Vccb.Session.CAccount.StateChangedEventArgs.StateEnum AccountState;
+        private Cynotor.Vccb.CAccount.StateChangedEventArgs.StateEnum AccountState;
         private Connection _Connection;
-        private Cynotor.Vccb.Session.CAccount _Account;
+        private Cynotor.Vccb.CAccount _Account;
         private ISetPhoneNumbers _iSetPhoneNumbers;
         private State _State = StateNull.Instance;
         #endregion

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using Cynotor.Vccb.Messages;
+using Messages;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Vccb.Account.Profile;
 
@@ -341,7 +341,7 @@ namespace Cynotor.Vccb.Session.Verification
         private CAccount.StateChangedEventArgs.StateEnum AccountState;
         private IRequestCode _IRequestCode;
         private Connection _Connection;
-        private Cynotor.Vccb.Session.CAccount _Account;
+        private Cynotor.Vccb.CAccount _Account;
         private State _State = StateNull.Instance;
 
         /// <summary>

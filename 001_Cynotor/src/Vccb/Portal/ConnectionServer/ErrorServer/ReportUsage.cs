@@ -7,7 +7,7 @@ namespace Cynotor.Vccb.Portal.ConnectionServer.ErrorServer
 	/// </summary>
 	public class ReportUsage : IErrorServer
 	{
-		public static void Start(Cynotor.Vccb.Portal.Messages.ErrorServerMessage Message)
+		public static void Start(Messages.ErrorServerMessage Message)
 		{
 			using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry(0, null, "Start")) {
 				ReportUsage statemachine = new ReportUsage();
@@ -15,7 +15,7 @@ namespace Cynotor.Vccb.Portal.ConnectionServer.ErrorServer
 				// Type and error fields are overwritten here, so the caller's values for them are
 				// not sent.
 				Message.ieMessageType.Present = true;
-				Message.ieMessageType.eType = Cynotor.Vccb.Portal.Messages.ErrorServerMessage.MessageType.EMessageType.ReportUsage;
+				Message.ieMessageType.eType = Messages.ErrorServerMessage.MessageType.EMessageType.ReportUsage;
 
 				Message.ieErrorInfo.sHeader = string.Empty;
 				Message.ieErrorInfo.sShortText = string.Empty;
@@ -42,13 +42,13 @@ namespace Cynotor.Vccb.Portal.ConnectionServer.ErrorServer
 			}
 		}
 
-		void IErrorServer.IMessage(object systemReference, object clientReference, Cynotor.Vccb.Portal.Messages.ErrorServerMessage message)
+		void IErrorServer.IMessage(object systemReference, object clientReference, Messages.ErrorServerMessage message)
 		{
 			using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry(0, null, "IMessage")) {
 			}
 		}
 
-		void IErrorServer.IStopped(object systemReference, object clientReference, Cynotor.Vccb.Portal.Messages.ErrorServerMessage message)
+		void IErrorServer.IStopped(object systemReference, object clientReference, Messages.ErrorServerMessage message)
 		{
 			using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry(0, null, "IStopped")) {
 			}

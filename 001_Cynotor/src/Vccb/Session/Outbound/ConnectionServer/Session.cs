@@ -1,7 +1,5 @@
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.SystemUtilities;
 
-using Messages = Messages.WinRT.Cynotor.Vccb.ConnectionServer.UserServer;
 
 namespace Cynotor.Vccb.Session.Outbound.ConnectionServer
 {

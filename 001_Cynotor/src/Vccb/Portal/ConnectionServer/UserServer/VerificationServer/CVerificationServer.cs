@@ -1,7 +1,5 @@
-using cynotor.ng;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Ng.Misc;
-using Cynotor.Ng.ErrorManagement;
 using Cynotor.Ng.Messaging;
 
 using Messages;

@@ -1,18 +1,8 @@
 using System;
-using cynotor.ng;
 using Messages;
 
 namespace Cynotor.Vccb.Portal.ConnectionServer.UserServer.VerificationServer
 {
-  #region Interface INarrator
-  
-  public interface INarrator
-  {
-    void INarratorSuccess(object systemReference, object clientReference);
-    void INarratorFailed(object systemReference, object clientReference, VerificationServerMessage.Result.EResultCode resultCode, string description);
-  }
-  #endregion
-
   public class Narrator : IVerificationServer
   {
     #region Instantiation

@@ -1,7 +1,5 @@
-using Messages = Messages.WinRT.Cynotor.Vccb.ConnectionServer.UserServer;
 using Cynotor.Ng;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.SystemUtilities;
 
 namespace Cynotor.Vccb.Portal.ConnectionServer.UserServer.VerificationServer {
     ///-------------------------------------------------------------------
@@ -73,9 +71,9 @@ namespace Cynotor.Vccb.Portal.ConnectionServer.UserServer.VerificationServer {
 				// Identifies the sender as the application and reports its version, read from vccb
 				// at the time of the call.
 				outgoingMessage.m_ieProcessVersion.m_eProcess = Messages.VerificationServerMessage.ProcessVersion.EProcess.APPLICATION;
-				outgoingMessage.m_ieProcessVersion.m_uiMajorVersion = vccb.ApplicationMajorVersion;
-				outgoingMessage.m_ieProcessVersion.m_uiMinorVersion = vccb.ApplicationMinorVersion;
-				outgoingMessage.m_ieProcessVersion.m_uiBuildVersion = vccb.ApplicationBuildNumber;
+				outgoingMessage.m_ieProcessVersion.m_uiMajorVersion = (uint)vccb.ApplicationMajorVersion;
+				outgoingMessage.m_ieProcessVersion.m_uiMinorVersion = (uint)vccb.ApplicationMinorVersion;
+				outgoingMessage.m_ieProcessVersion.m_uiBuildVersion = (uint)vccb.ApplicationBuildNumber;
 
 				outgoingMessage.m_iePlatform.Present = true;
 				outgoingMessage.m_iePlatform.m_ePlatform.Value = vccb._iMisc.Platform;

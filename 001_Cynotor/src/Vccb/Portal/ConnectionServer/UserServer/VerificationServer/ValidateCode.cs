@@ -1,8 +1,6 @@
 using Cynotor.Ng;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.SystemUtilities;
 
-using Messages = Messages.WinRT.Cynotor.Vccb;
 
 
 namespace Cynotor.Vccb.Portal.ConnectionServer.UserServer.VerificationServer
@@ -46,38 +44,38 @@ namespace Cynotor.Vccb.Portal.ConnectionServer.UserServer.VerificationServer
 
 				// The message is a shared Instance, so it is cleared first to drop fields left by
 				// an earlier request; two validations built at once would overwrite each other.
-				Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.Clear();
+				Messages.VerificationServerMessage.Instance.Clear();
 
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieMessageType.Present = true;
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieMessageType.m_eType = Messages.ConnectionServer.UserServer.VerificationServerMessage.MessageType.EMessageType.VALIDATE_MOBILE_VERIFICATION_CODE;
+            	Messages.VerificationServerMessage.Instance.m_ieMessageType.Present = true;
+            	Messages.VerificationServerMessage.Instance.m_ieMessageType.m_eType = Messages.VerificationServerMessage.MessageType.EMessageType.VALIDATE_MOBILE_VERIFICATION_CODE;
 
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_iePhoneNumber.Present = true;
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_iePhoneNumber.m_sNumber = phoneNumber;
+            	Messages.VerificationServerMessage.Instance.m_iePhoneNumber.Present = true;
+            	Messages.VerificationServerMessage.Instance.m_iePhoneNumber.m_sNumber = phoneNumber;
 
-                Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieVerificationCode.Present = true;
+                Messages.VerificationServerMessage.Instance.m_ieVerificationCode.Present = true;
                 // The code is sent as typed, with no trimming or format check here.
-                Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieVerificationCode.m_sCode = verificationCode;
+                Messages.VerificationServerMessage.Instance.m_ieVerificationCode.m_sCode = verificationCode;
 
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieUserName.Present = true;
-				Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieUserName.m_sUsername = userName;
+            	Messages.VerificationServerMessage.Instance.m_ieUserName.Present = true;
+				Messages.VerificationServerMessage.Instance.m_ieUserName.m_sUsername = userName;
 
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieLabel.Present = true;
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieLabel.m_iLabel = wxxProductNumber;
+            	Messages.VerificationServerMessage.Instance.m_ieLabel.Present = true;
+            	Messages.VerificationServerMessage.Instance.m_ieLabel.m_iLabel = wxxProductNumber;
 
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieProcessVersion.Present = true;
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieProcessVersion.m_eProcess = Messages.ConnectionServer.UserServer.VerificationServerMessage.ProcessVersion.EProcess.APPLICATION;
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieProcessVersion.m_uiMajorVersion = vccb.ApplicationMajorVersion;
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieProcessVersion.m_uiMinorVersion = vccb.ApplicationMinorVersion;
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_ieProcessVersion.m_uiBuildVersion = vccb.ApplicationBuildNumber;
+            	Messages.VerificationServerMessage.Instance.m_ieProcessVersion.Present = true;
+            	Messages.VerificationServerMessage.Instance.m_ieProcessVersion.m_eProcess = Messages.VerificationServerMessage.ProcessVersion.EProcess.APPLICATION;
+            	Messages.VerificationServerMessage.Instance.m_ieProcessVersion.m_uiMajorVersion = (uint)vccb.ApplicationMajorVersion;
+            	Messages.VerificationServerMessage.Instance.m_ieProcessVersion.m_uiMinorVersion = (uint)vccb.ApplicationMinorVersion;
+            	Messages.VerificationServerMessage.Instance.m_ieProcessVersion.m_uiBuildVersion = (uint)vccb.ApplicationBuildNumber;
 
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_iePlatform.Present = true;
-            	Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance.m_iePlatform.m_ePlatform = vccb._iMisc.Platform;
+            	Messages.VerificationServerMessage.Instance.m_iePlatform.Present = true;
+            	Messages.VerificationServerMessage.Instance.m_iePlatform.m_ePlatform = vccb._iMisc.Platform;
 
 				// Start the VerificationServer
 				if ( CVerificationServer.Start( instance
 												, clientReference
 												, out systemReference
-												, Messages.ConnectionServer.UserServer.VerificationServerMessage.Instance ) )
+												, Messages.VerificationServerMessage.Instance ) )
 				{
 					// Reference to Interface for callbacks to
 					instance._Interface = interFace;
@@ -115,7 +113,7 @@ namespace Cynotor.Vccb.Portal.ConnectionServer.UserServer.VerificationServer
 		}
 
 		//===================================================================
-		void IVerificationServer.IMessage(object systemReference, object clientReference, Messages.ConnectionServer.UserServer.VerificationServerMessage message)
+		void IVerificationServer.IMessage(object systemReference, object clientReference, Messages.VerificationServerMessage message)
 		{
 			using (cynotor.ng.logtrace.FunctionEntry())
 			{
@@ -126,7 +124,7 @@ namespace Cynotor.Vccb.Portal.ConnectionServer.UserServer.VerificationServer
 		}
 		
 		//===================================================================
-		void IVerificationServer.ISuccess(object systemReference, object clientReference, Messages.ConnectionServer.UserServer.VerificationServerMessage message)
+		void IVerificationServer.ISuccess(object systemReference, object clientReference, Messages.VerificationServerMessage message)
         {
             using (cynotor.ng.logtrace.FunctionEntry())
             {
@@ -141,7 +139,7 @@ namespace Cynotor.Vccb.Portal.ConnectionServer.UserServer.VerificationServer
                     {
 						switch( message.m_ieResult.m_eResult.Value )
 						{
-							case Messages.ConnectionServer.UserServer.VerificationServerMessage.Result.EVerificationResult.INVALID_CODE:
+							case Messages.VerificationServerMessage.Result.EVerificationResult.INVALID_CODE:
 								// The server's description is forwarded, but unlike Sms no result
 								// code is reported.
 								_Interface.IValidateCodeFailed( systemReference, clientReference, EError.eInvalidCode, message.m_ieResult.m_sDescription );
