@@ -15,7 +15,6 @@ using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
 using System.Threading;
-using WinRTBase.Weather;
 using WinRTBase.Pages;
 using System.Reflection;
 using Cynotor.Vccb;
@@ -173,7 +172,7 @@ namespace TheApp
             Window.Current.Activate();
         }
 
-        async void App_UnhandledException(object sender, UnhandledExceptionEventArgs e)
+        async void App_UnhandledException(object sender, Windows.UI.Xaml.UnhandledExceptionEventArgs e)
         {
             // Marking the exception handled keeps the process alive so the apology dialog can be
             // shown instead of the app terminating.
