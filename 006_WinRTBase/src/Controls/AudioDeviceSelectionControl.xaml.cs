@@ -1,4 +1,3 @@
-using NativeMisc;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
@@ -9,7 +8,6 @@ using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Navigation;
 
-using cynotor.framework;
 
 namespace WinRTBase.Controls
 {

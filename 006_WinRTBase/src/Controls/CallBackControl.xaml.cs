@@ -1,4 +1,3 @@
-using NativeMisc;
 using System;
 using System.Linq.Expressions;
 using Windows.UI;
@@ -10,7 +9,6 @@ using Windows.UI.Xaml.Documents;
 using Windows.UI.Xaml.Navigation;
 using Windows.UI.Xaml.Media;
 
-using cynotor.framework;
 
 using WinRTBase;
 

@@ -1,5 +1,4 @@
 using System;
-using cynotor;
 using Windows.Foundation;
 using Windows.System;
 using Windows.UI.Core;

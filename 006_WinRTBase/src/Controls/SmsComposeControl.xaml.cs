@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Cynotor.Ng.Synchronization1;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.PortableFileSystem;
 using System;
 using System.Runtime.InteropServices.WindowsRuntime;
 using Cynotor.Vccb;
@@ -164,7 +163,7 @@ namespace WinRTBase.Controls {
         /// the current text rather than assumed empty.
         /// </summary>
         private void UserControl_Loaded (object sender, RoutedEventArgs e) {
-            lock (cynotor.ng.synchronization()) {
+            lock (cynotor.ng.synchronization) {
                 using (CLogTrace.FunctionEntry()) {
                     if (this.tbSMSMessage.Text != string.Empty)
                         this.btnSend.IsEnabled = true;
@@ -181,7 +180,7 @@ namespace WinRTBase.Controls {
         private async void btnSend_Click (object sender, RoutedEventArgs e) {
             bool bSetCallerIdPressed = false;
 
-            lock (cynotor.ng.synchronization()) {
+            lock (cynotor.ng.synchronization) {
                 using (CLogTrace.FunctionEntry()) {
                     // A caller id of any nonzero length counts as set. An empty one routes through
                     // the confirmation dialog.
@@ -220,7 +219,7 @@ namespace WinRTBase.Controls {
                 // The text is read again after the dialog, so any edits made while it was open are
                 // what gets sent.
                 if (sendanyway != null && sendanyway == true) {
-                    lock (cynotor.ng.synchronization()) {
+                    lock (cynotor.ng.synchronization) {
                         using (CLogTrace.FunctionEntry()) {
                             m_SendClickHandler(this.tbSMSMessage.Text);
 
@@ -252,7 +251,7 @@ namespace WinRTBase.Controls {
                     this.cbOtherPartyNumbers.Items.Add(cpn.sPhoneNumber);
 
                     if (phoneNumber == "") {
-                        if (cpn.ePhoneNumberType == ContactPhoneNumber.enumPhoneType.mobile &&
+                        if (cpn.ePhoneNumberType == EPhoneNumberType.Mobile &&
                             nPhoneNumberSelected == -1)
                             nPhoneNumberSelected = nIndex;
                     }
@@ -277,7 +276,7 @@ namespace WinRTBase.Controls {
         /// from code, not only when the user picks a number.
         /// </summary>
         private void cbOtherPartyNumbers_SelectionChanged (object sender, SelectionChangedEventArgs e) {
-            lock (cynotor.ng.synchronization()) {
+            lock (cynotor.ng.synchronization) {
                 using (CLogTrace.FunctionEntry()) {
                     m_OtherPartySelectionChangedHandler(this.cbOtherPartyNumbers.SelectedItem.ToString());
                 }
@@ -285,7 +284,7 @@ namespace WinRTBase.Controls {
         }
 
         private void tbSMSMessage_TextChanged (object sender, TextChangedEventArgs e) {
-            lock (cynotor.ng.synchronization()) {
+            lock (cynotor.ng.synchronization) {
                 using (CLogTrace.FunctionEntry()) {
                     if (this.tbSMSMessage.Text != string.Empty)
                         this.btnSend.IsEnabled = true;

@@ -1,5 +1,3 @@
-using Messages.UserAccountMessage;
-using Cynotor.Messaging;
 using Cynotor.Vccb;
 using WinRTBase.Code;
 using Windows.ApplicationModel.Core;

@@ -1,4 +1,3 @@
-using NativeAudio; 
 using System;
 using Windows.Foundation;
 using Windows.Foundation.Collections;

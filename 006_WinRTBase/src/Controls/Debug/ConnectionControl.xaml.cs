@@ -9,8 +9,6 @@ using Windows.UI.Xaml.Controls.Primitives;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
-using NativeMisc;
-using NativeAudio;
 using Cynotor.Ng;
 using Cynotor.Ng.LogTrace;
 
@@ -96,7 +94,7 @@ namespace WinRTBase.Controls.Debug
 
             Code.Settings.CustomVTPProxy = this.tbVtpProxy.Text;
             Code.Settings.CustomServiceProcessor = this.tbServiceProcessor.Text;
-            lock (cynotor.ng.synchronization())
+            lock (cynotor.ng.synchronization)
             using (CLogTrace.FunctionEntry())
             {
                 // Null means no override for that parameter; a value is set only when its checkbox
@@ -122,7 +120,7 @@ namespace WinRTBase.Controls.Debug
 
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            lock (cynotor.ng.synchronization())
+            lock (cynotor.ng.synchronization)
             using (CLogTrace.FunctionEntry())
             {
                 // Preset indices follow the ComboBoxItem order in the XAML: Default, Preset 1,

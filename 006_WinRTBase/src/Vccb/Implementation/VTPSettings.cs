@@ -81,7 +81,7 @@ namespace WinRTBase.Vccb.Implementation
                     // The stored value is byte[] because SetEmergencyProxies writes the encrypted
                     // bytes directly, not a string.
                     byte[] data = ApplicationData.Current.LocalSettings.Values["vtp emergencyproxies"] as byte[];
-                    byte[] str = Misc.Decrypt(data);
+                    byte[] str = Code.Misc.Decrypt(data);
                     return DeserializeObject<List<VtpSettings.Proxy>>(str);
                 }
 
@@ -96,7 +96,7 @@ namespace WinRTBase.Vccb.Implementation
                 if (ApplicationData.Current.LocalSettings.Values["vtp proxies"] != null)
                 {
                     byte[] data = ApplicationData.Current.LocalSettings.Values["vtp proxies"] as byte[];
-                    byte[] str = Misc.Decrypt(data);
+                    byte[] str = Code.Misc.Decrypt(data);
                     return DeserializeObject<List<VtpSettings.Proxy>>(str);
                 }
 
@@ -117,7 +117,7 @@ namespace WinRTBase.Vccb.Implementation
                     // Numeric values are stored as encrypted strings, so the string overload of
                     // Misc.Decrypt is used here rather than the byte[] one used for lists.
                     string test = ApplicationData.Current.LocalSettings.Values["vtp searchpositiontime"].ToString();
-                    string value = Misc.Decrypt(test);
+                    string value = Code.Misc.Decrypt(test);
 
                     return Convert.ToInt64(value);
                 }
@@ -133,7 +133,7 @@ namespace WinRTBase.Vccb.Implementation
                 if (ApplicationData.Current.LocalSettings.Values["vtp timedstartposition"] != null)
                 {
                     string test = ApplicationData.Current.LocalSettings.Values["vtp timedstartposition"].ToString();
-                    string decryptedValue = Misc.Decrypt(test);
+                    string decryptedValue = Code.Misc.Decrypt(test);
 
                     return Convert.ToInt32(decryptedValue);
                 }
@@ -149,7 +149,7 @@ namespace WinRTBase.Vccb.Implementation
                 if (ApplicationData.Current.LocalSettings.Values["vtp timedstarttime"] != null)
                 {
                     string test = ApplicationData.Current.LocalSettings.Values["vtp timedstarttime"].ToString();
-                    string value = Misc.Decrypt(test);
+                    string value = Code.Misc.Decrypt(test);
 
                     return Convert.ToInt64(value);
                 }
@@ -165,7 +165,7 @@ namespace WinRTBase.Vccb.Implementation
                 if (ApplicationData.Current.LocalSettings.Values["vtp time"] != null)
                 {
                     string test = ApplicationData.Current.LocalSettings.Values["vtp time"].ToString();
-                    string value = Misc.Decrypt(test);
+                    string value = Code.Misc.Decrypt(test);
 
                     return Convert.ToInt64(value);
                 }
@@ -181,7 +181,7 @@ namespace WinRTBase.Vccb.Implementation
                 if (ApplicationData.Current.LocalSettings.Values["vtp position"] != null)
                 {
                     string test = ApplicationData.Current.LocalSettings.Values["vtp position"].ToString();
-                    string value = Misc.Decrypt(test);
+                    string value = Code.Misc.Decrypt(test);
 
                     return Convert.ToInt32( value);
                 }
@@ -210,7 +210,7 @@ namespace WinRTBase.Vccb.Implementation
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                ApplicationData.Current.LocalSettings.Values["vtp position"] = Misc.Encrypt(index.ToString());
+                ApplicationData.Current.LocalSettings.Values["vtp position"] = Code.Misc.Encrypt(index.ToString());
             }
         }
 
@@ -218,7 +218,7 @@ namespace WinRTBase.Vccb.Implementation
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                ApplicationData.Current.LocalSettings.Values["vtp searchpositiontime"] = Misc.Encrypt(time.ToString());
+                ApplicationData.Current.LocalSettings.Values["vtp searchpositiontime"] = Code.Misc.Encrypt(time.ToString());
             }
         }
 
@@ -226,7 +226,7 @@ namespace WinRTBase.Vccb.Implementation
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                ApplicationData.Current.LocalSettings.Values["vtp timedstarttime"] = Misc.Encrypt(time.ToString());
+                ApplicationData.Current.LocalSettings.Values["vtp timedstarttime"] = Code.Misc.Encrypt(time.ToString());
             }
         }
 
@@ -234,7 +234,7 @@ namespace WinRTBase.Vccb.Implementation
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                ApplicationData.Current.LocalSettings.Values["vtp timedstartposition"] = Misc.Encrypt(position.ToString());
+                ApplicationData.Current.LocalSettings.Values["vtp timedstartposition"] = Code.Misc.Encrypt(position.ToString());
             }
         }
 
@@ -250,7 +250,7 @@ namespace WinRTBase.Vccb.Implementation
                  // Serialize
                  byte[] b = SerializeObject(emergencyProxies);
                  // Encrypt
-                 byte[] data = Misc.Encrypt(b);
+                 byte[] data = Code.Misc.Encrypt(b);
                  // Store
                  ApplicationData.Current.LocalSettings.Values["vtp emergencyproxies"] = data;
                 }
@@ -267,7 +267,7 @@ namespace WinRTBase.Vccb.Implementation
                  // Serialize
                  byte[] b = SerializeObject(proxies);
                  // Encrypt
-                 byte[] data = Misc.Encrypt(b);
+                 byte[] data = Code.Misc.Encrypt(b);
                  // Store
                  ApplicationData.Current.LocalSettings.Values["vtp proxies"] = data;
                 }
@@ -281,7 +281,7 @@ namespace WinRTBase.Vccb.Implementation
                 if (ApplicationData.Current.LocalSettings.Values["vtp options"] != null)
                 {
                     byte[] data = ApplicationData.Current.LocalSettings.Values["vtp options"] as byte[];
-                    byte[] b = Misc.Decrypt(data);
+                    byte[] b = Code.Misc.Decrypt(data);
                     return DeserializeObject<Dictionary<string, string>>(b);
                 }
                 return null;
@@ -300,7 +300,7 @@ namespace WinRTBase.Vccb.Implementation
                  // Serialize
                  byte[] b = SerializeObject(dtOptions);
                  // Encrypt
-                 byte[] data = Misc.Encrypt(b);
+                 byte[] data = Code.Misc.Encrypt(b);
                  // Store
                  ApplicationData.Current.LocalSettings.Values["vtp options"] = data;
                 }

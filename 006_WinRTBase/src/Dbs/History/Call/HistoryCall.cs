@@ -91,7 +91,7 @@ namespace Dbs.History.Call
         {
             using (CLogTrace.FunctionEntry())
             {
-                CLogTrace.TraceFunctionParameter(0, "otherPartyId", otherPartyId);
+                CLogTrace.Instance.TraceFunctionParameter(0, "otherPartyId", otherPartyId);
 
                 string query;
                 // Both the id and the type must match, so the same id under another type is not
@@ -109,7 +109,7 @@ namespace Dbs.History.Call
         {
             using (CLogTrace.FunctionEntry())
             {
-                CLogTrace.TraceFunctionParameter(0, "maxCount", maxCount);
+                CLogTrace.Instance.TraceFunctionParameter(0, "maxCount", maxCount);
 
                 string query;
                 // Rows are grouped by otherPartyId only, so two contacts sharing an id but
@@ -143,7 +143,7 @@ namespace Dbs.History.Call
         {
             using (CLogTrace.FunctionEntry())
             {
-                CLogTrace.TraceFunctionParameter(0, "query", query);
+                CLogTrace.Instance.TraceFunctionParameter(0, "query", query);
 
                 Get owner = new Get();
 
@@ -172,7 +172,7 @@ namespace Dbs.History.Call
                     {
                         using (CLogTrace.FunctionEntry())
                         {
-                            CLogTrace.TraceFunctionParameter(0,
+                            CLogTrace.Instance.TraceFunctionParameter(0,
                                 "recordcount", rowList.Count);
 
                             // Checked under the shared lock so it cannot race with Cancel or Clear
@@ -245,7 +245,7 @@ namespace Dbs.History.Call
             }
             catch (Exception exception)
             {
-                CLogTrace.Trace(exception.Message);
+                CLogTrace.Instance.Trace(exception.Message);
             }
 
             return (false);
@@ -257,7 +257,7 @@ namespace Dbs.History.Call
             {
                 using (CLogTrace.FunctionEntry())
                 {
-                    CLogTrace.TraceFunctionParameter(0, "query", query);
+                    CLogTrace.Instance.TraceFunctionParameter(0, "query", query);
                 }
             }
 
@@ -271,7 +271,7 @@ namespace Dbs.History.Call
             }
             catch (Exception exception)
             {
-                CLogTrace.TraceFunctionParameter(0, "Exception", exception);
+                CLogTrace.Instance.TraceFunctionParameter(0, "Exception", exception);
             }
 
             return (null);
@@ -349,7 +349,7 @@ namespace Dbs.History.Call
                     {
                         using (CLogTrace.FunctionEntry())
                         {
-                            CLogTrace.Trace("Insert Call Success");
+                            CLogTrace.Instance.Trace("Insert Call Success");
                         }
                     }
                 }
@@ -359,7 +359,7 @@ namespace Dbs.History.Call
                     {
                         using (CLogTrace.FunctionEntry())
                         {
-                            CLogTrace.Trace("Insert Call Failed");
+                            CLogTrace.Instance.Trace("Insert Call Failed");
                         }
                     }
                 }
@@ -372,7 +372,7 @@ namespace Dbs.History.Call
                 {
                     using (CLogTrace.FunctionEntry())
                     {
-                        CLogTrace.Trace("Unable to open database");
+                        CLogTrace.Instance.Trace("Unable to open database");
                     }
                 }
             }
@@ -397,7 +397,7 @@ namespace Dbs.History.Call
             }
             catch (Exception exception)
             {
-                CLogTrace.Trace(exception.Message);
+                CLogTrace.Instance.Trace(exception.Message);
             }
 
             return (false);

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using cynotor.messages.Framework;
-using cynotor.messages.database;
 using SQLite;
 using WinRTBase.Code;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Ng.Synchronization1;
-using Cynotor.Ng.Trace;
 
 //
 // Abstract:
@@ -105,7 +102,7 @@ namespace Dbs.Settings.SmsOtherParty
                 // reports its own failure message.
                 if (messageRecord != null)
                 {
-                    lock (Program.g.synchronization)
+                    lock (cynotor.ng.synchronization)
                     {
                         using (CLogTrace.FunctionEntry())
                         {
@@ -132,7 +129,7 @@ namespace Dbs.Settings.SmsOtherParty
                 //
                 else
                 {
-                    lock (Program.g.synchronization)
+                    lock (cynotor.ng.synchronization)
                     {
                         using (CLogTrace.FunctionEntry())
                         {
@@ -149,7 +146,7 @@ namespace Dbs.Settings.SmsOtherParty
             //
             else
             {
-                lock (Program.g.synchronization)
+                lock (cynotor.ng.synchronization)
                 {
                     using (CLogTrace.FunctionEntry())
                     {
@@ -172,7 +169,7 @@ namespace Dbs.Settings.SmsOtherParty
         /// </summary>
         private async Task<bool> Open()
         {
-            lock (Program.g.synchronization)
+            lock (cynotor.ng.synchronization)
             {
                 using (CLogTrace.FunctionEntry())
                 {
@@ -202,7 +199,7 @@ namespace Dbs.Settings.SmsOtherParty
             }
             catch (Exception ex)
             {
-                CTrace.Trace(ex.Message);
+                cynotor.ng.logtrace.Trace(ex.Message);
             }
 
             return false;
@@ -213,7 +210,7 @@ namespace Dbs.Settings.SmsOtherParty
         /// </summary>
         private async Task<List<Record>> RunQuery(string query, params object[] args)
         {
-            lock (Program.g.synchronization)
+            lock (cynotor.ng.synchronization)
             {
                 using (CLogTrace.FunctionEntry())
                 {
@@ -239,7 +236,7 @@ namespace Dbs.Settings.SmsOtherParty
         /// </summary>
         private void Clear()
         {
-            lock (Program.g.synchronization)
+            lock (cynotor.ng.synchronization)
             {
                 using (CLogTrace.FunctionEntry())
                 {

@@ -1,12 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using cynotor.messages.Framework;
-using cynotor.messages.database;
 using SQLite;
 using WinRTBase.Code;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Ng.Synchronization1;
-using Cynotor.Ng.Trace;
 
 //
 // Abstract:
@@ -91,11 +88,11 @@ namespace Dbs.Settings.SmsOtherParty
                 //
                 if (await InsertOtherParty() == true)
                 {
-                    lock (Program.g.synchronization)
+                    lock (cynotor.ng.synchronization)
                     {
                         using (CLogTrace.FunctionEntry())
                         {
-                            CTrace.Trace("Insert OtherParty Success");
+                            cynotor.ng.logtrace.Trace("Insert OtherParty Success");
 
                             if (_Interface != null)
                             {
@@ -110,7 +107,7 @@ namespace Dbs.Settings.SmsOtherParty
                 //
                 else
                 {
-                    lock (Program.g.synchronization)
+                    lock (cynotor.ng.synchronization)
                     {
                         using (CLogTrace.FunctionEntry())
                         {
@@ -132,7 +129,7 @@ namespace Dbs.Settings.SmsOtherParty
             //
             else
             {
-                lock (Program.g.synchronization)
+                lock (cynotor.ng.synchronization)
                 {
                     using (CLogTrace.FunctionEntry())
                     {
@@ -176,7 +173,7 @@ namespace Dbs.Settings.SmsOtherParty
             }
             catch (Exception ex)
             {
-                CTrace.Trace(ex.Message);
+                cynotor.ng.logtrace.Trace(ex.Message);
             }
 
             return false;
@@ -211,7 +208,7 @@ namespace Dbs.Settings.SmsOtherParty
         /// </summary>
         private void Close()
         {
-            lock (Program.g.synchronization)
+            lock (cynotor.ng.synchronization)
             {
                 using (CLogTrace.FunctionEntry())
                 {
