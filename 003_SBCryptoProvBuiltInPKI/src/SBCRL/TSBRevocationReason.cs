@@ -1,7 +1,11 @@
 namespace SBCRL
 {
-	public enum TSBRevocationReason
+	/// <summary>
+	/// Reason flags as TElReasonCodeCRLExtension.Reason holds them: CRLReason code n is the flag
+	/// 1 shl n.
+	/// </summary>
+	public static class TSBRevocationReason
 	{
-		crRemoveFromCRL
+		public const int crRemoveFromCRL = 0x0100;
 	}
 }

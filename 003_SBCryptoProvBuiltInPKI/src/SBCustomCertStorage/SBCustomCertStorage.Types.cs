@@ -1,20 +1,24 @@
-using System;
-
 namespace SBCustomCertStorage
 {
-	[Flags]
-	public enum TSBCertificateLookupKind
+	/// <summary>
+	/// Bits of TElCertificateLookup.Criteria (an int): each one enables the test of
+	/// TElCertificateLookup that reads the field it names.
+	/// </summary>
+	public static class TSBCertificateLookupKind
 	{
-		clkByIssuer = 0x01,
-		clkBySerialNumber = 0x02,
-		clkBySubjectKeyIdentifier = 0x04
+		public const int clkByIssuer = 0x0001;
+		public const int clkBySubjectKeyIdentifier = 0x0080;
+		public const int clkBySerialNumber = 0x0400;
 	}
 
-	[Flags]
-	public enum TSBCertificateLookupOption
+	/// <summary>
+	/// Bits of TElCertificateLookup.Options (a short). Bits 1, 2 and 4 are taken by the lookup's
+	/// own matching switches (exact RDN match, all criteria must match, RDNs as strings).
+	/// </summary>
+	public static class TSBCertificateLookupOption
 	{
-		loValidOnly = 0x01,
-		loMustHavePrivateKey = 0x02
+		public const short loValidOnly = 0x0008;
+		public const short loMustHavePrivateKey = 0x0010;
 	}
 
 	/// <summary>The spelling ksEquealBetween is the one the callers use.</summary>

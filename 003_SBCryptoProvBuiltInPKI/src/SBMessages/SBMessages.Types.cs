@@ -1,5 +1,3 @@
-using System.Collections;
-
 namespace SBMessages
 {
 	public enum TSBMessageSignatureType
@@ -9,5 +7,5 @@ namespace SBMessages
 	}
 
 	/// <summary>CertIDs holds the identifiers of the certificates the message names.</summary>
-	public delegate void TSBCertIDsEvent(object Sender, ArrayList CertIDs);
+	public delegate void TSBCertIDsEvent(object Sender, SBUtils.ArrayList CertIDs);
 }

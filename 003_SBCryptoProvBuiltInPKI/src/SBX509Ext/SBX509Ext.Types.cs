@@ -43,8 +43,7 @@ namespace SBX509Ext
 	}
 
 	/// <summary>
-	/// Flags; bit n stands for CRLReason code n (0 unspecified ... 6 certificateHold,
-	/// 9 privilegeWithdrawn and 10 aACompromise take the next two bits).
+	/// Flags; the flag of CRLReason code n is 1 shl n, as in the CRL reason-code extension.
 	/// </summary>
 	[Flags]
 	public enum TRevocationReason
@@ -56,8 +55,8 @@ namespace SBX509Ext
 		rrSuperseded = 0x010,
 		rrCessationOfOperation = 0x020,
 		rrCertificateHold = 0x040,
-		rrPrivilegeWithdrawn = 0x080,
-		rrAACompromise = 0x100
+		rrPrivilegeWithdrawn = 0x200,
+		rrAACompromise = 0x400
 	}
 
 	/// <summary>Flags: which optional fields of a distribution point are present.</summary>
