@@ -507,7 +507,8 @@ namespace SBUtils
 		#region Strings
 
 		/// <summary>
-		/// The text as UTF-8 bytes (one byte a character for ASCII text).
+		/// One byte per character, byte for byte (the low byte of each character), so binary
+		/// text such as "\u0007\u0080" gives the bytes 07 80. The inverse of StringOfBytes.
 		/// </summary>
 		public static byte[] BytesOfString(string Str)
 		{
@@ -515,7 +516,12 @@ namespace SBUtils
 			{
 				return new byte[0];
 			}
-			return Encoding.UTF8.GetBytes(Str);
+			byte[] Result = new byte[Str.Length];
+			for (int I = 0; I < Str.Length; I++)
+			{
+				Result[I] = (byte)Str[I];
+			}
+			return Result;
 		}
 
 		public static byte[] BufferTypeOfString(string Str)
