@@ -14,6 +14,14 @@ namespace Security.Tests.Crypto003Base
 		}
 
 		[Fact]
+		public void LicenseManager_RefusedKeyIsNotKept()
+		{
+			SBLicenseManager.TElSBLicenseManager Manager = new SBLicenseManager.TElSBLicenseManager();
+			Assert.Throws<EElLicenseError>(() => Manager.LicenseKey = "SOME-KEY");
+			Assert.Equal("", Manager.LicenseKey);
+		}
+
+		[Fact]
 		public void CheckLicenseKey_AlwaysRaises()
 		{
 			Assert.Throws<EElLicenseError>(() => SBUtils.__Global.CheckLicenseKey());
