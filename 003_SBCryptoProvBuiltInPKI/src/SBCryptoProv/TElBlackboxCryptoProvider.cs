@@ -2,9 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using SBUtils;
 using SBConstants;
-using CallbackDelegates;
-using TypeDefs;
-using ClassesBase;
 using SBUtils;
 using SBStrUtils;
 

@@ -2,12 +2,8 @@ using System;
 using System.Runtime.InteropServices;
 using SBUtils;
 using SBConstants;
-using CallbackDelegates;
-using TypeDefs;
-using ClassesBase;
 using SBUtils;
 using SBStrUtils;
-using SBLDAPUtils;
 
 namespace SBCryptoProv
 {

@@ -2,13 +2,9 @@ using System;
 using System.Runtime.InteropServices;
 using SBUtils;
 using SBConstants;
-using CallbackDelegates;
-using TypeDefs;
-using ClassesBase;
 using SBUtils;
 using SBStrUtils;
 using SBSharedResource;
-using SBLDAPUtils;
 
 namespace SBCryptoProv
 {

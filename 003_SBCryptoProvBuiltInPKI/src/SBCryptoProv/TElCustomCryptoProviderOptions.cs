@@ -1,13 +1,9 @@
 using System.Runtime.InteropServices;
 using SBUtils;
 using SBConstants;
-using CallbackDelegates;
-using TypeDefs;
-using ClassesBase;
 using SBUtils;
 using SBStrUtils;
 using SBSharedResource;
-using SBLDAPUtils;
 
 namespace SBCryptoProv
 {

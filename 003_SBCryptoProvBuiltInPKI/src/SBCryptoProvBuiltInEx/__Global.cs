@@ -1,17 +1,11 @@
 using System.Resources;
 using System.Runtime.InteropServices;
 using SBPEM;
-using SBPKCS11;
-using SBCertStore;
-using SBTOM;
 using SBX509;
 using SBX509Ext;
-using SBstrUtils;
-using SBMD5;
 using SBCryptoProv;
 using SBConstants;
 using SBSHA2;
-using SBRijndael;
 
 namespace SBCryptoProvBuiltInEx {
   [StructLayout(LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]

@@ -5,7 +5,6 @@ using SBCryptoProv;
 using SBCryptoProvBuiltIn;
 using SBCryptoProvBuiltInHash;
 using SBCryptoProvUtils;
-using SBECDSA;
 using SBStrUtils;
 using SBUtils;
 

@@ -7,7 +7,6 @@ using SBConstants;
 using SBCryptoProvUtils;
 using SBStrUtils;
 using SBECCommon;
-using SBECDSA;
 using SBASN1Tree;
 
 namespace SBCryptoProvBuiltInPKI

@@ -5,8 +5,6 @@ using SBUtils;
 using System.Runtime.InteropServices;
 using SBConstants;
 using SBMath;
-using SBGOST341001;
-using SBGOST341094;
 using SBCryptoProvUtils;
 
 namespace SBCryptoProvBuiltInPKI

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 
 using SBUtils;
 using SBRandom;
-using SBSynchro;
 
 using System.Security.Cryptography.X509Certificates;
 using System.Resources;

@@ -1,7 +1,6 @@
 using System.Security.Cryptography;
 
 using SBUtils;
-using SBUtilsCore;
 using SBConstants;
 using SBTypes;
 using SBCryptoProv;

@@ -13,7 +13,6 @@ using SBTypes;
 using SBASN1;
 using SBPKCS5;
 using SBPKCS8;
-using SBPEMKeys;
 using SBSocket;
 using SBCryptoProv;
 using static SBUtils.__Global;

@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 
-using SBHexBinaryEncoding;
 using SBECMath;
 
 namespace SBECCommon {

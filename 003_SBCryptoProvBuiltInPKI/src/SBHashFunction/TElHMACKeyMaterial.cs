@@ -1,14 +1,9 @@
 using SBStrUtils;
-using SBBigIntegerTypes;
 using SBRDN;
 using SBPublicKeyCrypto;
 using SBCryptoProv;
 using SBUtils;
 using SBSHA2;
-using SBMD4;
-using SBMD5;
-using SBSHA1;
-using SBGOST3411;
 using SBConstants;
 
 

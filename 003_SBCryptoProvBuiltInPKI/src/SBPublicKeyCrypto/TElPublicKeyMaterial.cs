@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using SBCryptoProv;
 using SBUtils;
-using SBThreading;
 using SBAlgorithmIdentifier;
 using SBCustomCrypto;
 

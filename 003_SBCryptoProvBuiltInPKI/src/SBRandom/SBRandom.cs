@@ -6,7 +6,6 @@ using SBUtils;
 using SBASN1;
 using SBASN1Tree;
 using SBSHA2;
-using SBMD5;
 using SBSHA;
 using SBConstants;
 using SBMath;
@@ -15,18 +14,14 @@ using SBStrUtils;
 using SBTypes;
 using System.Threading;
 using Windows.Storage;
-using SBTripleDES;
-using SBRijndael;
 using SBBlowfish;
 using SBDES;
 using SBRSA;
 using SBRC2;
 using SBRC4;
-using SBBitConverter;
 using SBSymmetricCrypto;
 using SBPEM;
 using SBCustomCertStorage;
-using SBTunnel;
 using  System.IO.Compression;
 
 namespace SBRandom
