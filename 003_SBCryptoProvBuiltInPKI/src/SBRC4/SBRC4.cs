@@ -3,7 +3,6 @@ using SBUtils;
 using SBASN1;
 using SBASN1Tree;
 using SBSHA2;
-using SBMD5;
 using SBSHA;
 using SBConstants;
 using SBMath;
@@ -11,18 +10,14 @@ using SBRandom;
 using SBStrUtils;
 using SBTypes;
 using Windows.Storage;
-using SBTripleDES;
-using SBRijndael;
 using SBBlowfish;
 using SBDES;
 using SBRSA;
 using SBRC2;
 using SBRC4;
-using SBBitConverter;
 using SBSymmetricCrypto;
 using SBPEM;
 using SBCustomCertStorage;
-using SBTunnel;
 using  System.IO.Compression;
 
 namespace SBRC4
