@@ -6,6 +6,7 @@ using SBMath;
 using SBRandom;
 using SBRSA;
 using SBDSA;
+using SBECDSA;
 using SBSymmetricCrypto;
 using SBPKCS12;
 using SBASN1;

@@ -110,6 +110,26 @@ namespace SBUtils
 			Array.Resize(ref Arr, Length);
 		}
 
+		/// <summary>
+		/// Resizes an array held in an object variable, keeping its element type. A null
+		/// reference carries no element type and stays null.
+		/// </summary>
+		public static void SetLength(ref object Arr, int Length)
+		{
+			Array Source = Arr as Array;
+			if (Source == null)
+			{
+				return;
+			}
+			if (Length < 0)
+			{
+				Length = 0;
+			}
+			Array Result = Array.CreateInstance(Source.GetType().GetElementType(), Length);
+			Array.Copy(Source, Result, Math.Min(Source.Length, Length));
+			Arr = Result;
+		}
+
 		public static void SetLength(ref string Str, int Length)
 		{
 			if (Str == null)
@@ -147,6 +167,24 @@ namespace SBUtils
 		}
 
 		/// <summary>
+		/// Copies Count bytes of memory between arrays of primitive elements, which may be of
+		/// different types (e.g. 64 bytes into a uint[16] block). The indexes count elements of
+		/// their own array; the bytes keep the machine (little-endian) order.
+		/// </summary>
+		public static void Move(Array Source, int SourceIndex, Array Dest, int DestIndex, int Count)
+		{
+			if (Count > 0)
+			{
+				Buffer.BlockCopy(Source, SourceIndex * ElementSize(Source), Dest, DestIndex * ElementSize(Dest), Count);
+			}
+		}
+
+		private static int ElementSize(Array Arr)
+		{
+			return (Arr.Length == 0) ? 1 : Buffer.ByteLength(Arr) / Arr.Length;
+		}
+
+		/// <summary>
 		/// Frees the object (disposing it when it is disposable) and clears the reference.
 		/// </summary>
 		public static void FreeAndNil<T>(ref T Obj) where T : class
@@ -160,6 +198,11 @@ namespace SBUtils
 		}
 
 		public static void ReleaseArray<T>(ref T[] Arr)
+		{
+			Arr = null;
+		}
+
+		public static void ReleaseArray(ref Array Arr)
 		{
 			Arr = null;
 		}
@@ -439,6 +482,11 @@ namespace SBUtils
 			return (A < B) ? A : B;
 		}
 
+		public static uint Min(uint A, uint B)
+		{
+			return (A < B) ? A : B;
+		}
+
 		public static int Max(int A, int B)
 		{
 			return (A > B) ? A : B;
@@ -449,12 +497,18 @@ namespace SBUtils
 			return (A > B) ? A : B;
 		}
 
+		public static uint Max(uint A, uint B)
+		{
+			return (A > B) ? A : B;
+		}
+
 		#endregion
 
 		#region Strings
 
 		/// <summary>
-		/// The text as UTF-8 bytes (one byte a character for ASCII text).
+		/// One byte per character, byte for byte (the low byte of each character), so binary
+		/// text such as "\u0007\u0080" gives the bytes 07 80. The inverse of StringOfBytes.
 		/// </summary>
 		public static byte[] BytesOfString(string Str)
 		{
@@ -462,7 +516,12 @@ namespace SBUtils
 			{
 				return new byte[0];
 			}
-			return Encoding.UTF8.GetBytes(Str);
+			byte[] Result = new byte[Str.Length];
+			for (int I = 0; I < Str.Length; I++)
+			{
+				Result[I] = (byte)Str[I];
+			}
+			return Result;
 		}
 
 		public static byte[] BufferTypeOfString(string Str)
@@ -703,6 +762,27 @@ namespace SBUtils
 			Dest[Index + 1] = (byte)(Value >> 16);
 			Dest[Index + 2] = (byte)(Value >> 8);
 			Dest[Index + 3] = (byte)Value;
+		}
+
+		/// <summary>
+		/// Reads an 8-byte block as two words, each least significant byte first (the layout
+		/// of the block ciphers' UIntsToBlock8).
+		/// </summary>
+		public static void BlockToUInts8(byte[] Buf, ref uint B0, ref uint B1)
+		{
+			B0 = GetUInt32LE(Buf, 0);
+			B1 = GetUInt32LE(Buf, 4);
+		}
+
+		/// <summary>
+		/// Reads a 16-byte block as four words, each least significant byte first.
+		/// </summary>
+		public static void BlockToUints16(byte[] Buf, ref uint B0, ref uint B1, ref uint B2, ref uint B3)
+		{
+			B0 = GetUInt32LE(Buf, 0);
+			B1 = GetUInt32LE(Buf, 4);
+			B2 = GetUInt32LE(Buf, 8);
+			B3 = GetUInt32LE(Buf, 12);
 		}
 
 		/// <summary>
