@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using SBConstants;
 using SBCryptoProv;
+using SBECDSA;
 using SBCryptoProvBuiltIn;
 using SBCryptoProvBuiltInHash;
 using SBCryptoProvUtils;

@@ -1,6 +1,7 @@
 using System;
 
 using SBCryptoProv;
+using SBECDSA;
 using SBCryptoProvBuiltIn;
 using SBUtils;
 using SBConstants;

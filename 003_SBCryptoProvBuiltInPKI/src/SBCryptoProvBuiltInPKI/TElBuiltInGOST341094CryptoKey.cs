@@ -6,6 +6,8 @@ using System.Runtime.InteropServices;
 using SBConstants;
 using SBMath;
 using SBCryptoProvUtils;
+using SBGOST341001;
+using SBGOST341094;
 
 namespace SBCryptoProvBuiltInPKI
 {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using SBCryptoProv;
 using SBUtils;
+using SBThreading;
 using SBAlgorithmIdentifier;
 using SBCustomCrypto;
 
