@@ -1,13 +1,13 @@
 using System;
 
 using SBCryptoProv;
+using SBECDSA;
 using SBCryptoProvBuiltIn;
 using SBUtils;
 using SBConstants;
 using SBCryptoProvUtils;
 using SBStrUtils;
 using SBECCommon;
-using SBECDSA;
 using SBASN1Tree;
 
 namespace SBCryptoProvBuiltInPKI

@@ -5,9 +5,9 @@ using SBUtils;
 using System.Runtime.InteropServices;
 using SBConstants;
 using SBMath;
+using SBCryptoProvUtils;
 using SBGOST341001;
 using SBGOST341094;
-using SBCryptoProvUtils;
 
 namespace SBCryptoProvBuiltInPKI
 {
