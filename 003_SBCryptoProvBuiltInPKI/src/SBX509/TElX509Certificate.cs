@@ -5,19 +5,6 @@ using System.Runtime.InteropServices;
 namespace SBX509
 {
 	/// <summary>
-	/// Result of validating a certificate or a chain.
-	/// </summary>
-	public enum TSBCertificateValidity
-	{
-		cvOk,
-		cvSelfSigned,
-		cvInvalid,
-		cvStorageError,
-		cvChainUnvalidated,
-		cvNotValidated
-	}
-
-	/// <summary>
 	/// An X.509 certificate held as its DER encoding. LoadFromBuffer reads the fields of the
 	/// TBSCertificate (version, serial number, issuer, validity, subject, public key info) with
 	/// the DER reader of System.Formats.Asn1; signature checks and key sizes are handed to
