@@ -22,7 +22,8 @@ namespace SBX509
 		protected byte[] FSubjectPublicKeyInfo;
 		protected DateTime FValidFrom;
 		protected DateTime FValidTo;
-		protected string FSignatureAlgorithmOID;
+		protected byte[] FSignatureAlgorithmOID;
+		protected byte[] FPublicKeyAlgorithmOID;
 
 		public TElX509Certificate(SBUtils.TSBComponentBase Owner)
 		{
@@ -56,7 +57,8 @@ namespace SBX509
 			byte[] spki;
 			DateTime validFrom;
 			DateTime validTo;
-			string sigAlg;
+			byte[] sigAlg;
+			byte[] pkAlg;
 			try
 			{
 				AsnReader outer = new AsnReader(new ReadOnlyMemory<byte>(Buffer, Offset, Size), AsnEncodingRules.DER);
@@ -78,7 +80,8 @@ namespace SBX509
 				validTo = ReadTime(validity);
 				subject = tbs.ReadEncodedValue().ToArray();
 				spki = tbs.ReadEncodedValue().ToArray();
-				sigAlg = cert.ReadSequence().ReadObjectIdentifier();
+				pkAlg = ReadAlgorithmOID(new AsnReader(spki, AsnEncodingRules.DER).ReadSequence());
+				sigAlg = ReadAlgorithmOID(cert);
 			}
 			catch (Exception E) when (E is AsnContentException || E is ArgumentException)
 			{
@@ -103,6 +106,19 @@ namespace SBX509
 			FValidFrom = validFrom;
 			FValidTo = validTo;
 			FSignatureAlgorithmOID = sigAlg;
+			FPublicKeyAlgorithmOID = pkAlg;
+		}
+
+		/// <summary>
+		/// Reads an AlgorithmIdentifier and gives the content octets of its OID, the form the
+		/// SBConstants OIDs take.
+		/// </summary>
+		private static byte[] ReadAlgorithmOID(AsnReader Reader)
+		{
+			ReadOnlyMemory<byte> oid = Reader.ReadSequence().ReadEncodedValue();
+			int contentOffset, contentLength, consumed;
+			AsnDecoder.ReadEncodedValue(oid.Span, AsnEncodingRules.DER, out contentOffset, out contentLength, out consumed);
+			return oid.Slice(contentOffset, contentLength).ToArray();
 		}
 
 		private static DateTime ReadTime(AsnReader Reader)
@@ -216,6 +232,38 @@ namespace SBX509
 			if (key is Org.BouncyCastle.Crypto.Parameters.DHPublicKeyParameters dh)
 				return dh.Parameters.P.BitLength;
 			return 0;
+		}
+
+		public SBTypes.TMessageDigest160 GetHashSHA1()
+		{
+			return SBSHA.__Global.HashSHA1(FCertificateBinary);
+		}
+
+		public SBTypes.TMessageDigest128 GetHashMD5()
+		{
+			return SBMD.__Global.HashMD5(FCertificateBinary);
+		}
+
+		/// <summary>
+		/// The algorithm of the subject's public key, an SB_CERT_ALGORITHM_* value.
+		/// </summary>
+		public int PublicKeyAlgorithm
+		{
+			get
+			{
+				return SBConstants.__Global.GetPKAlgorithmByOID(FPublicKeyAlgorithmOID);
+			}
+		}
+
+		/// <summary>
+		/// The algorithm the issuer signed with, an SB_CERT_ALGORITHM_* value.
+		/// </summary>
+		public int SignatureAlgorithm
+		{
+			get
+			{
+				return SBConstants.__Global.GetSigAlgorithmByOID(FSignatureAlgorithmOID);
+			}
 		}
 
 		public byte[] CertificateBinary

@@ -36,6 +36,10 @@ namespace Security.Tests.Ssl
             Assert.True(cert.SelfSigned);
             Assert.True(cert.Validate());
             Assert.Equal(256, cert.GetPublicKeySize());
+            Assert.Equal(SBConstants.__Global.SB_CERT_ALGORITHM_EC, cert.PublicKeyAlgorithm);
+            Assert.Equal(SBConstants.__Global.SB_CERT_ALGORITHM_SHA256_ECDSA, cert.SignatureAlgorithm);
+            Assert.Equal(SHA1.HashData(made.RawData), SBUtils.__Global.DigestToByteArray160(cert.GetHashSHA1()));
+            Assert.Equal(MD5.HashData(made.RawData), SBUtils.__Global.DigestToByteArray128(cert.GetHashMD5()));
 
             byte[] buffer = null;
             int size = 0;
