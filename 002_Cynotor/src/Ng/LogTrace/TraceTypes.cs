@@ -14,11 +14,34 @@ namespace Cynotor.Ng.LogTrace
       SessionFunctionEntry,
    }
 
+   public enum CLogLevel
+   {
+      ExtremeDebug,
+   }
+
+   public enum EDebugLevel
+   {
+      COMPONENT,
+   }
+
+   public enum EBTrace
+   {
+      Always,
+   }
+
    /// <summary>
    /// Kind of a traced parameter, passed where the activity goes.
    /// </summary>
    public enum EParameterType
    {
       Normal,
+   }
+}
+
+namespace Cynotor.Ng.LogTrace.TraceType
+{
+   public enum TraceLevel
+   {
+      Trace,
    }
 }
