@@ -24,6 +24,7 @@ namespace Cynotor.Ng.Connections.Vtp.Private
         {
             internal IProxyRetrieverInterface Interface;
             internal object ClientReference;
+            internal ISettings Settings;
             internal Queue<VtpSettings.Proxy> Proxies = new Queue<VtpSettings.Proxy>();
             internal Queue<string> Names = new Queue<string>();
             internal object FixedAttempt;
@@ -42,19 +43,8 @@ namespace Cynotor.Ng.Connections.Vtp.Private
         {
             using (CLogTrace.FwFunctionEntry(Activity.Vtp, this, "Start"))
             {
-                Search search = new Search() { Interface = itf, ClientReference = clientReference };
-                List<VtpSettings.Proxy> emergencyProxies = settings.GetEmergencyProxies();
-                if (emergencyProxies != null)
-                {
-                    foreach (VtpSettings.Proxy proxy in emergencyProxies)
-                    {
-                        search.Proxies.Enqueue(proxy);
-                        if (!string.IsNullOrEmpty(proxy.ServiceName) && !search.Names.Contains(proxy.ServiceName))
-                        {
-                            search.Names.Enqueue(proxy.ServiceName);
-                        }
-                    }
-                }
+                Search search = new Search() { Interface = itf, ClientReference = clientReference, Settings = settings };
+                Fill(search);
                 systemReference = search;
                 NextAttempt(search);
             }
@@ -86,6 +76,25 @@ namespace Cynotor.Ng.Connections.Vtp.Private
                     search.Waiting = false;
                 }
                 systemReference = null;
+            }
+        }
+
+        /// <summary>
+        /// Queues the emergency proxies of the settings and their service names, each name once.
+        /// </summary>
+        private static void Fill(Search search)
+        {
+            List<VtpSettings.Proxy> emergencyProxies = search.Settings.GetEmergencyProxies();
+            if (emergencyProxies != null)
+            {
+                foreach (VtpSettings.Proxy proxy in emergencyProxies)
+                {
+                    search.Proxies.Enqueue(proxy);
+                    if (!string.IsNullOrEmpty(proxy.ServiceName) && !search.Names.Contains(proxy.ServiceName))
+                    {
+                        search.Names.Enqueue(proxy.ServiceName);
+                    }
+                }
             }
         }
 
@@ -122,6 +131,8 @@ namespace Cynotor.Ng.Connections.Vtp.Private
             search.FixedAttempt = null;
             search.Waiting = false;
             cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Emergency proxy search finished: {0}", description);
+            // A further attempt on this search starts again from the settings.
+            Fill(search);
             search.Interface.Finished(search, search.ClientReference);
         }
 
