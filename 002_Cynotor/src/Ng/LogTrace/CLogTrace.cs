@@ -65,12 +65,12 @@ namespace Cynotor.Ng.LogTrace
          this.AddEmptyLineAfterEventInTrace = true;
       }
 
+      private IDisposable _FunctionEntry;
+
       /// <summary>
       /// Function scope: using (new CLogTrace()) traces the calling method and indents until the
       /// end of the block, as FunctionEntry() does.
       /// </summary>
-      private IDisposable _FunctionEntry;
-
       [MethodImpl(MethodImplOptions.NoInlining)]
       public CLogTrace([CallerMemberName] string callingMethod = null)
       {
