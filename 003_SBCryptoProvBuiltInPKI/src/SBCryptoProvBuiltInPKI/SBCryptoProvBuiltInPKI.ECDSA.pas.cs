@@ -2,10 +2,10 @@ using System;
 using System.Runtime.InteropServices;
 using SBConstants;
 using SBCryptoProv;
+using SBECDSA;
 using SBCryptoProvBuiltIn;
 using SBCryptoProvBuiltInHash;
 using SBCryptoProvUtils;
-using SBECDSA;
 using SBStrUtils;
 using SBUtils;
 

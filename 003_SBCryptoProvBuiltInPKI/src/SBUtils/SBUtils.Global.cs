@@ -507,7 +507,8 @@ namespace SBUtils
 		#region Strings
 
 		/// <summary>
-		/// The text as UTF-8 bytes (one byte a character for ASCII text).
+		/// One byte per character, byte for byte (the low byte of each character), so binary
+		/// text such as "\u0007\u0080" gives the bytes 07 80. The inverse of StringOfBytes.
 		/// </summary>
 		public static byte[] BytesOfString(string Str)
 		{
@@ -515,7 +516,12 @@ namespace SBUtils
 			{
 				return new byte[0];
 			}
-			return Encoding.UTF8.GetBytes(Str);
+			byte[] Result = new byte[Str.Length];
+			for (int I = 0; I < Str.Length; I++)
+			{
+				Result[I] = (byte)Str[I];
+			}
+			return Result;
 		}
 
 		public static byte[] BufferTypeOfString(string Str)
@@ -756,6 +762,27 @@ namespace SBUtils
 			Dest[Index + 1] = (byte)(Value >> 16);
 			Dest[Index + 2] = (byte)(Value >> 8);
 			Dest[Index + 3] = (byte)Value;
+		}
+
+		/// <summary>
+		/// Reads an 8-byte block as two words, each least significant byte first (the layout
+		/// of the block ciphers' UIntsToBlock8).
+		/// </summary>
+		public static void BlockToUInts8(byte[] Buf, ref uint B0, ref uint B1)
+		{
+			B0 = GetUInt32LE(Buf, 0);
+			B1 = GetUInt32LE(Buf, 4);
+		}
+
+		/// <summary>
+		/// Reads a 16-byte block as four words, each least significant byte first.
+		/// </summary>
+		public static void BlockToUints16(byte[] Buf, ref uint B0, ref uint B1, ref uint B2, ref uint B3)
+		{
+			B0 = GetUInt32LE(Buf, 0);
+			B1 = GetUInt32LE(Buf, 4);
+			B2 = GetUInt32LE(Buf, 8);
+			B3 = GetUInt32LE(Buf, 12);
 		}
 
 		/// <summary>
