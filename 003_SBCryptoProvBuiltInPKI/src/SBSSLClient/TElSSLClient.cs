@@ -25,7 +25,8 @@ namespace SBSSLClient
 	///
 	/// Every event is raised on the thread that called Open, DataAvailable, SendData or Close,
 	/// before that call returns, in the order the engine produced them; the owner may call
-	/// SendData and Close from inside its handlers.
+	/// SendData and Close from inside its handlers. The owner makes its calls one at a time
+	/// (Cynotor makes them under its shared lock).
 	/// </summary>
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 	public class TElSSLClient
@@ -158,13 +159,15 @@ namespace SBSSLClient
 		{
 			if (!FActive)
 				return;
-			if (!Silent && FStream.IsAuthenticated)
+			if (!Silent)
 			{
+				// The stream is gone when the handshake failed or the peer has closed.
 				try
 				{
-					FStream.ShutdownAsync().GetAwaiter().GetResult();
+					if (FStream.IsAuthenticated)
+						FStream.ShutdownAsync().GetAwaiter().GetResult();
 				}
-				catch (Exception)
+				catch (ObjectDisposedException)
 				{
 				}
 				Pump(true);
@@ -432,7 +435,7 @@ namespace SBSSLClient
 				{
 					if (FInputOffset < FInput.Length)
 						return new ValueTask<int>(TakeInput(Buffer.Span));
-					if (FInputClosed || Buffer.Length == 0)
+					if (FInputClosed)
 						return new ValueTask<int>(0);
 					FPendingRead = new TaskCompletionSource<int>();
 					FPendingBuffer = Buffer;

@@ -31,7 +31,7 @@ namespace Security.Tests.Ssl
             {
                 if (_offset == _pending.Length)
                 {
-                    if (!_in.Chunks.TryTake(out _pending, 10000)) return 0;
+                    if (!_in.Chunks.TryTake(out _pending, 10000)) throw new TimeoutException();
                     _offset = 0;
                     if (_pending.Length == 0) return 0;
                 }
@@ -217,6 +217,24 @@ namespace Security.Tests.Ssl
             Assert.Equal("pong", Encoding.ASCII.GetString(owner.Received.ToArray()));
             Assert.Equal(TSBCloseReason.crClean, owner.Closed);
             Assert.False(owner.OtherThread);
+        }
+
+        [Fact]
+        public void CloseNotSilentSendsCloseNotify()
+        {
+            using var certificate = MakeServerCertificate();
+            var owner = new Owner { AllowUntrusted = true };
+            int serverRead = -1;
+            var server = RunServer(owner, certificate, stream => serverRead = stream.Read(new byte[16], 0, 16));
+
+            lock (owner.Sync) owner.Client.Open();
+            owner.PumpUntil(() => owner.Opened);
+            lock (owner.Sync) owner.Client.Close(false);
+
+            // The server reads the alert as the end of the stream, not as an error.
+            Assert.Null(server.Result);
+            Assert.Equal(0, serverRead);
+            Assert.Null(owner.Closed);
         }
 
         [Fact]
