@@ -1,0 +1,12 @@
+namespace SBX509
+{
+	public enum TSBCertificateValidity
+	{
+		cvOk,
+		cvSelfSigned,
+		cvInvalid,
+		cvStorageError,
+		cvChainUnvalidated,
+		cvNotValidated
+	}
+}
