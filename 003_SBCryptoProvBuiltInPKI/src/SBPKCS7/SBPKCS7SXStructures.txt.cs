@@ -38,7 +38,7 @@ namespace SBPKCS7
         public override void Destroy() 
         {
 			object Obj = FEncryptedContent;
-			__Global.FreeAndNil(ref Obj);
+			SBUtils.__Global.FreeAndNil(ref Obj);
 			FEncryptedContent = (TElPKCS7EncryptedContent)Obj;
 			// Items are freed before their lists are freed, since freeing a list does not release
 			// the objects it holds.
@@ -53,13 +53,13 @@ namespace SBPKCS7
 				FSignerList.RemoveAt(0);
 			}
 			Obj = FCertStorage;
-			__Global.FreeAndNil(ref Obj);
+			SBUtils.__Global.FreeAndNil(ref Obj);
 			FCertStorage = (SBCustomCertStorage.TElMemoryCertStorage)Obj;
 			Obj = FRecipientList;
-			__Global.FreeAndNil(ref Obj);
+			SBUtils.__Global.FreeAndNil(ref Obj);
 			FRecipientList = (SBUtils.ArrayList)Obj;
 			Obj = FSignerList;
-			__Global.FreeAndNil(ref Obj);
+			SBUtils.__Global.FreeAndNil(ref Obj);
 			FSignerList = (SBUtils.ArrayList)Obj;
 			base.Destroy();
         }

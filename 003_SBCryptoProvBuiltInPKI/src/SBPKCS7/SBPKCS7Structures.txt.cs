@@ -105,7 +105,7 @@ namespace SBPKCS7
         /// </summary>
         internal byte[] GetContent() 
         {
-					byte[] Result = __Global.EmptyBuffer();
+					byte[] Result = SBUtils.__Global.EmptyBuffer();
 					{
 					int stop215 = this.ContentPartCount - 1;
                 	for (int i = 0; i <= stop215; i++)
@@ -134,7 +134,7 @@ namespace SBPKCS7
 
         internal void SetContentType(byte[] V) 
         {
-					FContentType = __Global.CloneBuffer(V);
+					FContentType = SBUtils.__Global.CloneBuffer(V);
         }
 
         /// <summary>
@@ -205,15 +205,15 @@ namespace SBPKCS7
                         // The first call with a null buffer only reports the required length in
                         // len. The second call writes into a buffer of that size.
                         Tag.SaveToBuffer(ref Buffer, 0, ref len);
-                        __Global.SetLength(ref Buffer, len);
+                        SBUtils.__Global.SetLength(ref Buffer, len);
                         Tag.SaveToBuffer(ref Buffer, 0, ref len);
-                        __Global.SetLength(ref Buffer, len);
+                        SBUtils.__Global.SetLength(ref Buffer, len);
 
-                        FEncodedCertificates = __Global.CloneBuffer(Buffer);
+                        FEncodedCertificates = SBUtils.__Global.CloneBuffer(Buffer);
                     }
                     else
                     {
-                        FEncodedCertificates = __Global.EmptyBuffer();
+                        FEncodedCertificates = SBUtils.__Global.EmptyBuffer();
                     }
 
                     // The same tag object is reused for the CRLs, so it must be cleared of the
@@ -226,22 +226,22 @@ namespace SBPKCS7
                         Tag.TagId = 161;
                         int len = 0;
                         Tag.SaveToBuffer(ref Buffer, 0, ref len);
-                        __Global.SetLength(ref Buffer, len);
+                        SBUtils.__Global.SetLength(ref Buffer, len);
                         Tag.SaveToBuffer(ref Buffer, 0, ref len);
-                        __Global.SetLength(ref Buffer, len);
+                        SBUtils.__Global.SetLength(ref Buffer, len);
 
-                        FEncodedCRLs = __Global.CloneBuffer(Buffer);
+                        FEncodedCRLs = SBUtils.__Global.CloneBuffer(Buffer);
                     }
                     else
                     {
-                        FEncodedCRLs = __Global.EmptyBuffer();
+                        FEncodedCRLs = SBUtils.__Global.EmptyBuffer();
                     }
                 }
             }
             finally
             {
                 object TagObject = Tag;
-                __Global.FreeAndNil(ref TagObject);
+                SBUtils.__Global.FreeAndNil(ref TagObject);
             }
         }
 
@@ -263,9 +263,9 @@ namespace SBPKCS7
                 STag.TagId = 6;
 
                 if (FContentType != null && FContentType.Length > 0)
-                    STag.Content = __Global.CloneBuffer(FContentType);
+                    STag.Content = SBUtils.__Global.CloneBuffer(FContentType);
                 else
-                    STag.Content = (byte[])__Global.SB_OID_PKCS7_DATA;
+                    STag.Content = (byte[])SBConstants.__Global.SB_OID_PKCS7_DATA;
 
 
                 TElASN1ConstrainedTag ConstrTag;
@@ -314,24 +314,24 @@ namespace SBPKCS7
                         // outer sequence header, the content type identifier and the header of the
                         // content wrapper. Concatenating prefix, content and postfix reproduces
                         // the full encoding.
-                        __Global.SetLength(ref Buffer, (int)FCurrContentSerializationStartOffset);
+                        SBUtils.__Global.SetLength(ref Buffer, (int)FCurrContentSerializationStartOffset);
                         FCurrContentSerializationStream.Position = 0;
                         FCurrContentSerializationStream.Read(Buffer, 0, Buffer?.Length ?? 0);
-                        FEnvelopedContentPrefix = __Global.CloneBuffer(Buffer);
+                        FEnvelopedContentPrefix = SBUtils.__Global.CloneBuffer(Buffer);
 
                         // The postfix runs from where the content bytes ended to the end of the
                         // stream, so it holds the closing of the content wrapper and of the outer
                         // sequence, including any end-of-contents markers when undefined sizes are
                         // used.
-                        __Global.SetLength(ref Buffer, (int)(FCurrContentSerializationStream.Length - FCurrContentSerializationEndOffset));
+                        SBUtils.__Global.SetLength(ref Buffer, (int)(FCurrContentSerializationStream.Length - FCurrContentSerializationEndOffset));
                         FCurrContentSerializationStream.Position = FCurrContentSerializationEndOffset;
                         FCurrContentSerializationStream.Read(Buffer, 0, Buffer?.Length ?? 0);
-                        FEnvelopedContentPostfix = __Global.CloneBuffer(Buffer);
+                        FEnvelopedContentPostfix = SBUtils.__Global.CloneBuffer(Buffer);
                     }
                     finally
                     {
                         object StreamObject = FCurrContentSerializationStream;
-                        __Global.FreeAndNil(ref StreamObject);
+                        SBUtils.__Global.FreeAndNil(ref StreamObject);
                         // FreeAndNil sets the local to null, so this writes null back to the
                         // field; the offset handlers must not run after this point.
                         FCurrContentSerializationStream = (System.IO.MemoryStream)StreamObject;
@@ -343,18 +343,18 @@ namespace SBPKCS7
                     byte[] Buffer = null;
                     int Len = 0;
                     Tag.SaveToBuffer(ref Buffer, 0, ref Len);
-                    __Global.SetLength(ref Buffer, Len);
+                    SBUtils.__Global.SetLength(ref Buffer, Len);
                     Tag.SaveToBuffer(ref Buffer, 0, ref Len);
-                    __Global.SetLength(ref Buffer, Len);
+                    SBUtils.__Global.SetLength(ref Buffer, Len);
 
-                    FEnvelopedContentPrefix = __Global.CloneBuffer(Buffer);
-                    FEnvelopedContentPostfix = __Global.EmptyBuffer();
+                    FEnvelopedContentPrefix = SBUtils.__Global.CloneBuffer(Buffer);
+                    FEnvelopedContentPostfix = SBUtils.__Global.EmptyBuffer();
                 }
             }
             finally
             {
                 object TagObject = Tag;
-                __Global.FreeAndNil(ref TagObject);
+                SBUtils.__Global.FreeAndNil(ref TagObject);
             }
         }
 
@@ -386,17 +386,17 @@ namespace SBPKCS7
 						FOwner.SaveSignedData(Message);
 						if (Message.Count > 0)
 						{
-							__Global.SetLength(ref Temp, Size);
+							SBUtils.__Global.SetLength(ref Temp, Size);
 							ret = Message.GetField(0).SaveToBuffer(ref Temp, ref Size);
 							if (ret)
-							__Global.Move(Temp, 0, Buffer, StartIndex, Size);
-							__Global.ReleaseArray(ref Temp);
+							SBUtils.__Global.Move(Temp, 0, Buffer, StartIndex, Size);
+							SBUtils.__Global.ReleaseArray(ref Temp);
 						}
 					}
 					finally
 					{
 						object MessageObject = Message;
-						__Global.FreeAndNil(ref MessageObject);
+						SBUtils.__Global.FreeAndNil(ref MessageObject);
 					}
 
 					return ret;
@@ -421,7 +421,7 @@ namespace SBPKCS7
 					finally
 					{
 						object MessageObject = Message;
-						__Global.FreeAndNil(ref MessageObject);
+						SBUtils.__Global.FreeAndNil(ref MessageObject);
 					}
         }
 
@@ -450,7 +450,7 @@ namespace SBPKCS7
 					FSignerList = new SBUtils.ArrayList();
 					FContentParts = new SBUtils.ArrayList();
 					FIsMultipart = false;
-					__Global.SetLength(ref FRawMultipartContent, 0);
+					SBUtils.__Global.SetLength(ref FRawMultipartContent, 0);
 					FPreserveCachedContent = false;
 					FPreserveCachedElements = false;
 
@@ -464,13 +464,13 @@ namespace SBPKCS7
 					var x = this;
 					x.ClearContentParts();
 					object Obj = FContentParts;
-					__Global.FreeAndNil(ref Obj);
+					SBUtils.__Global.FreeAndNil(ref Obj);
 					FContentParts = (SBUtils.ArrayList)Obj;
 					Obj = FCertStorage;
-					__Global.FreeAndNil(ref Obj);
+					SBUtils.__Global.FreeAndNil(ref Obj);
 					FCertStorage = (SBCustomCertStorage.TElMemoryCertStorage)Obj;
 					Obj = FCRLStorage;
-					__Global.FreeAndNil(ref Obj);
+					SBUtils.__Global.FreeAndNil(ref Obj);
 					FCRLStorage = (SBCRLStorage.TElMemoryCRLStorage)Obj;
 					// Each signer is freed and then removed from the front until the list is
 					// empty, since the list owns its signers.
@@ -481,9 +481,9 @@ namespace SBPKCS7
 					}
 					
 					Obj = FSignerList;
-					__Global.FreeAndNil(ref Obj);
+					SBUtils.__Global.FreeAndNil(ref Obj);
 					FSignerList = (SBUtils.ArrayList)Obj;
-					__Global.ReleaseArrays(ref FEncodedCertificates,
+					SBUtils.__Global.ReleaseArrays(ref FEncodedCertificates,
 						ref FEncodedCRLs,
 						ref FEnvelopedContentPrefix,
 						ref FEnvelopedContentPostfix,
@@ -730,22 +730,22 @@ namespace SBPKCS7
 
         internal void SetDigestAlgorithm(byte[] V) 
         {
-					FDigestAlgorithm = __Global.CloneBuffer(V);
+					FDigestAlgorithm = SBUtils.__Global.CloneBuffer(V);
         }
 
         internal void SetDigestAlgorithmParams(byte[] V) 
         {
-					FDigestAlgorithmParams = __Global.CloneBuffer(V);
+					FDigestAlgorithmParams = SBUtils.__Global.CloneBuffer(V);
         }
 
         internal void SetContent(byte[] V) 
         {
-					FContent = __Global.CloneBuffer(V);
+					FContent = SBUtils.__Global.CloneBuffer(V);
         }
 
         internal void SetDigest(byte[] V) 
         {
-					FDigest = __Global.CloneBuffer(V);
+					FDigest = SBUtils.__Global.CloneBuffer(V);
         }
 
         /// <summary>
@@ -753,7 +753,7 @@ namespace SBPKCS7
         /// </summary>
         public override void Destroy() 
         {
-					__Global.ReleaseArrays(ref FDigestAlgorithm,
+					SBUtils.__Global.ReleaseArrays(ref FDigestAlgorithm,
 						ref FDigestAlgorithmParams,
 						ref FContent,
 						ref FDigest);
@@ -860,7 +860,7 @@ namespace SBPKCS7
         public override void Destroy() 
         {
 					object Obj = FEncryptedContent;
-					__Global.FreeAndNil(ref Obj);
+					SBUtils.__Global.FreeAndNil(ref Obj);
 					FEncryptedContent = (TElPKCS7EncryptedContent)Obj;
 					base.Destroy();
         }
@@ -883,17 +883,17 @@ namespace SBPKCS7
 						FOwner.SaveEncryptedData(Message);
 						if (Message.Count > 0)
 						{
-							__Global.SetLength(ref Temp, Size);
+							SBUtils.__Global.SetLength(ref Temp, Size);
 							ret = Message.GetField(0).SaveToBuffer(ref Temp, ref Size);
 							if (ret)
-							__Global.Move(Temp, 0, Buffer, StartIndex, Size);
-							__Global.ReleaseArray(ref Temp);
+							SBUtils.__Global.Move(Temp, 0, Buffer, StartIndex, Size);
+							SBUtils.__Global.ReleaseArray(ref Temp);
 						}
 					}
 					finally
 					{
 						object MessageObject = Message;
-						__Global.FreeAndNil(ref MessageObject);
+						SBUtils.__Global.FreeAndNil(ref MessageObject);
 					}
 
 					return ret;
