@@ -339,6 +339,14 @@ namespace SBCryptoProvBuiltIn
 			base.Destroy();
 		}
 
+		/// <summary>
+		/// The key length in bits taken from the key value; keys with other material override it.
+		/// </summary>
+		protected override int GetBits()
+		{
+			return (FValue != null ? FValue.Length : 0) * 8;
+		}
+
 		public override void Reset()
 		{
 		}

@@ -119,6 +119,28 @@ public class TElBuiltInSymmetricCryptoKey : SBCryptoProvBuiltIn.TElBuiltInCrypto
             this.IV = tmpBuf;
         }
 
+        /// <summary>
+        /// Reads the layout ExportPublic writes (algorithm, key, IV, SHA-256 digest of the rest)
+        /// and takes algorithm, key and IV from it; a wrong length or digest is refused.
+        /// </summary>
+        public override void ImportPublic(byte[] Buffer, int StartIndex, int Size, SBCryptoProv.TElCPParameters Params = null)
+        {
+            if (Size < 38)
+                throw new EElSymmetricCryptoError(@"Invalid key material");
+            int keyValueLen = (Buffer[StartIndex + 2] << 8) | Buffer[StartIndex + 3];
+            if (Size < 38 + keyValueLen)
+                throw new EElSymmetricCryptoError(@"Invalid key material");
+            int ivLen = (Buffer[StartIndex + 4 + keyValueLen] << 8) | Buffer[StartIndex + 5 + keyValueLen];
+            if (Size != 38 + keyValueLen + ivLen)
+                throw new EElSymmetricCryptoError(@"Invalid key material");
+            byte[] tmpHash = DigestToByteArray256(HashSHA256(Buffer, StartIndex, Convert.ToUInt32(Size - 32)));
+            if (!CompareMem(tmpHash, 0, Buffer, StartIndex + Size - 32, 32))
+                throw new EElSymmetricCryptoError(@"Invalid key material");
+            FAlgorithm = (Buffer[StartIndex] << 8) | Buffer[StartIndex + 1];
+            this.Value = CloneBuffer(Buffer, StartIndex + 4, keyValueLen);
+            this.IV = CloneBuffer(Buffer, StartIndex + 6 + keyValueLen, ivLen);
+        }
+
         public override void ImportSecret(byte[] Buffer, int /*TMIn[TSBInt32]*/ StartIndex, int /*TSBInt32*/ Size, SBCryptoProv.TElCPParameters Params = null)
         {
             // A symmetric key has no separate secret part, so importing a secret is the same as
