@@ -234,6 +234,39 @@ namespace SBX509
 			return 0;
 		}
 
+		/// <summary>
+		/// The subject's public key: the content of the subjectPublicKey BIT STRING, without its
+		/// algorithm identifier (what an OCSP issuerKeyHash is computed over).
+		/// </summary>
+		public void GetPublicKeyBlob(out byte[] Buffer)
+		{
+			Buffer = new byte[0];
+			if (FSubjectPublicKeyInfo.Length == 0)
+				return;
+			AsnReader spki = new AsnReader(FSubjectPublicKeyInfo, AsnEncodingRules.DER).ReadSequence();
+			spki.ReadEncodedValue();
+			int unusedBits;
+			Buffer = spki.ReadBitString(out unusedBits);
+		}
+
+		/// <summary>
+		/// As SaveToBuffer: a Buffer too small gets nothing, Size is set to the length needed and
+		/// the result is false.
+		/// </summary>
+		public bool GetPublicKeyBlob(ref byte[] Buffer, ref int Size)
+		{
+			byte[] blob;
+			GetPublicKeyBlob(out blob);
+			if (Buffer == null || Size < blob.Length || Buffer.Length < blob.Length)
+			{
+				Size = blob.Length;
+				return false;
+			}
+			Array.Copy(blob, 0, Buffer, 0, blob.Length);
+			Size = blob.Length;
+			return true;
+		}
+
 		public SBTypes.TMessageDigest160 GetHashSHA1()
 		{
 			return SBSHA.__Global.HashSHA1(FCertificateBinary);

@@ -38,6 +38,9 @@ namespace Security.Tests.Ssl
             Assert.Equal(256, cert.GetPublicKeySize());
             Assert.Equal(SBConstants.__Global.SB_CERT_ALGORITHM_EC, cert.PublicKeyAlgorithm);
             Assert.Equal(SBConstants.__Global.SB_CERT_ALGORITHM_SHA256_ECDSA, cert.SignatureAlgorithm);
+            // An uncompressed P-256 point: 04, X, Y.
+            cert.GetPublicKeyBlob(out byte[] blob);
+            Assert.Equal(key.ExportSubjectPublicKeyInfo().AsSpan(^65).ToArray(), blob);
             Assert.Equal(SHA1.HashData(made.RawData), SBUtils.__Global.DigestToByteArray160(cert.GetHashSHA1()));
             Assert.Equal(MD5.HashData(made.RawData), SBUtils.__Global.DigestToByteArray128(cert.GetHashMD5()));
 
