@@ -1,0 +1,7 @@
+namespace SBTypes
+{
+	/// <summary>An element of TSBArrayOfPairs (the capability lists TElMessageEncryptor chooses from).</summary>
+	public struct TSBLongwordPair
+	{
+	}
+}
