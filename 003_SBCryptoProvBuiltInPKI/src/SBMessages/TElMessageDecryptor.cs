@@ -823,7 +823,7 @@ namespace SBMessages
                 FreeAndNil(ref Msg);
                 return Result;
             }
-            if (!CompareContent(Msg.EncryptedData.EncryptedContent.ContentType, SB_OID_PKCS7_DATA))
+            if (!CompareContent(Msg.EncryptedData.EncryptedContent.ContentType, SBConstants.__Global.SB_OID_PKCS7_DATA))
             {
                 Result = 8193;
                 FreeAndNil(ref Msg);
@@ -1024,7 +1024,7 @@ namespace SBMessages
                 FreeAndNil(ref Msg);
                 return Result;
             }
-            if (!CompareContent(Msg.EncryptedData.EncryptedContent.ContentType, SB_OID_PKCS7_DATA))
+            if (!CompareContent(Msg.EncryptedData.EncryptedContent.ContentType, SBConstants.__Global.SB_OID_PKCS7_DATA))
             {
                 Result = 8193;
                 FreeAndNil(ref Msg);

@@ -1339,7 +1339,7 @@ namespace SBPKCS12
 				Tag.TagId = SB_ASN1_SEQUENCE;
 				Simple = Tag.GetField(Tag.AddField(false)) as TElASN1SimpleTag;
 				Simple.TagId = SB_ASN1_OBJECT;
-				Simple.Content = (byte[])SB_OID_PKCS7_DATA;
+				Simple.Content = (byte[])SBConstants.__Global.SB_OID_PKCS7_DATA;
 				Cons = Tag.GetField(Tag.AddField(true)) as TElASN1ConstrainedTag;
 				Cons.TagId = 160;
 				Simple = Cons.GetField(Cons.AddField(false)) as TElASN1SimpleTag;
@@ -1734,7 +1734,7 @@ namespace SBPKCS12
 				try
 				{
 					PKCS7.ContentType = TSBPKCS7ContentType.ctEncryptedData;
-					PKCS7.EncryptedData.EncryptedContent.ContentType = (byte[])(SB_OID_PKCS7_DATA);
+					PKCS7.EncryptedData.EncryptedContent.ContentType = (byte[])(SBConstants.__Global.SB_OID_PKCS7_DATA);
 					PKCS7.EncryptedData.EncryptedContent.ContentEncryptionAlgorithm = Temp;
 					PKCS7.EncryptedData.EncryptedContent.ContentEncryptionAlgorithmParams = CloneBuffer(Params);
 					PKCS7.EncryptedData.EncryptedContent.EncryptedContent = EncContent;
@@ -1875,7 +1875,7 @@ namespace SBPKCS12
 				try
 				{
 					PKCS7.ContentType = TSBPKCS7ContentType.ctEncryptedData;
-					PKCS7.EncryptedData.EncryptedContent.ContentType = (byte[])(SB_OID_PKCS7_DATA);
+					PKCS7.EncryptedData.EncryptedContent.ContentType = (byte[])(SBConstants.__Global.SB_OID_PKCS7_DATA);
 					PKCS7.EncryptedData.EncryptedContent.ContentEncryptionAlgorithm = Temp;
 					PKCS7.EncryptedData.EncryptedContent.ContentEncryptionAlgorithmParams = CloneBuffer(Params);
 					PKCS7.EncryptedData.EncryptedContent.EncryptedContent = EncContent;
@@ -2304,7 +2304,7 @@ namespace SBPKCS12
 					return Result;
 				}
 				// check content type
-				if (!CompareContent(Oid, SB_OID_PKCS7_DATA))
+				if (!CompareContent(Oid, SBConstants.__Global.SB_OID_PKCS7_DATA))
 				{
 					Result = 7941;
 					return Result;
