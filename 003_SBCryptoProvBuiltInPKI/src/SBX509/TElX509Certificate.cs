@@ -11,7 +11,7 @@ namespace SBX509
 	/// BouncyCastle.
 	/// </summary>
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class TElX509Certificate : SBUtils.TSBControlBase
+	public partial class TElX509Certificate : SBUtils.TSBControlBase
 	{
 		protected byte[] FCertificateBinary;
 		protected int FVersion;
