@@ -5,26 +5,13 @@ using System.Runtime.InteropServices;
 namespace SBX509
 {
 	/// <summary>
-	/// Result of validating a certificate or a chain.
-	/// </summary>
-	public enum TSBCertificateValidity
-	{
-		cvOk,
-		cvSelfSigned,
-		cvInvalid,
-		cvStorageError,
-		cvChainUnvalidated,
-		cvNotValidated
-	}
-
-	/// <summary>
 	/// An X.509 certificate held as its DER encoding. LoadFromBuffer reads the fields of the
 	/// TBSCertificate (version, serial number, issuer, validity, subject, public key info) with
 	/// the DER reader of System.Formats.Asn1; signature checks and key sizes are handed to
 	/// BouncyCastle.
 	/// </summary>
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class TElX509Certificate : SBUtils.TSBControlBase
+	public partial class TElX509Certificate : SBUtils.TSBControlBase
 	{
 		protected byte[] FCertificateBinary;
 		protected int FVersion;
@@ -35,7 +22,8 @@ namespace SBX509
 		protected byte[] FSubjectPublicKeyInfo;
 		protected DateTime FValidFrom;
 		protected DateTime FValidTo;
-		protected string FSignatureAlgorithmOID;
+		protected byte[] FSignatureAlgorithmOID;
+		protected byte[] FPublicKeyAlgorithmOID;
 
 		public TElX509Certificate(SBUtils.TSBComponentBase Owner)
 		{
@@ -69,7 +57,8 @@ namespace SBX509
 			byte[] spki;
 			DateTime validFrom;
 			DateTime validTo;
-			string sigAlg;
+			byte[] sigAlg;
+			byte[] pkAlg;
 			try
 			{
 				AsnReader outer = new AsnReader(new ReadOnlyMemory<byte>(Buffer, Offset, Size), AsnEncodingRules.DER);
@@ -91,7 +80,8 @@ namespace SBX509
 				validTo = ReadTime(validity);
 				subject = tbs.ReadEncodedValue().ToArray();
 				spki = tbs.ReadEncodedValue().ToArray();
-				sigAlg = cert.ReadSequence().ReadObjectIdentifier();
+				pkAlg = ReadAlgorithmOID(new AsnReader(spki, AsnEncodingRules.DER).ReadSequence());
+				sigAlg = ReadAlgorithmOID(cert);
 			}
 			catch (Exception E) when (E is AsnContentException || E is ArgumentException)
 			{
@@ -116,6 +106,19 @@ namespace SBX509
 			FValidFrom = validFrom;
 			FValidTo = validTo;
 			FSignatureAlgorithmOID = sigAlg;
+			FPublicKeyAlgorithmOID = pkAlg;
+		}
+
+		/// <summary>
+		/// Reads an AlgorithmIdentifier and gives the content octets of its OID, the form the
+		/// SBConstants OIDs take.
+		/// </summary>
+		private static byte[] ReadAlgorithmOID(AsnReader Reader)
+		{
+			ReadOnlyMemory<byte> oid = Reader.ReadSequence().ReadEncodedValue();
+			int contentOffset, contentLength, consumed;
+			AsnDecoder.ReadEncodedValue(oid.Span, AsnEncodingRules.DER, out contentOffset, out contentLength, out consumed);
+			return oid.Slice(contentOffset, contentLength).ToArray();
 		}
 
 		private static DateTime ReadTime(AsnReader Reader)
@@ -229,6 +232,71 @@ namespace SBX509
 			if (key is Org.BouncyCastle.Crypto.Parameters.DHPublicKeyParameters dh)
 				return dh.Parameters.P.BitLength;
 			return 0;
+		}
+
+		/// <summary>
+		/// The subject's public key: the content of the subjectPublicKey BIT STRING, without its
+		/// algorithm identifier (what an OCSP issuerKeyHash is computed over).
+		/// </summary>
+		public void GetPublicKeyBlob(out byte[] Buffer)
+		{
+			Buffer = new byte[0];
+			if (FSubjectPublicKeyInfo.Length == 0)
+				return;
+			AsnReader spki = new AsnReader(FSubjectPublicKeyInfo, AsnEncodingRules.DER).ReadSequence();
+			spki.ReadEncodedValue();
+			int unusedBits;
+			Buffer = spki.ReadBitString(out unusedBits);
+		}
+
+		/// <summary>
+		/// As SaveToBuffer: a Buffer too small gets nothing, Size is set to the length needed and
+		/// the result is false.
+		/// </summary>
+		public bool GetPublicKeyBlob(ref byte[] Buffer, ref int Size)
+		{
+			byte[] blob;
+			GetPublicKeyBlob(out blob);
+			if (Buffer == null || Size < blob.Length || Buffer.Length < blob.Length)
+			{
+				Size = blob.Length;
+				return false;
+			}
+			Array.Copy(blob, 0, Buffer, 0, blob.Length);
+			Size = blob.Length;
+			return true;
+		}
+
+		public SBTypes.TMessageDigest160 GetHashSHA1()
+		{
+			return SBSHA.__Global.HashSHA1(FCertificateBinary);
+		}
+
+		public SBTypes.TMessageDigest128 GetHashMD5()
+		{
+			return SBMD.__Global.HashMD5(FCertificateBinary);
+		}
+
+		/// <summary>
+		/// The algorithm of the subject's public key, an SB_CERT_ALGORITHM_* value.
+		/// </summary>
+		public int PublicKeyAlgorithm
+		{
+			get
+			{
+				return SBConstants.__Global.GetPKAlgorithmByOID(FPublicKeyAlgorithmOID);
+			}
+		}
+
+		/// <summary>
+		/// The algorithm the issuer signed with, an SB_CERT_ALGORITHM_* value.
+		/// </summary>
+		public int SignatureAlgorithm
+		{
+			get
+			{
+				return SBConstants.__Global.GetSigAlgorithmByOID(FSignatureAlgorithmOID);
+			}
 		}
 
 		public byte[] CertificateBinary
