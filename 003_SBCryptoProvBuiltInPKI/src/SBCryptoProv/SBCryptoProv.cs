@@ -38,6 +38,8 @@ public class __Global
 	/// </summary>
 	public const int SB_SYMENC_PADDING_NONE = 0;
 	public const int SB_SYMENC_PADDING_PKCS5 = 1;
+	public const int SB_CIPHER_PADDING_NONE = SB_SYMENC_PADDING_NONE;
+	public const int SB_CIPHER_PADDING_PKCS5 = SB_SYMENC_PADDING_PKCS5;
 	/// <summary>
 	/// Only 0 means the verification passed. Callers that treat any non-zero result as failure keep
 	/// working if a new result is added after 3.

@@ -374,6 +374,16 @@ namespace SBRandom
 		}
 		
 		/// <summary>
+		/// Sets A to a random number of Bytes bytes from the global generator.
+		/// </summary>
+		public static void SBRndGenerateLInt(SBMath.TLInt A, int Bytes)
+		{
+			byte[] Buffer = new byte[Bytes];
+			SBRndGenerate(Buffer, 0, Bytes);
+			SBUtils.__Global.PointerToLInt(ref A, Buffer, 0, Bytes);
+		}
+
+		/// <summary>
 		/// UpperBound 0 returns the full 32-bit range. Otherwise the result is reduced modulo the
 		/// bound; for example, bound 10 gives values 0..9.
 		/// </summary>
