@@ -1,5 +1,7 @@
 using System;
-using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Security.Authentication;
 using System.IO;
 using System.Net.Security;
 using System.Security.Cryptography;
@@ -17,7 +19,45 @@ namespace Security.Tests.Ssl
         // One direction of the in-memory link: what one side writes, the other reads.
         private sealed class Link
         {
-            public readonly BlockingCollection<byte[]> Chunks = new BlockingCollection<byte[]>();
+            private readonly Queue<byte[]> _chunks = new Queue<byte[]>();
+            private bool _waiting;
+
+            public void Add(byte[] chunk)
+            {
+                lock (_chunks) { _chunks.Enqueue(chunk); Monitor.PulseAll(_chunks); }
+            }
+
+            // Waits for the next chunk; null after 10 s.
+            public byte[] Take()
+            {
+                lock (_chunks)
+                {
+                    while (_chunks.Count == 0)
+                    {
+                        _waiting = true;
+                        if (!Monitor.Wait(_chunks, 10000)) { _waiting = false; return null; }
+                    }
+                    _waiting = false;
+                    return _chunks.Dequeue();
+                }
+            }
+
+            // Everything written so far, as one chunk.
+            public byte[] TakeAll()
+            {
+                lock (_chunks)
+                {
+                    var all = new MemoryStream();
+                    while (_chunks.Count > 0) all.Write(_chunks.Dequeue());
+                    return all.ToArray();
+                }
+            }
+
+            // True while the reader waits with nothing left to read.
+            public bool ReaderWaiting
+            {
+                get { lock (_chunks) return _waiting && _chunks.Count == 0; }
+            }
         }
 
         // The server's end: a blocking stream over two links.
@@ -31,7 +71,7 @@ namespace Security.Tests.Ssl
             {
                 if (_offset == _pending.Length)
                 {
-                    if (!_in.Chunks.TryTake(out _pending, 10000)) throw new TimeoutException();
+                    _pending = _in.Take() ?? throw new TimeoutException();
                     _offset = 0;
                     if (_pending.Length == 0) return 0;
                 }
@@ -44,7 +84,7 @@ namespace Security.Tests.Ssl
             {
                 var chunk = new byte[count];
                 Buffer.BlockCopy(buffer, offset, chunk, 0, count);
-                _out.Chunks.Add(chunk);
+                _out.Add(chunk);
             }
             public override void Flush() { }
             public override bool CanRead => true;
@@ -72,6 +112,10 @@ namespace Security.Tests.Ssl
             public TSBCloseReason? Closed;
             public readonly MemoryStream Received = new MemoryStream();
             public byte[] FirstMessage;
+            // Which chunk from the server was being worked on when the connection opened, and
+            // when the first data arrived.
+            public int OpenedInChunk, FirstDataInChunk;
+            private int _chunks;
             // Set when a handler runs on a thread other than the owner's.
             public bool OtherThread;
             private readonly int _thread = Environment.CurrentManagedThreadId;
@@ -103,7 +147,7 @@ namespace Security.Tests.Ssl
             private void OnSend(object sender, byte[] buffer)
             {
                 OtherThread |= Environment.CurrentManagedThreadId != _thread;
-                lock (Sync) ToServer.Chunks.Add(buffer);
+                lock (Sync) ToServer.Add(buffer);
             }
 
             private void OnCertificateValidate(object sender, SBX509.TElX509Certificate certificate, ref bool validate)
@@ -127,17 +171,24 @@ namespace Security.Tests.Ssl
                     Client.OnReceive -= OnReceive;
                     Client.OnCertificateValidate -= OnCertificateValidate;
                     Opened = true;
-                    Client.OnData += OnData;
+                    OpenedInChunk = _chunks;
                     Client.OnSend += OnSend;
                     Client.OnReceive += OnReceive;
+                    // As ConnectionInstance: the first message goes out before the connection is
+                    // ready for data.
                     if (FirstMessage != null) Client.SendData(FirstMessage);
+                    Client.OnData += OnData;
                 }
             }
 
             private void OnData(object sender, byte[] buffer)
             {
                 OtherThread |= Environment.CurrentManagedThreadId != _thread;
-                lock (Sync) Received.Write(buffer, 0, buffer.Length);
+                lock (Sync)
+                {
+                    if (Received.Length == 0) FirstDataInChunk = _chunks;
+                    Received.Write(buffer, 0, buffer.Length);
+                }
             }
 
             private void OnCloseConnection(object sender, TSBCloseReason reason)
@@ -146,15 +197,24 @@ namespace Security.Tests.Ssl
                 lock (Sync) { Closed = reason; Client.Close(true); }
             }
 
-            // Hands the server's output to the client chunk by chunk, as SslBase does with TCP
-            // data, until the condition holds.
-            public void PumpUntil(Func<bool> done)
+            // Hands the server's output to the client as SslBase does with TCP data, until the
+            // condition holds: each time the server waits for input (or has ended), all it wrote
+            // arrives as one chunk, as TCP may join what was sent in several writes.
+            public void PumpUntil(Func<bool> done, Task server)
             {
                 while (!done())
                 {
-                    Assert.True(ToClient.Chunks.TryTake(out var chunk, 10000), "the server sent nothing");
+                    var waited = Stopwatch.StartNew();
+                    while (!ToServer.ReaderWaiting && !server.IsCompleted)
+                    {
+                        Assert.True(waited.ElapsedMilliseconds < 10000, "the server did not answer");
+                        Thread.Sleep(1);
+                    }
+                    byte[] chunk = ToClient.TakeAll();
+                    Assert.True(chunk.Length > 0, "the server sent nothing");
                     lock (Sync)
                     {
+                        _chunks++;
                         _data = chunk;
                         _size = chunk.Length;
                         _offset = 0;
@@ -173,14 +233,14 @@ namespace Security.Tests.Ssl
             return X509CertificateLoader.LoadPkcs12(made.Export(X509ContentType.Pfx), null);
         }
 
-        private static Task<Exception> RunServer(Owner owner, X509Certificate2 certificate, Action<SslStream> talk)
+        private static Task<Exception> RunServer(Owner owner, X509Certificate2 certificate, Action<SslStream> talk, SslProtocols protocols = SslProtocols.None)
         {
             return Task.Run(() =>
             {
                 using var stream = new SslStream(new ServerStream(owner.ToServer, owner.ToClient));
                 try
                 {
-                    stream.AuthenticateAsServer(certificate, false, false);
+                    stream.AuthenticateAsServer(new SslServerAuthenticationOptions { ServerCertificate = certificate, EnabledSslProtocols = protocols });
                     talk(stream);
                     return null;
                 }
@@ -207,7 +267,7 @@ namespace Security.Tests.Ssl
             });
 
             lock (owner.Sync) owner.Client.Open();
-            owner.PumpUntil(() => owner.Closed != null);
+            owner.PumpUntil(() => owner.Closed != null, server);
 
             Assert.Null(server.Result);
             // Self-signed, so not trusted by the system: the handler's answer let it through.
@@ -220,6 +280,32 @@ namespace Security.Tests.Ssl
         }
 
         [Fact]
+        public void DataJoinedToTheHandshakeEndComesAfterOpen()
+        {
+            using var certificate = MakeServerCertificate();
+            var owner = new Owner { AllowUntrusted = true, FirstMessage = Encoding.ASCII.GetBytes("ping") };
+            // TLS 1.2: the server's Finished and its first data go out before it reads again,
+            // so they reach the client in one chunk.
+            var server = RunServer(owner, certificate, stream =>
+            {
+                stream.Write(Encoding.ASCII.GetBytes("hello"));
+                var buffer = new byte[4];
+                int read = 0;
+                while (read < 4) read += stream.Read(buffer, read, 4 - read);
+                Assert.Equal("ping", Encoding.ASCII.GetString(buffer));
+                stream.ShutdownAsync().GetAwaiter().GetResult();
+            }, SslProtocols.Tls12);
+
+            lock (owner.Sync) owner.Client.Open();
+            owner.PumpUntil(() => owner.Closed != null, server);
+
+            Assert.Null(server.Result);
+            Assert.Equal(owner.OpenedInChunk, owner.FirstDataInChunk);
+            Assert.Equal("hello", Encoding.ASCII.GetString(owner.Received.ToArray()));
+            Assert.Equal(TSBCloseReason.crClean, owner.Closed);
+        }
+
+        [Fact]
         public void CloseNotSilentSendsCloseNotify()
         {
             using var certificate = MakeServerCertificate();
@@ -228,7 +314,7 @@ namespace Security.Tests.Ssl
             var server = RunServer(owner, certificate, stream => serverRead = stream.Read(new byte[16], 0, 16));
 
             lock (owner.Sync) owner.Client.Open();
-            owner.PumpUntil(() => owner.Opened);
+            owner.PumpUntil(() => owner.Opened, server);
             lock (owner.Sync) owner.Client.Close(false);
 
             // The server reads the alert as the end of the stream, not as an error.
@@ -242,15 +328,15 @@ namespace Security.Tests.Ssl
         {
             using var certificate = MakeServerCertificate();
             var owner = new Owner { AllowUntrusted = false };
-            RunServer(owner, certificate, stream => stream.Read(new byte[1], 0, 1));
+            var server = RunServer(owner, certificate, stream => stream.Read(new byte[1], 0, 1));
 
             lock (owner.Sync) owner.Client.Open();
-            owner.PumpUntil(() => owner.Closed != null);
+            owner.PumpUntil(() => owner.Closed != null, server);
 
             Assert.False(owner.InitialValidate);
             Assert.False(owner.Opened);
             Assert.Equal(TSBCloseReason.crError, owner.Closed);
-            owner.ToServer.Chunks.Add(new byte[0]);
+            owner.ToServer.Add(new byte[0]);
         }
     }
 }
