@@ -8,7 +8,7 @@ namespace SBX509
 	/// An X.509 certificate held as its DER encoding. LoadFromBuffer reads the fields of the
 	/// TBSCertificate (version, serial number, issuer, validity, subject, public key info) with
 	/// the DER reader of System.Formats.Asn1; signature checks and key sizes are handed to
-	/// BouncyCastle.
+	/// BouncyCastle, digests to the library's SBSHA and SBMD units.
 	/// </summary>
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 	public partial class TElX509Certificate : SBUtils.TSBControlBase
@@ -32,10 +32,6 @@ namespace SBX509
 			FIssuerBinary = new byte[0];
 			FSubjectBinary = new byte[0];
 			FSubjectPublicKeyInfo = new byte[0];
-		}
-
-		public TElX509Certificate() : this(null)
-		{
 		}
 
 		public void LoadFromBuffer(byte[] Buffer)
