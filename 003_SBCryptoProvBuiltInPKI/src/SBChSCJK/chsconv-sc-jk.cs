@@ -397,19 +397,19 @@ namespace SBChSCJK
                 if (FActive == FCharsets[0])
                 {
                     FActive = FCharsets[1];
-                    fResult += WriteString(fa);
+                    fResult += (int)WriteString(fa);
                 }
                 else
                 {
                     FActive = FCharsets[0];
-                    fResult += WriteString(fb);
+                    fResult += (int)WriteString(fb);
                 }
             }
             // A literal '~' in ASCII mode must be written as "~~", because a lone '~' starts an
             // escape.
             if (Char == 126 && FActive == FCharsets[0])
             {
-                fResult += WriteString(fc);
+                fResult += (int)WriteString(fc);
             }
             else
             {
@@ -584,7 +584,7 @@ namespace SBChSCJK
 	}
 
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class TPlGB_18030Code : SBChSConvBase.TPlCharset
+	public partial class TPlGB_18030Code : SBChSConvBase.TPlCharset
 	{
 		/// <summary>
 		/// Regions holds sorted inclusive [start, end] pairs; returns the even index of the pair

@@ -51,7 +51,7 @@ public static ushort[] Value = null;
 }
 
 internal static class PPlConversionPage {
-public static SBChSConvBase.TPlConversionPage Value = null;
+public static SBChSConvBase.TPlConversionPage Value;
 }
 
 internal static class TPlConversionPages {
@@ -79,7 +79,7 @@ public static SBChSConvBase.TPlUCSToMultiByteItem[] Value = null;
 }
 
 internal static class PPlConversionTable {
-public static SBChSConvBase.TPlConversionTable Value = null;
+public static SBChSConvBase.TPlConversionTable Value;
 }
 
 internal static class PBytes {

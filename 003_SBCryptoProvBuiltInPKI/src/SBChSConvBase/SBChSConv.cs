@@ -11,7 +11,7 @@ namespace SBChSConvBase
 	using System.Runtime.InteropServices;
 
 	[StructLayout(LayoutKind.Auto,CharSet=System.Runtime.InteropServices.CharSet.Auto)]
-	   public class TPlTableCharset : TPlCharset
+	   public partial class TPlTableCharset : TPlCharset
 	{
 		private TPlConversionTable fTable;
 

@@ -14,7 +14,7 @@ namespace csCP869 {
 		/// used; before that its aliases resolve to nothing.
 		/// </summary>
 		static TPlCP869() {
-			__Global.RegisterCharset(MetaClass.Instance);
+			SBChSConvBase.__Global.RegisterCharset(MetaClass.Instance);
 		}
 		
 		[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]

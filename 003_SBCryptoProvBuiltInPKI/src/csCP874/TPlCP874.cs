@@ -14,7 +14,7 @@ namespace csCP874 {
 		/// used; before that its aliases resolve to nothing.
 		/// </summary>
 		static TPlCP874() {
-			__Global.RegisterCharset(MetaClass.Instance);
+			SBChSConvBase.__Global.RegisterCharset(MetaClass.Instance);
 		}
 		
 		[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]

@@ -14,7 +14,7 @@ namespace csGeorgianAcademy {
 		/// something touches this type; until then lookups by alias cannot find it.
 		/// </summary>
 		static TPlGeorgianAcademy() {
-			__Global.RegisterCharset(MetaClass.Instance);
+			SBChSConvBase.__Global.RegisterCharset(MetaClass.Instance);
 		}
 		
 		[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]

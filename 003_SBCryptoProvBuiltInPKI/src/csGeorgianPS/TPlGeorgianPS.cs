@@ -14,7 +14,7 @@ namespace csGeorgianPS {
 		/// used; before that its aliases resolve to nothing.
 		/// </summary>
 		static TPlGeorgianPS() {
-			__Global.RegisterCharset(MetaClass.Instance);
+			SBChSConvBase.__Global.RegisterCharset(MetaClass.Instance);
 		}
 		
 		[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]

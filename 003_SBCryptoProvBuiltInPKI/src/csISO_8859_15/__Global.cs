@@ -1,0 +1,17 @@
+using System.Runtime.InteropServices;
+using SBChSConvBase;
+using SBUtils;
+namespace csISO_8859_15 {
+  [StructLayout(LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+  public static class __Global {
+    internal const string SISO_8859_15 =  "Western European (ISO-8859-15)";
+    internal static bool bIsInit = false;
+    /// <summary>
+    /// Guarded by bIsInit so the charset is registered at most once per process.
+    /// </summary>
+    public static void  Initialize(){if (!bIsInit) {
+          SBChSConvBase.__Global.RegisterCharset(TPlISO_8859_15.MetaClass.Instance);
+          bIsInit = true;
+        }}
+  }
+}

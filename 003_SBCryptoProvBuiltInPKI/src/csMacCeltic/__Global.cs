@@ -1,0 +1,17 @@
+using System.Runtime.InteropServices;
+using SBChSConvBase;
+using SBUtils;
+namespace csMacCeltic {
+  [StructLayout(LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+  public static class __Global {
+    internal const string SMacCeltic =  "Celtic (Mac)";
+    internal static bool bIsInit = false;
+    /// <summary>
+    /// Guarded by bIsInit so the charset is registered at most once per process.
+    /// </summary>
+    public static void  Initialize(){if (!bIsInit) {
+          SBChSConvBase.__Global.RegisterCharset(TPlMacCeltic.MetaClass.Instance);
+          bIsInit = true;
+        }}
+  }
+}
