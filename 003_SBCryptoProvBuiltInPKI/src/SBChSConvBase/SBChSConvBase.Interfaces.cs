@@ -49,16 +49,6 @@ namespace SBChSConvBase
 	}
 
 	/// <summary>
-	/// Creates a charset of the given class (SBChSConvBase.__Global.CreateCharset).
-	/// </summary>
-	public delegate IPlCharset TCharsetCreateProc(TPlCharset.MetaClass Handle);
-
-	/// <summary>
-	/// Called once per registered charset by RegisterCharsetLibrary.
-	/// </summary>
-	public delegate void TCharsetLibraryRegProc(string Category, string Description, string Aliases, TPlCharset.MetaClass Handle, TCharsetCreateProc CreateProc);
-
-	/// <summary>
 	/// One entry of a Unicode-to-multibyte table: the page holding the last byte and that byte
 	/// (cToMultiByteSize bytes, page first).
 	/// </summary>
