@@ -215,7 +215,7 @@ namespace Cynotor.Vccb.Session.Profile
                                         {
                                             // The error enum is reported as its number, for
                                             // example "Unable to store the number (error 3)".
-                                            _State.StorageFailed(this, string.Format("Unable to store the number (error {0})", Convert.ToInt32(e.UserAccountMessage.ieResult.m_eError)));
+                                            _State.StorageFailed(this, string.Format("Unable to store the number (error {0})", Convert.ToInt32(e.UserAccountMessage.ieResult.m_eError.Value)));
                                         }
                                     }
                                     else
