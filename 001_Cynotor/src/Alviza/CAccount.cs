@@ -461,7 +461,7 @@ namespace Cynotor.Vccb
 		private void StartKeepAliveTimer()
 		{
 			using (CLogTrace.FunctionEntry()) {
-				cynotor.ng.timersv2.Start( 900000, true, this, null, ref _SystemReferenceKeepAliveTimer );
+				cynotor.ng.timersv2.Start( 900000, true, this, null, out _SystemReferenceKeepAliveTimer );
 			}
 		}
 

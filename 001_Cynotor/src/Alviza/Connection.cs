@@ -985,7 +985,7 @@ namespace Cynotor.Vccb
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                cynotor.ng.timersv2.Start(_VtpTryConnectRetryWhenCallTimeoutMs, this, null, ref _SystemReferenceVtpTimer);
+                cynotor.ng.timersv2.Start(_VtpTryConnectRetryWhenCallTimeoutMs, this, null, out _SystemReferenceVtpTimer);
                 return;
             }
         }
@@ -994,7 +994,7 @@ namespace Cynotor.Vccb
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                cynotor.ng.timersv2.Start(_VtpTryConnectTcpTimeoutMilliSeconds, this, null, ref _SystemReferenceVtpTimer);
+                cynotor.ng.timersv2.Start(_VtpTryConnectTcpTimeoutMilliSeconds, this, null, out _SystemReferenceVtpTimer);
                 return;
             }
         }
@@ -1004,7 +1004,7 @@ namespace Cynotor.Vccb
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
                 // Reconnect delay of 10000 ms, i.e. 10 seconds.
-                cynotor.ng.timersv2.Start(10000, this, null, ref _SystemReferenceReconnectTimer);
+                cynotor.ng.timersv2.Start(10000, this, null, out _SystemReferenceReconnectTimer);
                 return;
             }
         }
@@ -1159,7 +1159,7 @@ namespace Cynotor.Vccb
             {
                 // For VTP, client success only starts the connection-server session; the state
                 // becomes Connected when that session reports Connected.
-                cynotor.ng.connections.vtp.connectionserver.Start(systemReferenceClient, (Cynotor.Ng.Connections.Vtp.IConnectionServer)this, null, ref _VtpConnection);
+                cynotor.ng.connections.vtp.connectionserver.Start(systemReferenceClient, (Cynotor.Ng.Connections.Vtp.IConnectionServer)this, null, out _VtpConnection);
                 return;
             }
         }
@@ -1294,23 +1294,23 @@ namespace Cynotor.Vccb
                     case ConnectionTypeEnum.Ssl:
                         SslConnectionAttempts++;
                         cynotor.ng.logtrace.Trace("Starting SSL connection");
-                        cynotor.ng.connections.ssl.client.Start(this, null, ref _SslClient, ConnectionServerAddress, ConnectionServerPort, DataProtocol.Binary, true, "", "");
+                        cynotor.ng.connections.ssl.client.Start(this, null, out _SslClient, ConnectionServerAddress, ConnectionServerPort, DataProtocol.Cynotor, true, "", "");
                         break;
 
                     case ConnectionTypeEnum.Tcp:
                         cynotor.ng.logtrace.Trace("Starting TCP connection");
-                        cynotor.ng.connections.tcp.client.Start(this, null, ref _TcpClient, ConnectionServerAddress, ConnectionServerPort, DataProtocol.Binary, "");
+                        cynotor.ng.connections.tcp.client.Start(this, null, out _TcpClient, ConnectionServerAddress, ConnectionServerPort, DataProtocol.Cynotor, "");
                         break;
 
                     case ConnectionTypeEnum.Vtp:
                         cynotor.ng.logtrace.Trace("Starting VTP connection");
                         if (_CustomVTPProxy != null)
                         {
-                            cynotor.ng.connections.vtp.client.Start(this, null, ref _VtpClient, vccb._iVtpSettings, _CustomVTPProxy);
+                            cynotor.ng.connections.vtp.client.Start(this, null, out _VtpClient, vccb._iVtpSettings, _CustomVTPProxy);
                         }
                         else
                         {
-                            cynotor.ng.connections.vtp.client.Start(this, null, ref _VtpClient, vccb._iVtpSettings, null);
+                            cynotor.ng.connections.vtp.client.Start(this, null, out _VtpClient, vccb._iVtpSettings, null);
                         }
                         break;
 

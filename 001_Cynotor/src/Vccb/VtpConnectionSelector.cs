@@ -190,7 +190,7 @@ namespace Cynotor.Vccb
                         {
                             // The connection is only a reachability check; it is closed as soon as
                             // it succeeds.
-                            cynotor.ng.connections.ssl.client.Start(this, null, ref _SystemReferenceSsl, _CsAddress, _CsPort, Cynotor.Ng.Connections.DataProtocol.VBC, true, "", "");
+                            cynotor.ng.connections.ssl.client.Start(this, null, out _SystemReferenceSsl, _CsAddress, _CsPort, Cynotor.Ng.Connections.DataProtocol.Cynotor, true, "", "");
                         }
                         else
                         {

@@ -12,6 +12,16 @@ namespace Security.Tests.Core001
     /// </summary>
     public class MessageRoundTripTests
     {
+        /// <summary>
+        /// Tests run in parallel and the shared encode buffer is process-wide, so every message a
+        /// test builds encodes into a buffer of its own.
+        /// </summary>
+        private static T Own<T>(T message) where T : CMessage
+        {
+            message.DisableSharedEncodeBuffer = true;
+            return message;
+        }
+
         private static VoipClientAndConnectionServerMessage RoundTrip(VoipClientAndConnectionServerMessage sent)
         {
             sent.Encode();
@@ -25,7 +35,7 @@ namespace Security.Tests.Core001
         [Fact]
         public void LogonRequest()
         {
-            var m = new UserAccountMessage();
+            var m = Own(new UserAccountMessage());
             m.ieMessageType.Present = true;
             m.ieMessageType.m_eMessageType.Value = UserAccountMessage.EMessageType.eLoginAndPasswordResponse;
             m.iePasswordNonce.Present = true;
@@ -59,7 +69,7 @@ namespace Security.Tests.Core001
         [Fact]
         public void FeedbackCarriesItsRequestNumber()
         {
-            var m = new UserAccountMessage();
+            var m = Own(new UserAccountMessage());
             m.ieMessageType.Present = true;
             m.ieMessageType.m_eMessageType.Value = UserAccountMessage.EMessageType.V2_BE_FE_STORE_FEEDBACK_FORM_REQ;
             m.ieClientReference.Present = true;
@@ -86,7 +96,7 @@ namespace Security.Tests.Core001
         [Fact]
         public void SmsRequest()
         {
-            var m = new SmsMessage();
+            var m = Own(new SmsMessage());
             m.ieMessageType.Present = true;
             m.ieMessageType.m_eMessageType.Value = SmsMessage.MessageType.EMessageType.MESSAGE_SEND_SMS_REQUEST;
             m.ieANr.Present = true;
@@ -119,7 +129,7 @@ namespace Security.Tests.Core001
         public void NarratorVerificationNestedInPortalSession()
         {
             // Narrator -> CVerificationServer -> CUserServer -> CConnectionServer -> Portal.Session
-            var v = new VerificationServerMessage();
+            var v = Own(new VerificationServerMessage());
             v.m_ieMessageType.Present = true;
             v.m_ieMessageType.m_eType = VerificationServerMessage.MessageType.EMessageType.CcNarrator_PhonenumberVerification;
             v.m_ieUserName.Present = true;
@@ -130,18 +140,19 @@ namespace Security.Tests.Core001
             v.m_ieLabel.m_iLabel = 42;
             v.m_iePlatform.Present = true;
             v.m_iePlatform.m_ePlatform = UserAccountMessage.VersionInformation.EPlatform.WinRT;
-            var u = new UserServerMessage();
+            var u = Own(new UserServerMessage());
             u.ieMessageType.Present = true;
             u.ieMessageType.eMessageType = UserServerMessage.EMessageType.CcVerification_Verification;
             u.iePayload.Present = true;
             u.iePayload.Data = v;
-            var c = new ConnectionServerMessage();
+            var c = Own(new ConnectionServerMessage());
             c.ieMessageType.Present = true;
             c.ieMessageType.m_eMessageType.Value = ConnectionServerMessage.MessageType.EMessageType.UserServer;
             c.iePayload.Present = true;
             c.iePayload.Data = u;
             var envelope = new VoipClientAndConnectionServerMessage();
             envelope.iePortalMessage.Present = true;
+            Own(envelope.iePortalMessage.Message.Value);
             envelope.iePortalMessage.Message.Value.ieMessageType.Present = true;
             envelope.iePortalMessage.Message.Value.ieMessageType.m_eMessageType.Value = PortalMessage.MessageType.EMessageType.eSEND_FROM_CLIENT_TO_AGENT;
             envelope.iePortalMessage.Message.Value.ieSessionId.Present = true;
@@ -155,13 +166,13 @@ namespace Security.Tests.Core001
             Assert.Equal(PortalMessage.MessageType.EMessageType.eSEND_FROM_CLIENT_TO_AGENT, p.ieMessageType.m_eMessageType.Value);
             Assert.True(p.ieSessionId.m_bIdCreatedBySender);
             Assert.Equal(9u, p.ieSessionId.m_uiId.Value);
-            var c2 = new ConnectionServerMessage();
+            var c2 = Own(new ConnectionServerMessage());
             Assert.True(c2.Decode(p.iePayload.Data));
             Assert.Equal(ConnectionServerMessage.MessageType.EMessageType.UserServer, c2.ieMessageType.m_eMessageType.Value);
-            var u2 = new UserServerMessage();
+            var u2 = Own(new UserServerMessage());
             Assert.True(u2.Decode(c2.iePayload.Data));
             Assert.Equal(UserServerMessage.EMessageType.CcVerification_Verification, u2.ieMessageType.eMessageType.Value);
-            var v2 = new VerificationServerMessage();
+            var v2 = Own(new VerificationServerMessage());
             Assert.True(v2.Decode(u2.iePayload.Data));
             Assert.Equal(VerificationServerMessage.MessageType.EMessageType.CcNarrator_PhonenumberVerification, v2.m_ieMessageType.m_eType.Value);
             Assert.Equal("carol", v2.m_ieUserName.m_sUsername.Value);
@@ -175,18 +186,18 @@ namespace Security.Tests.Core001
         public void CallStartWithSignalingAndCodecOffer()
         {
             // Voip.SendCallStart through Connection.Send(signaling, simple, bearer)
-            var simple = new SimpleCallControlMessage();
+            var simple = Own(new SimpleCallControlMessage());
             simple.ieMessageType.Present = true;
             simple.ieMessageType.m_eMessageType.Value = SimpleCallControlMessage.MessageType.EMessageType.CallStart;
             simple.ieANumber.Present = true;
             simple.ieANumber.m_sNumber = "+111";
             simple.ieBNumber.Present = true;
             simple.ieBNumber.m_sNumber = "+222";
-            var signaling = new AdditionalCynotorVoipSignalingMessage();
+            var signaling = Own(new AdditionalCynotorVoipSignalingMessage());
             signaling.ieReference.Present = true;
             signaling.ieReference.m_bReferenceOwner = true;
             signaling.ieReference.m_uiReference = 0xABCDu;
-            var bearer = new AdditionalCallControlVoipBearerMessage();
+            var bearer = Own(new AdditionalCallControlVoipBearerMessage());
             foreach (var codec in new[] { ECodec.G711A, ECodec.G711U })
             {
                 var pli = new AdditionalCallControlVoipBearerMessage.PayLoadInfo();
@@ -197,6 +208,7 @@ namespace Security.Tests.Core001
             }
             var envelope = new VoipClientAndConnectionServerMessage();
             envelope.ieCallControlMessage.Present = true;
+            Own(envelope.ieCallControlMessage.Message.Value);
             envelope.ieCallControlMessage.Message.Value.ieAdditionalCynotorVoipSignalingMessage.Present = true;
             envelope.ieCallControlMessage.Message.Value.ieAdditionalCynotorVoipSignalingMessage.Message = signaling;
             envelope.ieCallControlMessage.Message.Value.ieSimpleCallControlMessage.Present = true;

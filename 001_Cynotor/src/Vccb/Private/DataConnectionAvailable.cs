@@ -27,7 +27,7 @@ namespace Cynotor.Vccb.Private
                 // retry. This gives 7 checks in total (counts 0 to 6) before Timeout.
                 _iRetryCount = -1;
                 _iMaxRetries = 6;
-                Cynotor.Ng.TimersV2.CTimers.Instance.Start(10, this, this, ref _SystemReference);
+                Cynotor.Ng.TimersV2.CTimers.Instance.Start(10, this, this, out _SystemReference);
             }
         }
 
@@ -65,7 +65,7 @@ namespace Cynotor.Vccb.Private
                 }
                 else
                 {
-                    Cynotor.Ng.TimersV2.CTimers.Instance.Start(500, this, this, ref _SystemReference);
+                    Cynotor.Ng.TimersV2.CTimers.Instance.Start(500, this, this, out _SystemReference);
                     _bIsTimerRunning = true;
                 }
             }

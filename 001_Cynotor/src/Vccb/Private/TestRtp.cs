@@ -101,8 +101,8 @@ namespace Cynotor.Vccb.Private
 
                 // The interval timer drives repeated attempts and the total timer ends the DNS
                 // phase regardless of how many attempts are still pending.
-                Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramDnsAttemptInterval, this, null, ref _SystemReferenceTimerDnsAttemptInterval);
-                Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramTotalDnsTimeoutMs, this, null, ref _SystemReferenceTimerTotalDnsTimeout);
+                Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramDnsAttemptInterval, this, null, out _SystemReferenceTimerDnsAttemptInterval);
+                Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramTotalDnsTimeoutMs, this, null, out _SystemReferenceTimerTotalDnsTimeout);
 
                 _iNumberOfDnsQueryAttempts = 0;
                 _uiRxCount = 0;
@@ -335,7 +335,7 @@ namespace Cynotor.Vccb.Private
                 {
                     add += "dsfsfdsfd";
                 }
-                cynotor.ng.connections.udp.Start(this, null, ref _SystemReferenceUdpConnection, add, 8192);
+                cynotor.ng.connections.udp.Start(this, null, out _SystemReferenceUdpConnection, add, 8192);
             }
         }
 
@@ -361,8 +361,8 @@ namespace Cynotor.Vccb.Private
             {
                 // The test timeout bounds the whole echo exchange; the send timer paces the
                 // remaining packets after the one sent immediately below.
-                Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramUdpTestTimeout, this, null, ref _SystemReferenceTimerUdpTestTimeout);
-                Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramUdpSendTimeoutMs, this, null, ref _SystemReferenceTimerUdpSendTimeout);
+                Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramUdpTestTimeout, this, null, out _SystemReferenceTimerUdpTestTimeout);
+                Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramUdpSendTimeoutMs, this, null, out _SystemReferenceTimerUdpSendTimeout);
 
                 SendBuffer();
             }
@@ -426,7 +426,7 @@ namespace Cynotor.Vccb.Private
                     cynotor.ng.logtrace.Trace("Timer: DnsAttemptIntervalTimer fired");
                     if (StartTest())
                     {
-                        Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramDnsAttemptInterval, this, null, ref _SystemReferenceTimerDnsAttemptInterval);
+                        Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramDnsAttemptInterval, this, null, out _SystemReferenceTimerDnsAttemptInterval);
                     }
                     else
                     {
@@ -465,7 +465,7 @@ namespace Cynotor.Vccb.Private
                     // one on Up and five from this timer.
                     if (_uiTxCount < 6)
                     {
-                        Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramUdpSendTimeoutMs, this, null, ref _SystemReferenceTimerUdpSendTimeout);
+                        Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramUdpSendTimeoutMs, this, null, out _SystemReferenceTimerUdpSendTimeout);
                     }
 
                 }
