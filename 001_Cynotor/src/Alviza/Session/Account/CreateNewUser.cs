@@ -183,7 +183,7 @@ namespace Cynotor.Vccb.Session.Account
     private void Connection_ConnectError(object sender, Connection.ConnectErrorEventArgs e)
     {
       using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
-        throw new System.NotImplementedException();
+        _State.ConnectionFailed(this, e.SocketError);
       }
     }
 
