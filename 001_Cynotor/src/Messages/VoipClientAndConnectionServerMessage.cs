@@ -10,13 +10,6 @@ namespace Messages
     {
         public static readonly VoipClientAndConnectionServerMessage Instance = new VoipClientAndConnectionServerMessage();
 
-        public VoipClientAndConnectionServerMessage()
-        {
-            // The envelope encodes into its own buffer: the messages inside it encode into the
-            // shared one while the envelope is being written.
-            DisableSharedEncodeBuffer = true;
-        }
-
         public class AckRequest : CIE
         {
         }

@@ -136,28 +136,40 @@ namespace Security.Tests.Framework002
         {
             public class Payload : CIE
             {
-                public CMessageField<VtpSessionMessage> Message;
+                public CMessageField<Middle> Message;
                 public CIntField After;
             }
             public Payload iePayload;
         }
 
-        // The inner message is encoded while the outer one is being written into the shared
-        // buffer; the field after it must still come back.
+        public class Middle : CMessage
+        {
+            public class Payload : CIE
+            {
+                public CMessageField<VtpSessionMessage> Message;
+            }
+            public Payload iePayload;
+        }
+
+        // The inner messages are encoded while the outer one is being written into the shared
+        // buffer, two levels deep; the field after them must still come back.
         [Fact]
         public void MessageFieldCarriesAWholeMessageInsideAnother()
         {
             var envelope = new Envelope();
             envelope.iePayload.Present = true;
-            var inner = envelope.iePayload.Message.Value;
+            var middle = envelope.iePayload.Message.Value;
+            middle.iePayload.Present = true;
+            var inner = middle.iePayload.Message.Value;
             inner.ieEndPointAckSize.Present = true;
             inner.ieEndPointAckSize.size = 1234;
             envelope.iePayload.After = 77;
 
             var decoded = RoundTrip<Envelope>(envelope);
 
-            Assert.Equal(1234, decoded.iePayload.Message.Value.ieEndPointAckSize.size.Value);
-            Assert.False(decoded.iePayload.Message.Value.ieEndPointData.Present);
+            var decodedInner = decoded.iePayload.Message.Value.iePayload.Message.Value;
+            Assert.Equal(1234, decodedInner.ieEndPointAckSize.size.Value);
+            Assert.False(decodedInner.ieEndPointData.Present);
             Assert.Equal(77, decoded.iePayload.After.Value);
         }
 

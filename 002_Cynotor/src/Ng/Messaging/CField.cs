@@ -791,6 +791,7 @@ namespace Cynotor.Ng.Messaging
   public class CMessageField<T> : IField, IClearable where T : CMessage, new()
   {
     private T _Value;
+    private T _OwnBufferOf;
 
     public static implicit operator CMessageField<T>(T value)
     {
@@ -817,11 +818,12 @@ namespace Cynotor.Ng.Messaging
 
     public Boolean Encode(ref Byte[] aBuffer, ref Int32 iBufferPos)
     {
-      // The enclosing message may be encoding into the shared buffer; the inner message then
-      // gets a buffer of its own, so its encoding does not overwrite the outer one.
-      if (ReferenceEquals(Value.EncodedBuffer, aBuffer))
+      // An enclosing message, at any depth, may be encoding into the shared buffer; the inner
+      // message gets a buffer of its own, so its encoding does not overwrite the outer one.
+      if (!ReferenceEquals(_OwnBufferOf, Value))
       {
         Value.DisableSharedEncodeBuffer = true;
+        _OwnBufferOf = Value;
       }
       Value.Encode();
       Int32 iLength = Value.EncodedBufferSize;
