@@ -16,11 +16,7 @@ using Windows.UI.Xaml.Media;
 using Windows.Storage;
 using Windows.System;
 using WinRTBase.Vccb.Implementation;
-using WinRTBase.Internal;
 using WinRTBase.Code;
-using VoipCommonCodeBase.Control;
-using VoipCommonCodeBase.Control.Implementation;
-using VoipCommonCodeBase.Utilities;
 using Cynotor.Vccb;
 using VoipCommonCodeBase.Extension;
 using WinRTBase.Code.AudioHardware;
@@ -181,7 +177,7 @@ namespace WinRTBase
 
             command = new SettingsCommand("Feedback", "Feedback", (command1) =>
                {
-                   Flyout.Instance.ShowFeedback();
+                   WinRTBase.Flyouts.Flyout.Instance.ShowFeedback();
                });
 
             args.Request.ApplicationCommands.Add(command);
@@ -197,7 +193,7 @@ namespace WinRTBase
 
             command = new SettingsCommand("About", "About", (command1) =>
             {
-                Flyout.Instance.ShowAbout();
+                WinRTBase.Flyouts.Flyout.Instance.ShowAbout();
             });
 
             args.Request.ApplicationCommands.Add(command);

@@ -2,7 +2,6 @@ using System;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Vccb;
 using Cynotor.Vccb.Session.Call;
-using Cynotor.Vccb.Session.Impl;
 
 namespace WinRTBase.Code
 {

@@ -6,7 +6,6 @@ using Windows.Security.Cryptography.Core;
 using Windows.Storage.Streams;
 using Windows.UI.Popups;
 
-using Cynotor.Framework.Messages;
 
 namespace WinRTBase.Code
 {

@@ -5,7 +5,6 @@ using Windows.Storage;
 using Windows.Security.Cryptography.Core;
 using Windows.Security.Cryptography;
 using Windows.Storage.Streams;
-using Cynotor.Framework.Common;
 
 namespace WinRTBase.Code
 {

@@ -2,7 +2,6 @@ using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Markup;
 using Windows.UI.Xaml.Media;
-using WinRTXamlToolkit.Controls.Extensions;
 
 namespace WinRTBase.Code
 {

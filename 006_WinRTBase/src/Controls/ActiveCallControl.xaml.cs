@@ -1,5 +1,4 @@
 using System;
-using Cynotor.Messaging.Recorder;
 using Cynotor.Ng.LogTrace;
 using Windows.UI;
 using Windows.UI.Xaml;

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
-using Cynotor.Vccb.Session.Call.Voip;
+using static Cynotor.Vccb.Session.Call.Voip;
 using WinRTBase.Code;
 using WinRTBase.Code.AudioHardware;
 

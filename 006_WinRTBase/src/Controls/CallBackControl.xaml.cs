@@ -10,7 +10,6 @@ using Windows.UI.Xaml.Documents;
 using Windows.UI.Xaml.Navigation;
 using Windows.UI.Xaml.Media;
 
-using cynotor.framework;
 
 using WinRTBase;
 

@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using Cynotor.Ng.LogTrace;
 using Dbs;
 using WinRTBase.Code;
-using WinRTBase.Utils;
 
 namespace WinRTBase.Controls
 {

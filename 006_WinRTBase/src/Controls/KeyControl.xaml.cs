@@ -1,7 +1,6 @@
 using Windows.Media.Core;
 using Windows.Media.Playback;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.Services;
 using WinRTBase.Code;
 using Cynotor.Ng.TimersV2;
 using Cynotor.Ng.Synchronization1;

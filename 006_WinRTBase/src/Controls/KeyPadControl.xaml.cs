@@ -8,17 +8,11 @@ using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Animation;
-using NativeAudio.VoipExtensions;
 using Windows.ApplicationModel.Core;
 using System.Threading;
 using Windows.UI.Core;
 using Windows.Foundation.Metadata;
-using WinRTBase.Utilities;
-using WinRTBase.ViewModels;
 using Windows.Foundation.Collections;
-using WinRTXamlToolkit.Debugging;
-using WinRTXamlToolkit.Tools;
-using WinRTXamlToolkit.IO.Extensions;
 using Windows.Storage;
 using System.Runtime.Serialization.Json;
 

@@ -1,5 +1,5 @@
 using System;
-using cynotor;
+using static cynotor;
 using Windows.Foundation;
 using Windows.System;
 using Windows.UI.Core;

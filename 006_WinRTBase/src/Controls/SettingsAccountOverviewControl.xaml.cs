@@ -3,9 +3,7 @@ using System;
 using System.Linq;
 using Cynotor.Ng.Connections.AutoLogin;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.Messages;
 using Cynotor.Vccb;
-using Cynotor.Vccb.Enums;
 using Windows.Storage;
 using Windows.UI.Popups;
 using Windows.UI.Xaml;
@@ -17,7 +15,6 @@ using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Animation;
 using Windows.UI.Xaml.Navigation;
 
-using WinRTBase.PanelsSource;
 using WinRTBase.Code;
 using Cynotor.Ng.Connections;
 using NativeMisc;

@@ -16,7 +16,6 @@ using Windows.UI.Popups;
 using Windows.ApplicationModel.Resources;
 using Windows.System;
 using Windows.Networking.PushNotifications;
-using WinRTBase.UserControls;
 
 
 

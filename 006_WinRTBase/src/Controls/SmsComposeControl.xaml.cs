@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Cynotor.Ng.Synchronization1;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.PortableFileSystem;
 using System;
 using System.Runtime.InteropServices.WindowsRuntime;
 using Cynotor.Vccb;

@@ -110,7 +110,7 @@ namespace WinRTBase.Controls
 
 
     /// <param name="clientReference">the guismessage</param>
-    void ISendSms.Failed(Object systemReference, Object clientReference, string description, Record smsRecord)
+    void ISendSms.Failed(Object systemReference, Object clientReference, string description, Dbs.History.Sms.Record smsRecord)
     {
       using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
       {
@@ -196,12 +196,12 @@ namespace WinRTBase.Controls
     }
 
 
-    void Dbs.History.Sms.IGet.Success(Object systemReference, Object clientReference, List<Record> historyRecords)
+    void Dbs.History.Sms.IGet.Success(Object systemReference, Object clientReference, List<Dbs.History.Sms.Record> historyRecords)
     {
       using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
       {
         // Populate the sms history gui control with guirecords from the db
-        foreach (Record smsRecord in historyRecords)
+        foreach (Dbs.History.Sms.Record smsRecord in historyRecords)
         {
           // False appends each record, so the list keeps the order the database returned.
           TheSmsHistoryControl.AddSms(smsRecord, false);

@@ -8,7 +8,7 @@ using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
 using WinRTBase.Code;
-using cynotor;
+using static cynotor;
 using System.Net.Http;
 
 namespace WinRTBase.Controls

@@ -18,7 +18,6 @@ using Cynotor.Ng.Synchronization1;
 using Windows.UI.Input;
 using _lf = Cynotor.Ng.LogTrace;
 using Cynotor.Ng.TimersV2;
-using Cynotor.Ng.Localization1;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Vccb.Session.Call;
 

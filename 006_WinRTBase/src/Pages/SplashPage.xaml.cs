@@ -1,5 +1,4 @@
 using Messages.UserAccountMessage;
-using Cynotor.Messaging;
 using Cynotor.Vccb;
 using WinRTBase.Code;
 using Windows.ApplicationModel.Core;

@@ -1023,8 +1023,6 @@ namespace WinRTBase.WinRTBase_XamlTypeInfo
                 if (_otherProviders == null)
                 {
                     _otherProviders = new System.Collections.Generic.List<Windows.UI.Xaml.Markup.IXamlMetadataProvider>();
-                    global::Windows.UI.Xaml.Markup.IXamlMetadataProvider provider = new global::WinRTXamlToolkit.WinRTXamlToolkit_8_0_XamlTypeInfo.XamlMetaDataProvider();
-                    _otherProviders.Add(provider);
                 }
                 return _otherProviders;
             }

@@ -1,4 +1,3 @@
-using NativeMethods;
 
 namespace WinRTBase.Code.AudioHardware
 {

@@ -1,10 +1,8 @@
 using System;
-using cynotor.vccb;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Ng.Connections;
 using Cynotor.Ng.Connections.Tcp;
 using Cynotor.Ng.Connections.Udp;
-using Cynotor.Ng.Services;
 using Windows.UI.Xaml;
 using Cynotor.Ng.Synchronization1;
 

@@ -1,5 +1,4 @@
 using System;
-using cynotor.vccb;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Ng.Connections.Udp;
 using Cynotor.Ng.Synchronization1;

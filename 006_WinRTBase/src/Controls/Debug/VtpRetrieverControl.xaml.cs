@@ -1,11 +1,9 @@
 using System;
 using System.Runtime.InteropServices.WindowsRuntime;
-using cynotor.ng;
 using Cynotor.Ng;
 using Cynotor.Ng.Connections.Vtp;
 using Cynotor.Ng.Connections.Vtp.Private;
 using Cynotor.Ng.LogTrace;
-using Cynotor.Ng.LogTrace.TraceType;
 using Windows.Foundation;
 using Windows.Globalization;
 using Windows.UI.Xaml;
@@ -88,14 +86,14 @@ namespace WinRTBase.Controls.Debug
         {
             using (CLogTrace.FunctionEntry(TraceLevel.Trace, null, "Success"))
             {
-                logtrace.TraceFunctionParameter(TraceLevel.Trace, "proxy", proxy);
+                cynotor.ng.logtrace.TraceFunctionParameter(TraceLevel.Trace, "proxy", proxy);
             }
         }
         void IGoogleDocsRetriever.Error(Object systemReference, Object clientReference, string description)
         {
             using (CLogTrace.FunctionEntry(TraceLevel.Trace, null, "Error"))
             {
-                logtrace.TraceFunctionParameter(TraceLevel.Trace, "description", description);
+                cynotor.ng.logtrace.TraceFunctionParameter(TraceLevel.Trace, "description", description);
             }
         }
     }

@@ -1,7 +1,4 @@
-using Jalmevan.WindowsLive.Controls.Data;
 using Messages.UserAccountMessage;
-using Cynotor.Messaging;
-using Cynotor.Messaging.VoIP;
 using Cynotor.Vccb;
 using Cynotor.Ng.LogTrace;
 using WinRTBase.Code;

@@ -7,10 +7,6 @@ using VoipCommonCodeBase.Extendable;
 
 using WinRTBase.Code;
 using Dbs.History.Call;
-using VoipCommonCodeBase.Extendable.Media;
-using Dbs.History.Messaging;
-using VoipCommonCodeBase.Extendable.Messaging;
-using VoipCommonCodeBase.Utilities;
 using Cynotor.Ng.LogTrace;
 
 namespace WinRTBase.Vccb.Implementation

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using cynotor.messages.Framework;
-using cynotor.messages.database;
 using SQLite;
 using WinRTBase.Code;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Ng.Synchronization1;
-using Cynotor.Ng.Trace;
 
 //
 // Abstract:

@@ -1,12 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using cynotor.messages.Framework;
-using cynotor.messages.database;
 using SQLite;
 using WinRTBase.Code;
 using Cynotor.Ng.LogTrace;
 using Cynotor.Ng.Synchronization1;
-using Cynotor.Ng.Trace;
 
 //
 // Abstract:
