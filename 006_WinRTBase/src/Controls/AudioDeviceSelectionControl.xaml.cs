@@ -1,4 +1,3 @@
-using NativeMisc;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;

@@ -1,4 +1,3 @@
-using NativeMisc;
 using System;
 using System.Linq.Expressions;
 using Windows.UI;

@@ -1,4 +1,3 @@
-using NativeAudio;
 using System;
 using System.Linq;
 using Cynotor.Ng.Connections.AutoLogin;
@@ -17,7 +16,6 @@ using Windows.UI.Xaml.Navigation;
 
 using WinRTBase.Code;
 using Cynotor.Ng.Connections;
-using NativeMisc;
 
 namespace WinRTBase.Controls
 {

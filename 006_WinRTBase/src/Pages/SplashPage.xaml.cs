@@ -1,4 +1,3 @@
-using Messages.UserAccountMessage;
 using Cynotor.Vccb;
 using WinRTBase.Code;
 using Windows.ApplicationModel.Core;

@@ -102,7 +102,7 @@ namespace Dbs.Settings.SmsOtherParty
                 // reports its own failure message.
                 if (messageRecord != null)
                 {
-                    lock (Program.g.synchronization)
+                    lock (cynotor.ng.synchronization)
                     {
                         using (CLogTrace.FunctionEntry())
                         {
@@ -129,7 +129,7 @@ namespace Dbs.Settings.SmsOtherParty
                 //
                 else
                 {
-                    lock (Program.g.synchronization)
+                    lock (cynotor.ng.synchronization)
                     {
                         using (CLogTrace.FunctionEntry())
                         {
@@ -146,7 +146,7 @@ namespace Dbs.Settings.SmsOtherParty
             //
             else
             {
-                lock (Program.g.synchronization)
+                lock (cynotor.ng.synchronization)
                 {
                     using (CLogTrace.FunctionEntry())
                     {
@@ -169,7 +169,7 @@ namespace Dbs.Settings.SmsOtherParty
         /// </summary>
         private async Task<bool> Open()
         {
-            lock (Program.g.synchronization)
+            lock (cynotor.ng.synchronization)
             {
                 using (CLogTrace.FunctionEntry())
                 {
@@ -199,7 +199,7 @@ namespace Dbs.Settings.SmsOtherParty
             }
             catch (Exception ex)
             {
-                CTrace.Trace(ex.Message);
+                cynotor.ng.logtrace.Trace(ex.Message);
             }
 
             return false;
@@ -210,7 +210,7 @@ namespace Dbs.Settings.SmsOtherParty
         /// </summary>
         private async Task<List<Record>> RunQuery(string query, params object[] args)
         {
-            lock (Program.g.synchronization)
+            lock (cynotor.ng.synchronization)
             {
                 using (CLogTrace.FunctionEntry())
                 {
@@ -236,7 +236,7 @@ namespace Dbs.Settings.SmsOtherParty
         /// </summary>
         private void Clear()
         {
-            lock (Program.g.synchronization)
+            lock (cynotor.ng.synchronization)
             {
                 using (CLogTrace.FunctionEntry())
                 {

@@ -88,11 +88,11 @@ namespace Dbs.Settings.SmsOtherParty
                 //
                 if (await InsertOtherParty() == true)
                 {
-                    lock (Program.g.synchronization)
+                    lock (cynotor.ng.synchronization)
                     {
                         using (CLogTrace.FunctionEntry())
                         {
-                            CTrace.Trace("Insert OtherParty Success");
+                            cynotor.ng.logtrace.Trace("Insert OtherParty Success");
 
                             if (_Interface != null)
                             {
@@ -107,7 +107,7 @@ namespace Dbs.Settings.SmsOtherParty
                 //
                 else
                 {
-                    lock (Program.g.synchronization)
+                    lock (cynotor.ng.synchronization)
                     {
                         using (CLogTrace.FunctionEntry())
                         {
@@ -129,7 +129,7 @@ namespace Dbs.Settings.SmsOtherParty
             //
             else
             {
-                lock (Program.g.synchronization)
+                lock (cynotor.ng.synchronization)
                 {
                     using (CLogTrace.FunctionEntry())
                     {
@@ -173,7 +173,7 @@ namespace Dbs.Settings.SmsOtherParty
             }
             catch (Exception ex)
             {
-                CTrace.Trace(ex.Message);
+                cynotor.ng.logtrace.Trace(ex.Message);
             }
 
             return false;
@@ -208,7 +208,7 @@ namespace Dbs.Settings.SmsOtherParty
         /// </summary>
         private void Close()
         {
-            lock (Program.g.synchronization)
+            lock (cynotor.ng.synchronization)
             {
                 using (CLogTrace.FunctionEntry())
                 {
