@@ -87,7 +87,11 @@ namespace XamlGenerator
     }
 
 #if !GENERATOR
-    /// <summary>Writes the markup of each view to OutputDirectory/XamlPath, with the handlers found in Sources.</summary>
+    /// <summary>
+    /// Writes the markup of each view to OutputDirectory/XamlPath. A handler is a method with parameters declared
+    /// in a file that declares the view's class, the class of its root element, or (following their base lists)
+    /// a base of these.
+    /// </summary>
     public class XamlMarkupTask : Task
     {
         [Required] public ITaskItem[] Markup { get; set; }
@@ -97,18 +101,39 @@ namespace XamlGenerator
 
         public override bool Execute()
         {
-            var methods = new HashSet<string>();
-            var declaration = new Regex(@"\bvoid\s+(\w+)\s*\(");
+            var methods = new Dictionary<string, HashSet<string>>();
+            var bases = new Dictionary<string, HashSet<string>>();
+            var declaration = new Regex(@"\bvoid\s+(\w+)\s*\(\s*[^)\s]");
+            var classes = new Regex(@"\bclass\s+(\w+)(?:<[^>]*>)?\s*(?::\s*(?:global::)?([\w.]+))?");
             foreach (var source in Sources ?? new ITaskItem[0])
-                foreach (Match m in declaration.Matches(File.ReadAllText(source.ItemSpec)))
-                    methods.Add(m.Groups[1].Value);
+            {
+                string text = File.ReadAllText(source.ItemSpec);
+                var declared = declaration.Matches(text).Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+                foreach (Match c in classes.Matches(text))
+                {
+                    string name = c.Groups[1].Value;
+                    if (!methods.ContainsKey(name)) { methods[name] = new HashSet<string>(); bases[name] = new HashSet<string>(); }
+                    methods[name].UnionWith(declared);
+                    if (c.Groups[2].Success) bases[name].Add(c.Groups[2].Value.Split('.').Last());
+                }
+            }
             var written = new List<ITaskItem>();
             foreach (var item in Markup)
             {
+                string text = File.ReadAllText(item.ItemSpec);
+                var root = XamlMarkup.Parse(text).Root;
+                var chain = new List<string> { root.Name.LocalName };
+                string xClass = (string)root.Attribute(XamlMarkup.ClassAttribute);
+                if (xClass != null) chain.Add(xClass.Split('.').Last());
+                for (int i = 0; i < chain.Count; i++)
+                    if (bases.ContainsKey(chain[i]))
+                        chain.AddRange(bases[chain[i]].Where(b => !chain.Contains(b)));
+                var handlers = new HashSet<string>(chain.Where(methods.ContainsKey).SelectMany(c => methods[c]));
+
                 string target = Path.Combine(OutputDirectory, item.GetMetadata("XamlPath"));
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
-                string text = XamlMarkup.Strip(File.ReadAllText(item.ItemSpec), methods.Contains);
-                if (!File.Exists(target) || File.ReadAllText(target) != text) File.WriteAllText(target, text);
+                string markup = XamlMarkup.Strip(text, handlers.Contains);
+                if (!File.Exists(target) || File.ReadAllText(target) != markup) File.WriteAllText(target, markup);
                 var output = new TaskItem(target);
                 output.SetMetadata("XamlPath", item.GetMetadata("XamlPath"));
                 written.Add(output);
