@@ -97,7 +97,6 @@ namespace XamlGenerator
         [Required] public ITaskItem[] Markup { get; set; }
         public ITaskItem[] Sources { get; set; }
         [Required] public string OutputDirectory { get; set; }
-        [Output] public ITaskItem[] Written { get; set; }
 
         public override bool Execute()
         {
@@ -117,7 +116,6 @@ namespace XamlGenerator
                     if (c.Groups[2].Success) bases[name].Add(c.Groups[2].Value.Split('.').Last());
                 }
             }
-            var written = new List<ITaskItem>();
             foreach (var item in Markup)
             {
                 string text = File.ReadAllText(item.ItemSpec);
@@ -134,11 +132,7 @@ namespace XamlGenerator
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 string markup = XamlMarkup.Strip(text, handlers.Contains);
                 if (!File.Exists(target) || File.ReadAllText(target) != markup) File.WriteAllText(target, markup);
-                var output = new TaskItem(target);
-                output.SetMetadata("XamlPath", item.GetMetadata("XamlPath"));
-                written.Add(output);
             }
-            Written = written.ToArray();
             return true;
         }
     }
