@@ -39,14 +39,14 @@ namespace WinRTBase.Code
                 {
                     switch (_VoipCall.EndCause)
                     {
-                        case Voip.EndCauseEnum.voip_end_proxyfailed:
+                        case Voip.EndCauseEnum.FeatureNotSupported:
                             Misc.MessageBoxRT("The call could not be started", "This feature is not supported by your provider.");
                             break;
-                        case Voip.EndCauseEnum.voip_end_mediafailed:
-                        case Voip.EndCauseEnum.voip_end_nocodec:
+                        case Voip.EndCauseEnum.NoCaptureDeviceAvailable:
+                        case Voip.EndCauseEnum.NoRenderDeviceAvailable:
                             Misc.MessageBoxRT("The call could not be started", "Make sure that your system has a suitable speaker and microphone built-in, or that you have plugged in a suitable headset.");
                             break;
-                        case Voip.EndCauseEnum.voip_end_unspecified:
+                        case Voip.EndCauseEnum.Unknown:
                             Misc.MessageBoxRT("The call could not be started", "An unknown error occurred. Please restart the application. If the problems persist please contact the helpdesk.");
                             break;
                         default:
@@ -96,7 +96,7 @@ namespace WinRTBase.Code
                 {
                     switch (ActiveCallBackCall.EndCause)
                     {
-                        case Callback.EndCauseEnum.callback_end_unsupported:
+                        case Callback.EndCauseEnum.ServiceNotAllowedForThisLabel:
                             Misc.MessageBoxRT("Not supported", "This feature is not supported by your provider.");
                             break;
                         default:
@@ -133,7 +133,7 @@ namespace WinRTBase.Code
                 if (_VoipCall != null)
                 {
                     _VoipCall.StateChanged -= _VoipCall_StateChanged;
-                    _VoipCall.End(Voip.EndCauseEnum.voip_end_userrequested);
+                    _VoipCall.End(Voip.EndCauseEnum.NormalLocal);
                     _VoipCall = null;
                 }
             }

@@ -144,16 +144,16 @@ namespace WinRTBase.Code
         {
             switch (call.CurrentState)
             {
-                case Cynotor.Vccb.Session.Call.Voip.StateEnum.eDialing:
+                case Cynotor.Vccb.Session.Call.Voip.StateEnum.Dialing:
                     return "dialing...";
 
-                case Cynotor.Vccb.Session.Call.Voip.StateEnum.eRinging:
+                case Cynotor.Vccb.Session.Call.Voip.StateEnum.Ringing:
                     return "ringing...";
 
-                case Cynotor.Vccb.Session.Call.Voip.StateEnum.eConnected:
+                case Cynotor.Vccb.Session.Call.Voip.StateEnum.Connected:
                     return "connected";
 
-                case Cynotor.Vccb.Session.Call.Voip.StateEnum.eEnded:
+                case Cynotor.Vccb.Session.Call.Voip.StateEnum.Ended:
                     return string.Format("{0}: {1}", Cynotor.Vccb.ErrorServerInfo.Instance.GetHeader("Ended"), 
                         Cynotor.Vccb.ErrorServerInfo.Instance.GetMediumText(CallEndCauseToReadableString(call.EndCause)));
 
@@ -166,31 +166,31 @@ namespace WinRTBase.Code
         {
             switch (endcause)
             {
-                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.eCalleeBusy:
+                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.Busy:
                     return "busy";
 
-                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.eConnectionLost:
+                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.ConnectionLost:
                     return "connection lost";
 
-                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.eCalleeDidntAnswer:
+                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.NoAnswer:
                     return "the other party did not answer your call";
 
-                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.eRemote:
+                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.NormalRemote:
                     return "the other party ended the call";
 
-                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.eLocal:
+                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.NormalLocal:
                     return "you ended the call";
 
-                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.eInsufficientFunds:
+                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.BalanceTooLow:
                     return "balance too low";
 
-                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.eInvalidNumber:
+                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.InvalidNumber:
                     return "invalid number";
 
-                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.eNoMicrophone:
+                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.NoCaptureDeviceAvailable:
                     return "no microphone available";
 
-                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.eNoSpeaker:
+                case Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.NoRenderDeviceAvailable:
                     return "no speaker device available";
 
                 default:
@@ -202,23 +202,23 @@ namespace WinRTBase.Code
         {
             switch (cbCall.CurrentState)
             {
-                case Cynotor.Vccb.Session.Call.Callback.StateEnum.eWaitingForCallerToDial:
-                case Cynotor.Vccb.Session.Call.Callback.StateEnum.eWaitingForCalleeToDial:
+                case Cynotor.Vccb.Session.Call.Callback.StateEnum.ASideDialing:
+                case Cynotor.Vccb.Session.Call.Callback.StateEnum.BSideDialing:
                     return "dialing...";
 
-                case Cynotor.Vccb.Session.Call.Callback.StateEnum.eWaitingForCallerAnswer:
-                case Cynotor.Vccb.Session.Call.Callback.StateEnum.eWaitingForCalleeAnswer:
+                case Cynotor.Vccb.Session.Call.Callback.StateEnum.ASideRinging:
+                case Cynotor.Vccb.Session.Call.Callback.StateEnum.BSideRinging:
                     return "ringing...";
 
-                case Cynotor.Vccb.Session.Call.Callback.StateEnum.eWaitingForCallerToEnd:
-                case Cynotor.Vccb.Session.Call.Callback.StateEnum.eWaitingForCalleeToEnd:
+                case Cynotor.Vccb.Session.Call.Callback.StateEnum.ASideConnected:
+                case Cynotor.Vccb.Session.Call.Callback.StateEnum.BSideConnected:
                     return "connected";
 
-                case Cynotor.Vccb.Session.Call.Callback.StateEnum.eEnded:
+                case Cynotor.Vccb.Session.Call.Callback.StateEnum.Ended:
                     return string.Format("{0}: {1}", Cynotor.Vccb.ErrorServerInfo.Instance.GetHeader("Ended"),
                         Cynotor.Vccb.ErrorServerInfo.Instance.GetMediumText(CallBackEndCauseToReadableString(cbCall.EndCause)));
                 
-                case Cynotor.Vccb.Session.Call.Callback.StateEnum.eReady:
+                case Cynotor.Vccb.Session.Call.Callback.StateEnum.SessionStarted:
                     return "Setting up call";
 
                 default:
@@ -230,31 +230,31 @@ namespace WinRTBase.Code
         {
             switch (endcause)
             {
-                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.eCalleeBusy:
+                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.Busy:
                     return "busy";
 
-                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.eConnectionLost:
+                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.ConnectionLost:
                     return "connection lost";
 
-                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.eCalleeDidntAnswer:
+                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.NoAnswer:
                     return "the other party did not answer your call";
 
-                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.eOtherPartyinitiated:
+                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.NormalRemote:
                     return "the other party ended the call";
 
-                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.eYouInitiated:
+                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.NormalLocal:
                     return "you ended the call";
 
-                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.eSystemFailure:
+                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.SystemFailure:
                     return "system failure";
 
-                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.eNumberDoesNotExist:
+                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.NotFound:
                     return "number does not exist";
 
-                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.eInsufficientFunds:
+                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.BalanceTooLow:
                     return "balance too low";
 
-                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.eInvalidNumber:
+                case Cynotor.Vccb.Session.Call.Callback.EndCauseEnum.InvalidNumber:
                     return "invalid number";
 
                 default:

@@ -1,5 +1,5 @@
 using System;
-using Cynotor.Vccb.Connection;
+using static Cynotor.Vccb.Connection;
 using VCCB = Cynotor.Vccb;
 using Windows.Storage;
 using Windows.Security.Cryptography.Core;
@@ -317,7 +317,7 @@ namespace WinRTBase.Code
             /// <summary>
             /// Stored as the enum name text, not its number, so renaming a member of
             /// ConnectionTypeEnum makes Enum.Parse throw on values saved under the old name.
-            /// Defaults to Https when unset.
+            /// Defaults to Ssl when unset.
             /// </summary>
             public static ConnectionTypeEnum Type
             {
@@ -326,7 +326,7 @@ namespace WinRTBase.Code
                     if (ApplicationData.Current.LocalSettings.Values["ConnectionServer_Type"] != null)
                         return (ConnectionTypeEnum)Enum.Parse(typeof(ConnectionTypeEnum), ApplicationData.Current.LocalSettings.Values["ConnectionServer_Type"].ToString());
                     else
-                        return ConnectionTypeEnum.Https;
+                        return ConnectionTypeEnum.Ssl;
                 }
                 set
                 {

@@ -72,7 +72,7 @@ namespace WinRTBase.Controls
 
                 // Repeating 500 ms timer that drives Expired, which refreshes the status text
                 // about twice a second.
-                cynotor.ng.timersv2.Start(500, true, this, null, ref this._SystemReferenceTimer);
+                cynotor.ng.timersv2.Start(500, true, this, null, out this._SystemReferenceTimer);
 
                 Popup.IsOpen = true;
             }
@@ -105,9 +105,9 @@ namespace WinRTBase.Controls
             {
                 Callback call = sender as Callback;
 
-                // Only ENDED is treated as the end of a call-back; other states are shown by the
+                // Only Ended is treated as the end of a call-back; other states are shown by the
                 // timer.
-                if (call.CurrentState == Callback.StateEnum.ENDED)
+                if (call.CurrentState == Callback.StateEnum.Ended)
                 {
                     // The handler detaches itself so later state changes of this call no longer
                     // reach the popup.
@@ -138,9 +138,9 @@ namespace WinRTBase.Controls
             {
                 Voip voipCall = sender as Voip;
 
-                // For a call only ERROR switches to the error look; other states are shown by the
+                // For a call only Ended switches to the error look; other states are shown by the
                 // timer.
-                if (voipCall.CurrentState == Voip.StateEnum.ERROR)
+                if (voipCall.CurrentState == Voip.StateEnum.Ended)
                 {
                     voipCall.StateChanged -= this.VoipCall_StateChanged;
 
@@ -258,7 +258,7 @@ namespace WinRTBase.Controls
                 {
                     switch (voipCall.CurrentState)
                     {
-                        case Voip.StateEnum.CONNECTED:
+                        case Voip.StateEnum.Connected:
                             {
                                 Status = "Connected: " + voipCall.ConnectDuration;
                                 break;
@@ -276,7 +276,7 @@ namespace WinRTBase.Controls
                 {
                     switch (callbackCall.CurrentState)
                     {
-                        case Callback.StateEnum.CONNECTED:
+                        case Callback.StateEnum.BSideConnected:
                             {
                                 Status = "Connected: " + callbackCall.ConnectDuration;
                                 break;

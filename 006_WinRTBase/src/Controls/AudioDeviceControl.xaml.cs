@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
-using Cynotor.Vccb.Session.Call.Voip;
+using static Cynotor.Vccb.Session.Call.Voip;
 using WinRTBase.Code;
 using WinRTBase.Code.AudioHardware;
 
@@ -91,7 +91,7 @@ namespace WinRTBase.Controls
                 {
                     if (ActiveCalls.Instance.ActiveVoipCall != null)
                     {
-                        ActiveCalls.Instance.ActiveVoipCall.End(EndCauseEnum.MediaCaptureFailure);
+                        ActiveCalls.Instance.ActiveVoipCall.End(EndCauseEnum.NoCaptureDeviceAvailable);
                         // The early return only happens when a call is active; with no devices and
                         // no call, the lists are still rebuilt below, which also requires
                         // CaptureDevices to be non-null or the foreach throws.
@@ -186,7 +186,7 @@ namespace WinRTBase.Controls
                 {
                     if (ActiveCalls.Instance.ActiveVoipCall != null)
                     {
-                        ActiveCalls.Instance.ActiveVoipCall.End(EndCauseEnum.MediaRenderFailure);
+                        ActiveCalls.Instance.ActiveVoipCall.End(EndCauseEnum.NoRenderDeviceAvailable);
                         // Same rule as for capture: with an active call and no render devices the
                         // call ends and the list keeps its old contents.
                         return;

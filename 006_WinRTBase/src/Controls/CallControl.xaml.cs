@@ -146,7 +146,7 @@ namespace WinRTBase.Controls
                     return;
                 }
 
-                if (vccb.state.AccountState == Cynotor.Vccb.State.AccountStateEnum.LoggedIn)
+                if (vccb.state.AccountState == Cynotor.Vccb.State.AccountStateEnum.SignedIn)
                 {
                     if ((ActiveCalls.Instance.ActiveVoipCall == null) && (ActiveCalls.Instance.ActiveCallBackCall == null))
                     {
@@ -175,7 +175,7 @@ namespace WinRTBase.Controls
             lock (cynotor.ng.synchronization)
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
-                    if (vccb.state.AccountState == Cynotor.Vccb.State.AccountStateEnum.LoggedIn)
+                    if (vccb.state.AccountState == Cynotor.Vccb.State.AccountStateEnum.SignedIn)
                     {
                         string ANr = "";
 
@@ -292,7 +292,7 @@ namespace WinRTBase.Controls
             lock (cynotor.ng.synchronization)
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
-                    if (vccb.state.AccountState == Cynotor.Vccb.State.AccountStateEnum.LoggedIn)
+                    if (vccb.state.AccountState == Cynotor.Vccb.State.AccountStateEnum.SignedIn)
                     {
                         if (vccb.account.SupportedFeatures.SMS)
                         {
@@ -336,7 +336,7 @@ namespace WinRTBase.Controls
             lock (cynotor.ng.synchronization)
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
-                    if (vccb.state.AccountState == Cynotor.Vccb.State.AccountStateEnum.LoggedIn)
+                    if (vccb.state.AccountState == Cynotor.Vccb.State.AccountStateEnum.SignedIn)
                     {
                         bool bEnabled = !string.IsNullOrEmpty(tbPhoneNumber.Text);
                         if (bEnabled)

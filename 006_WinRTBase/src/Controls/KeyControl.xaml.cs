@@ -95,7 +95,7 @@ namespace WinRTBase.Controls
 			{
 				// 1 * 1000 ms is the one-second hold; the pointer args go along as the client
 				// reference for Expired.
-				Cynotor.Ng.TimersV2.Timers.Start(1 * 1000, this, e, out _TimerSystemReference);
+				cynotor.ng.timersv2.Start(1 * 1000, this, e, out _TimerSystemReference);
 			}
 		}
 
@@ -107,7 +107,7 @@ namespace WinRTBase.Controls
 				// click.
 				if (_TimerSystemReference != null)
 				{
-					Cynotor.Ng.TimersV2.Timers.Cancel(_TimerSystemReference);
+					cynotor.ng.timersv2.Cancel(_TimerSystemReference);
 					_TimerSystemReference = null;
 				}
 			}

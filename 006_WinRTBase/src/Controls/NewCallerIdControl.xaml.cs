@@ -44,15 +44,15 @@ namespace WinRTBase.Controls
                 switch (cbi.Content.ToString())
                 {
                     case "Home":
-                        return PhoneNrInfo.EPhoneNrType.EHome;
+                        return PhoneNrInfo.EPhoneNrType.Home;
                     case "Office":
-                        return PhoneNrInfo.EPhoneNrType.EOffice;
+                        return PhoneNrInfo.EPhoneNrType.Office;
                     case "Mobile":
-                        return PhoneNrInfo.EPhoneNrType.EMobile;
+                        return PhoneNrInfo.EPhoneNrType.Mobile;
                     case "Voip":
-                        return PhoneNrInfo.EPhoneNrType.EVoip;
+                        return PhoneNrInfo.EPhoneNrType.Voip;
                     case "Fax":
-                        return PhoneNrInfo.EPhoneNrType.EFax;
+                        return PhoneNrInfo.EPhoneNrType.Fax;
                     default:
                         return default(PhoneNrInfo.EPhoneNrType);
                 }

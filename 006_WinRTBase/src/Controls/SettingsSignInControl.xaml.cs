@@ -50,7 +50,7 @@ namespace WinRTBase.Controls
 		{
 			lock (cynotor.ng.synchronization)
 			{
-				using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
+				using (CLogTrace.FunctionEntry(0))
 				{
 					SettingsSignInControl.settingsSignInControl = this;
 					this.tbUsername.Text = Settings.Username;
@@ -77,14 +77,14 @@ namespace WinRTBase.Controls
 		void account_StateChanged(object sender, CAccount.StateChangedEventArgs e)
 		{
 			String newState = "";
-			using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
+			using (CLogTrace.FunctionEntry(0))
 			{
 				// Run it on the UI thread and return immediately
 				UIDispatcher.ExecuteAsync(() =>
 				{
 					lock (cynotor.ng.synchronization)
 					{
-						using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
+						using (CLogTrace.FunctionEntry(0))
 						{
 							switch (e.NewState)
 							{
@@ -104,7 +104,7 @@ namespace WinRTBase.Controls
 
 									CLogTrace.Instance.Trace("State changed into signedIn");
 									break;
-								case CAccount.StateChangedEventArgs.StateEnum.NULL:
+								case CAccount.StateChangedEventArgs.StateEnum.Null:
 									this.tblLogonStatus.Text = "";
 									newState = "Normal";
 									this.Cancel.IsEnabled = false;
@@ -141,10 +141,10 @@ namespace WinRTBase.Controls
 		{
 			lock (cynotor.ng.synchronization)
 			{
-				using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
+				using (CLogTrace.FunctionEntry(0))
 				{
-					if (vccb.state.AccountState != Cynotor.Vccb.State.AccountStateEnum.LoggingOn &&
-						vccb.state.AccountState != Cynotor.Vccb.State.AccountStateEnum.LoggedOn)
+					if (vccb.state.AccountState != Cynotor.Vccb.State.AccountStateEnum.SigningIn &&
+						vccb.state.AccountState != Cynotor.Vccb.State.AccountStateEnum.SignedIn)
 					{
 						// Not connected/connecting
 						this.SignIn.IsEnabled = true;
@@ -186,10 +186,10 @@ namespace WinRTBase.Controls
 		{
 			lock (cynotor.ng.synchronization)
 			{
-				using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
+				using (CLogTrace.FunctionEntry(0))
 				{
-					if (vccb.state.AccountState != Cynotor.Vccb.State.AccountStateEnum.LoggingOn &&
-						vccb.state.AccountState != Cynotor.Vccb.State.AccountStateEnum.LoggedOn)
+					if (vccb.state.AccountState != Cynotor.Vccb.State.AccountStateEnum.SigningIn &&
+						vccb.state.AccountState != Cynotor.Vccb.State.AccountStateEnum.SignedIn)
 					{
 						// Not connected/connecting
 						this.SignIn.IsEnabled = true;
@@ -212,7 +212,7 @@ namespace WinRTBase.Controls
 		{
 			lock (cynotor.ng.synchronization)
 			{
-				using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
+				using (CLogTrace.FunctionEntry(0))
 				{
 					vccb.account.CancelLogon();
 				}
@@ -296,7 +296,7 @@ namespace WinRTBase.Controls
 		{
 			lock (cynotor.ng.synchronization)
 			{
-				using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
+				using (CLogTrace.FunctionEntry(0))
 				{
 					vccb.account.StateChanged -= this.account_StateChanged;
 					this.tbPassword.PasswordChanged -= this.tbPassword_PasswordChanged;
@@ -306,7 +306,7 @@ namespace WinRTBase.Controls
 
 		public void SetFocus()
 		{
-			using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
+			using (CLogTrace.FunctionEntry(0))
 			{
 				if (this.FocusAllowed == true)
 				{

@@ -77,7 +77,7 @@ namespace WinRTBase.Pages
         }
 
         /// <summary>
-        /// When the page is left while the call is not Disconnected, the call is handed to the
+        /// When the page is left while the call is not Ended, the call is handed to the
         /// popup so it stays visible. LoadState closes that popup again when the page is shown.
         /// </summary>
         protected override void SaveState(Dictionary<String, Object> pageState)
@@ -87,7 +87,7 @@ namespace WinRTBase.Pages
                 using (_lf.CLogTrace.FunctionEntry(0))
                 {
                     if (_theActiveCall != null)
-                        if (_theActiveCall.CurrentState != Cynotor.Vccb.Session.Call.Callback.StateEnum.Disconnected)
+                        if (_theActiveCall.CurrentState != Cynotor.Vccb.Session.Call.Callback.StateEnum.Ended)
                         {
                             ActiveCallPopupControl.Instance.Show(_theActiveCall);
                         }
@@ -104,7 +104,7 @@ namespace WinRTBase.Pages
                 {
                     
                     // The error flag is reset first so that a state shown for an earlier call does
-                    // not carry over. Only the Disconnected case sets it again.
+                    // not carry over. Only the Ended case sets it again.
                     theCallBackControl.Error = false;
 
                     // This reads _NavigationParameter, so the page expects a NavigationParameter
@@ -126,16 +126,16 @@ namespace WinRTBase.Pages
                             // StateChanged event.
                             switch (_theActiveCall.CurrentState)
                             {
-                                case Cynotor.Vccb.Session.Call.Callback.StateEnum.New:
+                                case Cynotor.Vccb.Session.Call.Callback.StateEnum.SessionStarted:
                                     theCallBackControl.Status = "Setting up phone 2 phone call...";
                                     theCallBackControl.CallStateASide = "Setting up call";
                                     break;
-                                // The call timer is not started here. Only a CallComplete
+                                // The call timer is not started here. Only a BSideConnected
                                 // StateChanged event starts it.
-                                case Cynotor.Vccb.Session.Call.Callback.StateEnum.CallComplete: //then text must be changed
+                                case Cynotor.Vccb.Session.Call.Callback.StateEnum.BSideConnected: //then text must be changed
                                     theCallBackControl.CallStateASide = Misc.CallBackCallStateToReadableString(_theActiveCall);
                                     break;
-                                case Cynotor.Vccb.Session.Call.Callback.StateEnum.Disconnected:
+                                case Cynotor.Vccb.Session.Call.Callback.StateEnum.Ended:
                                     theCallBackControl.Error = true;
                                     // The call has already ended, so handlers are not kept for it.
                                     // The end text then replaces the status.
@@ -227,31 +227,31 @@ namespace WinRTBase.Pages
                 // as it was when this event fired.
                 string sCbCallState = Misc.CallBackCallStateToReadableString(callCb);
 
-                // SetupLeg0, CallLeg0 and DisconnectingLeg0 update the A side. SetupLeg1, CallLeg1
-                // and CallComplete update the B side. Other states change nothing.
+                // The ASide states update the A side and the BSide states the B side. Other states
+                // change nothing.
                 switch (callCb.CurrentState)
                 {
-                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.SetupLeg0:
+                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.ASideDialing:
                         UIDispatcher.ExecuteAsync(() => { CallBackControl.TheCallBackControl.CallStateASide = sCbCallState; });
                         break;
-                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.SetupLeg1:
+                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.BSideDialing:
                         UIDispatcher.ExecuteAsync(() => { CallBackControl.TheCallBackControl.CallStateBSide = sCbCallState; });
                         break;
-                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.CallLeg0:
+                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.ASideRinging:
                         UIDispatcher.ExecuteAsync(() => { CallBackControl.TheCallBackControl.CallStateASide = sCbCallState; });
                         break;
-                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.CallLeg1:
+                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.BSideRinging:
                         UIDispatcher.ExecuteAsync(() => { CallBackControl.TheCallBackControl.CallStateBSide = sCbCallState; });
                         break;
-                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.DisconnectingLeg0:
+                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.ASideConnected:
                         UIDispatcher.ExecuteAsync(() => { CallBackControl.TheCallBackControl.CallStateASide = sCbCallState; });
                         break;
-                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.CallComplete:
+                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.BSideConnected:
                         UIDispatcher.ExecuteAsync(() => { CallBackControl.TheCallBackControl.CallStateBSide = sCbCallState; });
                         // The running time is only shown after both legs are connected.
                         StartCallTimer();
                         break;
-                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.Disconnected:
+                    case Cynotor.Vccb.Session.Call.Callback.StateEnum.Ended:
                         UIDispatcher.ExecuteAsync(() => { theCallBackControl.Error = true; });
                         // Handlers are removed and the timer is stopped before the end text is
                         // posted, so a late timer tick cannot overwrite the end description.
@@ -313,7 +313,7 @@ namespace WinRTBase.Pages
                 // The client reference "CallBackTimer" must match the case label in
                 // ITimers.Expired, or ticks are ignored. The 500 is passed as the timer interval,
                 // and the returned handle is kept for Cancel.
-                cynotor.ng.timersv2.Start(500, true, this, "CallBackTimer", ref _CallTimerSystemReference);
+                cynotor.ng.timersv2.Start(500, true, this, "CallBackTimer", out _CallTimerSystemReference);
             }
         }
         void StopCallTimer()
@@ -391,9 +391,9 @@ namespace WinRTBase.Pages
                 using (_lf.CLogTrace.FunctionEntry(0))
                 {
                     // For a live call this only requests the end. The page then updates when the
-                    // Disconnected StateChanged event arrives. Otherwise there is nothing left to
+                    // Ended StateChanged event arrives. Otherwise there is nothing left to
                     // end, so the page tries to close.
-                    if (_theActiveCall != null && _theActiveCall.CurrentState != Cynotor.Vccb.Session.Call.Callback.StateEnum.Disconnected)
+                    if (_theActiveCall != null && _theActiveCall.CurrentState != Cynotor.Vccb.Session.Call.Callback.StateEnum.Ended)
                         _theActiveCall.End();
                     else
                         CloseThisPageWhenNoCallsActive(); //if currentSTate shows error

@@ -70,7 +70,7 @@ namespace WinRTBase.Pages
 
         /// <summary>
         /// When the user leaves the page while the call is still up, the popup keeps the call
-        /// visible. A call that is already Disconnected, or no call at all, shows nothing.
+        /// visible. A call that is already Ended, or no call at all, shows nothing.
         /// </summary>
         protected override void SaveState(Dictionary<String, Object> pageState)
         {
@@ -80,7 +80,7 @@ namespace WinRTBase.Pages
                 {
                     if (_theActiveCall != null)
                     {
-                        if (_theActiveCall.CurrentState != Cynotor.Vccb.Session.Call.Voip.StateEnum.Disconnected)
+                        if (_theActiveCall.CurrentState != Cynotor.Vccb.Session.Call.Voip.StateEnum.Ended)
                         {
                             Controls.ActiveCallPopupControl.Instance.Show(_theActiveCall);
                         }
@@ -123,7 +123,7 @@ namespace WinRTBase.Pages
                                 // away, because no Connected event will arrive for it.
                                 StartCallTimer();
                                 break;
-                            case Cynotor.Vccb.Session.Call.Voip.StateEnum.Disconnected:
+                            case Cynotor.Vccb.Session.Call.Voip.StateEnum.Ended:
                                 {
                                     // The call ended before the page loaded. It is shown as an
                                     // ended call and no longer listened to.
@@ -134,7 +134,7 @@ namespace WinRTBase.Pages
                                     Controls.ActiveCallControl.TheActiveCallControl.Status = Code.Misc.CallStateToReadableString(_theActiveCall);
                                 }
                                 break;
-                            case Cynotor.Vccb.Session.Call.Voip.StateEnum.Setup:
+                            case Cynotor.Vccb.Session.Call.Voip.StateEnum.Dialing:
                             case Cynotor.Vccb.Session.Call.Voip.StateEnum.Ringing:
                             default:
                                 Controls.ActiveCallControl.TheActiveCallControl.Status = Code.Misc.CallStateToReadableString(_theActiveCall);
@@ -233,7 +233,7 @@ namespace WinRTBase.Pages
                 String sCallState = Misc.CallStateToReadableString(call);
                 switch (call.CurrentState)
                 {
-                    case Cynotor.Vccb.Session.Call.Voip.StateEnum.Setup:
+                    case Cynotor.Vccb.Session.Call.Voip.StateEnum.Dialing:
                         {
                             UIDispatcher.ExecuteAsync(() =>
                             {
@@ -262,7 +262,7 @@ namespace WinRTBase.Pages
 
                             break;
                         }
-                    case Cynotor.Vccb.Session.Call.Voip.StateEnum.Disconnected:
+                    case Cynotor.Vccb.Session.Call.Voip.StateEnum.Ended:
                         {
                             UIDispatcher.ExecuteAsync(() =>
                             {
@@ -338,7 +338,7 @@ namespace WinRTBase.Pages
                 // Starts a repeating 500 ms timer. The client reference "CallTimer" is the key
                 // that ITimers.Expired matches on. The system reference is returned through ref
                 // and is needed to cancel the timer.
-                cynotor.ng.timersv2.Start(500, true, this, "CallTimer", ref _CallTimerSystemReference);
+                cynotor.ng.timersv2.Start(500, true, this, "CallTimer", out _CallTimerSystemReference);
             }
         }
         private void StopCallTimer()
@@ -415,7 +415,7 @@ namespace WinRTBase.Pages
         #endregion
 
         /// <summary>
-        /// For a live call this only requests the end. The page is then updated by the Disconnected
+        /// For a live call this only requests the end. The page is then updated by the Ended
         /// branch of call_StateChanged. When the call is already over, or there is none, the button
         /// leaves the page instead.
         /// </summary>
@@ -425,10 +425,10 @@ namespace WinRTBase.Pages
             {
                 using (CLogTrace.FunctionEntry(0, null))
                 {
-                    // Calling End again is avoided for a call that is already Disconnected.
-                    if (_theActiveCall != null && (_theActiveCall.CurrentState != Cynotor.Vccb.Session.Call.Voip.StateEnum.Disconnected))
+                    // Calling End again is avoided for a call that is already Ended.
+                    if (_theActiveCall != null && (_theActiveCall.CurrentState != Cynotor.Vccb.Session.Call.Voip.StateEnum.Ended))
                     {
-                        _theActiveCall.End(Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.Normal);
+                        _theActiveCall.End(Cynotor.Vccb.Session.Call.Voip.EndCauseEnum.NormalLocal);
                     }
                     else
                     {

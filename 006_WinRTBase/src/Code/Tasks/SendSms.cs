@@ -33,7 +33,7 @@ namespace WinRTBase.Code.Tasks
                 sendSms._smsRecord.OtherParty = Destination;
                 sendSms._smsRecord.OtherPartyId = contact.Name;
                 sendSms._smsRecord.OtherPartyType = Convert.ToInt16(contact.eContactType);
-                sendSms._smsRecord.CallType = Convert.ToInt32(VoipCommonCodeBase.Extendable.ECallType.SMS);
+                sendSms._smsRecord.CallType = Convert.ToInt32(VoipCommonCodeBase.Extendable.ECallType.Sms);
                 sendSms._smsRecord.Status = 0;
                 sendSms._smsRecord.Text = SmsBody;
 

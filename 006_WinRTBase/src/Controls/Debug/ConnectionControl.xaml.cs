@@ -40,17 +40,17 @@ namespace WinRTBase.Controls.Debug
             this.tbVtpProxy.Text = Code.Settings.CustomVTPProxy;
             this.tbServiceProcessor.Text = Code.Settings.CustomServiceProcessor;
 
-            // The dropdown order TCP, TCP SSL, Serial must match these indices and the switch in
+            // The dropdown order TCP, TCP SSL, VTP must match these indices and the switch in
             // UserControl_Unloaded; any other type throws here.
             switch (Code.Settings.ConnectionServer.Type)
             {
-                case Cynotor.Vccb.Connection.ConnectionTypeEnum.tcp_client:
+                case Cynotor.Vccb.Connection.ConnectionTypeEnum.Tcp:
                     this.ddConnectionType.SelectedIndex = 0;
                     break;
-                case Cynotor.Vccb.Connection.ConnectionTypeEnum.tcp_client_ssl:
+                case Cynotor.Vccb.Connection.ConnectionTypeEnum.Ssl:
                     this.ddConnectionType.SelectedIndex = 1;
                     break;
-                case Cynotor.Vccb.Connection.ConnectionTypeEnum.serial:
+                case Cynotor.Vccb.Connection.ConnectionTypeEnum.Vtp:
                     this.ddConnectionType.SelectedIndex = 2;
                     break;
                 default:
@@ -80,13 +80,13 @@ namespace WinRTBase.Controls.Debug
             switch (index)
             {
                 case 0:
-                    Code.Settings.ConnectionServer.Type = Cynotor.Vccb.Connection.ConnectionTypeEnum.tcp_client;
+                    Code.Settings.ConnectionServer.Type = Cynotor.Vccb.Connection.ConnectionTypeEnum.Tcp;
                     break;
                 case 1:
-                    Code.Settings.ConnectionServer.Type = Cynotor.Vccb.Connection.ConnectionTypeEnum.tcp_client_ssl;
+                    Code.Settings.ConnectionServer.Type = Cynotor.Vccb.Connection.ConnectionTypeEnum.Ssl;
                     break;
                 case 2:
-                    Code.Settings.ConnectionServer.Type = Cynotor.Vccb.Connection.ConnectionTypeEnum.serial;
+                    Code.Settings.ConnectionServer.Type = Cynotor.Vccb.Connection.ConnectionTypeEnum.Vtp;
                     break;
                 default:
                     throw new InvalidDataException("This selected index is not valid");

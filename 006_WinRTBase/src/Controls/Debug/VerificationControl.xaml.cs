@@ -103,7 +103,7 @@ namespace WinRTBase.Controls.Debug
                     }
 
                     // The number type is always EHome here, whatever number is typed.
-                    PhoneNrInfo phoneNrInfo = new PhoneNrInfo() { PhoneNr = tbPhoneNr.Text, PhoneNrType = PhoneNrInfo.EPhoneNrType.EHome };
+                    PhoneNrInfo phoneNrInfo = new PhoneNrInfo() { PhoneNr = tbPhoneNr.Text, PhoneNrType = PhoneNrInfo.EPhoneNrType.Home };
                     AddPhoneNr.Start(this, null, out object ctoken, Code.Settings.Username, phoneNrInfo.PhoneNr, phoneNrInfo.PhoneNrType, Messages.UserServerMessage.EPlatform.WINRT);
                 }
             }

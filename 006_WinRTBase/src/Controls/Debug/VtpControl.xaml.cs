@@ -99,7 +99,7 @@ namespace WinRTBase.Controls.Debug
                 using (CLogTrace.FunctionEntry(cynotor.ng.logtrace.eTraceLevels.Method))
                 {
                     // Only the connection type is passed. The other parameters are given as null.
-                    Cynotor.Vccb.vccb.connection.SetConnectionParameters(null, null, Cynotor.Vccb.Connection.ConnectionTypeEnum.VTP, null, null);
+                    Cynotor.Vccb.vccb.connection.SetConnectionParameters(null, null, Cynotor.Vccb.Connection.ConnectionTypeEnum.Vtp, null, null);
                     tbStatus.Text = "Set to VTP";
                 }
             }
@@ -111,7 +111,7 @@ namespace WinRTBase.Controls.Debug
             {
                 using (CLogTrace.FunctionEntry(cynotor.ng.logtrace.eTraceLevels.Method))
                 {
-                    Cynotor.Vccb.vccb.connection.SetConnectionParameters(null, null, Cynotor.Vccb.Connection.ConnectionTypeEnum.SSL, null, null);
+                    Cynotor.Vccb.vccb.connection.SetConnectionParameters(null, null, Cynotor.Vccb.Connection.ConnectionTypeEnum.Ssl, null, null);
                     tbStatus.Text = "Set to Ssl";
                 }
             }

@@ -1,4 +1,4 @@
-using Messages.UserAccountMessage;
+using static Messages.UserAccountMessage;
 using Cynotor.Vccb;
 using Cynotor.Ng.LogTrace;
 using WinRTBase.Code;
@@ -19,7 +19,7 @@ namespace WinRTBase.Vccb.Implementation
 
         void IContacts.AddContact(VoipClientContact voipclientcontact)
         {
-            using (CLogTrace.FunctionEntry(EDebugLevel.COMPONENT, null, "AddContact"))
+            using (CLogTrace.FunctionEntry(0, null, "AddContact"))
             {
                 Contact contact = new Contact();
 
@@ -88,7 +88,7 @@ namespace WinRTBase.Vccb.Implementation
 
         void IContacts.ClearVoipClientContacts()
         {
-            using (CLogTrace.FunctionEntry(EDebugLevel.COMPONENT, null, "ClearVoipClientContacts"))
+            using (CLogTrace.FunctionEntry(0, null, "ClearVoipClientContacts"))
             {
                 ContactList.Instance.RemoveAllVoipClientContacts();
             }
@@ -96,7 +96,7 @@ namespace WinRTBase.Vccb.Implementation
 
         void IContacts.LastContactReceived()
         {
-            using (CLogTrace.FunctionEntry(EDebugLevel.COMPONENT, null, "LastContactReceived"))
+            using (CLogTrace.FunctionEntry(0, null, "LastContactReceived"))
             {
                 // Tells the contact list the batch of AddContact calls is complete.
                 ContactList.Instance.SignalLastContactReceived();

@@ -62,11 +62,11 @@ namespace WinRTBase.Vccb.Implementation
 				if (contact == null)
 				{
                     // Outgoing VoIP calls have no A-number, so "0" is stored in that last field.
-                    Dbs.History.Call.Insert.Start(null, out callId, call.CallStart, call.Number, call.Number, Convert.ToInt16(EContactType.Unknown), Convert.ToInt32(ECallType.Outgoing), Convert.ToInt32(call.EndCause), call.TotalDuration, call.TotalCharge, "0");
+                    Dbs.History.Call.Insert.Start(null, out callId, call.CallStart, call.Number, call.Number, Convert.ToInt16(EContactType.Unknown), Convert.ToInt32(ECallType.VoipCall), Convert.ToInt32(call.EndCause), call.TotalDuration, call.TotalCharge, "0");
 				}
 				else
 				{
-                    Dbs.History.Call.Insert.Start(null, out callId, call.CallStart, call.Number, contact.Name, Convert.ToInt16(contact.eContactType), Convert.ToInt32(ECallType.Outgoing), Convert.ToInt32(call.EndCause), call.TotalDuration, call.TotalCharge, "0");
+                    Dbs.History.Call.Insert.Start(null, out callId, call.CallStart, call.Number, contact.Name, Convert.ToInt16(contact.eContactType), Convert.ToInt32(ECallType.VoipCall), Convert.ToInt32(call.EndCause), call.TotalDuration, call.TotalCharge, "0");
 				}
 			}
 		}
@@ -94,11 +94,11 @@ namespace WinRTBase.Vccb.Implementation
 				{
 					// Callback calls store the B-number as the called party and the A-number in
 					// the last field.
-					Dbs.History.Call.Insert.Start(null, out callId, call.CallStart, call.BNr, call.BNr, Convert.ToInt16(EContactType.Unknown), Convert.ToInt32(ECallType.Callback), Convert.ToInt32(call.EndCause), call.TotalDuration, call.TotalCharge, call.ANr);
+					Dbs.History.Call.Insert.Start(null, out callId, call.CallStart, call.BNr, call.BNr, Convert.ToInt16(EContactType.Unknown), Convert.ToInt32(ECallType.CallbackCall), Convert.ToInt32(call.EndCause), call.TotalDuration, call.TotalCharge, call.ANr);
 				}
 				else
 				{
-					Dbs.History.Call.Insert.Start(null, out callId, call.CallStart, call.BNr, contact.Name, Convert.ToInt16(contact.eContactType), Convert.ToInt32(ECallType.Callback), Convert.ToInt32(call.EndCause), call.TotalDuration, call.TotalCharge, call.ANr);
+					Dbs.History.Call.Insert.Start(null, out callId, call.CallStart, call.BNr, contact.Name, Convert.ToInt16(contact.eContactType), Convert.ToInt32(ECallType.CallbackCall), Convert.ToInt32(call.EndCause), call.TotalDuration, call.TotalCharge, call.ANr);
 				}
 			}
 		}
