@@ -45,8 +45,8 @@ namespace WinRTBase.Controls.Debug
 
 					// Convert.ToInt32 throws on a non-numeric port and passes an empty port box as
 					// 0.
-					Tcp.Client.Start(this, null, out _SystemReferenceTcpClient,
-						tbHost.Text, Convert.ToInt32(tbPort.Text), DataProtocol.Asynchronous, "");
+					cynotor.ng.connections.tcp.client.Start(this, null, out _SystemReferenceTcpClient,
+						tbHost.Text, Convert.ToInt32(tbPort.Text), DataProtocol.Raw, "");
 				}
 			}
 		}

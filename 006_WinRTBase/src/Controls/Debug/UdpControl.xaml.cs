@@ -39,7 +39,7 @@ namespace WinRTBase.Controls.Debug
 
 					// An empty or non-numeric port makes Convert.ToInt32 return 0 or throw before
 					// Start is called.
-					Cynotor.Ng.Connections.Udp.Udp.Start(this, null, out _SystemReferenceUdp,
+					cynotor.ng.connections.udp.Start(this, null, out _SystemReferenceUdp,
 						tbHost.Text, Convert.ToInt32(tbPort.Text));
 				}
 			}
@@ -55,7 +55,7 @@ namespace WinRTBase.Controls.Debug
 			{
 				// Sends a 20-byte all-zero datagram as soon as the socket is up.
 				byte[] Data= new byte[20];
-				Udp.Send(_SystemReferenceUdp, Data, 20);
+				cynotor.ng.connections.udp.Send(_SystemReferenceUdp, Data, 20);
 			}
 		}
 
