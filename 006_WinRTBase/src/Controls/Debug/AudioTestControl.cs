@@ -40,7 +40,7 @@ namespace WinRTBase.Controls.Debug
             // this click runs serialized with any other code holding the same lock.
             lock (cynotor.ng.synchronization)
             {
-                using (LogTrace.CLogTrace.FunctionEntry())
+                using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
                 }
             }

@@ -37,7 +37,7 @@ namespace WinRTBase.Controls.Debug
             // worker, so its throw happens outside this lock and outside this handler.
             lock (cynotor.ng.synchronization)
             {
-                using (LogTrace.CLogTrace.FunctionEntry())
+                using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
                     cynotor.ng.threadpool.StartThread(
                         "Crash thread",

@@ -40,7 +40,7 @@ namespace WinRTBase.Controls.Debug
         {
             lock (cynotor.ng.synchronization)
             {
-                using (LogTrace.CLogTrace.FunctionEntry())
+                using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
                     
                 }
@@ -51,7 +51,7 @@ namespace WinRTBase.Controls.Debug
         {
             lock (cynotor.ng.synchronization)
             {
-                using (LogTrace.CLogTrace.FunctionEntry())
+                using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
                     // Passes this as the IGet receiver, so the result arrives in IGet.Success or
                     // IGet.Failed; no client reference is supplied.
@@ -64,7 +64,7 @@ namespace WinRTBase.Controls.Debug
         {
             lock (cynotor.ng.synchronization)
             {
-                using (LogTrace.CLogTrace.FunctionEntry())
+                using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
                     // Same request as the full history but with an extra argument of 5, asking for
                     // the recently called contacts.
@@ -99,7 +99,7 @@ namespace WinRTBase.Controls.Debug
             string CallsAsString; 
 
             // Unlike the click handlers, this callback traces without taking the shared lock.
-            using (LogTrace.CLogTrace.FunctionEntry())
+            using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
                 CallsAsString = ""; 
                 foreach( Dbs.History.Call.Record Call in historyRecords)
@@ -118,7 +118,7 @@ namespace WinRTBase.Controls.Debug
         {
             lock (cynotor.ng.synchronization)
             {
-                using (LogTrace.CLogTrace.FunctionEntry())
+                using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
                     
                 }
@@ -139,7 +139,7 @@ namespace WinRTBase.Controls.Debug
         {
             lock (cynotor.ng.synchronization)
             {
-                using (LogTrace.CLogTrace.FunctionEntry())
+                using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
                     // The receiver is the second argument here, unlike Get.Start; results come
                     // back through IDelete.Success or IDelete.Failed.
@@ -152,7 +152,7 @@ namespace WinRTBase.Controls.Debug
         {
             lock (cynotor.ng.synchronization)
             {
-                using (LogTrace.CLogTrace.FunctionEntry())
+                using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
 
                 }

@@ -27,16 +27,16 @@ namespace Dbs.History.Call
 		//Operations
         public static void Start(object clientReference, IDelete interFace, out object systemReference)
 		{
-            using (ng.FunctionEntry()) {
+            using (CLogTrace.FunctionEntry()) {
                 _Start(clientReference, interFace, out systemReference, "DELETE FROM History_Calls");
             }
 		}
 
 		public static void Start(object clientReference, IDelete interFace, out object systemReference, string otherPartyId, short otherPartyType)
 		{
-            using (ng.FunctionEntry()) {
-                ng.TraceFunctionParameter("otherPartyId", otherPartyId);
-                ng.TraceFunctionParameter("otherPartyType", otherPartyType);
+            using (CLogTrace.FunctionEntry()) {
+                CLogTrace.TraceFunctionParameter("otherPartyId", otherPartyId);
+                CLogTrace.TraceFunctionParameter("otherPartyType", otherPartyType);
 
                 // Values are passed as ? parameters in the order otherPartyId, otherPartyType,
                 // matching the placeholders.
@@ -47,8 +47,8 @@ namespace Dbs.History.Call
 
         public static void Start(object clientReference, IDelete interFace, out object systemReference, int callId)
 		{
-            using (ng.FunctionEntry()) {
-                ng.TraceFunctionParameter("callId", callId);
+            using (CLogTrace.FunctionEntry()) {
+                CLogTrace.TraceFunctionParameter("callId", callId);
                 _Start(clientReference, interFace, out systemReference, "Delete FROM History_Calls WHERE CallId = ?", callId);
             }
 		}
@@ -59,7 +59,7 @@ namespace Dbs.History.Call
 		/// </summary>
 		public static void Cancel(object systemReference)
 		{
-            using (ng.FunctionEntry()) {
+            using (CLogTrace.FunctionEntry()) {
                 Delete delete = systemReference as Delete;
                 // Assumes systemReference came from Start; any other object makes delete null
                 // here.
@@ -69,8 +69,8 @@ namespace Dbs.History.Call
 		
 		private static void _Start(object clientReference, IDelete interFace, out object systemReference, string query, params object[] args)
 		{
-            using (ng.FunctionEntry()) {
-                ng.TraceFunctionParameter("query", query);
+            using (CLogTrace.FunctionEntry()) {
+                CLogTrace.TraceFunctionParameter("query", query);
                 Delete delete = new Delete();
                 delete._ClientReference = clientReference;
                 delete._Interface = interFace;
@@ -91,8 +91,8 @@ namespace Dbs.History.Call
                     CSynchronization synchronization;
                     synchronization = cynotor.ng.synchronization;
                     lock (synchronization) {
-                        using (ng.FunctionEntry()) {
-                            ng.Trace("Delete Succes");
+                        using (CLogTrace.FunctionEntry()) {
+                            cynotor.ng.logtrace.Trace("Delete Succes");
                             // Cancel nulls _Interface under the same shared lock, so checking it
                             // inside the lock means a cancelled request never receives Success or
                             // Failed.
@@ -106,7 +106,7 @@ namespace Dbs.History.Call
                     CSynchronization synchronization;
                     synchronization = cynotor.ng.synchronization;
                     lock (synchronization) {
-                        using (ng.FunctionEntry()) {
+                        using (CLogTrace.FunctionEntry()) {
                             if (this._Interface != null) {
                                 this._Interface.Failed("Unable to delete");
                             }
@@ -118,7 +118,7 @@ namespace Dbs.History.Call
                 CSynchronization synchronization;
                 synchronization = cynotor.ng.synchronization;
                 lock (synchronization) {
-                    using (ng.FunctionEntry()) {
+                    using (CLogTrace.FunctionEntry()) {
                         if (this._Interface != null) {
                             this._Interface.Failed("Unable to open database");
                         }
@@ -135,7 +135,7 @@ namespace Dbs.History.Call
             CSynchronization synchronization;
             synchronization = cynotor.ng.synchronization;
             lock (synchronization) {
-                using (ng.FunctionEntry()) {
+                using (CLogTrace.FunctionEntry()) {
                     string username = Settings.Username;
                     // Asterisks in the user name are replaced before it becomes a file name, so
                     // "a*b" maps to "a~b.sqlite" in the local folder.
@@ -154,7 +154,7 @@ namespace Dbs.History.Call
                 }
             }
             catch (Exception exception) {
-                ng.Trace(exception.Message);
+                cynotor.ng.logtrace.Trace(exception.Message);
             }
             return false;
         }
@@ -164,8 +164,8 @@ namespace Dbs.History.Call
             CSynchronization synchronization;
             synchronization = cynotor.ng.synchronization;
             lock (synchronization) {
-                using (ng.FunctionEntry()) {
-                    ng.TraceFunctionParameter("query", query);
+                using (CLogTrace.FunctionEntry()) {
+                    CLogTrace.TraceFunctionParameter("query", query);
                 }
             }
 
@@ -179,7 +179,7 @@ namespace Dbs.History.Call
                 }
             }
             catch (Exception exception) {
-                ng.TraceFunctionParameter("Exception", exception);
+                CLogTrace.TraceFunctionParameter("Exception", exception);
             }
             return false;
         }
@@ -188,7 +188,7 @@ namespace Dbs.History.Call
 		{
             lock (cynotor.ng.synchronization)
             {
-                using (ng.FunctionEntry())
+                using (CLogTrace.FunctionEntry())
                 {
                     _ClientReference = null;
                     _Interface = null;
