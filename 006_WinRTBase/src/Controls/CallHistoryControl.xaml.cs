@@ -34,7 +34,7 @@ namespace WinRTBase.Controls
 
         public CallHistoryControl ()
         {
-            using (var l = CLogTrace.FunctionEntry(this)) {
+            using (var l = CLogTrace.Instance.FunctionEntry(this)) {
                 InitializeComponent();
             }
         }
@@ -44,7 +44,7 @@ namespace WinRTBase.Controls
         /// </summary>
         public void Clear ()
         {
-            using (var l = CLogTrace.FunctionEntry (this)) {
+            using (var l = CLogTrace.Instance.FunctionEntry (this)) {
                 _Items.Clear ();
 
                 if (HistoryChanged != null)
@@ -196,7 +196,7 @@ namespace WinRTBase.Controls
         /// </summary>
         private void SimpleTile_Click_Call(object sender, RoutedEventArgs e)
         {
-            using (var l = CLogTrace.FunctionEntry (this)) {
+            using (var l = CLogTrace.Instance.FunctionEntry (this)) {
                 if (CallImageClickedEvent != null)
                 {
                     var element = (WinRTBase.Code.SimpleTile)sender;
@@ -210,7 +210,7 @@ namespace WinRTBase.Controls
 
         private void CallHistory_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            using (var l = CLogTrace.FunctionEntry (this)) {
+            using (var l = CLogTrace.Instance.FunctionEntry (this)) {
                 // Raised on any selection change, including the one DeselectAll causes.
                 if (CallHistorySelectionChanged != null) {
                     CallHistorySelectionChanged ();
@@ -220,7 +220,7 @@ namespace WinRTBase.Controls
 
         private void CallHistory_ItemClick(object sender, ItemClickEventArgs e)
         {
-            using (var l = CLogTrace.FunctionEntry (this)) {
+            using (var l = CLogTrace.Instance.FunctionEntry (this)) {
                 if (CallInfoClickedEvent != null) {
                     var e1 = (CallItem)e.ClickedItem;
                     CallInfoClickedEvent (e1);

@@ -45,7 +45,7 @@ namespace WinRTBase.Pages
 
                     _PhoneNrInfo = new PhoneNrInfo() { PhoneNr = TheNewCallerIdControl.PhoneNr, PhoneNrType = TheNewCallerIdControl.PhoneNrType };
                     tbStatus.Text = "Adding " + _PhoneNrInfo.PhoneNr;
-                    AddPhoneNr.Start(this, null, out _SystemReference, Settings.Username, _PhoneNrInfo.PhoneNr, _PhoneNrInfo.PhoneNrType, Messages.UserServerMessage.EPlatform.WINRT);
+                    AddPhoneNr.Start(this, null, out _SystemReference, Settings.Username, _PhoneNrInfo.PhoneNr, (Messages.UserServerMessage.EPhoneNrType)_PhoneNrInfo.PhoneNrType, Messages.UserServerMessage.EPlatform.WINRT);
                 }
             }
         }

@@ -40,7 +40,7 @@ namespace WinRTBase.Controls.Debug
 		{
 			// Building and starting the sign-in happens under the library's shared synchronization
 			// lock.
-			lock ( Cynotor.Ng.cynotor.ng.synchronization )
+			lock ( cynotor.ng.synchronization )
 			{
 				using ( CLogTrace.FunctionEntry(0, null, "Button_Click") )
 				{

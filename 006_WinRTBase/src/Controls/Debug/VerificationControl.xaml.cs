@@ -43,12 +43,12 @@ namespace WinRTBase.Controls.Debug
                                 return;
                             }
 
-                            // The token is passed by ref but never read after the call, so nothing
+                            // The token is passed out but never read after the call, so nothing
                             // here tracks the started request.
                             object narratorCtoken = null;
                             // Convert.ToInt32 throws on a product number it cannot convert; the
                             // catch below shows that as a dialog.
-                            Narrator.Start(this, null, ref narratorCtoken, Settings.Username, tbPhoneNr.Text, Convert.ToInt32(vccb.account.WxxProductNr));
+                            Narrator.Start(this, null, out narratorCtoken, Settings.Username, tbPhoneNr.Text, Convert.ToInt32(vccb.account.WxxProductNr));
                         }
                         else if (rbSms.IsChecked != null && rbSms.IsChecked.Value)
                         {
@@ -58,7 +58,7 @@ namespace WinRTBase.Controls.Debug
                                 return;
                             }
                             object smsctoken = null;
-                            Cynotor.Vccb.Portal.ConnectionServer.UserServer.VerificationServer.Sms.Start (this, null, ref smsctoken, Settings.Username, tbPhoneNr.Text, Convert.ToInt32(vccb.account.WxxProductNr));
+                            Cynotor.Vccb.Portal.ConnectionServer.UserServer.VerificationServer.Sms.Start (this, null, out smsctoken, Settings.Username, tbPhoneNr.Text, Convert.ToInt32(vccb.account.WxxProductNr));
                         }
                     }
                     catch (Exception ex)
@@ -102,9 +102,9 @@ namespace WinRTBase.Controls.Debug
                         return;
                     }
 
-                    // The number type is always EHome here, whatever number is typed.
+                    // The number type is always Home here, whatever number is typed.
                     PhoneNrInfo phoneNrInfo = new PhoneNrInfo() { PhoneNr = tbPhoneNr.Text, PhoneNrType = PhoneNrInfo.EPhoneNrType.Home };
-                    AddPhoneNr.Start(this, null, out object ctoken, Code.Settings.Username, phoneNrInfo.PhoneNr, phoneNrInfo.PhoneNrType, Messages.UserServerMessage.EPlatform.WINRT);
+                    AddPhoneNr.Start(this, null, out object ctoken, Code.Settings.Username, phoneNrInfo.PhoneNr, (Messages.UserServerMessage.EPhoneNrType)phoneNrInfo.PhoneNrType, Messages.UserServerMessage.EPlatform.WINRT);
                 }
             }
         }

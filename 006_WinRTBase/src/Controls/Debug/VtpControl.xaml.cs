@@ -128,7 +128,7 @@ namespace WinRTBase.Controls.Debug
                 {
                     // Start fills _SystemReferenceVtpClient through ref. This control is
                     // registered as the IClient callback target.
-                    cynotor.ng.connections.vtp.client.Start(this, null, ref _SystemReferenceVtpClient, VTPSettings.Instance,null);
+                    cynotor.ng.connections.vtp.client.Start(this, null, out _SystemReferenceVtpClient, VTPSettings.Instance,null);
                     UpdateGui();
                 }
             }
@@ -190,7 +190,7 @@ namespace WinRTBase.Controls.Debug
                 {
                     // Runs on the existing client reference, which the button state ensures is
                     // non-null and connected.
-                    cynotor.ng.connections.vtp.connectionserver.Start(this._SystemReferenceVtpClient, this, null, ref _SystemReferenceVtpConnectionServer);
+                    cynotor.ng.connections.vtp.connectionserver.Start(this._SystemReferenceVtpClient, this, null, out _SystemReferenceVtpConnectionServer);
                     UpdateGui();
                 }
             }
@@ -216,7 +216,7 @@ namespace WinRTBase.Controls.Debug
                 {
                     // The URL is taken from the text box as typed. An empty box is passed on
                     // unchanged.
-                    cynotor.ng.connections.vtp.webgateway.Start(_SystemReferenceVtpClient, this, null, ref _SystemReferenceVtpWebGateway, tbUrl.Text);
+                    cynotor.ng.connections.vtp.webgateway.Start(_SystemReferenceVtpClient, this, null, out _SystemReferenceVtpWebGateway, tbUrl.Text);
                     UpdateGui();
                 }
             }
@@ -244,7 +244,7 @@ namespace WinRTBase.Controls.Debug
                    // does not carry over.
                    DnsQueriesCancelled = false;
 
-                    VtpConnectionSelector.Start(this, null, ref _SystemReferenceVtpSelector, null, -1);
+                    VtpConnectionSelector.Start(this, null, out _SystemReferenceVtpSelector, null, -1);
                     UpdateGui();
                 }
             }
@@ -402,10 +402,10 @@ namespace WinRTBase.Controls.Debug
             {
                 using (CLogTrace.FunctionEntry(cynotor.ng.logtrace.eTraceLevels.Method))
                 {
-                    // The reference is filled through ref before the send thread starts. The
+                    // The reference is filled through out before the send thread starts. The
                     // thread reads it on its first pass, so these two steps must stay in this
                     // order.
-                    cynotor.ng.connections.vtp.media.Start(this._SystemReferenceVtpClient, this, null, ref _SystemReferenceMedia, "", 0, 8, 160, 160);
+                    cynotor.ng.connections.vtp.media.Start(this._SystemReferenceVtpClient, this, null, out _SystemReferenceMedia, "", 0, 8, 160, 160);
                     // Sending thread for the RTP test. It ends only when it finds
                     // _SystemReferenceMedia null under the lock, which happens on Cancel or
                     // IMedia.Failed. Starting a new session before the old thread has seen the

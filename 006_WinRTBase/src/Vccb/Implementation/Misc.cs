@@ -36,7 +36,7 @@ namespace WinRTBase.Vccb.Implementation
                 {
                     // The Description is filled in here for every connected profile, so callers
                     // see the raw interface type even when the result is Unknown.
-                    cynotor.ng.logtrace.TraceFunctionParameter("IanaInterfaceType", connectionprofile.NetworkAdapter.IanaInterfaceType);
+                    Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("IanaInterfaceType", connectionprofile.NetworkAdapter.IanaInterfaceType);
                     Description = string.Format("IanaInterfaceType: {0}", connectionprofile.NetworkAdapter.IanaInterfaceType);
 
                     // These are standard IANA ifType values: 6 is Ethernet, 71 is IEEE 802.11 and

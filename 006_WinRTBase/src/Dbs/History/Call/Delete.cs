@@ -136,7 +136,7 @@ namespace Dbs.History.Call
             synchronization = cynotor.ng.synchronization;
             lock (synchronization) {
                 using (CLogTrace.FunctionEntry()) {
-                    string username = Settings.Username;
+                    string username = WinRTBase.Code.Settings.Username;
                     // Asterisks in the user name are replaced before it becomes a file name, so
                     // "a*b" maps to "a~b.sqlite" in the local folder.
                     username = username.Replace('*', '~');

@@ -32,8 +32,8 @@ namespace Dbs.History.Sms
         {
             using (cynotor.ng.logtrace.FunctionEntry())
             {
-                cynotor.ng.logtrace.TraceFunctionParameter("otherPartyId", otherPartyId);
-                cynotor.ng.logtrace.TraceFunctionParameter("otherPartyType", otherPartyType);
+                Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("otherPartyId", otherPartyId);
+                Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("otherPartyType", otherPartyType);
 
                 // Removes only messages exchanged with one party; both id and type must match.
                 _Start(clientReference, interFace, out systemReference, "DELETE FROM History_Messages WHERE OtherPartyId = ? AND OtherPartyType = ?", otherPartyId, otherPartyType);
@@ -44,7 +44,7 @@ namespace Dbs.History.Sms
         {
             using (cynotor.ng.logtrace.FunctionEntry())
             {
-                cynotor.ng.logtrace.TraceFunctionParameter("smsId", smsId);
+                Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("smsId", smsId);
 
                 _Start(clientReference, interFace, out systemReference, "Delete FROM History_Messages WHERE smsId = ?", smsId);
             }
@@ -70,7 +70,7 @@ namespace Dbs.History.Sms
         {
             using (cynotor.ng.logtrace.FunctionEntry())
             {
-                cynotor.ng.logtrace.TraceFunctionParameter("query", query);
+                Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("query", query);
 
                 var _this = new Delete();
 
@@ -182,7 +182,7 @@ namespace Dbs.History.Sms
             {
                 using (cynotor.ng.logtrace.FunctionEntry())
                 {
-                    cynotor.ng.logtrace.TraceFunctionParameter("query", query);
+                    Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("query", query);
                 }
             }
 
@@ -200,7 +200,7 @@ namespace Dbs.History.Sms
             }
             catch(Exception ex)
             {
-                cynotor.ng.logtrace.TraceFunctionParameter("Exception", ex);
+                Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("Exception", ex);
             }
 
             return false;

@@ -38,8 +38,8 @@ namespace Dbs.History.Sms
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                cynotor.ng.logtrace.TraceFunctionParameter("otherPartyId", otherPartyId);
-                cynotor.ng.logtrace.TraceFunctionParameter("otherPartyType", otherPartyType);
+                Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("otherPartyId", otherPartyId);
+                Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("otherPartyType", otherPartyType);
 
                 // Whole thread for one contact, newest first. Both id and type must match, so the
                 // same id stored under another type is not included.
@@ -58,7 +58,7 @@ namespace Dbs.History.Sms
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                cynotor.ng.logtrace.TraceFunctionParameter("maxCount", maxCount);
+                Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("maxCount", maxCount);
 
                 _Start(clientReference, interFace, out systemReference, "SELECT otherParty, otherPartyId, otherPartyType, sent, smsid, calltype, status, text FROM History_Messages GROUP BY otherPartyId ORDER BY sent DESC LIMIT ?", 
                                                                                                                         
@@ -90,7 +90,7 @@ namespace Dbs.History.Sms
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                cynotor.ng.logtrace.TraceFunctionParameter("query", query);
+                Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("query", query);
 
                 Get iGet = new Get();
 
@@ -119,7 +119,7 @@ namespace Dbs.History.Sms
                     {
                         using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                         {
-                            cynotor.ng.logtrace.TraceFunctionParameter("recordcount", list.Count);
+                            Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("recordcount", list.Count);
 
                             // Checked under the shared lock so that Cancel, which clears
                             // _Interface, cannot race the callback.
@@ -207,7 +207,7 @@ namespace Dbs.History.Sms
             {
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
-                    cynotor.ng.logtrace.TraceFunctionParameter("query", query);
+                    Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("query", query);
                 }
             }
 
@@ -219,7 +219,7 @@ namespace Dbs.History.Sms
             }
             catch (Exception e)
             {
-                cynotor.ng.logtrace.TraceFunctionParameter("Exception", e);
+                Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("Exception", e);
             }
 
             return null;

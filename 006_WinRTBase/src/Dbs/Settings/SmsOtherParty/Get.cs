@@ -30,7 +30,7 @@ namespace Dbs.Settings.SmsOtherParty
         {
             using (CLogTrace.FunctionEntry())
             {
-                CLogTrace._FunctionParameter("otherPartyId", otherPartyId);
+                CLogTrace.TraceFunctionParameter("otherPartyId", otherPartyId);
 
                 // The id is passed as a bound parameter for the "?" placeholder, so it is never
                 // spliced into the SQL text.
@@ -65,7 +65,7 @@ namespace Dbs.Settings.SmsOtherParty
         {
             using (CLogTrace.FunctionEntry())
             {
-                CLogTrace._FunctionParameter("query", query);
+                CLogTrace.TraceFunctionParameter("query", query);
 
                 Get get = new Get();
 
@@ -214,7 +214,7 @@ namespace Dbs.Settings.SmsOtherParty
             {
                 using (CLogTrace.FunctionEntry())
                 {
-                    CLogTrace._FunctionParameter("query", query);
+                    CLogTrace.TraceFunctionParameter("query", query);
                 }
             }
 
@@ -226,7 +226,7 @@ namespace Dbs.Settings.SmsOtherParty
             catch (Exception ex)
             {
                 // Returning null tells Start the query failed, not that nothing was found.
-                CLogTrace._FunctionParameter("Exception", ex);
+                CLogTrace.TraceFunctionParameter("Exception", ex);
                 return null;
             }
         }
