@@ -44,7 +44,9 @@ namespace WinRTBase.Pages
 
         /// <summary>
         /// The parameter is the launch arguments (a contact tile when Arguments is "contacttile"),
-        /// protocol activation arguments, or nothing.
+        /// protocol activation arguments, or nothing. It is taken on a new navigation only
+        /// (pageState null): coming back to this page brings the same parameter again, and the
+        /// request it holds has been carried out already.
         /// </summary>
         protected override void LoadState(Object navigationParameter, Dictionary<String, Object> pageState)
         {
@@ -52,6 +54,11 @@ namespace WinRTBase.Pages
             {
                 using (CLogTrace.FunctionEntry(0))
                 {
+                    if (pageState != null)
+                    {
+                        return;
+                    }
+
                     LaunchActivatedEventArgs launchArgs = navigationParameter as LaunchActivatedEventArgs;
                     if (launchArgs != null && launchArgs.Arguments.ToLower() == "contacttile")
                     {
