@@ -50,26 +50,29 @@ namespace WinRTBase.Pages
             }
         }
 
-        void IAddPhoneNr.IAddPhoneNrSuccess(object systemReference, object clientReference, string phonenumber, bool verified)
+        /// <summary>
+        /// The server tells whether the number needs verifying (it sent a verify type).
+        /// </summary>
+        void IAddPhoneNr.IAddPhoneNrSuccess(object systemReference, object clientReference, string phoneNumber, bool needsVerification)
         {
             using (CLogTrace.FunctionEntry(0))
             {
                 _SystemReference = null;
                 UIDispatcher.ExecuteAsync(() =>
                 {
-                    if (verified)
+                    if (needsVerification)
                     {
-                        GoBack(this, null);
+                        Misc.Navigate(typeof(CallerIdVerificationSelectionPage), _PhoneNrInfo);
                     }
                     else
                     {
-                        Misc.Navigate(typeof(CallerIdVerificationSelectionPage), _PhoneNrInfo);
+                        GoBack(this, null);
                     }
                 });
             }
         }
 
-        void IAddPhoneNr.IAddPhoneNrFailed(object systemReference, object clientReference, string description, int error)
+        void IAddPhoneNr.IAddPhoneNrFailed(object systemReference, object clientReference, string description, int resultCode)
         {
             using (CLogTrace.FunctionEntry(0))
             {
