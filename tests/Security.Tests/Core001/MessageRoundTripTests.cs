@@ -10,11 +10,12 @@ namespace Security.Tests.Core001
     /// Each message a job sends, filled as the job fills it and wrapped as Connection.Send wraps it,
     /// is encoded and decoded back into a fresh envelope, as the receiving side does.
     /// </summary>
+    // Every message encodes into one process-wide buffer by default: message tests run one at a time.
+    [Collection("SharedEncodeBuffer")]
     public class MessageRoundTripTests
     {
         /// <summary>
-        /// Tests run in parallel and the shared encode buffer is process-wide, so every message a
-        /// test builds encodes into a buffer of its own.
+        /// Every message a test builds encodes into a buffer of its own, apart from the envelope.
         /// </summary>
         private static T Own<T>(T message) where T : CMessage
         {

@@ -8,6 +8,8 @@ using Xunit;
 
 namespace Security.Tests.Framework002
 {
+    // Every message encodes into one process-wide buffer by default: message tests run one at a time.
+    [Collection("SharedEncodeBuffer")]
     public class MessagingTests
     {
         private static T RoundTrip<T>(CMessage message) where T : CMessage, new()
