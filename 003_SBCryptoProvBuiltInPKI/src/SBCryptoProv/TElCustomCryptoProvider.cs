@@ -114,6 +114,39 @@ namespace SBCryptoProv
 		public abstract void SignFinal(TElCustomCryptoContext Context, ref byte[] Buffer, int StartIndex, ref int Size, TElCPParameters Params = null, TSBProgressFunc ProgressFunc = null, object ProgressData = null);
 		public abstract int VerifyFinal(TElCustomCryptoContext Context, ref byte[] Buffer, int StartIndex, ref int Size, TElCPParameters Params = null, TSBProgressFunc ProgressFunc = null, object ProgressData = null);
 
+		/// <summary>
+		/// Decrypts a whole buffer through DecryptInit, DecryptUpdate and DecryptFinal. With a null
+		/// OutBuffer or a zero OutSize only the size needed is returned in OutSize; otherwise
+		/// OutSize becomes the bytes written at OutStartIndex.
+		/// </summary>
+		public virtual void Decrypt(byte[] AlgOID, byte[] AlgParams, int Mode, TElCustomCryptoKey Key, byte[] InBuffer, int InStartIndex, int InSize,
+			ref byte[] OutBuffer, int OutStartIndex, ref int OutSize, TElCPParameters Params = null, TSBProgressFunc ProgressFunc = null, object ProgressData = null)
+		{
+			TElCustomCryptoContext Context = DecryptInit(AlgOID, AlgParams, Mode, Key, Params, ProgressFunc, ProgressData);
+			try
+			{
+				int UpdateSize = OutSize;
+				if (OutBuffer == null || OutSize == 0)
+				{
+					byte[] NoBuffer = null;
+					UpdateSize = 0;
+					DecryptUpdate(Context, InBuffer, InStartIndex, InSize, ref NoBuffer, 0, ref UpdateSize, Params, ProgressFunc, ProgressData);
+					int FinalSize = 0;
+					DecryptFinal(Context, ref NoBuffer, 0, ref FinalSize, Params, ProgressFunc, ProgressData);
+					OutSize = UpdateSize + FinalSize;
+					return;
+				}
+				DecryptUpdate(Context, InBuffer, InStartIndex, InSize, ref OutBuffer, OutStartIndex, ref UpdateSize, Params, ProgressFunc, ProgressData);
+				int Rest = OutSize - UpdateSize;
+				DecryptFinal(Context, ref OutBuffer, OutStartIndex + UpdateSize, ref Rest, Params, ProgressFunc, ProgressData);
+				OutSize = UpdateSize + Rest;
+			}
+			finally
+			{
+				ReleaseCryptoContext(ref Context);
+			}
+		}
+
 		public abstract TElCustomCryptoContext HashInit(int Algorithm, TElCustomCryptoKey Key, TElCPParameters Params = null, TSBProgressFunc ProgressFunc = null, object ProgressData = null);
 		public abstract TElCustomCryptoContext HashInit(byte[] AlgOID, byte[] AlgParams, TElCustomCryptoKey Key, TElCPParameters Params = null, TSBProgressFunc ProgressFunc = null, object ProgressData = null);
 		public abstract void HashUpdate(TElCustomCryptoContext Context, byte[] Buffer, int StartIndex, int Size, TElCPParameters Params = null, TSBProgressFunc ProgressFunc = null, object ProgressData = null);

@@ -237,7 +237,7 @@ namespace SBCryptoProvBuiltInSym
 			
 			UIntsToBlock16(B0, B1, B2, B3, Src);
 			SBRabbit.__Global.Rabbit_Cipher(ref FContext, Src, ref Dest);
-			BlockToUints16(Dest, ref B0, ref B1, ref B2, ref B3);
+			SBUtils.__Global.BlockToUints16(Dest, ref B0, ref B1, ref B2, ref B3);
 			
 			SBUtils.__Global.ReleaseArray(ref Src);
 			SBUtils.__Global.ReleaseArray(ref Dest);
@@ -251,7 +251,7 @@ namespace SBCryptoProvBuiltInSym
 			
 			UIntsToBlock16(B0, B1, B2, B3, Src);
 			SBRabbit.__Global.Rabbit_Cipher(ref FContext, Src, ref Dest);
-			BlockToUints16(Dest, ref B0, ref B1, ref B2, ref B3);
+			SBUtils.__Global.BlockToUints16(Dest, ref B0, ref B1, ref B2, ref B3);
 			
 			SBUtils.__Global.ReleaseArray(ref Src);
 			SBUtils.__Global.ReleaseArray(ref Dest);

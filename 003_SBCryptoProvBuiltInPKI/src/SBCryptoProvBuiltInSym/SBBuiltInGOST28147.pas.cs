@@ -72,7 +72,7 @@ using System.Runtime.InteropServices;
 			fGOST.Mode = TSBGOST28147CryptMode.cmECB;
 			UIntsToBlock8(IV0, IV1, iv);
 			fGOST.Encrypt_Block(iv, 0, 8, ref tmp, out outPos, 0);
-			BlockToUInts8(tmp, ref IV0, ref IV1);
+			SBUtils.__Global.BlockToUInts8(tmp, ref IV0, ref IV1);
 		}
 		
 		/// <summary>

@@ -219,7 +219,7 @@ public class TElBuiltInSymmetricCryptoKey : SBCryptoProvBuiltIn.TElBuiltInCrypto
             // Reset clears the mode, the IV and the key value, but keeps the algorithm.
             FMode = 0;
             SetLength(ref FIV, 0);
-            SetLength(ref ld, 0);
+            SetLength(ref FValue, 0);
         }
 
         public override SBCryptoProv.TElCustomCryptoKey Clone(SBCryptoProv.TElCPParameters Params = null)
@@ -236,7 +236,7 @@ public class TElBuiltInSymmetricCryptoKey : SBCryptoProvBuiltIn.TElBuiltInCrypto
             result = new TElBuiltInSymmetricCryptoKey(FCryptoProvider);
             (result as TElBuiltInSymmetricCryptoKey).Mode = FMode;
             (result as TElBuiltInSymmetricCryptoKey).IV = FIV;
-            (result as TElBuiltInSymmetricCryptoKey).Value = ld;
+            (result as TElBuiltInSymmetricCryptoKey).Value = FValue;
 
             return result;
         }
@@ -286,7 +286,7 @@ public class TElBuiltInSymmetricCryptoKey : SBCryptoProvBuiltIn.TElBuiltInCrypto
             // The source is cast without a type check, so a source of another key class leaves
             // data null and compares as empty.
             data = (Source as TElBuiltInSymmetricCryptoKey).Value;
-            if (tmpResult && ((data != null) ? data.Length : 0) == ((ld != null) ? ld.Length : 0) && CompareMem(ld, 0, data, 0, (ld != null) ? ld.Length : 0))
+            if (tmpResult && ((data != null) ? data.Length : 0) == ((FValue != null) ? FValue.Length : 0) && CompareMem(FValue, 0, data, 0, (FValue != null) ? FValue.Length : 0))
             {
             }
             else
