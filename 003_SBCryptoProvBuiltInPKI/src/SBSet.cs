@@ -724,6 +724,39 @@ public static partial class SBSet
         }
 
         /// <summary>
+        /// The other direction of each converter above: a bit index back to the element.
+        /// </summary>
+        private static T EnumConverter(int val)
+        {
+            return (T)Enum.ToObject(typeof(T), val);
+        }
+
+        private static T SByteConverter(int val)
+        {
+            return (T)Convert.ChangeType(val, typeof(T));
+        }
+
+        private static T UInt16Converter(int val)
+        {
+            return (T)Convert.ChangeType(val, typeof(T));
+        }
+
+        private static T Int16Converter(int val)
+        {
+            return (T)Convert.ChangeType(val, typeof(T));
+        }
+
+        private static T CharConverter(int val)
+        {
+            return (T)(object)(char)val;
+        }
+
+        private static T ByteConverter(int val)
+        {
+            return (T)(object)(byte)val;
+        }
+
+        /// <summary>
         /// Writes one bit in place. Indices outside the current storage, including negative ones,
         /// are ignored without an error, so callers must size the array first.
         /// </summary>

@@ -1,0 +1,19 @@
+using System;
+using Xunit;
+
+namespace Security.Tests.Crypto003Constants
+{
+    public class SetTests
+    {
+        // A set stores bit indices; reading its members turns each index back into an element.
+        [Fact]
+        public void MembersComeBackInIndexOrder()
+        {
+            SBSet.Set<DayOfWeek> days = new[] { DayOfWeek.Friday, DayOfWeek.Monday };
+            Assert.Equal(new[] { DayOfWeek.Monday, DayOfWeek.Friday }, (DayOfWeek[])days);
+
+            SBSet.Set<byte> bytes = new byte[] { 200, 3 };
+            Assert.Equal(new byte[] { 3, 200 }, (byte[])bytes);
+        }
+    }
+}
