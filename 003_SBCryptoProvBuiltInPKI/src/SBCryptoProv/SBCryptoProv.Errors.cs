@@ -11,15 +11,6 @@ namespace SBCryptoProv
 		}
 	}
 
-	/// <summary>The provider manager found no provider for an operation, or was asked to drop its default one.</summary>
-	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class EElCryptoProviderManagerError : EElCryptoProviderError
-	{
-		public EElCryptoProviderManagerError(string Message) : base(Message)
-		{
-		}
-	}
-
 	/// <summary>A signature did not verify where the operation cannot report it as a result.</summary>
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 	public class EElCryptoProviderInvalidSignatureError : EElCryptoProviderError
