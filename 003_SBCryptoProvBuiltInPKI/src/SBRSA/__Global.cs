@@ -862,6 +862,61 @@ namespace SBRSA
 		}
 		
 		
+		/// <summary>
+		/// Raises InBuffer to Exponent modulo PublicModulus and strips the PKCS#1 block (type 1
+		/// or 2) from the result. When OutSize is below the modulus length it becomes that length
+		/// and false is returned; otherwise OutSize is the message length.
+		/// </summary>
+		public static bool Decrypt(byte[] InBuffer, byte[] PublicModulus, byte[] Exponent, ref byte[] OutBuffer, ref int OutSize, TElRSAAntiTimingParams AntiTimingParams)
+		{
+			int modulusLength = PublicModulus == null ? 0 : PublicModulus.Length;
+			if (OutSize < modulusLength)
+			{
+				OutSize = modulusLength;
+				return false;
+			}
+			SBMath.TLInt message, exponent, modulus, decrypted;
+			SBMath.__Global.LCreate(out message);
+			SBMath.__Global.LCreate(out exponent);
+			SBMath.__Global.LCreate(out modulus);
+			SBMath.__Global.LCreate(out decrypted);
+			byte[] block = null;
+			int blockSize;
+			try
+			{
+				SBUtils.__Global.PointerToLInt(ref message, InBuffer, InBuffer == null ? 0 : InBuffer.Length);
+				SBUtils.__Global.PointerToLInt(ref exponent, Exponent, Exponent == null ? 0 : Exponent.Length);
+				SBUtils.__Global.PointerToLInt(ref modulus, PublicModulus, modulusLength);
+				SBMath.__Global.LMModPower(message, exponent, modulus, ref decrypted, null, null, false);
+				blockSize = decrypted.Length * 4;
+				block = new byte[blockSize];
+				SBUtils.__Global.LIntToPointer(decrypted, ref block, ref blockSize);
+			}
+			finally
+			{
+				SBMath.__Global.LDestroy(ref message);
+				SBMath.__Global.LDestroy(ref exponent);
+				SBMath.__Global.LDestroy(ref modulus);
+				SBMath.__Global.LDestroy(ref decrypted);
+			}
+			// The leading zero bytes of the number are dropped; a PKCS#1 block then starts with
+			// its type byte, followed by padding up to a zero separator.
+			int index = 0;
+			while (index < blockSize && block[index] == 0)
+				index++;
+			if (index >= blockSize || (block[index] != 1 && block[index] != 2))
+				return false;
+			index++;
+			while (index < blockSize && block[index] != 0)
+				index++;
+			if (index >= blockSize)
+				return false;
+			index++;
+			OutSize = blockSize - index;
+			SBUtils.__Global.Move(block, index, OutBuffer, 0, OutSize);
+			return true;
+		}
+
 		public static bool Decrypt(byte[] InBuffer, byte[] PrivateKeyBlob, ref byte[] OutBuffer, ref int OutSize, TElRSAAntiTimingParams AntiTimingParams)
 		{
 			SBASN1Tree.TElASN1ConstrainedTag keySequence = default(SBASN1Tree.TElASN1ConstrainedTag);
