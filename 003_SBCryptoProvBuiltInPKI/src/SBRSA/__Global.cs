@@ -867,6 +867,68 @@ namespace SBRSA
 		/// or 2) from the result. When OutSize is below the modulus length it becomes that length
 		/// and false is returned; otherwise OutSize is the message length.
 		/// </summary>
+		/// <summary>
+		/// RSAES-OAEP decryption (RFC 8017, 7.1.2) with the private key blob, the label and the
+		/// hash algorithm for both the label hash and MGF1. When OutSize is below the modulus
+		/// length it becomes that length and false is returned; otherwise OutSize is the message
+		/// length. A wrong encoding gives false.
+		/// </summary>
+		public static bool DecryptOAEP(byte[] InBuffer, int InStartIndex, int InSize, byte[] KeyBlob, int KeyBlobStartIndex, int KeyBlobSize,
+			byte[] Label, int LabelStartIndex, int LabelSize, int HashAlg, ref byte[] OutBuffer, int OutStartIndex, ref int OutSize, TElRSAAntiTimingParams AntiTimingParams)
+		{
+			byte[] blob = SBUtils.__Global.CloneBuffer(KeyBlob, KeyBlobStartIndex, KeyBlobSize);
+			int modSize = KeyBlobSize, pubSize = KeyBlobSize, privSize = KeyBlobSize;
+			byte[] modBytes = new byte[KeyBlobSize], pubBytes = new byte[KeyBlobSize], privBytes = new byte[KeyBlobSize];
+			if (!DecodePrivateKey(blob, ref modBytes, ref modSize, ref pubBytes, ref pubSize, ref privBytes, ref privSize))
+				return false;
+			int start = 0;
+			while (start < modSize && modBytes[start] == 0)
+				start++;
+			int k = modSize - start;
+			int hashLength = SBUtils.__Global.GetDigestSizeBits(HashAlg);
+			if (hashLength <= 0)
+				return false;
+			hashLength >>= 3;
+			if (OutSize < k)
+			{
+				OutSize = k;
+				return false;
+			}
+			if (k < 2 * hashLength + 2)
+				return false;
+			byte[] raw = new byte[k];
+			int rawSize = k;
+			if (!PerformExponentiation(KeyBlob, KeyBlobStartIndex, KeyBlobSize, InBuffer, InStartIndex, InSize, raw, 0, ref rawSize, AntiTimingParams))
+				return false;
+			byte[] encoded = new byte[k];
+			if (rawSize > k)
+				return false;
+			SBUtils.__Global.Move(raw, 0, encoded, k - rawSize, rawSize);
+			SBHashFunction.TElHashFunction hashFunction = new SBHashFunction.TElHashFunction(HashAlg, (SBCryptoProv.TElCustomCryptoProvider)null);
+			hashFunction.Update(Label, LabelStartIndex, LabelSize);
+			byte[] labelHash = hashFunction.Finish();
+			object obj = hashFunction;
+			SBUtils.__Global.FreeAndNil(ref obj);
+			byte[] seedMask = MGF1(encoded, 1 + hashLength, k - hashLength - 1, hashLength, HashAlg);
+			byte[] seed = new byte[hashLength];
+			for (int index = 0; index < hashLength; index++)
+				seed[index] = (byte)(encoded[1 + index] ^ seedMask[index]);
+			byte[] dataMask = MGF1(seed, 0, hashLength, k - hashLength - 1, HashAlg);
+			byte[] dataBlock = new byte[k - hashLength - 1];
+			for (int index = 0; index < dataBlock.Length; index++)
+				dataBlock[index] = (byte)(encoded[1 + hashLength + index] ^ dataMask[index]);
+			bool good = encoded[0] == 0 && SBUtils.__Global.CompareMem(dataBlock, 0, labelHash, 0, hashLength);
+			int pos = hashLength;
+			while (pos < dataBlock.Length && dataBlock[pos] == 0)
+				pos++;
+			if (!good || pos >= dataBlock.Length || dataBlock[pos] != 1)
+				return false;
+			pos++;
+			OutSize = dataBlock.Length - pos;
+			SBUtils.__Global.Move(dataBlock, pos, OutBuffer, OutStartIndex, OutSize);
+			return true;
+		}
+
 		public static bool Decrypt(byte[] InBuffer, byte[] PublicModulus, byte[] Exponent, ref byte[] OutBuffer, ref int OutSize, TElRSAAntiTimingParams AntiTimingParams)
 		{
 			int modulusLength = PublicModulus == null ? 0 : PublicModulus.Length;
