@@ -775,6 +775,203 @@ public class __Global
   }
 
   /**
+  * Calculates signature R/S using DSA algorithm for any size of Q (FIPS 186-3).
+  *
+  * R and S take as many bytes as Q. If RSize or SSize is smaller, both are set
+  * to that size and false is returned. The hash is cut to its leftmost bits, as
+  * many as Q has.
+  *
+  * Returns:
+  *   True if the data is signed successfully, false otherwise
+  */
+  public static bool SignEx(byte[] Hash, int HashSize, byte[] P, int PSize, byte[] Q, int QSize, byte[] G, int GSize, 
+    byte[] X, int XSize, ref byte[] R, ref int RSize, ref byte[] S, ref int SSize)
+  {
+    TLInt LK;
+    TLInt LR;
+    TLInt Aux;
+    TLInt Sum;
+    TLInt LS;
+    TLInt Tmp;
+    TLInt LP;
+    TLInt LQ;
+    TLInt LG;
+    TLInt LX;
+    bool Result = false;
+
+    SBMath.__Global.LCreate(out LQ);
+    try
+      {
+        SBUtils.__Global.PointerToLInt(ref LQ, Q, QSize);
+        int QLen = (int)((SBMath.__Global.LBitCount(LQ) + 7) >> 3);
+        if ((RSize < QLen) || (SSize < QLen))
+          {
+            RSize = QLen;
+            SSize = QLen;
+            return Result;
+          }
+      }
+    finally
+      {
+        SBMath.__Global.LDestroy(ref LQ);
+      }
+
+    SBMath.__Global.LCreate(out LR);
+    SBMath.__Global.LCreate(out LK);
+    SBMath.__Global.LCreate(out Aux);
+    SBMath.__Global.LCreate(out Sum);
+    SBMath.__Global.LCreate(out LS);
+    SBMath.__Global.LCreate(out Tmp);
+    SBMath.__Global.LCreate(out LP);
+    SBMath.__Global.LCreate(out LQ);
+    SBMath.__Global.LCreate(out LG);
+    SBMath.__Global.LCreate(out LX);
+    try
+      {
+        SBUtils.__Global.PointerToLInt(ref LP, P, PSize);
+        SBUtils.__Global.PointerToLInt(ref LG, G, GSize);
+        SBUtils.__Global.PointerToLInt(ref LQ, Q, QSize);
+        SBUtils.__Global.PointerToLInt(ref LX, X, XSize);
+        if ((SBMath.__Global.LGreater(LG, LP)) || SBMath.__Global.LGreater(LQ, 
+          LP) || SBMath.__Global.LGreater(LX, LP) || ((LQ.Length == 1) && (LQ.Digits[0] <= 1)))
+          {
+            return Result;
+          }
+        int QLen = (int)((SBMath.__Global.LBitCount(LQ) + 7) >> 3);
+        // R = (G^K mod P) mod Q
+        GenerateRandomBelow(LQ, ref LK);
+        SBMath.__Global.LMModPower(LG, LK, LP, ref Tmp, null, null, false);
+        SBMath.__Global.LMod(Tmp, LQ, ref LR);
+        // S = K^-1 * (H + X*R) mod Q
+        SBMath.__Global.LMult(LX, LR, ref Tmp);
+        TruncatedHashToLInt(Hash, HashSize, (int)SBMath.__Global.LBitCount(LQ), ref Aux);
+        SBMath.__Global.LAdd(Tmp, Aux, ref Sum);
+        SBMath.__Global.LGCD(LK, LQ, ref Tmp, ref Aux);
+        SBMath.__Global.LMult(Aux, Sum, ref Tmp);
+        SBMath.__Global.LMod(Tmp, LQ, ref LS);
+        RSize = QLen;
+        SSize = QLen;
+        SBUtils.__Global.LIntToPointer(LR, ref R, ref RSize);
+        SBUtils.__Global.LIntToPointer(LS, ref S, ref SSize);
+        Result = true;
+      }
+    finally
+      {
+        SBMath.__Global.LDestroy(ref Sum);
+        SBMath.__Global.LDestroy(ref Aux);
+        SBMath.__Global.LDestroy(ref Tmp);
+        SBMath.__Global.LDestroy(ref LK);
+        SBMath.__Global.LDestroy(ref LR);
+        SBMath.__Global.LDestroy(ref LS);
+        SBMath.__Global.LDestroy(ref LP);
+        SBMath.__Global.LDestroy(ref LQ);
+        SBMath.__Global.LDestroy(ref LG);
+        SBMath.__Global.LDestroy(ref LX);
+      }
+    return Result;
+  }
+
+  /**
+  * Checks DSA signature R/S of the hash with public key Y.
+  *
+  * Returns:
+  *   True if the signature is valid, false otherwise
+  */
+  public static bool ValidateSignature(byte[] Hash, byte[] P, byte[] Q, byte[] G, byte[] Y, byte[] R, byte[] S)
+  {
+    TLInt LP;
+    TLInt LQ;
+    TLInt LG;
+    TLInt LY;
+    TLInt LR;
+    TLInt LS;
+    TLInt W;
+    TLInt U1;
+    TLInt U2;
+    TLInt Tmp;
+    TLInt V1;
+    TLInt V2;
+    bool Result = false;
+
+    SBMath.__Global.LCreate(out LP);
+    SBMath.__Global.LCreate(out LQ);
+    SBMath.__Global.LCreate(out LG);
+    SBMath.__Global.LCreate(out LY);
+    SBMath.__Global.LCreate(out LR);
+    SBMath.__Global.LCreate(out LS);
+    SBMath.__Global.LCreate(out W);
+    SBMath.__Global.LCreate(out U1);
+    SBMath.__Global.LCreate(out U2);
+    SBMath.__Global.LCreate(out Tmp);
+    SBMath.__Global.LCreate(out V1);
+    SBMath.__Global.LCreate(out V2);
+    try
+      {
+        SBUtils.__Global.PointerToLInt(ref LP, P, P == null ? 0 : P.Length);
+        SBUtils.__Global.PointerToLInt(ref LQ, Q, Q == null ? 0 : Q.Length);
+        SBUtils.__Global.PointerToLInt(ref LG, G, G == null ? 0 : G.Length);
+        SBUtils.__Global.PointerToLInt(ref LY, Y, Y == null ? 0 : Y.Length);
+        SBUtils.__Global.PointerToLInt(ref LR, R, R == null ? 0 : R.Length);
+        SBUtils.__Global.PointerToLInt(ref LS, S, S == null ? 0 : S.Length);
+        // 0 < R < Q and 0 < S < Q
+        if (SBMath.__Global.LNull(LR) || SBMath.__Global.LNull(LS) || !SBMath.__Global.LGreater(LQ, LR) ||
+          !SBMath.__Global.LGreater(LQ, LS))
+          {
+            return Result;
+          }
+        // W = S^-1 mod Q, U1 = H*W mod Q, U2 = R*W mod Q
+        SBMath.__Global.LGCD(LS, LQ, ref Tmp, ref W);
+        TruncatedHashToLInt(Hash, Hash == null ? 0 : Hash.Length, (int)SBMath.__Global.LBitCount(LQ), ref V1);
+        SBMath.__Global.LMult(V1, W, ref Tmp);
+        SBMath.__Global.LMod(Tmp, LQ, ref U1);
+        SBMath.__Global.LMult(LR, W, ref Tmp);
+        SBMath.__Global.LMod(Tmp, LQ, ref U2);
+        // V = (G^U1 * Y^U2 mod P) mod Q
+        SBMath.__Global.LMModPower(LG, U1, LP, ref V1, null, null, false);
+        SBMath.__Global.LMModPower(LY, U2, LP, ref V2, null, null, false);
+        SBMath.__Global.LMult(V1, V2, ref Tmp);
+        SBMath.__Global.LMod(Tmp, LP, ref V1);
+        SBMath.__Global.LMod(V1, LQ, ref V2);
+        Result = SBMath.__Global.LEqual(V2, LR);
+      }
+    finally
+      {
+        SBMath.__Global.LDestroy(ref LP);
+        SBMath.__Global.LDestroy(ref LQ);
+        SBMath.__Global.LDestroy(ref LG);
+        SBMath.__Global.LDestroy(ref LY);
+        SBMath.__Global.LDestroy(ref LR);
+        SBMath.__Global.LDestroy(ref LS);
+        SBMath.__Global.LDestroy(ref W);
+        SBMath.__Global.LDestroy(ref U1);
+        SBMath.__Global.LDestroy(ref U2);
+        SBMath.__Global.LDestroy(ref Tmp);
+        SBMath.__Global.LDestroy(ref V1);
+        SBMath.__Global.LDestroy(ref V2);
+      }
+    return Result;
+  }
+
+  /**
+  * Reads the leftmost Bits bits of the hash as a big-endian integer.
+  */
+  private static void TruncatedHashToLInt(byte[] Hash, int HashSize, int Bits, ref TLInt Value)
+  {
+    int Len = (Bits + 7) >> 3;
+    if (HashSize <= Len)
+      {
+        SBUtils.__Global.PointerToLInt(ref Value, Hash, HashSize);
+        if ((HashSize << 3) <= Bits)
+          return;
+        Len = HashSize;
+      }
+    else
+      SBUtils.__Global.PointerToLInt(ref Value, Hash, Len);
+    for (int I = (Len << 3) - Bits; I > 0; I--)
+      SBMath.__Global.LShr(ref Value);
+  }
+
+  /**
   * Extracts key parts from private key blob.
   *
   * Parameters:

@@ -306,6 +306,48 @@ namespace SBElgamal
         }
 
 		/// <summary>
+		/// Encrypts Src with the ElGamal public key (P, G, Y): A = G^K mod P, B = Y^K * Src mod P
+		/// for a random K.
+		/// </summary>
+		public static bool Encrypt(TLInt Src, TLInt P, TLInt G, TLInt Y, TLInt A, TLInt B)
+		{
+			TLInt K = default(TLInt);
+			TLInt Temp = default(TLInt);
+			bool Result = default(bool);
+			if ((SBMath.__Global.LGreater(Src, P) || SBMath.__Global.LGreater(G, P)) || SBMath.__Global.LGreater(Y, P))
+			{
+				Result = false;
+				return Result;
+			}
+			SBMath.__Global.LCreate(out K);
+			SBMath.__Global.LCreate(out Temp);
+			try
+			{
+				// K is drawn like in Sign: no larger than P and not zero.
+				do
+				{
+					SBMath.__Global.LGenerate(ref K, P.Length);
+					while (!SBMath.__Global.LGreater(P, K))
+					{
+						SBMath.__Global.LShr(ref K);
+					}
+				}
+				while (SBMath.__Global.LNull(K));
+				SBMath.__Global.LMModPower(G, K, P, ref A, null, null, false);
+				SBMath.__Global.LMModPower(Y, K, P, ref Temp, null, null, false);
+				SBMath.__Global.LMult(Temp, Src, ref K);
+				SBMath.__Global.LModEx(K, P, ref B);
+				Result = true;
+			}
+			finally
+			{
+				SBMath.__Global.LDestroy(ref K);
+				SBMath.__Global.LDestroy(ref Temp);
+			}
+			return Result;
+		}
+
+		/// <summary>
 		/// Decrypts an ElGamal-encrypted value.
 		/// </summary>
 		public static bool Decrypt(TLInt P, TLInt G, TLInt X, TLInt A, TLInt B, TLInt Dest)

@@ -1621,6 +1621,105 @@ namespace SBRSA
 		}
 		
 		
+		/// <summary>
+		/// RSAES-OAEP decryption with a private key blob. Salt is the OAEP label. When OutSize is
+		/// smaller than the longest message the key can carry, OutSize is set to that length and
+		/// false is returned, so a first call can size the buffer.
+		/// </summary>
+		public static bool DecryptOAEP(byte[] InBuffer, int InStartIndex, int InSize, byte[] Blob, int BlobStartIndex, int BlobSize, byte[] Salt, int SaltStartIndex, int SaltSize, int HashAlg, ref byte[] OutBuffer, int OutStartIndex, ref int OutSize, TElRSAAntiTimingParams AntiTimingParams)
+		{
+			byte[] modBytes = null;
+			byte[] pubExpBytes = null;
+			byte[] privExpBytes = null;
+			int modSize = 0;
+			int pubExpSize = 0;
+			int privExpSize = 0;
+			bool result = false;
+			int hashLength = SBUtils.__Global.GetDigestSizeBits(HashAlg);
+			if (hashLength == -1)
+			{
+				return result;
+			}
+			hashLength = hashLength >> 3;
+			byte[] blob = SBUtils.__Global.CloneBuffer(Blob, BlobStartIndex, BlobSize);
+			DecodePrivateKey(blob, ref modBytes, ref modSize, ref pubExpBytes, ref pubExpSize, ref privExpBytes, ref privExpSize);
+			if (modSize <= 0)
+			{
+				return result;
+			}
+			SBUtils.__Global.SetLength(ref modBytes, modSize);
+			SBUtils.__Global.SetLength(ref pubExpBytes, pubExpSize);
+			SBUtils.__Global.SetLength(ref privExpBytes, privExpSize);
+			if (!DecodePrivateKey(blob, ref modBytes, ref modSize, ref pubExpBytes, ref pubExpSize, ref privExpBytes, ref privExpSize))
+			{
+				return result;
+			}
+			int start = 0;
+			while (start < modSize && modBytes[start] == 0)
+			{
+				start++;
+			}
+			int k = modSize - start;
+			if (k < 2 * hashLength + 2 || InSize > k)
+			{
+				return result;
+			}
+			if (OutSize < k - 2 * hashLength - 2)
+			{
+				OutSize = k - 2 * hashLength - 2;
+				return result;
+			}
+			byte[] decrypted = new byte[k];
+			int decryptedSize = k;
+			if (!PerformExponentiation(Blob, BlobStartIndex, BlobSize, InBuffer, InStartIndex, InSize, decrypted, 0, ref decryptedSize, AntiTimingParams))
+			{
+				return result;
+			}
+			byte[] encoded = new byte[k];
+			SBUtils.__Global.Move(decrypted, 0, encoded, k - decryptedSize, decryptedSize);
+			int dbLength = k - hashLength - 1;
+			byte[] seedMask = MGF1(encoded, 1 + hashLength, dbLength, hashLength, HashAlg);
+			byte[] seed = new byte[hashLength];
+			for (int i = 0; i < hashLength; i++)
+			{
+				seed[i] = (byte) (encoded[1 + i] ^ seedMask[i]);
+			}
+			byte[] dataMask = MGF1(seed, 0, hashLength, dbLength, HashAlg);
+			byte[] dataBlock = new byte[dbLength];
+			for (int i = 0; i < dbLength; i++)
+			{
+				dataBlock[i] = (byte) (encoded[1 + hashLength + i] ^ dataMask[i]);
+			}
+			SBHashFunction.TElHashFunction hashFunction = new SBHashFunction.TElHashFunction(HashAlg, (SBCryptoProv.TElCustomCryptoProvider) null);
+			hashFunction.Update(Salt, SaltStartIndex, SaltSize);
+			byte[] labelHash = hashFunction.Finish();
+			object obj = hashFunction;
+			SBUtils.__Global.FreeAndNil(ref obj);
+			// Every check runs before the result is decided, so a wrong label, a nonzero first
+			// byte and a missing separator fail alike.
+			bool valid = encoded[0] == 0;
+			for (int i = 0; i < hashLength; i++)
+			{
+				valid &= dataBlock[i] == labelHash[i];
+			}
+			int index = hashLength;
+			while (index < dbLength && dataBlock[index] == 0)
+			{
+				index++;
+			}
+			valid &= index < dbLength && dataBlock[index] == 1;
+			if (!valid)
+			{
+				return result;
+			}
+			index++;
+			OutSize = dbLength - index;
+			SBUtils.__Global.Move(dataBlock, index, OutBuffer, OutStartIndex, OutSize);
+			result = true;
+			return result;
+		}
+		
+		
 		public static bool SignPSS(byte[] HashValue, int HashValueStart, int HashValueSize, int HashAlgorithm, int SaltSize, byte[] KeyBlob, int KeyBlobStart, int KeyBlobSize, ref byte[] Signature, int SignatureStart, ref int SignatureSize, TElRSAAntiTimingParams AntiTimingParams)
 		{
 			byte[] modulus = null;
