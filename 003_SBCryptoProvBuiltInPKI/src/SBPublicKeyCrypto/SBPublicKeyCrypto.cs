@@ -1,5 +1,8 @@
 namespace SBPublicKeyCrypto {
     public class EElPublicKeyCryptoError : SBUtils.ESecureBlackboxError {
+        /// <summary>The code of a successful operation (a verification that succeeded).</summary>
+        public const int SB_KEC_NO_ERROR = 0;
+
         public EElPublicKeyCryptoError(string Message) : base(Message) { }
         public EElPublicKeyCryptoError(string Message, int Code, int Fake = 0) : base(Message, Code, Fake) { }
         public EElPublicKeyCryptoError(string Message, int Code, bool InsertCodeToErrorMessage, int Fake = 0) : base(Message, Code, InsertCodeToErrorMessage, Fake) { }

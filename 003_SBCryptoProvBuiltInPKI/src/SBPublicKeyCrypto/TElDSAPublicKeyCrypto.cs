@@ -99,7 +99,7 @@ namespace SBPublicKeyCrypto
 			TElCustomCryptoProvider Prov;
 	        
 			byte[] Dummy = null;
-			TSBProgressFunc ProgressFunc;
+			SBMath.TSBMathProgressFunc ProgressFunc;
 	        
 			if (FWorkingThread != null)
 			{
@@ -199,7 +199,7 @@ namespace SBPublicKeyCrypto
 	        
 			byte[] Dummy = null;
 			TElCustomCryptoProvider Prov;
-			TSBProgressFunc ProgressFunc;
+			SBMath.TSBMathProgressFunc ProgressFunc;
 			int CryptoRes;
 	        
 			
@@ -464,6 +464,11 @@ namespace SBPublicKeyCrypto
 			this(SB_OID_DSA, Manager, CryptoProvider)
 		{
 			FHashAlg = SB_ALGORITHM_DGST_SHA1;
+		}
+
+		public TElDSAPublicKeyCrypto() : 
+			this((TElCustomCryptoProviderManager)null, null)
+		{
 		}
 
 		public override void Destroy()

@@ -330,6 +330,10 @@ namespace SBPublicKeyCrypto
             }
         }
 
+        public TElPublicKeyMaterial() : this((TElCustomCryptoProvider)null)
+        {
+        }
+
         public TElPublicKeyMaterial(TElCustomCryptoProvider Prov) : base()
         {
             if (Prov == null)
