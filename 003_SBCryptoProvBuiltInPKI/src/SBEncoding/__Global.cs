@@ -60,8 +60,8 @@ public class __Global
 			OutSize = Res.Length;
 			return false;
 		}
-		if ((OutBuffer != null ? OutBuffer.Length : 0) < Res.Length)
-			SBUtils.__Global.SetLength(ref OutBuffer, Res.Length);
+		if (OutBuffer == null || OutBuffer.Length < Res.Length)
+			Array.Resize(ref OutBuffer, Res.Length);
 		Array.Copy(Res, 0, OutBuffer, 0, Res.Length);
 		OutSize = Res.Length;
 		return true;

@@ -92,6 +92,36 @@ namespace SBZCommonUnit
         public static uint adler32(uint adler, byte[] buf, uint len) { uint a = adler32(adler, buf, 0u, len); return a; }
 
         /// <summary>
+        /// Adler-32 (RFC 1950) of len bytes of buf from index, continuing from adler; a null buf
+        /// gives the initial value 1. Sums are reduced modulo BASE every NMAX bytes, which keeps
+        /// them inside 32 bits.
+        /// </summary>
+        public static uint adler32(uint adler, byte[] buf, uint index, uint len) {
+            uint s1 = adler & 0xFFFF;
+            uint s2 = (adler >> 16) & 0xFFFF;
+            if (buf == null)
+                return 1;
+            int i = (int)index;
+            while (len > 0) {
+                uint k = len < NMAX ? len : NMAX;
+                len -= k;
+                while (k >= 16) {
+                    gz(ref s1, buf, i, ref s2);
+                    i += 16;
+                    k -= 16;
+                }
+                while (k > 0) {
+                    s1 += buf[i++];
+                    s2 += s1;
+                    k--;
+                }
+                s1 %= BASE;
+                s2 %= BASE;
+            }
+            return (s2 << 16) | s1;
+        }
+
+        /// <summary>
         /// Items * Size must fit in Int32. AppData is ignored.
         /// </summary>
         public static byte[] zlibAllocMem(byte[] AppData, Int32 Items, Int32 Size) {

@@ -1,0 +1,56 @@
+using System.Text;
+using SBChSConv;
+using Xunit;
+
+namespace Security.Tests.Crypto003Formats
+{
+	public class CharsetTests
+	{
+		[Fact]
+		public void Utf8ToUnicodeAndBack()
+		{
+			// Cyrillic (2 bytes), the euro sign (3 bytes) and G clef U+1D11E (4 bytes, a
+			// surrogate pair in UTF-16).
+			string Text = "Привет €\U0001D11E";
+			byte[] Utf8 = Encoding.UTF8.GetBytes(Text);
+			string Dest;
+			new TPlConverter("utf-8", "utf-16").ConvertToUnicode(Utf8, out Dest, 0);
+			Assert.Equal(Text, Dest);
+			byte[] Back;
+			new TPlConverter("utf-16", "UTF8").ConvertFromUnicode(Text, out Back, 0);
+			Assert.Equal(Utf8, Back);
+		}
+
+		[Fact]
+		public void BadByteBecomesDefaultCharOrFails()
+		{
+			TPlConverter Conv = new TPlConverter("utf-8", "utf-16");
+			string Dest;
+			Conv.ConvertToUnicode(new byte[] { 0x41, 0xFF, 0x42 }, out Dest, 0);
+			Assert.Equal("A?B", Dest);
+			// A cut sequence fails the checked conversion.
+			Assert.False(Conv.IsConvertToUnicode(new byte[] { 0x41, 0xC3 }, out Dest, 0));
+		}
+
+		[Fact]
+		public void Utf7_Rfc2152Example()
+		{
+			// RFC 2152: "A<NOT IDENTICAL TO><ALPHA>." is "A+ImIDkQ.".
+			string Dest;
+			new TPlConverter("utf-7", "utf-16").ConvertToUnicode(Encoding.ASCII.GetBytes("A+ImIDkQ. 1+-1"), out Dest, 0);
+			Assert.Equal("A\u2262\u0391. 1+1", Dest);
+			byte[] Back;
+			new TPlConverter("utf-16", "utf-7").ConvertFromUnicode("A\u2262\u0391.", out Back, 0);
+			new TPlConverter("utf-7", "utf-16").ConvertToUnicode(Back, out Dest, 0);
+			Assert.Equal("A\u2262\u0391.", Dest);
+		}
+
+		[Fact]
+		public void Utf16BigEndianByteOrderMark()
+		{
+			// A big-endian mark switches the UTF-16 decoder; the mark itself gives no character.
+			new TPlConverter("utf-16", "utf-8").Convert(new byte[] { 0xFE, 0xFF, 0x04, 0x1F }, out byte[] Utf8, 0);
+			Assert.Equal(new byte[] { 0xD0, 0x9F }, Utf8);
+		}
+	}
+}
