@@ -1,27 +1,59 @@
 using System;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace SBThreading
 {
+	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+	public class __Global
+	{
+		/// <summary>
+		/// Blocks the calling thread for the given number of milliseconds.
+		/// </summary>
+		public static void Sleep(int Milliseconds)
+		{
+			Thread.Sleep(Milliseconds);
+		}
+	}
+
+	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+	public class Unit : __Global
+	{
+	}
+
 	/// <summary>
-	/// A worker thread running Execute. Created suspended, it starts on Resume; Terminate only
-	/// sets Terminated, which Execute is expected to poll.
+	/// A worker that runs Execute on a thread of its own. Created suspended, it starts on Resume;
+	/// Terminate only sets Terminated, which Execute is expected to poll.
 	/// </summary>
+	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 	public abstract class TElThread : SBUtils.TSBDisposableBase
 	{
-		readonly System.Threading.Thread FThread;
-		volatile bool FTerminated;
-		bool FStarted;
-		bool FFreeOnTerminate;
+		private Task FTask;
+		private volatile bool FTerminated;
+		private readonly object FLock = new object();
 
-		protected TElThread(bool CreateSuspended) : base()
+		protected abstract void Execute();
+
+		public TElThread(bool CreateSuspended) : base()
 		{
-			FThread = new System.Threading.Thread(Run);
-			FThread.IsBackground = true;
 			if (!CreateSuspended)
 				Resume();
 		}
 
-		void Run()
+		/// <summary>
+		/// Starts the thread; does nothing once it has started.
+		/// </summary>
+		public void Resume()
+		{
+			lock (FLock)
+			{
+				if (FTask == null)
+					FTask = Task.Factory.StartNew(Run, TaskCreationOptions.LongRunning);
+			}
+		}
+
+		private void Run()
 		{
 			try
 			{
@@ -29,25 +61,10 @@ namespace SBThreading
 			}
 			finally
 			{
-				if (FFreeOnTerminate)
-					Free();
+				Finished = true;
+				if (FreeOnTerminate)
+					Dispose();
 			}
-		}
-
-		protected abstract void Execute();
-
-		/// <summary>
-		/// Starts the thread if it has not run yet.
-		/// </summary>
-		public void Resume()
-		{
-			lock (FThread)
-			{
-				if (FStarted)
-					return;
-				FStarted = true;
-			}
-			FThread.Start();
 		}
 
 		public void Terminate()
@@ -55,25 +72,43 @@ namespace SBThreading
 			FTerminated = true;
 		}
 
+		/// <summary>
+		/// Waits until Execute has returned (at once for a thread never started).
+		/// </summary>
+		public void WaitFor()
+		{
+			Task t;
+			lock (FLock)
+				t = FTask;
+			if (t != null)
+				t.Wait();
+		}
+
 		public bool Terminated
 		{
 			get { return FTerminated; }
 		}
 
-		public bool FreeOnTerminate
+		public bool Finished { get; private set; }
+
+		/// <summary>
+		/// Dispose the object when Execute returns.
+		/// </summary>
+		public bool FreeOnTerminate { get; set; }
+
+		public virtual TElThread.MetaClass GetMetaClass()
 		{
-			get { return FFreeOnTerminate; }
-			set { FFreeOnTerminate = value; }
+			return TElThread.MetaClass.fInstance;
 		}
 
-		public virtual MetaClass GetMetaClass()
-		{
-			return MetaClass.Instance;
-		}
-
+		[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 		public class MetaClass
 		{
 			internal static readonly MetaClass fInstance = new MetaClass();
+
+			public MetaClass()
+			{
+			}
 
 			public static MetaClass Instance
 			{
@@ -85,18 +120,13 @@ namespace SBThreading
 				get { return typeof(TElThread); }
 			}
 
+			/// <summary>
+			/// The base class is abstract; each worker class creates its own instances.
+			/// </summary>
 			public virtual object @new(bool CreateSuspended)
 			{
-				throw new Exception("abstract method");
+				throw new NotSupportedException("Abstract class " + ActualType.Name);
 			}
-		}
-	}
-
-	public class __Global
-	{
-		public static void Sleep(int Milliseconds)
-		{
-			System.Threading.Thread.Sleep(Milliseconds);
 		}
 	}
 }
