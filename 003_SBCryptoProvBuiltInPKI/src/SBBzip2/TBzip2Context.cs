@@ -1,0 +1,25 @@
+namespace SBBzip2
+{
+	/// <summary>
+	/// The state of one bzip2 compression or decompression run.
+	/// </summary>
+	public struct TBzip2Context
+	{
+		public SBBzip2Types.bz_stream strm;
+	}
+
+	public class EElBzip2Error : SBUtils.ESecureBlackboxError
+	{
+		public EElBzip2Error(string Message) : base(Message)
+		{
+		}
+
+		public EElBzip2Error(string Message, int Code, int Fake = 0) : base(Message, Code, Fake)
+		{
+		}
+
+		public EElBzip2Error(string Message, int Code, bool InsertCodeToErrorMessage, int Fake = 0) : base(Message, Code, InsertCodeToErrorMessage, Fake)
+		{
+		}
+	}
+}
