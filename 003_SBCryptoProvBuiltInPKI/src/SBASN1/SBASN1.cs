@@ -726,3 +726,56 @@ public class Unit : __Global {
       }
     }
 }
+
+namespace SBASN1 {
+public partial class __Global {
+  /// <summary>
+  /// Writes one tag through asn1WriteFunc: the identifier octet(s) built from TagType, the
+  /// constructed flag and Tag, the length (indefinite for a constructed tag of Size 0, closed
+  /// later by asn1CloseConstrained), then Size bytes of Data, reversed when Revert is set.
+  /// A BIT STRING gets BitRest as its leading unused-bits octet.
+  /// </summary>
+  public static bool asn1AddTag(byte[] Stream, short TagType, bool TagConstrained, byte[] Tag, int TagSize, int Size, byte[] Data, bool Revert, int BitRest) {
+    if (asn1WriteFunc == null || Tag == null || TagSize < 1 || TagSize > Tag.Length)
+      return false;
+    System.Collections.Generic.List<byte> hdr = new System.Collections.Generic.List<byte>();
+    byte first = (byte)(((TagType & 3) << 6) | (TagConstrained ? 0x20 : 0));
+    if (TagSize == 1 && Tag[0] < 0x1F)
+      hdr.Add((byte)(first | Tag[0]));
+    else {
+      hdr.Add((byte)(first | 0x1F));
+      // Tag holds the number little-endian (as ReadRepackedBits gives it); it is written in base 128, high part first.
+      System.Numerics.BigInteger num = new System.Numerics.BigInteger(Tag, true, false);
+      if (TagSize < Tag.Length) { byte[] t = new byte[TagSize]; System.Array.Copy(Tag, t, TagSize); num = new System.Numerics.BigInteger(t, true, false); }
+      System.Collections.Generic.List<byte> b128 = new System.Collections.Generic.List<byte>();
+      do { b128.Insert(0, (byte)((int)(num & 0x7F) | (b128.Count > 0 ? 0x80 : 0))); num >>= 7; } while (num > 0);
+      hdr.AddRange(b128);
+    }
+    bool bitString = !TagConstrained && TagType == 0 && TagSize == 1 && Tag[0] == asn1BitStr;
+    int len = Size + (bitString ? 1 : 0);
+    if (TagConstrained && Size == 0)
+      hdr.Add(0x80);
+    else if (len < 0x80)
+      hdr.Add((byte)len);
+    else {
+      System.Collections.Generic.List<byte> lb = new System.Collections.Generic.List<byte>();
+      for (int l = len; l > 0; l >>= 8) lb.Insert(0, (byte)(l & 0xFF));
+      hdr.Add((byte)(0x80 | lb.Count));
+      hdr.AddRange(lb);
+    }
+    if (bitString)
+      hdr.Add((byte)BitRest);
+    asn1WriteFunc(Stream, hdr.ToArray(), hdr.Count, 0);
+    if (!TagConstrained && Size > 0) {
+      if (Data == null || Data.Length < Size)
+        return false;
+      byte[] d = new byte[Size];
+      System.Array.Copy(Data, d, Size);
+      if (Revert)
+        System.Array.Reverse(d);
+      asn1WriteFunc(Stream, d, Size, 0);
+    }
+    return true;
+  }
+}
+}
