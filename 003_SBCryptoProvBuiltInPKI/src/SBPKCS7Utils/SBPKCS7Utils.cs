@@ -1,6 +1,5 @@
 using SBStrUtils;
 using SBX509Ext;
-using SBRandom;
 using SBPKCS7;
 using SBX509;
 using SBASN1Tree;

@@ -6,7 +6,6 @@ using SBConstants;
 using SBASN1;
 using SBASN1Tree;
 using SBStrUtils;
-using SBPKCS7Utils;
 
 namespace SBX509Ext
 {

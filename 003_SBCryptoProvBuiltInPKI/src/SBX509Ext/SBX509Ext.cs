@@ -11,7 +11,6 @@ using SBPKCS7;
 using SBCryptoProv;
 using SBRDN;
 using SBASN1Tree;
-using SBECDSA;
 using SBRSA;
 using SBStrUtils;
 using SBX509;

@@ -39,7 +39,7 @@ namespace SBX509Ext
             // and the result (null) is written back, leaving the caller's field cleared rather
             // than dangling.
             object obj = field;
-            __Global.FreeAndNil(ref obj);
+            SBUtils.__Global.FreeAndNil(ref obj);
             field = (T)obj;
         }
 
