@@ -45,31 +45,34 @@ namespace WinRTBase.Pages
 
                     _PhoneNrInfo = new PhoneNrInfo() { PhoneNr = TheNewCallerIdControl.PhoneNr, PhoneNrType = TheNewCallerIdControl.PhoneNrType };
                     tbStatus.Text = "Adding " + _PhoneNrInfo.PhoneNr;
-                    AddPhoneNr.Start(this, null, out _SystemReference, Settings.Username, _PhoneNrInfo.PhoneNr, _PhoneNrInfo.PhoneNrType, Messages.UserServerMessage.EPlatform.WINRT);
+                    AddPhoneNr.Start(this, null, out _SystemReference, Settings.Username, _PhoneNrInfo.PhoneNr, (Messages.UserServerMessage.EPhoneNrType)_PhoneNrInfo.PhoneNrType, Messages.UserServerMessage.EPlatform.WINRT);
                 }
             }
         }
 
-        void IAddPhoneNr.IAddPhoneNrSuccess(object systemReference, object clientReference, string phonenumber, bool verified)
+        /// <summary>
+        /// The server tells whether the number needs verifying (it sent a verify type).
+        /// </summary>
+        void IAddPhoneNr.IAddPhoneNrSuccess(object systemReference, object clientReference, string phoneNumber, bool needsVerification)
         {
             using (CLogTrace.FunctionEntry(0))
             {
                 _SystemReference = null;
                 UIDispatcher.ExecuteAsync(() =>
                 {
-                    if (verified)
+                    if (needsVerification)
                     {
-                        GoBack(this, null);
+                        Misc.Navigate(typeof(CallerIdVerificationSelectionPage), _PhoneNrInfo);
                     }
                     else
                     {
-                        Misc.Navigate(typeof(CallerIdVerificationSelectionPage), _PhoneNrInfo);
+                        GoBack(this, null);
                     }
                 });
             }
         }
 
-        void IAddPhoneNr.IAddPhoneNrFailed(object systemReference, object clientReference, string description, int error)
+        void IAddPhoneNr.IAddPhoneNrFailed(object systemReference, object clientReference, string description, int resultCode)
         {
             using (CLogTrace.FunctionEntry(0))
             {
