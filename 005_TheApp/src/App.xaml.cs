@@ -111,7 +111,7 @@ namespace TheApp
             {
                 if (args.Arguments.ToLower() == "contacttile")
                 {
-                    if (vccb.state.AccountState == State.AccountStateEnum.LoggedIn)
+                    if (vccb.state.AccountState == State.AccountStateEnum.SignedIn)
                     {
                         Contact contact = ContactList.Instance.Get(args.TileId);
                         if (contact != null)
@@ -244,7 +244,7 @@ namespace TheApp
                                 lock (cynotor.ng.synchronization)
                                 using (CLogTrace.FunctionEntry(EBTrace.Always))
                                 {
-                                    if (vccb.state.AccountState == State.AccountStateEnum.LoggedIn)
+                                    if (vccb.state.AccountState == State.AccountStateEnum.SignedIn)
                                     {
                                         string NumberToDial = protocolArgs.Uri.AbsoluteUri.Substring(4);
                                         if (!String.IsNullOrEmpty(NumberToDial))
@@ -278,7 +278,7 @@ namespace TheApp
                                 lock (cynotor.ng.synchronization)
                                 using (CLogTrace.FunctionEntry(EBTrace.Always))
                                 {
-                                    if (vccb.state.AccountState == State.AccountStateEnum.LoggedIn)
+                                    if (vccb.state.AccountState == State.AccountStateEnum.SignedIn)
                                     {
                                         string NumberToDial = protocolArgs.Uri.AbsoluteUri.Substring(4);
                                         Contact contact = null;
@@ -393,7 +393,7 @@ namespace TheApp
                     // logged out while the question was open. Cancel, or any state other than
                     // LoggedIn, ends here without a call.
                     if ((response.Label == "OK") &&
-                         (vccb.state.AccountState == State.AccountStateEnum.LoggedIn))
+                         (vccb.state.AccountState == State.AccountStateEnum.SignedIn))
                     {
                         // Navigation to the call page goes through UIDispatcher, so the frame is
                         // touched from the UI dispatcher rather than from the continuation that

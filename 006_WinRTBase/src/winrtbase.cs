@@ -49,10 +49,10 @@ namespace WinRTBase
                 {
                     cynotor.ng.logtrace.TraceEnabled = false;
 
-                    cynotor.ng.logtrace.TraceFunctionParameter("appName", appName);
-                    cynotor.ng.logtrace.TraceFunctionParameter("major  ", major);
-                    cynotor.ng.logtrace.TraceFunctionParameter("minor  ", minor);
-                    cynotor.ng.logtrace.TraceFunctionParameter("build  ", build);
+                    Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("appName", appName);
+                    Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("major  ", major);
+                    Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("minor  ", minor);
+                    Cynotor.Ng.LogTrace.CLogTrace.TraceFunctionParameter("build  ", build);
 
                     vccb.extensions.audio = new AudioExtension();
 
