@@ -1,0 +1,388 @@
+using System;
+using SBUtils;
+using SBCryptoProv;
+using static SBUtils.__Global;
+
+namespace SBSymmetricCrypto
+{
+	/// <summary>
+	/// A symmetric cipher (with its mode and padding) run by a crypto provider over the key of a
+	/// TElSymmetricKeyMaterial: whole-buffer Encrypt/Decrypt, or Initialize / Update / Finalize
+	/// steps.
+	/// </summary>
+	[SBTypes.PopulateAsyncMethods(true)]
+	public class TElSymmetricCrypto : TSBDisposableBase
+	{
+		protected int FAlgorithm;
+		protected byte[] FAlgOID;
+		protected TSBSymmetricCryptoMode FMode;
+		protected TSBSymmetricCipherPadding FPadding;
+		protected TElSymmetricKeyMaterial FKeyMaterial;
+		protected TElCustomCryptoContext FContext;
+		protected TElCustomCryptoProvider FCryptoProvider;
+		protected TElCustomCryptoProviderManager FCryptoProviderManager;
+		protected int FKeySize;
+		protected int FBlockSize;
+		protected TSBProgressEvent FOnProgress;
+
+		public TElSymmetricCrypto(int AlgID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) :
+			this(AlgID, Mode, null, CryptoProvider)
+		{
+		}
+
+		public TElSymmetricCrypto(byte[] AlgOID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) :
+			this(SBConstants.__Global.GetAlgorithmByOID(AlgOID, false), Mode, null, CryptoProvider)
+		{
+			FAlgOID = AlgOID;
+		}
+
+		public TElSymmetricCrypto(int AlgID, TSBSymmetricCryptoMode Mode, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider)
+		{
+			FAlgorithm = AlgID;
+			FAlgOID = SBConstants.__Global.GetOIDByAlgorithm(AlgID);
+			// A block cipher without a mode runs in the unit's default mode.
+			FMode = (Mode == TSBSymmetricCryptoMode.cmDefault && !IsStreamCipher(AlgID)) ? __Global.SYMMETRIC_DEFAULT_MODE : Mode;
+			FPadding = TSBSymmetricCipherPadding.cpPKCS5;
+			FCryptoProviderManager = Manager;
+			FCryptoProvider = CryptoProvider;
+			if (!TElSymmetricCryptoFactory.GetLengths(FAlgorithm, Manager, CryptoProvider, ref FKeySize, ref FBlockSize))
+				throw new EElSymmetricCryptoError(string.Format(__Global.SUnsupportedAlgorithm, AlgID));
+		}
+
+		static bool IsStreamCipher(int AlgID)
+		{
+			return AlgID == SBConstants.__Global.SB_ALGORITHM_CNT_RC4;
+		}
+
+		public override void Destroy()
+		{
+			if (FContext != null)
+				FContext.CryptoProvider.ReleaseCryptoContext(ref FContext);
+			base.Destroy();
+		}
+
+		TElCustomCryptoProvider GetProvider(int OpType)
+		{
+			if (FCryptoProvider != null)
+				return FCryptoProvider;
+			TElCustomCryptoKey Key = FKeyMaterial.FKey;
+			if (Key != null && Key.CryptoProvider != null && Key.CryptoProvider.IsOperationSupported(OpType, FAlgorithm, __Global.ConvertSymmetricCryptoMode(FMode), Key, null))
+				return Key.CryptoProvider;
+			TElCustomCryptoProviderManager Manager = FCryptoProviderManager ?? SBCryptoProvManager.__Global.DefaultCryptoProviderManager();
+			TElCustomCryptoProvider Result = Manager.GetSuitableProvider(OpType, FAlgorithm, __Global.ConvertSymmetricCryptoMode(FMode), Key, null);
+			if (Result == null)
+				throw new EElSymmetricCryptoError(string.Format(__Global.SUnsupportedAlgorithm, FAlgorithm));
+			return Result;
+		}
+
+		TElCPParameters MakeParams()
+		{
+			TElCPParameters Params = new TElCPParameters();
+			Params.Add(SBCryptoProv.__Global.SB_CTXPROP_PADDING_TYPE,
+				FPadding == TSBSymmetricCipherPadding.cpPKCS5 ? BufferTypeOfString("pkcs#5") : EmptyBuffer());
+			return Params;
+		}
+
+		void Init(bool Encrypt)
+		{
+			if (FKeyMaterial == null)
+				throw new EElSymmetricCryptoError(__Global.SKeyMaterialIsNotSet);
+			if (FContext != null)
+				FContext.CryptoProvider.ReleaseCryptoContext(ref FContext);
+			TElCPParameters Params = MakeParams();
+			try
+			{
+				int Mode = __Global.ConvertSymmetricCryptoMode(FMode);
+				if (Encrypt)
+					FContext = GetProvider(SBCryptoProv.__Global.SB_OPTYPE_ENCRYPT).EncryptInit(FAlgorithm, Mode, FKeyMaterial.FKey, Params);
+				else
+					FContext = GetProvider(SBCryptoProv.__Global.SB_OPTYPE_DECRYPT).DecryptInit(FAlgorithm, Mode, FKeyMaterial.FKey, Params);
+			}
+			finally
+			{
+				object Obj = Params;
+				FreeAndNil(ref Obj);
+			}
+		}
+
+		public void InitializeEncryption()
+		{
+			Init(true);
+		}
+
+		public void InitializeDecryption()
+		{
+			Init(false);
+		}
+
+		/// <summary>
+		/// Encrypts a piece; OutSize is the room at OutIndex on entry and the bytes written on
+		/// return.
+		/// </summary>
+		public void EncryptUpdate(byte[] InBuffer, int InIndex, int InSize, ref byte[] OutBuffer, int OutIndex, ref int OutSize)
+		{
+			FContext.CryptoProvider.EncryptUpdate(FContext, InBuffer, InIndex, InSize, ref OutBuffer, OutIndex, ref OutSize);
+		}
+
+		public void DecryptUpdate(byte[] InBuffer, int InIndex, int InSize, ref byte[] OutBuffer, int OutIndex, ref int OutSize)
+		{
+			FContext.CryptoProvider.DecryptUpdate(FContext, InBuffer, InIndex, InSize, ref OutBuffer, OutIndex, ref OutSize);
+		}
+
+		/// <summary>
+		/// Ends the encryption: the padded last block goes to OutBuffer and the context is
+		/// released.
+		/// </summary>
+		public void FinalizeEncryption(ref byte[] OutBuffer, int OutIndex, ref int OutSize)
+		{
+			FContext.CryptoProvider.EncryptFinal(FContext, ref OutBuffer, OutIndex, ref OutSize);
+			FContext.CryptoProvider.ReleaseCryptoContext(ref FContext);
+		}
+
+		public void FinalizeDecryption(ref byte[] OutBuffer, int OutIndex, ref int OutSize)
+		{
+			FContext.CryptoProvider.DecryptFinal(FContext, ref OutBuffer, OutIndex, ref OutSize);
+			FContext.CryptoProvider.ReleaseCryptoContext(ref FContext);
+		}
+
+		bool DoProgress(long Total, long Current)
+		{
+			bool Cancel = false;
+			if (FOnProgress != null)
+				FOnProgress(this, Total, Current, ref Cancel);
+			return !Cancel;
+		}
+
+		/// <summary>
+		/// Runs a whole operation in pieces of the unit's block size, telling OnProgress after
+		/// each. Output is collected and copied to OutBuffer; with too small an OutSize only the
+		/// size needed is reported.
+		/// </summary>
+		void Run(bool Encrypt, byte[] InBuffer, int InIndex, int InSize, ref byte[] OutBuffer, int OutIndex, ref int OutSize)
+		{
+			int Needed = InSize + (Encrypt && FPadding == TSBSymmetricCipherPadding.cpPKCS5 && FBlockSize > 1 ? FBlockSize : 0);
+			if (OutSize < Needed)
+			{
+				OutSize = Needed;
+				return;
+			}
+			byte[] Output = new byte[Needed + Math.Max(FBlockSize, 1)];
+			int Done = 0;
+			int Written = 0;
+			Init(Encrypt);
+			DoProgress(InSize, 0);
+			while (Done < InSize)
+			{
+				int Chunk = Math.Min(__Global.SYMMETRIC_BLOCK_SIZE, InSize - Done);
+				int Size = Output.Length - Written;
+				if (Encrypt)
+					EncryptUpdate(InBuffer, InIndex + Done, Chunk, ref Output, Written, ref Size);
+				else
+					DecryptUpdate(InBuffer, InIndex + Done, Chunk, ref Output, Written, ref Size);
+				Done += Chunk;
+				Written += Size;
+				if (!DoProgress(InSize, Done))
+				{
+					FContext.CryptoProvider.ReleaseCryptoContext(ref FContext);
+					throw new EElSymmetricCryptoError("Operation cancelled");
+				}
+			}
+			int Last = Output.Length - Written;
+			if (Encrypt)
+				FinalizeEncryption(ref Output, Written, ref Last);
+			else
+				FinalizeDecryption(ref Output, Written, ref Last);
+			Written += Last;
+			Move(Output, 0, OutBuffer, OutIndex, Written);
+			OutSize = Written;
+		}
+
+		public void Encrypt(byte[] InBuffer, int InIndex, int InSize, ref byte[] OutBuffer, int OutIndex, ref int OutSize)
+		{
+			Run(true, InBuffer, InIndex, InSize, ref OutBuffer, OutIndex, ref OutSize);
+		}
+
+		public void Decrypt(byte[] InBuffer, int InIndex, int InSize, ref byte[] OutBuffer, int OutIndex, ref int OutSize)
+		{
+			Run(false, InBuffer, InIndex, InSize, ref OutBuffer, OutIndex, ref OutSize);
+		}
+
+		public TElSymmetricKeyMaterial KeyMaterial
+		{
+			get { return FKeyMaterial; }
+			set { FKeyMaterial = value; }
+		}
+
+		public TSBSymmetricCipherPadding Padding
+		{
+			get { return FPadding; }
+			set { FPadding = value; }
+		}
+
+		public TSBSymmetricCryptoMode Mode
+		{
+			get { return FMode; }
+		}
+
+		public int Algorithm
+		{
+			get { return FAlgorithm; }
+		}
+
+		public int KeySize
+		{
+			get { return FKeySize; }
+		}
+
+		public int BlockSize
+		{
+			get { return FBlockSize; }
+		}
+
+		public TElCustomCryptoProvider CryptoProvider
+		{
+			get { return FCryptoProvider; }
+		}
+
+		public event TSBProgressEvent OnProgress
+		{
+			add { FOnProgress = (TSBProgressEvent)Delegate.Combine(FOnProgress, value); }
+			remove { FOnProgress = (TSBProgressEvent)Delegate.Remove(FOnProgress, value); }
+		}
+	}
+
+	public class TElRC2SymmetricCrypto : TElSymmetricCrypto
+	{
+		public TElRC2SymmetricCrypto(TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) :
+			base(SBConstants.__Global.SB_ALGORITHM_CNT_RC2, Mode, CryptoProvider)
+		{
+		}
+	}
+
+	public class TEl3DESSymmetricCrypto : TElSymmetricCrypto
+	{
+		public TEl3DESSymmetricCrypto(TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) :
+			base(SBConstants.__Global.SB_ALGORITHM_CNT_3DES, Mode, CryptoProvider)
+		{
+		}
+	}
+
+	public class TElRC4SymmetricCrypto : TElSymmetricCrypto
+	{
+		public TElRC4SymmetricCrypto(TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) :
+			base(SBConstants.__Global.SB_ALGORITHM_CNT_RC4, Mode, CryptoProvider)
+		{
+		}
+	}
+
+	public class TElGOST28147SymmetricCrypto : TElSymmetricCrypto
+	{
+		public TElGOST28147SymmetricCrypto(TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) :
+			base(SBConstants.__Global.SB_ALGORITHM_CNT_GOST_28147_1989, Mode, CryptoProvider)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Creates the symmetric crypto object of an algorithm, and tells its key and block sizes.
+	/// </summary>
+	public class TElSymmetricCryptoFactory : TSBDisposableBase
+	{
+		protected TElCustomCryptoProvider FCryptoProvider;
+		protected TElCustomCryptoProviderManager FCryptoProviderManager;
+
+		public TElSymmetricCryptoFactory()
+		{
+		}
+
+		public TElSymmetricCryptoFactory(TElCustomCryptoProvider CryptoProvider)
+		{
+			FCryptoProvider = CryptoProvider;
+		}
+
+		public TElSymmetricCryptoFactory(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider = null)
+		{
+			FCryptoProviderManager = Manager;
+			FCryptoProvider = CryptoProvider;
+		}
+
+		/// <summary>
+		/// Key and block sizes in bytes as the provider (or the manager's providers) give them;
+		/// false when no provider knows the algorithm.
+		/// </summary>
+		internal static bool GetLengths(int Algorithm, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Provider, ref int KeyLen, ref int BlockLen)
+		{
+			if (!SBConstants.__Global.IsSymmetricKeyAlgorithm(Algorithm))
+				return false;
+			byte[] Key;
+			byte[] Block;
+			if (Provider != null)
+			{
+				Key = Provider.GetAlgorithmProperty(Algorithm, 0, SBCryptoProv.__Global.SB_ALGPROP_DEFAULT_KEY_SIZE);
+				Block = Provider.GetAlgorithmProperty(Algorithm, 0, SBCryptoProv.__Global.SB_ALGPROP_BLOCK_SIZE);
+			}
+			else
+			{
+				if (Manager == null)
+					Manager = SBCryptoProvManager.__Global.DefaultCryptoProviderManager();
+				Key = Manager.GetAlgorithmProperty(Algorithm, 0, SBCryptoProv.__Global.SB_ALGPROP_DEFAULT_KEY_SIZE);
+				Block = Manager.GetAlgorithmProperty(Algorithm, 0, SBCryptoProv.__Global.SB_ALGPROP_BLOCK_SIZE);
+			}
+			if ((Key == null ? 0 : Key.Length) == 0)
+				return false;
+			KeyLen = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(Key, 0);
+			BlockLen = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(Block, 0);
+			return true;
+		}
+
+		public bool GetDefaultKeyAndBlockLengths(int Algorithm, ref int KeyLen, ref int BlockLen)
+		{
+			return GetLengths(Algorithm, FCryptoProviderManager, FCryptoProvider, ref KeyLen, ref BlockLen);
+		}
+
+		public bool GetDefaultKeyAndBlockLengths(byte[] OID, ref int KeyLen, ref int BlockLen)
+		{
+			return GetDefaultKeyAndBlockLengths(SBConstants.__Global.GetAlgorithmByOID(OID, false), ref KeyLen, ref BlockLen);
+		}
+
+		/// <summary>
+		/// The crypto object, or null for an algorithm no provider supports.
+		/// </summary>
+		public TElSymmetricCrypto CreateInstance(int Algorithm, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault)
+		{
+			int KeyLen = 0;
+			int BlockLen = 0;
+			if (!GetDefaultKeyAndBlockLengths(Algorithm, ref KeyLen, ref BlockLen))
+				return null;
+			return new TElSymmetricCrypto(Algorithm, Mode, FCryptoProviderManager, FCryptoProvider);
+		}
+
+		public TElSymmetricCrypto CreateInstance(byte[] OID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault)
+		{
+			return CreateInstance(SBConstants.__Global.GetAlgorithmByOID(OID, false), Mode);
+		}
+
+		public TElCustomCryptoProvider CryptoProvider
+		{
+			get { return FCryptoProvider; }
+			set { FCryptoProvider = value; }
+		}
+
+		public TElCustomCryptoProviderManager CryptoProviderManager
+		{
+			get { return FCryptoProviderManager; }
+			set { FCryptoProviderManager = value; }
+		}
+	}
+
+	public class EElSymmetricCryptoError : ESecureBlackboxError
+	{
+		public EElSymmetricCryptoError(string Message) : base(Message)
+		{
+		}
+
+		public EElSymmetricCryptoError(string Message, int Code, int Fake = 0) : base(Message, Code, Fake)
+		{
+		}
+	}
+}
