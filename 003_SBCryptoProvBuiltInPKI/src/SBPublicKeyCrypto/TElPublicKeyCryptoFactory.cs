@@ -35,6 +35,7 @@ namespace SBPublicKeyCrypto
 		{
 			RegisterClass(TElRSAPublicKeyCrypto.MetaClass.Instance);
 			RegisterClass(TElDSAPublicKeyCrypto.MetaClass.Instance);
+			RegisterClass(TElECDSAPublicKeyCrypto.MetaClass.Instance);
 		}
 
 		public void RegisterClass(TElPublicKeyCrypto.MetaClass Cls)
