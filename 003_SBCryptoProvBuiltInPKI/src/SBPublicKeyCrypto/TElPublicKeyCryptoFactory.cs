@@ -36,6 +36,7 @@ namespace SBPublicKeyCrypto
 			RegisterClass(TElRSAPublicKeyCrypto.MetaClass.Instance);
 			RegisterClass(TElDSAPublicKeyCrypto.MetaClass.Instance);
 			RegisterClass(TElECDSAPublicKeyCrypto.MetaClass.Instance);
+			RegisterClass(TElGOST2001PublicKeyCrypto.MetaClass.Instance);
 		}
 
 		public void RegisterClass(TElPublicKeyCrypto.MetaClass Cls)
