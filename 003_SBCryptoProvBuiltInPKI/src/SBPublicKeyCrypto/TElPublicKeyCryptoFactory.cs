@@ -37,6 +37,7 @@ namespace SBPublicKeyCrypto
 			RegisterClass(TElDSAPublicKeyCrypto.MetaClass.Instance);
 			RegisterClass(TElECDSAPublicKeyCrypto.MetaClass.Instance);
 			RegisterClass(TElGOST2001PublicKeyCrypto.MetaClass.Instance);
+			RegisterClass(TElElGamalPublicKeyCrypto.MetaClass.Instance);
 		}
 
 		public void RegisterClass(TElPublicKeyCrypto.MetaClass Cls)

@@ -1,0 +1,121 @@
+using System;
+using SBUtils;
+using SBConstants;
+using SBCryptoProv;
+using SBCustomCrypto;
+using static SBUtils.__Global;
+using static SBConstants.__Global;
+
+namespace SBPublicKeyCrypto
+{
+	/// <summary>
+	/// An ElGamal key held by a crypto provider: P, G, Y and X are the key's properties.
+	/// </summary>
+	[SBTypes.PopulateAsyncMethods(true)]
+	public class TElElGamalKeyMaterial : TElPublicKeyMaterial
+	{
+		public TElElGamalKeyMaterial(TElCustomCryptoProvider Prov = null) : base(Prov)
+		{
+			FKey = FProvider.CreateKey(SB_ALGORITHM_PK_ELGAMAL, 0, null);
+		}
+
+		public TElElGamalKeyMaterial(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov = null) : base(Manager, Prov)
+		{
+			FKey = FProvider.CreateKey(SB_ALGORITHM_PK_ELGAMAL, 0, null);
+		}
+
+		protected internal override void InternalGenerate(int Bits)
+		{
+			FKey.Generate(Bits, null, null, null);
+		}
+
+		protected override int GetBits()
+		{
+			return FKey != null ? FKey.Bits : 0;
+		}
+
+		protected override bool GetValid()
+		{
+			return FKey != null && FKey.IsValid;
+		}
+
+		public override void Assign(TElKeyMaterial Source)
+		{
+			if (!(Source is TElElGamalKeyMaterial))
+				throw new EElPublicKeyCryptoError(__Global.SInvalidKeyMaterialType);
+			AssignCryptoKey(Source.Key);
+		}
+
+		public override TElKeyMaterial Clone()
+		{
+			TElElGamalKeyMaterial Result = new TElElGamalKeyMaterial(FProviderManager, FProvider);
+			Result.Assign(this);
+			return Result;
+		}
+
+		public override void LoadPublic(byte[] Buffer, int Index, int Size)
+		{
+			FKey.ImportPublic(Buffer, Index, Size, null);
+		}
+
+		public override void LoadSecret(byte[] Buffer, int Index, int Size)
+		{
+			FKey.ImportSecret(Buffer, Index, Size, null);
+		}
+
+		public override void SavePublic(ref byte[] Buffer, int Index, ref int Size)
+		{
+			FKey.ExportPublic(ref Buffer, Index, ref Size, null);
+		}
+
+		public override void SaveSecret(ref byte[] Buffer, int Index, ref int Size)
+		{
+			FKey.ExportSecret(ref Buffer, Index, ref Size, null);
+		}
+
+		public override void ClearPublic()
+		{
+			FKey.ClearPublic();
+		}
+
+		public override void ClearSecret()
+		{
+			FKey.ClearSecret();
+		}
+
+		public override TElPublicKeyMaterial.MetaClass GetMetaClass()
+		{
+			return TElElGamalKeyMaterial.MetaClass.fInstance;
+		}
+
+		public new class MetaClass : TElPublicKeyMaterial.MetaClass
+		{
+			internal static new readonly TElElGamalKeyMaterial.MetaClass fInstance = new TElElGamalKeyMaterial.MetaClass();
+
+			public static new TElElGamalKeyMaterial.MetaClass Instance
+			{
+				get { return fInstance; }
+			}
+
+			public override Type ActualType
+			{
+				get { return typeof(TElElGamalKeyMaterial); }
+			}
+
+			public override object @new(TElCustomCryptoProvider Prov)
+			{
+				return new TElElGamalKeyMaterial(Prov);
+			}
+
+			public override object @new(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov)
+			{
+				return new TElElGamalKeyMaterial(Manager, Prov);
+			}
+
+			public override object @new()
+			{
+				return new TElElGamalKeyMaterial();
+			}
+		}
+	}
+}
