@@ -38,6 +38,7 @@ namespace SBPublicKeyCrypto
 			RegisterClass(TElECDSAPublicKeyCrypto.MetaClass.Instance);
 			RegisterClass(TElGOST2001PublicKeyCrypto.MetaClass.Instance);
 			RegisterClass(TElElGamalPublicKeyCrypto.MetaClass.Instance);
+			RegisterClass(TElDHPublicKeyCrypto.MetaClass.Instance);
 		}
 
 		public void RegisterClass(TElPublicKeyCrypto.MetaClass Cls)

@@ -1,0 +1,301 @@
+using System;
+using SBUtils;
+using SBConstants;
+using SBCryptoProv;
+using SBAlgorithmIdentifier;
+using static SBUtils.__Global;
+using static SBConstants.__Global;
+
+namespace SBPublicKeyCrypto
+{
+	/// <summary>
+	/// Diffie-Hellman key agreement, run as the encryption operation, through the provider that
+	/// holds the key.
+	/// </summary>
+	[SBTypes.PopulateAsyncMethods(true)]
+	public class TElDHPublicKeyCrypto : TElPublicKeyCrypto
+	{
+		private const int DHAlgorithm = SB_ALGORITHM_PK_DH;
+
+		protected internal byte[] FOID;
+		protected internal byte[] FSpool;
+
+		public TElDHPublicKeyCrypto(byte[] OID, TElCustomCryptoProvider CryptoProvider = null) :
+			this(OID, null, CryptoProvider)
+		{
+		}
+
+		public TElDHPublicKeyCrypto(int Alg, TElCustomCryptoProvider CryptoProvider = null) :
+			this(Alg, null, CryptoProvider)
+		{
+		}
+
+		public TElDHPublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) :
+			this(SB_ALGORITHM_PK_DH, CryptoProvider)
+		{
+		}
+
+		public TElDHPublicKeyCrypto() :
+			this((TElCustomCryptoProviderManager)null, null)
+		{
+		}
+
+		public TElDHPublicKeyCrypto(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) :
+			this(SB_ALGORITHM_PK_DH, Manager, CryptoProvider)
+		{
+		}
+
+		public TElDHPublicKeyCrypto(byte[] OID, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) :
+			base(Manager, CryptoProvider)
+		{
+			if (!((GetMetaClass() as TElDHPublicKeyCrypto.MetaClass).IsAlgorithmSupported(OID)))
+				throw new EElPublicKeyCryptoError(String.Format(__Global.SUnsupportedAlgorithm, SBStrUtils.__Global.OIDToStr(OID)));
+			FOID = OID;
+			Init(GetAlgorithmByOID(OID, false));
+		}
+
+		public TElDHPublicKeyCrypto(int Alg, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) :
+			base(Manager, CryptoProvider)
+		{
+			if (!((GetMetaClass() as TElDHPublicKeyCrypto.MetaClass).IsAlgorithmSupported(Alg)))
+				throw new EElPublicKeyCryptoError(String.Format(__Global.SUnsupportedAlgorithmInt, Alg));
+			FOID = GetOIDByPKAlgorithm(Alg);
+			if ((FOID == null ? 0 : FOID.Length) == 0)
+				FOID = GetOIDBySigAlgorithm(Alg);
+			Init(Alg);
+		}
+
+		void Init(int Alg)
+		{
+		}
+
+		public override void Destroy()
+		{
+			ReleaseArrays(ref FOID, ref FSpool);
+			base.Destroy();
+		}
+
+		void CheckKey(bool Secret)
+		{
+			if (!(FKeyMaterial is TElDHKeyMaterial))
+				throw new EElPublicKeyCryptoError(__Global.SBadKeyMaterial);
+			if (Secret ? !FKeyMaterial.SecretKey : !FKeyMaterial.PublicKey)
+				throw new EElPublicKeyCryptoError(Secret ? __Global.SSecretKeyNotFound : __Global.SPublicKeyNotFound);
+		}
+
+		protected internal override void AdjustContextProps(TElCPParameters Params)
+		{
+			base.AdjustContextProps(Params);
+			Params.Add(SBCryptoProv.__Global.SB_CTXPROP_HASH_ALGORITHM, GetOIDByHashAlgorithm(FHashAlg));
+		}
+
+		TElCustomCryptoContext OpenContext(TSBPublicKeyOperation Operation, bool Detached, byte[] Signature, int Index, int SigSize)
+		{
+			TElCPParameters FParameters = new TElCPParameters();
+			try
+			{
+				AdjustContextProps(FParameters);
+				TElCustomCryptoProvider Prov = GetSuitableCryptoProvider(Operation, DHAlgorithm, FParameters);
+				switch (Operation)
+				{
+					case TSBPublicKeyOperation.pkoEncrypt:
+						return Prov.EncryptInit(DHAlgorithm, 0, FKeyMaterial.FKey, FParameters);
+					case TSBPublicKeyOperation.pkoDecrypt:
+						return Prov.DecryptInit(DHAlgorithm, 0, FKeyMaterial.FKey, FParameters);
+					case TSBPublicKeyOperation.pkoSign:
+					case TSBPublicKeyOperation.pkoSignDetached:
+						return Prov.SignInit(DHAlgorithm, FKeyMaterial.FKey, Detached, FParameters);
+					default:
+						return Prov.VerifyInit(DHAlgorithm, FKeyMaterial.FKey, Signature, Index, SigSize, FParameters);
+				}
+			}
+			finally
+			{
+				object Params = FParameters;
+				FreeAndNil(ref Params);
+			}
+		}
+
+		protected internal override void EncryptInit()
+		{
+			CheckKey(false);
+			SetLength(ref FSpool, 0);
+			FContext = OpenContext(TSBPublicKeyOperation.pkoEncrypt, false, null, 0, 0);
+		}
+
+		protected internal override void EncryptUpdate(byte[] Buffer, int Index, int Size)
+		{
+			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
+			byte[] Dummy = null;
+			int Rv = 0;
+			Prov.EncryptUpdate(FContext, Buffer, Index, Size, ref Dummy, 0, ref Rv);
+			int I = FSpool == null ? 0 : FSpool.Length;
+			SetLength(ref FSpool, I + Rv);
+			Prov.EncryptUpdate(FContext, Buffer, Index, Size, ref FSpool, I, ref Rv);
+			SetLength(ref FSpool, I + Rv);
+		}
+
+		protected internal override void EncryptFinal()
+		{
+			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
+			byte[] Dummy = null;
+			int Rv = 0;
+			Prov.EncryptFinal(FContext, ref Dummy, 0, ref Rv);
+			int I = FSpool == null ? 0 : FSpool.Length;
+			SetLength(ref FSpool, I + Rv);
+			Prov.EncryptFinal(FContext, ref FSpool, I, ref Rv);
+			SetLength(ref FSpool, I + Rv);
+			WriteToOutput(FSpool, 0, FSpool == null ? 0 : FSpool.Length);
+			FContext.CryptoProvider.ReleaseCryptoContext(ref FContext);
+		}
+
+		protected internal override void DecryptInit()
+		{
+			CheckKey(true);
+			SetLength(ref FSpool, 0);
+			FContext = OpenContext(TSBPublicKeyOperation.pkoDecrypt, false, null, 0, 0);
+		}
+
+		protected internal override void DecryptUpdate(byte[] Buffer, int Index, int Size)
+		{
+			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
+			byte[] Dummy = null;
+			int Rv = 0;
+			Prov.DecryptUpdate(FContext, Buffer, Index, Size, ref Dummy, 0, ref Rv);
+			int I = FSpool == null ? 0 : FSpool.Length;
+			SetLength(ref FSpool, I + Rv);
+			Prov.DecryptUpdate(FContext, Buffer, Index, Size, ref FSpool, I, ref Rv);
+			SetLength(ref FSpool, I + Rv);
+		}
+
+		protected internal override void DecryptFinal()
+		{
+			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
+			byte[] Dummy = null;
+			int Rv = 0;
+			Prov.DecryptFinal(FContext, ref Dummy, 0, ref Rv);
+			int I = FSpool == null ? 0 : FSpool.Length;
+			SetLength(ref FSpool, I + Rv);
+			Prov.DecryptFinal(FContext, ref FSpool, I, ref Rv);
+			SetLength(ref FSpool, I + Rv);
+			WriteToOutput(FSpool, 0, FSpool == null ? 0 : FSpool.Length);
+			FContext.CryptoProvider.ReleaseCryptoContext(ref FContext);
+		}
+
+		/// <summary>
+		/// The output (a public value or the shared secret) is a number below P.
+		/// </summary>
+		protected internal override int EstimateOutputSize(byte[] InBuffer, int InIndex, int InSize, TSBPublicKeyOperation Operation)
+		{
+			if (!(FKeyMaterial is TElDHKeyMaterial))
+				throw new EElPublicKeyCryptoError(__Global.SInvalidKeyMaterialType);
+			return ((FKeyMaterial as TElDHKeyMaterial).Bits + 7) >> 3;
+		}
+
+		protected internal override bool GetSupportsEncryption()
+		{
+			return true;
+		}
+
+		protected internal override bool GetSupportsSigning()
+		{
+			return false;
+		}
+
+		protected internal override void SetKeyMaterial(TElPublicKeyMaterial Material)
+		{
+			if (FBusy)
+				return;
+			if (!(Material is TElDHKeyMaterial))
+				throw new EElPublicKeyCryptoError(__Global.SBadKeyMaterial);
+			FKeyMaterial = Material;
+		}
+
+		public override void LoadParameters(TElAlgorithmIdentifier AlgorithmIdentifier)
+		{
+			if (!MetaClass.fInstance.IsAlgorithmSupported(AlgorithmIdentifier.Algorithm))
+				throw new EElPublicKeyCryptoError(__Global.SInvalidAlgorithmIdentifier);
+		}
+
+		public override void SaveParameters(TElAlgorithmIdentifier AlgorithmIdentifier)
+		{
+			if (!MetaClass.fInstance.IsAlgorithmSupported(AlgorithmIdentifier.Algorithm))
+				throw new EElPublicKeyCryptoError(__Global.SInvalidAlgorithmIdentifier);
+		}
+
+		public override TElPublicKeyCrypto.MetaClass GetMetaClass()
+		{
+			return TElDHPublicKeyCrypto.MetaClass.fInstance;
+		}
+
+		public new class MetaClass : TElPublicKeyCrypto.MetaClass
+		{
+			internal static readonly TElDHPublicKeyCrypto.MetaClass fInstance = new TElDHPublicKeyCrypto.MetaClass();
+
+			public static TElDHPublicKeyCrypto.MetaClass Instance
+			{
+				get { return fInstance; }
+			}
+
+			public override Type ActualType
+			{
+				get { return typeof(TElDHPublicKeyCrypto); }
+			}
+
+			protected internal override bool IsAlgorithmSupported(int Alg)
+			{
+				return Alg == SB_ALGORITHM_PK_DH || Alg == SB_CERT_ALGORITHM_DH_PUBLIC;
+			}
+
+			protected internal override bool IsAlgorithmSupported(byte[] OID)
+			{
+				return IsAlgorithmSupported(GetAlgorithmByOID(OID, false));
+			}
+
+			protected internal override string GetName()
+			{
+				return "DH";
+			}
+
+			protected internal override string GetDescription()
+			{
+				return "Implements Diffie-Hellman key agreement functionality";
+			}
+
+			public override object @new(byte[] OID, TElCustomCryptoProvider CryptoProvider)
+			{
+				return new TElDHPublicKeyCrypto(OID, CryptoProvider);
+			}
+
+			public override object @new(int Alg, TElCustomCryptoProvider CryptoProvider)
+			{
+				return new TElDHPublicKeyCrypto(Alg, CryptoProvider);
+			}
+
+			public override object @new(TElCustomCryptoProvider CryptoProvider)
+			{
+				return new TElDHPublicKeyCrypto(CryptoProvider);
+			}
+
+			public override object @new(byte[] OID, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider)
+			{
+				return new TElDHPublicKeyCrypto(OID, Manager, CryptoProvider);
+			}
+
+			public override object @new(int Alg, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider)
+			{
+				return new TElDHPublicKeyCrypto(Alg, Manager, CryptoProvider);
+			}
+
+			public override object @new(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider)
+			{
+				return new TElDHPublicKeyCrypto(Manager, CryptoProvider);
+			}
+
+			public override object @new()
+			{
+				return new TElDHPublicKeyCrypto();
+			}
+		}
+	}
+}
