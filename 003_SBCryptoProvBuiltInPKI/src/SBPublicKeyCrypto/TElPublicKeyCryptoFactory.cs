@@ -35,6 +35,10 @@ namespace SBPublicKeyCrypto
 		{
 			RegisterClass(TElRSAPublicKeyCrypto.MetaClass.Instance);
 			RegisterClass(TElDSAPublicKeyCrypto.MetaClass.Instance);
+			RegisterClass(TElECDSAPublicKeyCrypto.MetaClass.Instance);
+			RegisterClass(TElGOST2001PublicKeyCrypto.MetaClass.Instance);
+			RegisterClass(TElElGamalPublicKeyCrypto.MetaClass.Instance);
+			RegisterClass(TElDHPublicKeyCrypto.MetaClass.Instance);
 		}
 
 		public void RegisterClass(TElPublicKeyCrypto.MetaClass Cls)
