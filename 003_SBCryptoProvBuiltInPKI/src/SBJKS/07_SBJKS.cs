@@ -78,6 +78,18 @@ namespace SBJKS
 		}
 		
 		/// <summary>
+		/// Reads Buffer[0..Len-1] as a big-endian number, the reverse of Int2BEData: 00 00 01 02
+		/// gives 0x0102.
+		/// </summary>
+		internal static uint BEData2Int(byte[] Buffer, int Len)
+		{
+			uint Result = 0;
+			for (int i = 0; i < Len; i++)
+				Result = (Result << 8) | Buffer[i];
+			return Result;
+		}
+		
+		/// <summary>
 		/// Each input byte becomes two output bytes: ASCII as the byte followed by 0, higher bytes
 		/// as a two-byte UTF-8 style pair. The output is always twice the input length.
 		/// </summary>

@@ -192,7 +192,7 @@ namespace SBPEM
 				DerBuf = SBUtils.__Global.SBConcatBuffers(DerBuf, SBConstants.__Global.FiveHyphens);
 				DerBuf = SBUtils.__Global.SBConcatBuffers(DerBuf, SBConstants.__Global.CRLFByteArray);
 				DerBuf = SBUtils.__Global.SBConcatBuffers(DerBuf, EncHeader);
-				TailBuf = SBUtils.__Global.SBConcatBuffers(SBConstants.__Global.CRByteArray, SBConstants.__Global.EndLine);
+				TailBuf = SBUtils.__Global.SBConcatBuffers(SBConstants.__Global.CRLFByteArray, SBConstants.__Global.EndLine);
 				TailBuf = SBUtils.__Global.SBConcatBuffers(TailBuf, SBUtils.__Global.BytesOfString(Header));
 				TailBuf = SBUtils.__Global.SBConcatBuffers(TailBuf, SBConstants.__Global.FiveHyphens);
 				TailBuf = SBUtils.__Global.SBConcatBuffers(TailBuf, SBConstants.__Global.CRLFByteArray);
