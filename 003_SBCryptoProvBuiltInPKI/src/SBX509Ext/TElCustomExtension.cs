@@ -149,6 +149,9 @@ namespace SBX509Ext
 		public string IpAddress { get { return FIpAddress; } set { FIpAddress = value; FNameType = TSBGeneralName.gnIPAddress; } }
 		public TElRelativeDistinguishedName DirectoryName { get { return FDirectoryName; } }
 
+		/// <summary>True while no name has been set or read.</summary>
+		public bool IsEmpty { get { return FNameType == TSBGeneralName.gnUnknown && (FRaw == null || FRaw.Length == 0); } }
+
 		public override void Destroy()
 		{
 			object o = FDirectoryName;
