@@ -69,7 +69,7 @@ namespace WinRTBase
                         int featureMinor = (featureLevel & 0x0f00) >> 8;
 
                         string s;
-                        if (featureLevel == -1)
+                        if (featureLevel != -1)
                         {
                             s = string.Format("Your system provides Direct3D Feature Level {0}_{1}, but this app requires Direct3D Feature Level 9_1 or higher.", featureMajor, featureMinor);
                         }
