@@ -128,12 +128,18 @@ namespace SBGOST2814789
 			for (int i = 0; i < 8; i++)
 				for (int j = 0; j < 16; j++)
 					sbox[i * 16 + j] = fSubstBlock[i, j];
-			Org.BouncyCastle.Crypto.ICipherParameters p = new ParametersWithSBox(new KeyParameter(fKey, 0, 32), sbox);
-			if (fIV != null && fIV.Length == 8)
-				p = new ParametersWithIV(p, fIV);
 			Gost28147Mac mac = new Gost28147Mac();
-			mac.Init(p);
+			mac.Init(new ParametersWithSBox(new KeyParameter(fKey, 0, 32), sbox));
 			byte[] data = fMACData.ToArray();
+			// Gost28147Mac takes S-boxes or an IV, not both; the IV is XORed into the first
+			// (zero-padded) block, which is what the MAC does with it.
+			if (fIV != null && fIV.Length == 8)
+			{
+				if (data.Length < 8)
+					Array.Resize(ref data, 8);
+				for (int i = 0; i < 8; i++)
+					data[i] ^= fIV[i];
+			}
 			mac.BlockUpdate(data, 0, data.Length);
 			byte[] full = new byte[mac.GetMacSize()];
 			mac.DoFinal(full, 0);

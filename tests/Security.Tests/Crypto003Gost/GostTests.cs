@@ -1,0 +1,87 @@
+using System;
+using System.Text;
+using Org.BouncyCastle.Crypto.Digests;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Parameters;
+using SBGOST2814789;
+using SBGOST341194;
+using Xunit;
+
+namespace Security.Tests.Crypto003Gost
+{
+    public class GostTests
+    {
+        static byte[] Key()
+        {
+            byte[] k = new byte[32];
+            for (int i = 0; i < 32; i++) k[i] = (byte)(i * 7 + 1);
+            return k;
+        }
+
+        // Round trip through TElGOST; the ciphertext must equal the CryptoPro-A GOST 28147-89
+        // block of an independent engine, so the S-box layout of MakeSubstBlock is checked too.
+        [Fact]
+        public void Gost28147EncryptDecryptRoundTrip()
+        {
+            byte[] plain = Encoding.ASCII.GetBytes("GOST28147-89 tst");
+            TElGOST g = new TElGOST();
+            g.Key = Key();
+            g.Mode = TSBGOST28147CryptMode.cmECB;
+            byte[] cipher = new byte[16];
+            g.Encrypt_Block(plain, 0, 16, ref cipher, out int pos, 0);
+            Assert.Equal(16, pos);
+
+            Gost28147Engine e = new Gost28147Engine();
+            e.Init(true, new ParametersWithSBox(new KeyParameter(Key()), Gost28147Engine.GetSBox("E-A")));
+            byte[] expected = new byte[16];
+            e.ProcessBlock(plain, 0, expected, 0);
+            e.ProcessBlock(plain, 8, expected, 8);
+            Assert.Equal(expected, cipher);
+
+            byte[] back = new byte[16];
+            g.Decrypt_Block(cipher, 0, 16, ref back, out pos, 0);
+            Assert.Equal(plain, back);
+
+            uint b0 = BitConverter.ToUInt32(plain, 0), b1 = BitConverter.ToUInt32(plain, 4);
+            g.EncryptBlock(ref b0, ref b1);
+            Assert.Equal(BitConverter.ToUInt32(cipher, 0), b0);
+            g.DecryptBlock(ref b0, ref b1);
+            Assert.Equal(BitConverter.ToUInt32(plain, 4), b1);
+        }
+
+        // GOST R 34.11-94 with the CryptoPro S-boxes over a message with a partial tail block.
+        [Fact]
+        public void Gost3411DigestMatchesReference()
+        {
+            byte[] msg = Encoding.ASCII.GetBytes("Suppose the original message has length = 50 bytes");
+            TElGOSTMD md = new TElGOSTMD();
+            md.Calculate(msg, 0, (uint)msg.Length, out byte[] digest);
+
+            Gost3411Digest d = new Gost3411Digest(Gost28147Engine.GetSBox("D-A"));
+            d.BlockUpdate(msg, 0, msg.Length);
+            byte[] expected = new byte[32];
+            d.DoFinal(expected, 0);
+            Assert.Equal(expected, digest);
+        }
+
+        [Fact]
+        public void CryptoProKeyWrapRoundTripAndMacCheck()
+        {
+            byte[] ukm = { 1, 2, 3, 4, 5, 6, 7, 8 };
+            byte[] cek = new byte[32];
+            for (int i = 0; i < 32; i++) cek[i] = (byte)(255 - i);
+            byte[] wrapped = new byte[32], mac = new byte[4];
+            int wSize = 32, mSize = 4;
+            Assert.True(SBGOST2814789.__Global.KeyWrapCryptoPro(ukm, cek, Key(), ref wrapped, ref wSize, ref mac, ref mSize));
+            Assert.NotEqual(cek, wrapped);
+
+            byte[] unwrapped = new byte[32];
+            int uSize = 32;
+            Assert.True(SBGOST2814789.__Global.KeyUnwrapCryptoPro(ukm, wrapped, Key(), mac, ref unwrapped, ref uSize));
+            Assert.Equal(cek, unwrapped);
+
+            wrapped[5] ^= 1;
+            Assert.False(SBGOST2814789.__Global.KeyUnwrapCryptoPro(ukm, wrapped, Key(), mac, ref unwrapped, ref uSize));
+        }
+    }
+}
