@@ -85,3 +85,46 @@ namespace Security.Tests.Crypto003Gost
         }
     }
 }
+
+namespace Security.Tests.Crypto003Gost
+{
+    public class Gost2001Tests
+    {
+        static byte[] B(Org.BouncyCastle.Math.BigInteger v) => v.ToByteArrayUnsigned();
+
+        // Sign/verify on the CryptoPro-A curve; a changed digest must not verify, and both sides
+        // of VKO must reach the same shared point.
+        [Fact]
+        public void SignVerifyAndDeriveKey()
+        {
+            var dom = Org.BouncyCastle.Asn1.CryptoPro.ECGost3410NamedCurves.GetByName("GostR3410-2001-CryptoPro-A");
+            byte[] a = B(dom.Curve.A.ToBigInteger()), b = B(dom.Curve.B.ToBigInteger()), p = B(dom.Curve.Field.Characteristic);
+            byte[] gx = B(dom.G.AffineXCoord.ToBigInteger()), gy = B(dom.G.AffineYCoord.ToBigInteger()), n = B(dom.N);
+            var d1 = new Org.BouncyCastle.Math.BigInteger("1234567890123456789012345678901234567890");
+            var d2 = new Org.BouncyCastle.Math.BigInteger("987654321987654321987654321");
+            var q1 = dom.G.Multiply(d1).Normalize();
+            var q2 = dom.G.Multiply(d2).Normalize();
+            byte[] digest = new byte[32];
+            for (int i = 0; i < 32; i++) digest[i] = (byte)(i + 3);
+
+            byte[] r = null, s = null; int rs = 0, ss = 0;
+            Assert.False(SBGOST341001.__Global.Sign(digest, B(d1), a, b, gx, gy, n, p, 0, ref r, ref rs, ref s, ref ss));
+            r = new byte[rs]; s = new byte[ss];
+            Assert.True(SBGOST341001.__Global.Sign(digest, B(d1), a, b, gx, gy, n, p, 0, ref r, ref rs, ref s, ref ss));
+            byte[] qx = B(q1.AffineXCoord.ToBigInteger()), qy = B(q1.AffineYCoord.ToBigInteger());
+            Assert.True(SBGOST341001.__Global.Verify(digest, qx, qy, r, s, a, b, gx, gy, n, p, 0));
+            digest[0] ^= 1;
+            Assert.False(SBGOST341001.__Global.Verify(digest, qx, qy, r, s, a, b, gx, gy, n, p, 0));
+
+            byte[] ukm = { 0, 0, 0, 0, 0, 0, 1, 7 };
+            byte[] x1 = new byte[32], y1 = new byte[32], x2 = new byte[32], y2 = new byte[32];
+            int x1s = 32, y1s = 32, x2s = 32, y2s = 32;
+            Assert.True(SBGOST341001.__Global.DeriveKey(ukm, B(d1), B(q2.AffineXCoord.ToBigInteger()), B(q2.AffineYCoord.ToBigInteger()), a, b, gx, gy, n, p, 0, ref x1, ref x1s, ref y1, ref y1s));
+            Assert.True(SBGOST341001.__Global.DeriveKey(ukm, B(d2), qx, qy, a, b, gx, gy, n, p, 0, ref x2, ref x2s, ref y2, ref y2s));
+            Assert.Equal(x1, x2);
+            Assert.Equal(y1, y2);
+            var expected = q2.Multiply(d1.Multiply(Org.BouncyCastle.Math.BigInteger.ValueOf(263)).Mod(dom.N)).Normalize();
+            Assert.Equal(expected.AffineXCoord.ToBigInteger(), new Org.BouncyCastle.Math.BigInteger(1, x1));
+        }
+    }
+}
