@@ -1,0 +1,130 @@
+using System;
+using System.Text;
+using Org.BouncyCastle.Crypto.Digests;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Parameters;
+using SBGOST2814789;
+using SBGOST341194;
+using Xunit;
+
+namespace Security.Tests.Crypto003Gost
+{
+    public class GostTests
+    {
+        static byte[] Key()
+        {
+            byte[] k = new byte[32];
+            for (int i = 0; i < 32; i++) k[i] = (byte)(i * 7 + 1);
+            return k;
+        }
+
+        // Round trip through TElGOST; the ciphertext must equal the CryptoPro-A GOST 28147-89
+        // block of an independent engine, so the S-box layout of MakeSubstBlock is checked too.
+        [Fact]
+        public void Gost28147EncryptDecryptRoundTrip()
+        {
+            byte[] plain = Encoding.ASCII.GetBytes("GOST28147-89 tst");
+            TElGOST g = new TElGOST();
+            g.Key = Key();
+            g.Mode = TSBGOST28147CryptMode.cmECB;
+            byte[] cipher = new byte[16];
+            g.Encrypt_Block(plain, 0, 16, ref cipher, out int pos, 0);
+            Assert.Equal(16, pos);
+
+            Gost28147Engine e = new Gost28147Engine();
+            e.Init(true, new ParametersWithSBox(new KeyParameter(Key()), Gost28147Engine.GetSBox("E-A")));
+            byte[] expected = new byte[16];
+            e.ProcessBlock(plain, 0, expected, 0);
+            e.ProcessBlock(plain, 8, expected, 8);
+            Assert.Equal(expected, cipher);
+
+            byte[] back = new byte[16];
+            g.Decrypt_Block(cipher, 0, 16, ref back, out pos, 0);
+            Assert.Equal(plain, back);
+
+            uint b0 = BitConverter.ToUInt32(plain, 0), b1 = BitConverter.ToUInt32(plain, 4);
+            g.EncryptBlock(ref b0, ref b1);
+            Assert.Equal(BitConverter.ToUInt32(cipher, 0), b0);
+            g.DecryptBlock(ref b0, ref b1);
+            Assert.Equal(BitConverter.ToUInt32(plain, 4), b1);
+        }
+
+        // GOST R 34.11-94 with the CryptoPro S-boxes over a message with a partial tail block.
+        [Fact]
+        public void Gost3411DigestMatchesReference()
+        {
+            byte[] msg = Encoding.ASCII.GetBytes("Suppose the original message has length = 50 bytes");
+            TElGOSTMD md = new TElGOSTMD();
+            md.Calculate(msg, 0, (uint)msg.Length, out byte[] digest);
+
+            Gost3411Digest d = new Gost3411Digest(Gost28147Engine.GetSBox("D-A"));
+            d.BlockUpdate(msg, 0, msg.Length);
+            byte[] expected = new byte[32];
+            d.DoFinal(expected, 0);
+            Assert.Equal(expected, digest);
+        }
+
+        [Fact]
+        public void CryptoProKeyWrapRoundTripAndMacCheck()
+        {
+            byte[] ukm = { 1, 2, 3, 4, 5, 6, 7, 8 };
+            byte[] cek = new byte[32];
+            for (int i = 0; i < 32; i++) cek[i] = (byte)(255 - i);
+            byte[] wrapped = new byte[32], mac = new byte[4];
+            int wSize = 32, mSize = 4;
+            Assert.True(SBGOST2814789.__Global.KeyWrapCryptoPro(ukm, cek, Key(), ref wrapped, ref wSize, ref mac, ref mSize));
+            Assert.NotEqual(cek, wrapped);
+
+            byte[] unwrapped = new byte[32];
+            int uSize = 32;
+            Assert.True(SBGOST2814789.__Global.KeyUnwrapCryptoPro(ukm, wrapped, Key(), mac, ref unwrapped, ref uSize));
+            Assert.Equal(cek, unwrapped);
+
+            wrapped[5] ^= 1;
+            Assert.False(SBGOST2814789.__Global.KeyUnwrapCryptoPro(ukm, wrapped, Key(), mac, ref unwrapped, ref uSize));
+        }
+    }
+}
+
+namespace Security.Tests.Crypto003Gost
+{
+    public class Gost2001Tests
+    {
+        static byte[] B(Org.BouncyCastle.Math.BigInteger v) => v.ToByteArrayUnsigned();
+
+        // Sign/verify on the CryptoPro-A curve; a changed digest must not verify, and both sides
+        // of VKO must reach the same shared point.
+        [Fact]
+        public void SignVerifyAndDeriveKey()
+        {
+            var dom = Org.BouncyCastle.Asn1.CryptoPro.ECGost3410NamedCurves.GetByName("GostR3410-2001-CryptoPro-A");
+            byte[] a = B(dom.Curve.A.ToBigInteger()), b = B(dom.Curve.B.ToBigInteger()), p = B(dom.Curve.Field.Characteristic);
+            byte[] gx = B(dom.G.AffineXCoord.ToBigInteger()), gy = B(dom.G.AffineYCoord.ToBigInteger()), n = B(dom.N);
+            var d1 = new Org.BouncyCastle.Math.BigInteger("1234567890123456789012345678901234567890");
+            var d2 = new Org.BouncyCastle.Math.BigInteger("987654321987654321987654321");
+            var q1 = dom.G.Multiply(d1).Normalize();
+            var q2 = dom.G.Multiply(d2).Normalize();
+            byte[] digest = new byte[32];
+            for (int i = 0; i < 32; i++) digest[i] = (byte)(i + 3);
+
+            byte[] r = null, s = null; int rs = 0, ss = 0;
+            Assert.False(SBGOST341001.__Global.Sign(digest, B(d1), a, b, gx, gy, n, p, 0, ref r, ref rs, ref s, ref ss));
+            r = new byte[rs]; s = new byte[ss];
+            Assert.True(SBGOST341001.__Global.Sign(digest, B(d1), a, b, gx, gy, n, p, 0, ref r, ref rs, ref s, ref ss));
+            byte[] qx = B(q1.AffineXCoord.ToBigInteger()), qy = B(q1.AffineYCoord.ToBigInteger());
+            Assert.True(SBGOST341001.__Global.Verify(digest, qx, qy, r, s, a, b, gx, gy, n, p, 0));
+            digest[0] ^= 1;
+            Assert.False(SBGOST341001.__Global.Verify(digest, qx, qy, r, s, a, b, gx, gy, n, p, 0));
+
+            byte[] ukm = { 0, 0, 0, 0, 0, 0, 1, 7 };
+            byte[] x1 = new byte[32], y1 = new byte[32], x2 = new byte[32], y2 = new byte[32];
+            int x1s = 32, y1s = 32, x2s = 32, y2s = 32;
+            Assert.True(SBGOST341001.__Global.DeriveKey(ukm, B(d1), B(q2.AffineXCoord.ToBigInteger()), B(q2.AffineYCoord.ToBigInteger()), a, b, gx, gy, n, p, 0, ref x1, ref x1s, ref y1, ref y1s));
+            Assert.True(SBGOST341001.__Global.DeriveKey(ukm, B(d2), qx, qy, a, b, gx, gy, n, p, 0, ref x2, ref x2s, ref y2, ref y2s));
+            Assert.Equal(x1, x2);
+            Assert.Equal(y1, y2);
+            var expected = q2.Multiply(d1.Multiply(Org.BouncyCastle.Math.BigInteger.ValueOf(263)).Mod(dom.N)).Normalize();
+            Assert.Equal(expected.AffineXCoord.ToBigInteger(), new Org.BouncyCastle.Math.BigInteger(1, x1));
+        }
+    }
+}
