@@ -29,7 +29,7 @@ namespace SBGOST2814789
 
 		public byte[] Key
 		{
-			get { return fKey; }
+			get { return KeyBytes(); }
 			set { int_SetKey(value); }
 		}
 
@@ -129,7 +129,7 @@ namespace SBGOST2814789
 				for (int j = 0; j < 16; j++)
 					sbox[i * 16 + j] = fSubstBlock[i, j];
 			Gost28147Mac mac = new Gost28147Mac();
-			mac.Init(new ParametersWithSBox(new KeyParameter(fKey, 0, 32), sbox));
+			mac.Init(new ParametersWithSBox(new KeyParameter(KeyBytes(), 0, 32), sbox));
 			byte[] data = fMACData.ToArray();
 			// Gost28147Mac takes S-boxes or an IV, not both; the IV is XORed into the first
 			// (zero-padded) block, which is what the MAC does with it.

@@ -82,17 +82,41 @@ namespace SBGOSTCommon
 		/// </summary>
 		protected internal void int_Encrypt(byte[] In, int InIdx, ref byte[] Out, int OutIdx)
 		{
+			Crypt(In, InIdx, Out, OutIdx, false);
+		}
+
+		/// <summary>
+		/// Decrypts the 8-byte block at InIdx into Out at OutIdx: key words 0..7 once, then 7..0
+		/// three times.
+		/// </summary>
+		protected internal void int_Decrypt(byte[] In, int InIdx, ref byte[] Out, int OutIdx)
+		{
+			Crypt(In, InIdx, Out, OutIdx, true);
+		}
+
+		void Crypt(byte[] In, int InIdx, byte[] Out, int OutIdx, bool Decrypt)
+		{
 			uint N1 = (uint)(In[InIdx] | (In[InIdx + 1] << 8) | (In[InIdx + 2] << 16) | (In[InIdx + 3] << 24));
 			uint N2 = (uint)(In[InIdx + 4] | (In[InIdx + 5] << 8) | (In[InIdx + 6] << 16) | (In[InIdx + 7] << 24));
 			for (int I = 0; I < 32; I++)
 			{
-				uint T = Step(N1, fKey[I < 24 ? (I & 7) : (7 - (I & 7))]) ^ N2;
+				bool Forward = Decrypt ? I < 8 : I < 24;
+				uint T = Step(N1, fKey[Forward ? (I & 7) : (7 - (I & 7))]) ^ N2;
 				N2 = N1;
 				N1 = T;
 			}
 			// The last round is not swapped: N2 comes first.
 			WriteWord(N2, Out, OutIdx);
 			WriteWord(N1, Out, OutIdx + 4);
+		}
+
+		/// <summary>The key as the 32 bytes it was set from.</summary>
+		protected internal byte[] KeyBytes()
+		{
+			byte[] Result = new byte[32];
+			for (int I = 0; I < 8; I++)
+				WriteWord(fKey[I], Result, I * 4);
+			return Result;
 		}
 
 		static void WriteWord(uint V, byte[] Out, int Idx)

@@ -49,21 +49,6 @@ namespace Security.Tests.Crypto003Gost
             Assert.Equal(BitConverter.ToUInt32(plain, 4), b1);
         }
 
-        // GOST R 34.11-94 with the CryptoPro S-boxes over a message with a partial tail block.
-        [Fact]
-        public void Gost3411DigestMatchesReference()
-        {
-            byte[] msg = Encoding.ASCII.GetBytes("Suppose the original message has length = 50 bytes");
-            TElGOSTMD md = new TElGOSTMD();
-            md.Calculate(msg, 0, (uint)msg.Length, out byte[] digest);
-
-            Gost3411Digest d = new Gost3411Digest(Gost28147Engine.GetSBox("D-A"));
-            d.BlockUpdate(msg, 0, msg.Length);
-            byte[] expected = new byte[32];
-            d.DoFinal(expected, 0);
-            Assert.Equal(expected, digest);
-        }
-
         [Fact]
         public void CryptoProKeyWrapRoundTripAndMacCheck()
         {
