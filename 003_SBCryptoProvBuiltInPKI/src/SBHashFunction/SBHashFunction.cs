@@ -9,7 +9,8 @@ namespace SBHashFunction
 	/// <summary>
 	/// A hash or MAC computation run by a cryptographic provider: Update feeds data, Finish
 	/// gives the digest, Reset starts again. Without a provider the one the provider manager
-	/// (the default one without a manager) finds suitable is used.
+	/// (the default one without a manager) finds suitable is used; when none supports the
+	/// algorithm EElHashFunctionUnsupportedError is raised.
 	/// </summary>
 	public class TElHashFunction : TSBDisposableBase
 	{
@@ -65,6 +66,8 @@ namespace SBHashFunction
 			{
 				if (Manager == null)
 					Manager = SBCryptoProvManager.__Global.DefaultCryptoProviderManager();
+				if (!Manager.IsOperationSupported(SBCryptoProv.__Global.SB_OPTYPE_HASH, Algorithm, 0, Key, Params))
+					throw new EElHashFunctionUnsupportedError(string.Format("Unsupported hash algorithm {0}", Algorithm));
 				CryptoProvider = Manager.GetSuitableProvider(SBCryptoProv.__Global.SB_OPTYPE_HASH, Algorithm, 0, Key, Params);
 			}
 			FCryptoProvider = CryptoProvider;
@@ -131,9 +134,16 @@ namespace SBHashFunction
 			return SBCryptoProvManager.__Global.DefaultCryptoProviderManager().IsAlgorithmSupported(Algorithm, 0);
 		}
 
+		/// <summary>
+		/// The digest size of an algorithm in bits; an unknown algorithm raises
+		/// EElHashFunctionUnsupportedError.
+		/// </summary>
 		public static int GetDigestSizeBits(int Algorithm, TElCustomCryptoProvider CryptoProvider = null)
 		{
-			return SBUtils.__Global.GetDigestSizeBits(Algorithm);
+			int Result = SBUtils.__Global.GetDigestSizeBits(Algorithm);
+			if (Result < 0)
+				throw new EElHashFunctionUnsupportedError(string.Format("Unsupported hash algorithm {0}", Algorithm));
+			return Result;
 		}
 
 		public int Algorithm
