@@ -36,6 +36,13 @@ namespace SBCryptoProvBuiltInPKI
 			return Skip == 0 ? result : SBUtils.__Global.CloneBuffer(result, Skip, result.Length - Skip);
 		}
 
+		static byte[] LIntBytes(SBMath.TLInt Value)
+		{
+			byte[] Result = null;
+			SBUtils.__Global.LIntToPointer(Value, ref Result);
+			return Trim(Result, Result.Length);
+		}
+
 		void KeyChanged()
 		{
 			if (FD != null && FM != null && FE != null)
@@ -93,18 +100,30 @@ namespace SBCryptoProvBuiltInPKI
 		{
 			if (FCryptoProvider != null && FCryptoProvider.Options.MaxPublicKeySize > 0 && Bits > FCryptoProvider.Options.MaxPublicKeySize)
 				throw new EElBuiltInCryptoProviderError("Unsupported key size");
-			int MSize = 0, ESize = 0, DSize = 0, BlobSize = 0;
-			byte[] M = null, E = null, D = null, Blob = null;
-			SBRSA.__Global.Generate(Bits, ref M, ref MSize, ref E, ref ESize, ref D, ref DSize, ref Blob, ref BlobSize);
-			M = new byte[MSize]; E = new byte[ESize]; D = new byte[DSize]; Blob = new byte[BlobSize];
-			SBMath.TSBMathProgressFunc MathProgress = null;
-			if (ProgressFunc != null)
-				MathProgress = (long Total, long Current, object Data, ref bool Cancel) => { Cancel = !ProgressFunc(Total, Current, Data); };
-			if (!SBRSA.__Global.Generate(Bits, ref M, ref MSize, ref E, ref ESize, ref D, ref DSize, ref Blob, ref BlobSize, MathProgress, ProgressData))
+			// The numbers come from SBRSA's TLInt generation (P < Q, U = P^-1 mod Q), and the
+			// PKCS#1 blob is encoded from them with Q as the first prime, so the coefficient is
+			// prime2^-1 mod prime1. The byte-array form of SBRSA.Generate encodes its blob from the
+			// caller's whole buffers, which are longer than the numbers they receive.
+			SBMath.TLInt LM, LE, LD, LP, LQ, LU, T, Exp1, Exp2;
+			SBMath.__Global.LCreate(out LM); SBMath.__Global.LCreate(out LE); SBMath.__Global.LCreate(out LD);
+			SBMath.__Global.LCreate(out LP); SBMath.__Global.LCreate(out LQ); SBMath.__Global.LCreate(out LU);
+			SBMath.__Global.LCreate(out T); SBMath.__Global.LCreate(out Exp1); SBMath.__Global.LCreate(out Exp2);
+			if (!SBRSA.__Global.Generate(Bits, LM, LE, LD, LP, LQ, LU))
 				throw new EElBuiltInCryptoProviderError("Key generation failed");
-			FM = Trim(M, MSize);
-			FE = Trim(E, ESize);
-			FD = Trim(D, DSize);
+			SBMath.__Global.LSub(LQ, 1, ref T);
+			SBMath.__Global.LMod(LD, T, ref Exp1);
+			SBMath.__Global.LSub(LP, 1, ref T);
+			SBMath.__Global.LMod(LD, T, ref Exp2);
+			byte[] M = LIntBytes(LM), E = LIntBytes(LE), D = LIntBytes(LD);
+			byte[] Blob = null;
+			int BlobSize = 0;
+			SBRSA.__Global.EncodePrivateKey(M, E, D, LIntBytes(LQ), LIntBytes(LP), LIntBytes(Exp1), LIntBytes(Exp2), LIntBytes(LU), ref Blob, ref BlobSize);
+			Blob = new byte[BlobSize];
+			if (!SBRSA.__Global.EncodePrivateKey(M, E, D, LIntBytes(LQ), LIntBytes(LP), LIntBytes(Exp1), LIntBytes(Exp2), LIntBytes(LU), ref Blob, ref BlobSize))
+				throw new EElBuiltInCryptoProviderError("Key generation failed");
+			FM = M;
+			FE = E;
+			FD = D;
 			FPrivateKeyBlob = SBUtils.__Global.CloneBuffer(Blob, 0, BlobSize);
 			KeyChanged();
 		}
