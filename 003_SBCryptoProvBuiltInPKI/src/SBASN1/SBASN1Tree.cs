@@ -362,7 +362,7 @@ namespace SBAlgorithmIdentifier
 	using static SBConstants.__Global;
 
 	[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-	public class __Global
+	public partial class __Global
 	{
 		internal const string SInvalidAlgorithmIdentifer  = "Invalid algorithm identifier";
 		internal const string SUnknownAlgorithmIdentifier = "Unknown algorithm identifier";

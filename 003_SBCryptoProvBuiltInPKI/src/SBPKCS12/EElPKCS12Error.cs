@@ -1,4 +1,3 @@
-using SBSMIMESignatures;
 using SBStrUtils;
 using SBPKCS7Utils;
 using SBX509Ext;

@@ -92,6 +92,17 @@ public partial class __Global {
 		return Result;
 	}
 	
+	/// <summary>
+	/// Reads a big-endian INTEGER content (as IntToBuf writes it) back into a number.
+	/// </summary>
+	public static int BufToInt(byte [] Buffer) {
+		int Result = 0;
+		for (int I = 0; I < (Buffer != null ? Buffer.Length : 0); I++) {
+			Result = (Result << 8) | Buffer[I];
+		}
+		return Result;
+	}
+	
 	public static void RaisePKCS12Error(int ErrorCode) {
 		if (ErrorCode != 0) {
 			switch (ErrorCode) {

@@ -15,7 +15,7 @@ using System.Runtime.InteropServices;
 namespace SBPKCS7Utils
 {
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class __Global
+	public partial class __Global
 	{
 		//---------------------------------------------------------------------------
 		public static void SaveAttributes(SBASN1Tree.TElASN1ConstrainedTag Tag, TElPKCS7Attributes Attributes, byte TagID = 49)
