@@ -1,0 +1,45 @@
+using System;
+using System.Text;
+using Xunit;
+using SBHashFunction;
+using C = SBConstants.__Global;
+
+namespace Security.Tests.Crypto003Provider
+{
+    // Hashing and encryption as the library's high-level classes run them: through the default
+    // provider manager and the built-in provider's keys and contexts.
+    public class ProviderTests
+    {
+        static string Hex(byte[] b) => Convert.ToHexString(b).ToLowerInvariant();
+
+        // FIPS 180-2 appendix B.1, fed in two parts.
+        [Fact]
+        public void Sha256OfAbcThroughTheDefaultProvider()
+        {
+            var Hash = new TElHashFunction(C.SB_ALGORITHM_DGST_SHA256);
+            Hash.Update(Encoding.ASCII.GetBytes("ab"));
+            Hash.Update(Encoding.ASCII.GetBytes("c"));
+            Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", Hex(Hash.Finish()));
+        }
+
+        // RFC 4231 test case 2.
+        [Fact]
+        public void HmacSha256WithAKeyMaterial()
+        {
+            var Key = new TElHMACKeyMaterial();
+            Key.Key = Encoding.ASCII.GetBytes("Jefe");
+            var Mac = new TElHashFunction(C.SB_ALGORITHM_MAC_HMACSHA256, Key);
+            Mac.Update(Encoding.ASCII.GetBytes("what do ya want for nothing?"));
+            Assert.Equal("5bdcc146bf60754e6a042426089575c75a003f089d2739839dec58b964ec3843", Hex(Mac.Finish()));
+        }
+
+        // What a message verifier meets with a digest OID it does not know (1.2.3.4 here), and
+        // with a digest id that has no size.
+        [Fact]
+        public void AnUnknownDigestIsRefusedAsUnsupported()
+        {
+            Assert.Throws<EElHashFunctionUnsupportedError>(() => new TElHashFunction(new byte[] { 0x2a, 0x03, 0x04 }));
+            Assert.Throws<EElHashFunctionUnsupportedError>(() => TElHashFunction.GetDigestSizeBits(0x7108));
+        }
+    }
+}
