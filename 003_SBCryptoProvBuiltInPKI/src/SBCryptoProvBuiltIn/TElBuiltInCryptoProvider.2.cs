@@ -88,7 +88,7 @@ namespace SBCryptoProvBuiltIn
 		{
 			SBCryptoProv.TElCustomCryptoKey result = null;
 			if (Algorithm == 0x7fff)
-				Algorithm = SBConstants.__Global.GetAlgorithmByOID(AlgOID, false);
+				Algorithm = SBConstants.__Global.GetAlgorithmByOID(AlgOID, true);
 
 			byte[] tmpOID;
 			

@@ -41,5 +41,15 @@ namespace Security.Tests.Crypto003Provider
             Assert.Throws<EElHashFunctionUnsupportedError>(() => new TElHashFunction(new byte[] { 0x2a, 0x03, 0x04 }));
             Assert.Throws<EElHashFunctionUnsupportedError>(() => TElHashFunction.GetDigestSizeBits(0x7108));
         }
+
+        // A key asked for by its OID gets the provider's numbering (rsaEncryption is RSA, 0x7401).
+        [Fact]
+        public void AKeyCreatedByOidIsOfThatAlgorithm()
+        {
+            var Prov = SBCryptoProvBuiltIn.__Global.BuiltInCryptoProvider();
+            var Key = Prov.CreateKey(C.SB_OID_RSAENCRYPTION, null);
+            Assert.Equal(C.SB_ALGORITHM_PK_RSA, Key.Algorithm);
+            Prov.ReleaseKey(ref Key);
+        }
     }
 }
