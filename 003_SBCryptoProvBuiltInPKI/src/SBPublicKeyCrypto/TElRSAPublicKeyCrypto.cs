@@ -24,6 +24,7 @@ namespace SBPublicKeyCrypto
 		protected internal byte[] FOID;
 		protected internal byte[] FSpool;
 		protected internal TSBRSAPublicKeyCryptoType FCryptoType;
+		bool FSignatureRefused;
 		protected internal bool FUseAlgorithmPrefix;
 		protected internal byte[] FHashFuncOID;
 		protected internal int FSaltSize;
@@ -254,15 +255,30 @@ namespace SBPublicKeyCrypto
 			FContext.CryptoProvider.ReleaseCryptoContext(ref FContext);
 		}
 
+		/// <summary>
+		/// The built-in provider refuses a signature that does not open under the key (bad
+		/// padding) when the context is made; that makes the verification's result
+		/// pkvrInvalidSignature, with no context.
+		/// </summary>
 		protected internal override void VerifyInit(bool Detached, byte[] Signature, int Index, int SigSize)
 		{
 			CheckKey(false);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(Detached ? TSBPublicKeyOperation.pkoVerifyDetached : TSBPublicKeyOperation.pkoVerify, Detached, Signature, Index, SigSize);
+			FSignatureRefused = false;
+			try
+			{
+				FContext = OpenContext(Detached ? TSBPublicKeyOperation.pkoVerifyDetached : TSBPublicKeyOperation.pkoVerify, Detached, Signature, Index, SigSize);
+			}
+			catch (EElCryptoProviderInvalidSignatureError)
+			{
+				FSignatureRefused = true;
+			}
 		}
 
 		protected internal override void VerifyUpdate(byte[] Buffer, int Index, int Size)
 		{
+			if (FSignatureRefused)
+				return;
 			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
 			byte[] Dummy = null;
 			int Rv = 0;
@@ -275,6 +291,8 @@ namespace SBPublicKeyCrypto
 
 		protected internal override TSBPublicKeyVerificationResult VerifyFinal()
 		{
+			if (FSignatureRefused)
+				return TSBPublicKeyVerificationResult.pkvrInvalidSignature;
 			TSBPublicKeyVerificationResult Result;
 			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
 			byte[] Dummy = null;
