@@ -33,7 +33,7 @@ namespace SBX509Ext
                     Ext = FCertificateExtensions.AuthorityKeyIdentifier;
                     FCertificateExtensions.Included |= 1;
                     if (FStrictMode && Critical)
-                        throw new EElCertificateError("Non-critical extension is marked as critical");
+                        throw new SBUtils.EElCertificateError("Non-critical extension is marked as critical");
                 }
                 else
                 {
@@ -42,7 +42,7 @@ namespace SBX509Ext
                         Ext = FCertificateExtensions.SubjectKeyIdentifier;
                         FCertificateExtensions.Included |= 2;
                         if (FStrictMode && Critical)
-                            throw new EElCertificateError("Non-critical extension is marked as critical");
+                            throw new SBUtils.EElCertificateError("Non-critical extension is marked as critical");
                     }
                     else
                     {
@@ -72,7 +72,7 @@ namespace SBX509Ext
                                         Ext = FCertificateExtensions.PolicyMappings;
                                         FCertificateExtensions.Included |= 32;
                                         if (FStrictMode && Critical)
-                                            throw new EElCertificateError("Non-critical extension is marked as critical");
+                                            throw new SBUtils.EElCertificateError("Non-critical extension is marked as critical");
                                     }
                                     else
                                     {
@@ -95,7 +95,7 @@ namespace SBX509Ext
                                                     Ext = FCertificateExtensions.AuthorityInformationAccess;
                                                     FCertificateExtensions.Included |= 8192;
                                                     if (FStrictMode && Critical)
-                                                        throw new EElCertificateError("Non-critical extension is marked as critical");
+                                                        throw new SBUtils.EElCertificateError("Non-critical extension is marked as critical");
                                                 }
                                                 else
                                                 {
