@@ -24,6 +24,8 @@ namespace SBX509
 		protected DateTime FValidTo;
 		protected byte[] FSignatureAlgorithmOID;
 		protected byte[] FPublicKeyAlgorithmOID;
+		// The extensions as read: OID content octets, critical flag, extnValue content octets.
+		protected System.Collections.Generic.List<(byte[] OID, bool Critical, byte[] Value)> FExtensionList;
 
 		public TElX509Certificate(SBUtils.TSBComponentBase Owner)
 		{
@@ -55,6 +57,7 @@ namespace SBX509
 			DateTime validTo;
 			byte[] sigAlg;
 			byte[] pkAlg;
+			var extensions = new System.Collections.Generic.List<(byte[] OID, bool Critical, byte[] Value)>();
 			try
 			{
 				AsnReader outer = new AsnReader(new ReadOnlyMemory<byte>(Buffer, Offset, Size), AsnEncodingRules.DER);
@@ -76,6 +79,24 @@ namespace SBX509
 				validTo = ReadTime(validity);
 				subject = tbs.ReadEncodedValue().ToArray();
 				spki = tbs.ReadEncodedValue().ToArray();
+				// issuerUniqueID [1] and subjectUniqueID [2] are skipped; extensions [3] are kept.
+				Asn1Tag extensionsTag = new Asn1Tag(TagClass.ContextSpecific, 3, true);
+				while (tbs.HasData)
+				{
+					if (!tbs.PeekTag().HasSameClassAndValue(extensionsTag))
+					{
+						tbs.ReadEncodedValue();
+						continue;
+					}
+					AsnReader list = tbs.ReadSequence(extensionsTag).ReadSequence();
+					while (list.HasData)
+					{
+						AsnReader ext = list.ReadSequence();
+						byte[] oid = ContentOf(ext.ReadEncodedValue());
+						bool critical = ext.PeekTag().HasSameClassAndValue(Asn1Tag.Boolean) && ext.ReadBoolean();
+						extensions.Add((oid, critical, ext.ReadOctetString()));
+					}
+				}
 				pkAlg = ReadAlgorithmOID(new AsnReader(spki, AsnEncodingRules.DER).ReadSequence());
 				sigAlg = ReadAlgorithmOID(cert);
 			}
@@ -103,6 +124,7 @@ namespace SBX509
 			FValidTo = validTo;
 			FSignatureAlgorithmOID = sigAlg;
 			FPublicKeyAlgorithmOID = pkAlg;
+			FExtensionList = extensions;
 		}
 
 		/// <summary>
@@ -111,10 +133,14 @@ namespace SBX509
 		/// </summary>
 		private static byte[] ReadAlgorithmOID(AsnReader Reader)
 		{
-			ReadOnlyMemory<byte> oid = Reader.ReadSequence().ReadEncodedValue();
+			return ContentOf(Reader.ReadSequence().ReadEncodedValue());
+		}
+
+		private static byte[] ContentOf(ReadOnlyMemory<byte> Encoded)
+		{
 			int contentOffset, contentLength, consumed;
-			AsnDecoder.ReadEncodedValue(oid.Span, AsnEncodingRules.DER, out contentOffset, out contentLength, out consumed);
-			return oid.Slice(contentOffset, contentLength).ToArray();
+			AsnDecoder.ReadEncodedValue(Encoded.Span, AsnEncodingRules.DER, out contentOffset, out contentLength, out consumed);
+			return Encoded.Slice(contentOffset, contentLength).ToArray();
 		}
 
 		private static DateTime ReadTime(AsnReader Reader)

@@ -1,0 +1,72 @@
+using System;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using SBX509;
+using Xunit;
+
+namespace Security.Tests.Crypto003Certs
+{
+    public class X509CertificateTests
+    {
+        private static readonly DateTimeOffset NotBefore = new DateTimeOffset(2024, 1, 1, 0, 0, 0, TimeSpan.Zero);
+        private static readonly DateTimeOffset NotAfter = new DateTimeOffset(2030, 1, 1, 0, 0, 0, TimeSpan.Zero);
+
+        [Fact]
+        public void TheCertificateGivesItsExtensions()
+        {
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            var request = new CertificateRequest("CN=Test CA", key, HashAlgorithmName.SHA256);
+            request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, true, 1, true));
+            request.CertificateExtensions.Add(new X509SubjectKeyIdentifierExtension(new byte[] { 9, 8, 7 }, false));
+            // An extension the library has no class for lands among the others.
+            request.CertificateExtensions.Add(new X509Extension("1.2.3.4", new byte[] { 0x05, 0x00 }, false));
+            using var made = request.CreateSelfSigned(NotBefore, NotAfter);
+
+            var cert = new TElX509Certificate(null);
+            cert.LoadFromBuffer(made.RawData);
+
+            var ext = cert.Extensions;
+            Assert.Equal(256 | 2, ext.Included);
+            Assert.True(ext.BasicConstraints.CA);
+            Assert.Equal(1, ext.BasicConstraints.PathLenConstraint);
+            Assert.True(ext.BasicConstraints.Critical);
+            Assert.Equal(new byte[] { 9, 8, 7 }, ext.SubjectKeyIdentifier.KeyIdentifier);
+            Assert.Equal(1, ext.OtherCount);
+            Assert.Equal(new byte[] { 0x2A, 0x03, 0x04 }, ext[0].OID);
+
+            // Loading a certificate without extensions empties the same object.
+            using var plain = new CertificateRequest("CN=Plain", key, HashAlgorithmName.SHA256).CreateSelfSigned(NotBefore, NotAfter);
+            cert.LoadFromBuffer(plain.RawData);
+            Assert.Same(ext, cert.Extensions);
+            Assert.Equal(0, ext.Included);
+            Assert.Equal(0, ext.OtherCount);
+        }
+
+        [Fact]
+        public void RsaParamsAreAskedForInTwoPasses()
+        {
+            using var key = RSA.Create(1024);
+            using var made = new CertificateRequest("CN=RSA", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1).CreateSelfSigned(NotBefore, NotAfter);
+            var cert = new TElX509Certificate(null);
+            cert.LoadFromBuffer(made.RawData);
+            RSAParameters expected = key.ExportParameters(false);
+
+            byte[] modulus = new byte[0], exponent = new byte[0];
+            int modulusSize = 0, exponentSize = 0;
+            Assert.False(cert.GetRSAParams(ref modulus, ref modulusSize, ref exponent, ref exponentSize));
+            Assert.Equal(128, modulusSize);
+            Assert.Equal(3, exponentSize);
+            modulus = new byte[modulusSize];
+            exponent = new byte[exponentSize];
+            Assert.True(cert.GetRSAParams(ref modulus, ref modulusSize, ref exponent, ref exponentSize));
+            Assert.Equal(expected.Modulus, modulus);
+            Assert.Equal(new byte[] { 1, 0, 1 }, exponent);
+
+            // An RSA key has no DSS parameters.
+            byte[] p = null, q = null, g = null, y = null;
+            int ps = 0, qs = 0, gs = 0, ys = 0;
+            Assert.False(cert.GetDSSParams(ref p, ref ps, ref q, ref qs, ref g, ref gs, ref y, ref ys));
+            Assert.Equal(0, ps + qs + gs + ys);
+        }
+    }
+}
