@@ -749,6 +749,8 @@ namespace SBCustomCertStorage
 	[PopulateAsyncMethods(true)]
 	public class TElMemoryCertStorage : TElCustomCertStorage
 	{
+		protected TSBDisposableObjectList FCertificateList;
+		
 		protected override int GetCount()
 		{
 			int result;

@@ -68,5 +68,23 @@ namespace Security.Tests.Crypto003Certs
             Assert.False(cert.GetDSSParams(ref p, ref ps, ref q, ref qs, ref g, ref gs, ref y, ref ys));
             Assert.Equal(0, ps + qs + gs + ys);
         }
+            [Fact]
+        public void KeyMaterialHoldsTheSubjectsPublicKey()
+        {
+            using var rsaKey = RSA.Create(1024);
+            using var rsaMade = new CertificateRequest("CN=RSA", rsaKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1).CreateSelfSigned(NotBefore, NotAfter);
+            var cert = new TElX509Certificate(null);
+            cert.LoadFromBuffer(rsaMade.RawData);
+            var rsa = Assert.IsType<SBPublicKeyCrypto.TElRSAKeyMaterial>(cert.KeyMaterial);
+            Assert.Equal(rsaKey.ExportParameters(false).Modulus, rsa.PublicModulus);
+            Assert.Equal(1024, rsa.Bits);
+            Assert.False(rsa.SecretKey);
+
+            using var ecKey = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            using var ecMade = new CertificateRequest("CN=EC", ecKey, HashAlgorithmName.SHA256).CreateSelfSigned(NotBefore, NotAfter);
+            cert.LoadFromBuffer(ecMade.RawData);
+            var ec = Assert.IsType<SBPublicKeyCrypto.TElECKeyMaterial>(cert.KeyMaterial);
+            Assert.Equal(256, ec.Bits);
+        }
     }
 }
