@@ -169,12 +169,17 @@ namespace SBX509
 		}
 
 		/// <summary>
-		/// Makes Dest a copy of this certificate. Only the certificate is copied: this class
-		/// holds no private key, so CopyPrivateKey has nothing to add.
+		/// Makes Dest a copy of this certificate; with CopyPrivateKey, the private key goes with
+		/// it when there is one.
 		/// </summary>
 		public void Clone(TElX509Certificate Dest, bool CopyPrivateKey)
 		{
 			Dest.LoadFromBuffer(FCertificateBinary);
+			if (CopyPrivateKey && PrivateKeyExists)
+			{
+				Dest.FKeyMaterial = (SBPublicKeyCrypto.TElPublicKeyMaterial)FKeyMaterial.Clone();
+				Dest.FKeyMaterialSource = Dest.FSubjectPublicKeyInfo;
+			}
 		}
 
 		public bool Equals(TElX509Certificate Cert)

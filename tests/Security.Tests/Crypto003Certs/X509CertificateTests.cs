@@ -68,7 +68,8 @@ namespace Security.Tests.Crypto003Certs
             Assert.False(cert.GetDSSParams(ref p, ref ps, ref q, ref qs, ref g, ref gs, ref y, ref ys));
             Assert.Equal(0, ps + qs + gs + ys);
         }
-            [Fact]
+
+        [Fact]
         public void KeyMaterialHoldsTheSubjectsPublicKey()
         {
             using var rsaKey = RSA.Create(1024);
@@ -85,6 +86,31 @@ namespace Security.Tests.Crypto003Certs
             cert.LoadFromBuffer(ecMade.RawData);
             var ec = Assert.IsType<SBPublicKeyCrypto.TElECKeyMaterial>(cert.KeyMaterial);
             Assert.Equal(256, ec.Bits);
+        }
+
+        [Fact]
+        public void ThePrivateKeyIsLoadedSavedAndClonedWithTheCertificate()
+        {
+            using var key = RSA.Create(1024);
+            using var made = new CertificateRequest("CN=RSA", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1).CreateSelfSigned(NotBefore, NotAfter);
+            var cert = new TElX509Certificate(null);
+            cert.LoadFromBuffer(made.RawData);
+            Assert.False(cert.PrivateKeyExists);
+
+            byte[] pkcs1 = key.ExportRSAPrivateKey();
+            cert.LoadKeyFromBuffer(pkcs1);
+            Assert.True(cert.PrivateKeyExists);
+            Assert.True(cert.SaveKeyToBuffer(out byte[] saved));
+            Assert.Equal(pkcs1, saved);
+
+            var withKey = new TElX509Certificate(null);
+            cert.Clone(withKey, true);
+            Assert.True(withKey.PrivateKeyExists);
+            var withoutKey = new TElX509Certificate(null);
+            cert.Clone(withoutKey, false);
+            Assert.False(withoutKey.PrivateKeyExists);
+
+            Assert.Throws<SBX509.EElX509Error>(() => cert.LoadKeyFromBuffer(new byte[] { 0x30, 0x03, 0x02, 0x01, 0x00 }));
         }
     }
 }
