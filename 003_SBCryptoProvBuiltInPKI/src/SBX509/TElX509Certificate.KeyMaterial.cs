@@ -44,6 +44,34 @@ namespace SBX509
 			}
 		}
 
+		private SBAlgorithmIdentifier.TElAlgorithmIdentifier FPublicKeyAlgorithmIdentifier;
+		private object FPublicKeyAlgorithmIdentifierSource;
+
+		/// <summary>
+		/// The algorithm identifier of the subject's public key, with its parameters; null when
+		/// it cannot be read.
+		/// </summary>
+		public SBAlgorithmIdentifier.TElAlgorithmIdentifier PublicKeyAlgorithmIdentifier
+		{
+			get
+			{
+				if (FPublicKeyAlgorithmIdentifierSource != (object)FSubjectPublicKeyInfo)
+				{
+					FPublicKeyAlgorithmIdentifier = null;
+					FPublicKeyAlgorithmIdentifierSource = FSubjectPublicKeyInfo;
+					try
+					{
+						AsnReader spki = new AsnReader(FSubjectPublicKeyInfo, AsnEncodingRules.DER).ReadSequence();
+						FPublicKeyAlgorithmIdentifier = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromBuffer(spki.ReadEncodedValue().ToArray());
+					}
+					catch (Exception E) when (E is SBUtils.ESecureBlackboxError || E is AsnContentException)
+					{
+					}
+				}
+				return FPublicKeyAlgorithmIdentifier;
+			}
+		}
+
 		private SBPublicKeyCrypto.TElPublicKeyMaterial CreateKeyMaterial()
 		{
 			if (FSubjectPublicKeyInfo.Length == 0)

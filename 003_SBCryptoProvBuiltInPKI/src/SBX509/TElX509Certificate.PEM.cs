@@ -36,5 +36,31 @@ namespace SBX509
 		{
 			return SBPEM.__Global.Encode(FCertificateBinary, ref Buffer, ref Size, "CERTIFICATE", false, "");
 		}
+
+		/// <summary>
+		/// Writes the private key (as SaveKeyToBuffer gives it) as PEM, "RSA PRIVATE KEY",
+		/// "DSA PRIVATE KEY" or "EC PRIVATE KEY", encrypted with EncryptionAlgorithm in
+		/// EncryptionMode under Password; with an empty Password it is written unencrypted. The
+		/// size protocol is SaveToBufferPEM's; false too when there is no extractable key.
+		/// </summary>
+		public bool SaveKeyToBufferPEM(ref byte[] Buffer, ref int Size, int EncryptionAlgorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode EncryptionMode, string Password)
+		{
+			byte[] key;
+			if (!SaveKeyToBuffer(out key))
+			{
+				Size = 0;
+				return false;
+			}
+			string header;
+			if (FKeyMaterial is SBPublicKeyCrypto.TElRSAKeyMaterial)
+				header = "RSA PRIVATE KEY";
+			else if (FKeyMaterial is SBPublicKeyCrypto.TElDSAKeyMaterial)
+				header = "DSA PRIVATE KEY";
+			else
+				header = "EC PRIVATE KEY";
+			if (string.IsNullOrEmpty(Password))
+				return SBPEM.__Global.Encode(key, ref Buffer, ref Size, header, false, "");
+			return SBPEM.__Global.EncodeEx(key, ref Buffer, ref Size, header, EncryptionAlgorithm, EncryptionMode, Password);
+		}
 	}
 }

@@ -80,12 +80,14 @@ namespace Security.Tests.Crypto003Certs
             Assert.Equal(rsaKey.ExportParameters(false).Modulus, rsa.PublicModulus);
             Assert.Equal(1024, rsa.Bits);
             Assert.False(rsa.SecretKey);
+            Assert.IsType<SBAlgorithmIdentifier.TElRSAAlgorithmIdentifier>(cert.PublicKeyAlgorithmIdentifier);
 
             using var ecKey = ECDsa.Create(ECCurve.NamedCurves.nistP256);
             using var ecMade = new CertificateRequest("CN=EC", ecKey, HashAlgorithmName.SHA256).CreateSelfSigned(NotBefore, NotAfter);
             cert.LoadFromBuffer(ecMade.RawData);
             var ec = Assert.IsType<SBPublicKeyCrypto.TElECKeyMaterial>(cert.KeyMaterial);
             Assert.Equal(256, ec.Bits);
+            Assert.IsType<SBAlgorithmIdentifier.TElECAlgorithmIdentifier>(cert.PublicKeyAlgorithmIdentifier);
         }
 
         [Fact]
