@@ -9,7 +9,7 @@ using SBPKCS8;
 using SBRandom;
 
 [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-public class TElJKS : TSBDisposableBase
+public partial class TElJKS : TSBDisposableBase
 {
   private TEntry[] FEntries;
   private int FEntries_Count;
