@@ -51,5 +51,28 @@ namespace Security.Tests.Crypto003Provider
             Assert.Equal(C.SB_ALGORITHM_PK_RSA, Key.Algorithm);
             Prov.ReleaseKey(ref Key);
         }
+
+        // NIST SP 800-38A F.2.1/F.2.2 (CBC-AES128), no padding, made by the factory.
+        [Fact]
+        public void AesCbcKnownAnswerThroughTheFactory()
+        {
+            var Key = new SBSymmetricCrypto.TElSymmetricKeyMaterial();
+            Key.Key = Convert.FromHexString("2b7e151628aed2a6abf7158809cf4f3c");
+            Key.IV = Convert.FromHexString("000102030405060708090a0b0c0d0e0f");
+            byte[] Plain = Convert.FromHexString("6bc1bee22e409f96e93d7e117393172aae2d8a571e03ac9c9eb76fac45af8e51");
+            var Crypto = new SBSymmetricCrypto.TElSymmetricCryptoFactory().CreateInstance(C.SB_ALGORITHM_CNT_AES128, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC);
+            Crypto.KeyMaterial = Key;
+            Crypto.Padding = SBSymmetricCrypto.TSBSymmetricCipherPadding.cpNone;
+
+            byte[] Cipher = new byte[32];
+            int Size = Cipher.Length;
+            Crypto.Encrypt(Plain, 0, Plain.Length, ref Cipher, 0, ref Size);
+            Assert.Equal("7649abac8119b246cee98e9b12e9197d5086cb9b507219ee95db113a917678b2", Hex(Cipher[..Size]));
+
+            byte[] Back = new byte[32];
+            Size = Back.Length;
+            Crypto.Decrypt(Cipher, 0, Cipher.Length, ref Back, 0, ref Size);
+            Assert.Equal(Hex(Plain), Hex(Back[..Size]));
+        }
     }
 }
