@@ -38,5 +38,16 @@ namespace Security.Tests.Crypto003Certs
             Assert.Equal(SBPEM.__Global.PEM_DECODE_RESULT_OK, back.LoadFromBufferPEM(pem, 0, size, ""));
             Assert.Equal(der, back.CertificateBinary);
         }
+
+        [Fact]
+        public void AddingACertificateToAStorageIsRefusedByTheLicenceCheck()
+        {
+            var cert = new TElX509Certificate(null);
+            cert.LoadFromBuffer(MakeCertificate());
+            var storage = new SBCustomCertStorage.TElMemoryCertStorage();
+
+            Assert.Throws<SBUtils.EElLicenseError>(() => storage.Add(cert, false));
+            Assert.Equal(0, storage.Count);
+        }
     }
 }
