@@ -7,11 +7,13 @@ namespace SBBlowfish
 {
 	/// <summary>
 	/// A Blowfish key set up for use: BouncyCastle's BlowfishEngine holds the P-array and
-	/// S-boxes.
+	/// S-boxes; after the expensive key setup (EksInitialize) they are held in P and S instead.
 	/// </summary>
 	public struct TSBBlowfishContext
 	{
 		internal BlowfishEngine Engine;
+		internal uint[] P;
+		internal uint[] S;
 	}
 
 	public partial class __Global
@@ -27,6 +29,11 @@ namespace SBBlowfish
 		/// </summary>
 		public static void EncryptBlock(ref TSBBlowfishContext Context, ref uint L, ref uint R)
 		{
+			if (Context.Engine == null)
+			{
+				Encipher(Context.P, Context.S, ref L, ref R);
+				return;
+			}
 			byte[] Block = new byte[8];
 			System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(Block.AsSpan(0), L);
 			System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(Block.AsSpan(4), R);

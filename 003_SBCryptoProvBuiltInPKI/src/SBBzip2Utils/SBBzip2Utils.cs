@@ -9,12 +9,9 @@ using SBRSA;
 using SBPublicKeyCrypto;
 using SBRDN;
 using SBX509;
-using SBHTTPSConstants;
 using SBRC2;
 using SBStrUtils;
 using SBDSA;
-using SBTSPCommon;
-using SBTSPClient;
 using SBZUncompressUnit;
 using SBSymmetricCrypto;
 namespace SBBzip2Utils

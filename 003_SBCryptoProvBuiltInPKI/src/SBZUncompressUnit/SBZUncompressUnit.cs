@@ -9,19 +9,16 @@ using SBRSA;
 using SBPublicKeyCrypto;
 using SBRDN;
 using SBX509;
-using SBHTTPSConstants;
 using SBRC2;
 using SBStrUtils;
 using SBDSA;
-using SBTSPCommon;
 using SBZUncompressUnit;
 using SBStringList;
-using SBTSPClient;
 using SBSymmetricCrypto;
 namespace SBZUncompressUnit
 {
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class Unit : __Global
+	public class Unit : SBUtils.__Global
 	{}
 	/// <summary>
 	/// One decoding table entry; op, bits and val are kept together so a table is a plain array of
