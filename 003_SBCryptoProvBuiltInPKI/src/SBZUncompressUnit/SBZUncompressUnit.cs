@@ -9,6 +9,7 @@ using SBRSA;
 using SBPublicKeyCrypto;
 using SBRDN;
 using SBX509;
+using SBHTTPSConstants;
 using SBRC2;
 using SBStrUtils;
 using SBDSA;
