@@ -13,6 +13,7 @@ using SBHTTPSConstants;
 using SBRC2;
 using SBStrUtils;
 using SBDSA;
+using SBTSPCommon;
 using SBZUncompressUnit;
 using SBStringList;
 using SBSymmetricCrypto;
