@@ -625,6 +625,7 @@ namespace SBMessages
 		private string FMediaType;
 
 		private bool FUseUndefSize;
+		private TSBDisposableObjectList FTSPClientList;
 
 		/// <summary>
 		///   Contains the value of the TSPClients property.

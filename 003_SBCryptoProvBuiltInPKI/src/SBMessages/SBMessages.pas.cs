@@ -29,6 +29,15 @@ namespace SBMessages
 		protected internal byte[] FGOSTParamSet;
 		protected bool FUseOAEP;
 
+		public TElMessageProcessor(SBUtils.Component AOwner) : base()
+		{
+			FErrorInfo = "";
+		}
+
+		public TElMessageProcessor() : this((SBUtils.Component)null)
+		{
+		}
+
 		protected internal void SetGOSTParamSet(byte[] V)
 		{
 			FGOSTParamSet = SBUtils.__Global.CloneBuffer(V);

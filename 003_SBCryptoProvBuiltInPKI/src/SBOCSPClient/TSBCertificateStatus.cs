@@ -3,6 +3,7 @@ namespace SBOCSPClient
 	public enum TSBCertificateStatus
 	{
 		csGood,
-		csRevoked
+		csRevoked,
+		csUnknown
 	}
 }

@@ -26,13 +26,13 @@ namespace SBSMIMESignatures
 	{
 		public const int SB_MESSAGE_ERROR_INVALID_MESSAGE_DIGEST = 8272;
 		public const int SB_MESSAGE_WARNING_OMITTED_MESSAGE_DIGEST = 8273;
-		internal static SBConstants.TBufferTypeConst OID_DES_EDE3_CBC = (SBConstants.TBufferTypeConst)String.Empty;
-		internal static SBConstants.TBufferTypeConst OID_RC2_CBC = (SBConstants.TBufferTypeConst)String.Empty;
-		internal static SBConstants.TBufferTypeConst OID_CONTENT_TYPE = (SBConstants.TBufferTypeConst)String.Empty;
-		internal static SBConstants.TBufferTypeConst OID_SIGNING_TIME = (SBConstants.TBufferTypeConst)String.Empty;
-		internal static SBConstants.TBufferTypeConst OID_MESSAGE_DIGEST = (SBConstants.TBufferTypeConst)String.Empty;
-		internal static SBConstants.TBufferTypeConst OID_SMIME_CAPABILITIES = (SBConstants.TBufferTypeConst)String.Empty;
-		internal static SBConstants.TBufferTypeConst OID_DES_CBC = (SBConstants.TBufferTypeConst)String.Empty;
+		internal static SBConstants.TBufferTypeConst OID_DES_EDE3_CBC = SBConstants.__Global.SB_OID_DES_EDE3_CBC;
+		internal static SBConstants.TBufferTypeConst OID_RC2_CBC = SBConstants.__Global.SB_OID_RC2_CBC;
+		internal static SBConstants.TBufferTypeConst OID_CONTENT_TYPE = new byte[] { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x09, 0x03 }; // 1.2.840.113549.1.9.3
+		internal static SBConstants.TBufferTypeConst OID_SIGNING_TIME = SBConstants.__Global.SB_OID_SIGNING_TIME;
+		internal static SBConstants.TBufferTypeConst OID_MESSAGE_DIGEST = SBConstants.__Global.SB_OID_MESSAGE_DIGEST;
+		internal static SBConstants.TBufferTypeConst OID_SMIME_CAPABILITIES = new byte[] { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x09, 0x0F }; // 1.2.840.113549.1.9.15
+		internal static SBConstants.TBufferTypeConst OID_DES_CBC = SBConstants.__Global.SB_OID_DES_CBC;
 	}
 
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
