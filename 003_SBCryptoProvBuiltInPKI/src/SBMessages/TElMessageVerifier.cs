@@ -211,7 +211,7 @@ namespace SBMessages
                 TElHashFunction hashFunction;
                 try
                 {
-                    hashFunction = new TElHashFunction(hashAlg, null, FCryptoProviderManager, null);
+                    hashFunction = new TElHashFunction(hashAlg, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, null);
                 }
                 catch (Exception)
                 {
@@ -515,7 +515,7 @@ namespace SBMessages
                         else
                         {
                             int algorithm = GetAlgorithmByOID(Msg.SignedData[i].DigestAlgorithm, false);
-                            hashFunction = new TElHashFunction(algorithm, null, FCryptoProviderManager, null);
+                            hashFunction = new TElHashFunction(algorithm, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, null);
                             try
                             {
                                 hashFunction.UpdateStream(Stream, Count);
@@ -662,7 +662,7 @@ namespace SBMessages
                                             ref hashOID, ref hashParams, false);
                                         if (result == 0)
                                         {
-                                            hashFunction = new TElHashFunction(hashOID, null, FCryptoProviderManager, null);
+                                            hashFunction = new TElHashFunction(hashOID, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, null);
                                             try
                                             {
                                                 digestVal = CloneBuffer(Signer.EncryptedDigest);
@@ -1145,7 +1145,7 @@ namespace SBMessages
                                         {
                                             try
                                             {
-                                                hashFunction = new TElHashFunction(msg.SignedData[i].DigestAlgorithm, null, FCryptoProviderManager, null);
+                                                hashFunction = new TElHashFunction(msg.SignedData[i].DigestAlgorithm, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, null);
                                             }
                                             catch (Exception)
                                             {
@@ -1160,7 +1160,7 @@ namespace SBMessages
                                                 if (algorithm == AlgorithmUnknown)
                                                     throw;
 
-                                                hashFunction = new TElHashFunction(algorithm, null, FCryptoProviderManager, null);
+                                                hashFunction = new TElHashFunction(algorithm, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, null);
                                             }
                                             hashFunctions.Add(hashFunction);
                                         }
