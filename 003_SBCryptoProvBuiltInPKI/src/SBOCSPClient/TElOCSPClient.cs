@@ -25,6 +25,7 @@ namespace SBOCSPClient
 		#region Block 1: protected ...
 		protected internal TElCustomCertStorage FCertStorage;
 		protected internal TElCustomCertStorage FIssuerCertStorage;
+		protected internal TElCustomCertStorage FSigningCertStorage;
 		protected internal TElCustomCertStorage FReplyCertificates;
 		protected internal DateTime FReplyProducedAt;
 		protected internal DateTime[] FThisUpdate;
@@ -751,6 +752,7 @@ namespace SBOCSPClient
 			FResponse = (TElOCSPResponse)Obj;
 			FCertStorage = null;
 			FIssuerCertStorage = null;
+			FSigningCertStorage = null;
 			SBUtils.__Global.ReleaseArrays(ref FNonce, ref FReplyNonce, ref FServerCertKeyHash);
 			base.Destroy();
 		}
@@ -1108,6 +1110,13 @@ namespace SBOCSPClient
 		{
 			get => FIssuerCertStorage;
 			set => SetIssuerCertStorage(value);
+		}
+
+		/// <summary>The certificates a signed request is signed with (the first one with a private key) and, with IncludeCertificates, sent along.</summary>
+		public TElCustomCertStorage? SigningCertStorage
+		{
+			get => FSigningCertStorage;
+			set => FSigningCertStorage = value;
 		}
 
 		public byte[]? Nonce
