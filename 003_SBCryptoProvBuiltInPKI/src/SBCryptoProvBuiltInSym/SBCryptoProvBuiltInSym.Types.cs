@@ -1,6 +1,10 @@
 namespace SBCryptoProvBuiltInSym
 {
-	/// <summary>The first seven members keep the order of SBSymmetricCrypto.TSBSymmetricCryptoMode.</summary>
+	/// <summary>
+	/// The first seven members keep the order of SBSymmetricCrypto.TSBSymmetricCryptoMode. The
+	/// cipher names its CFB mode cmCFB, the provider and the GOST cipher cmCFB8: one mode, CFB
+	/// with whole-block feedback.
+	/// </summary>
 	public enum TSBBuiltInSymmetricCryptoMode
 	{
 		cmDefault,
@@ -10,7 +14,7 @@ namespace SBCryptoProvBuiltInSym
 		cmCFB8,
 		cmGCM,
 		cmCCM,
-		cmCFB
+		cmCFB = cmCFB8
 	}
 
 	public enum TSBBuiltInSymmetricCipherPadding

@@ -7,9 +7,9 @@ using static SBUtils.__Global;
 
 namespace SBCryptoProvBuiltInSym
 {
-    // The ECB, CBC and CFB-8 processing functions and the GCM/CCM set-up that
-    // InternalEncryptInit and InternalDecryptInit select. Each function works on whole blocks
-    // (CFB-8 on single bytes); FVector is the chaining value and is kept between calls.
+    // The ECB, CBC and CFB processing functions and the GCM/CCM set-up that
+    // InternalEncryptInit and InternalDecryptInit select. ECB and CBC work on whole blocks, CFB
+    // on any number of bytes; FVector is the chaining value and is kept between calls.
     public partial class TElBuiltInSymmetricCrypto
     {
         void ProcessECB(byte[] Buffer, int InIndex, ref byte[] OutBuffer, int OutIndex, int Size, bool Encryption)
@@ -66,21 +66,28 @@ namespace SBCryptoProvBuiltInSym
         }
 
         /// <summary>
-        /// CFB with 8-bit feedback: each byte is XORed with the first byte of the encrypted
-        /// register, and the ciphertext byte is shifted into the register.
+        /// CFB with whole-block feedback: each byte is XORed with the encrypted register, whose
+        /// block (in FTail) is made when the previous one is used up; the ciphertext byte takes
+        /// its place in the register. FBytesLeft counts the unused bytes of FTail, so pieces of
+        /// any size continue one stream.
         /// </summary>
         void ProcessCFB8(byte[] Buffer, int InIndex, ref byte[] OutBuffer, int OutIndex, int Size, bool Encryption)
         {
             CheckVector();
-            byte[] Stream = new byte[FBlockSize];
+            if ((FTail == null ? 0 : FTail.Length) != FBlockSize)
+                SetLength(ref FTail, FBlockSize);
             for (int I = 0; I < Size; I++)
             {
-                EncryptBlockArr(FVector, ref Stream);
+                if (FBytesLeft == FBlockSize)
+                    EncryptBlockArr(FVector, ref FTail);
+                int P = FBlockSize - FBytesLeft;
                 byte In = Buffer[InIndex + I];
-                byte Out = (byte)(In ^ Stream[0]);
+                byte Out = (byte)(In ^ FTail[P]);
                 OutBuffer[OutIndex + I] = Out;
-                Move(FVector, 1, FVector, 0, FBlockSize - 1);
-                FVector[FBlockSize - 1] = Encryption ? Out : In;
+                FVector[P] = Encryption ? Out : In;
+                FBytesLeft--;
+                if (FBytesLeft == 0)
+                    FBytesLeft = FBlockSize;
             }
         }
 

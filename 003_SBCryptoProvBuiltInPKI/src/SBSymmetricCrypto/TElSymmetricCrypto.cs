@@ -75,7 +75,10 @@ namespace SBSymmetricCrypto
 			return Result;
 		}
 
-		TElCPParameters MakeParams()
+		/// <summary>
+		/// The context properties the provider's context is made with.
+		/// </summary>
+		protected virtual TElCPParameters MakeParams()
 		{
 			TElCPParameters Params = new TElCPParameters();
 			Params.Add(SBCryptoProv.__Global.SB_CTXPROP_PADDING_TYPE,
@@ -280,6 +283,25 @@ namespace SBSymmetricCrypto
 		public TElGOST28147SymmetricCrypto(TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) :
 			base(SBConstants.__Global.SB_ALGORITHM_CNT_GOST_28147_1989, Mode, CryptoProvider)
 		{
+		}
+
+		/// <summary>
+		/// The OID of the S-box parameter set; none leaves the cipher's own.
+		/// </summary>
+		public byte[] ParamSet { get; set; }
+
+		/// <summary>
+		/// CryptoPro key meshing (RFC 4357) after every 1024 bytes.
+		/// </summary>
+		public bool UseKeyMeshing { get; set; }
+
+		protected override TElCPParameters MakeParams()
+		{
+			TElCPParameters Params = base.MakeParams();
+			if (ParamSet != null && ParamSet.Length > 0)
+				Params.Add(SBCryptoProv.__Global.SB_CTXPROP_GOST28147_1989_PARAMSET, ParamSet);
+			Params.Add(SBCryptoProv.__Global.SB_CTXPROP_GOST28147_1989_USE_KEY_MESHING, SBCryptoProvUtils.__Global.GetBufferFromBool(UseKeyMeshing));
+			return Params;
 		}
 	}
 

@@ -74,5 +74,53 @@ namespace Security.Tests.Crypto003Provider
             Crypto.Decrypt(Cipher, 0, Cipher.Length, ref Back, 0, ref Size);
             Assert.Equal(Hex(Plain), Hex(Back[..Size]));
         }
+
+        // GOST 28147-89 CFB with the CryptoPro-A S-boxes and RFC 4357 key meshing, as a CMS
+        // decryptor sets it up, over 2048 bytes so the key changes once midway; the expected
+        // output is BouncyCastle's GOST engine run in CFB with the meshing of RFC 4357 2.3.2.
+        [Fact]
+        public void Gost28147CfbWithParamSetAndKeyMeshing()
+        {
+            byte[] KeyBytes = new byte[32], IV = new byte[8], Plain = new byte[2048];
+            for (int i = 0; i < KeyBytes.Length; i++) KeyBytes[i] = (byte)(i * 7 + 1);
+            for (int i = 0; i < IV.Length; i++) IV[i] = (byte)(0xa0 + i);
+            for (int i = 0; i < Plain.Length; i++) Plain[i] = (byte)i;
+
+            byte[] SBox = Org.BouncyCastle.Crypto.Engines.Gost28147Engine.GetSBox("E-A");
+            byte[] Ecb(bool Enc, byte[] K, byte[] In)
+            {
+                var E = new Org.BouncyCastle.Crypto.Engines.Gost28147Engine();
+                E.Init(Enc, new Org.BouncyCastle.Crypto.Parameters.ParametersWithSBox(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(K), SBox));
+                byte[] Out = new byte[In.Length];
+                for (int i = 0; i < In.Length; i += 8) E.ProcessBlock(In, i, Out, i);
+                return Out;
+            }
+            byte[] MeshC = Convert.FromHexString("6900722264C904238D3ADB9646E92AC418FEAC9400ED0712C086DCC2EF4CA92B");
+            byte[] Expected = new byte[Plain.Length], K = KeyBytes, Reg = IV;
+            for (int i = 0; i < Plain.Length; i += 8)
+            {
+                if (i > 0 && i % 1024 == 0)
+                {
+                    K = Ecb(false, K, MeshC);
+                    Reg = Ecb(true, K, Reg);
+                }
+                byte[] Gamma = Ecb(true, K, Reg);
+                for (int j = 0; j < 8; j++) Expected[i + j] = (byte)(Plain[i + j] ^ Gamma[j]);
+                Reg = Expected[i..(i + 8)];
+            }
+
+            var Key = new SBSymmetricCrypto.TElSymmetricKeyMaterial();
+            Key.Key = KeyBytes;
+            Key.IV = IV;
+            var Crypto = new SBSymmetricCrypto.TElGOST28147SymmetricCrypto(SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCFB8);
+            Crypto.ParamSet = C.SB_OID_GOST_28147_1989_PARAM_CP_A;
+            Crypto.UseKeyMeshing = true;
+            Crypto.Padding = SBSymmetricCrypto.TSBSymmetricCipherPadding.cpNone;
+            Crypto.KeyMaterial = Key;
+            byte[] Cipher = new byte[Plain.Length];
+            int Size = Cipher.Length;
+            Crypto.Encrypt(Plain, 0, Plain.Length, ref Cipher, 0, ref Size);
+            Assert.Equal(Hex(Expected), Hex(Cipher[..Size]));
+        }
     }
 }
