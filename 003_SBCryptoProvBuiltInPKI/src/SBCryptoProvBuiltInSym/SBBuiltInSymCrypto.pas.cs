@@ -396,6 +396,34 @@ using System.Runtime.InteropServices;
 		protected override void ExpandKeyForDecryption()
 		{
 			SBBlowfish.__Global.Initialize(ref FContext, FKeyMaterial.Value);
+			FDecryptEngine = new Org.BouncyCastle.Crypto.Engines.BlowfishEngine();
+			FDecryptEngine.Init(false, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(FKeyMaterial.Value));
+		}
+
+		/// <summary>
+		/// The inverse cipher, which the Blowfish unit does not hold.
+		/// </summary>
+		Org.BouncyCastle.Crypto.IBlockCipher FDecryptEngine;
+
+		/// <summary>
+		/// The block words are read least significant byte first; Blowfish's halves are
+		/// big-endian, so each word is byte-swapped on the way in and out.
+		/// </summary>
+		protected override void EncryptBlock8(ref uint B0, ref uint B1)
+		{
+			uint L = System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(B0);
+			uint R = System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(B1);
+			SBBlowfish.__Global.EncryptBlock(ref FContext, ref L, ref R);
+			B0 = System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(L);
+			B1 = System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(R);
+		}
+
+		protected override void DecryptBlock8(ref uint B0, ref uint B1)
+		{
+			byte[] Block = new byte[8];
+			UIntsToBlock8(B0, B1, Block);
+			FDecryptEngine.ProcessBlock(Block, 0, Block, 0);
+			SBUtils.__Global.BlockToUInts8(Block, ref B0, ref B1);
 		}
 		
 		protected internal static bool IsAlgorithmSupported(int AlgID)

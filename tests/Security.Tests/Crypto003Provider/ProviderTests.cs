@@ -122,5 +122,30 @@ namespace Security.Tests.Crypto003Provider
             Crypto.Encrypt(Plain, 0, Plain.Length, ref Cipher, 0, ref Size);
             Assert.Equal(Hex(Expected), Hex(Cipher[..Size]));
         }
+
+        // Blowfish-CBC as a CMS encryptor would make it, against BouncyCastle, and back.
+        [Fact]
+        public void BlowfishCbcThroughTheFactory()
+        {
+            byte[] KeyBytes = Convert.FromHexString("0123456789abcdeff0e1d2c3b4a59687"), IV = Convert.FromHexString("fedcba9876543210");
+            byte[] Plain = Encoding.ASCII.GetBytes("7654321 Now is the time for ");
+            var Bc = Org.BouncyCastle.Security.CipherUtilities.GetCipher("Blowfish/CBC/PKCS7Padding");
+            Bc.Init(true, new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(KeyBytes), IV));
+
+            var Key = new SBSymmetricCrypto.TElSymmetricKeyMaterial();
+            Key.Key = KeyBytes;
+            Key.IV = IV;
+            var Crypto = new SBSymmetricCrypto.TElSymmetricCryptoFactory().CreateInstance(C.SB_ALGORITHM_CNT_BLOWFISH, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC);
+            Crypto.KeyMaterial = Key;
+            byte[] Cipher = new byte[48];
+            int Size = Cipher.Length;
+            Crypto.Encrypt(Plain, 0, Plain.Length, ref Cipher, 0, ref Size);
+            Assert.Equal(Hex(Bc.DoFinal(Plain)), Hex(Cipher[..Size]));
+
+            byte[] Back = new byte[48];
+            int BackSize = Back.Length;
+            Crypto.Decrypt(Cipher, 0, Size, ref Back, 0, ref BackSize);
+            Assert.Equal(Hex(Plain), Hex(Back[..BackSize]));
+        }
     }
 }
