@@ -36,12 +36,17 @@ namespace SBECMath
 		}
 
 		/// <summary>
-		/// D * (X, Y) on y^2 = x^3 + A x + B over GF(P); B is not needed for the multiplication, so
-		/// the point is taken as given, without a check that it lies on the curve.
+		/// D * (X, Y) on y^2 = x^3 + A x + B over GF(P). B is not given (the multiplication does not
+		/// need it), so the curve is the one with A through the point.
 		/// </summary>
 		public static void ECPFpExpJA(TLInt X, TLInt Y, TLInt P, TLInt A, TLInt D, ref TLInt OutX, ref TLInt OutY, int Field)
 		{
-			ECCurve Curve = SBECCommon.__Global.MakeCurve(ToBytes(A), SBUtils.__Global.EmptyBuffer(), null, 1, ToBytes(P), SBECCommon.TElECDomainParameters.SB_EC_FLD_TYPE_FP);
+			// The curve is taken through the point: B = Y^2 - X^3 - A X mod P.
+			Org.BouncyCastle.Math.BigInteger LP = new Org.BouncyCastle.Math.BigInteger(1, ToBytes(P));
+			Org.BouncyCastle.Math.BigInteger LX = new Org.BouncyCastle.Math.BigInteger(1, ToBytes(X));
+			Org.BouncyCastle.Math.BigInteger LY = new Org.BouncyCastle.Math.BigInteger(1, ToBytes(Y));
+			Org.BouncyCastle.Math.BigInteger LB = LY.Multiply(LY).Subtract(LX.Multiply(LX).Multiply(LX)).Subtract(new Org.BouncyCastle.Math.BigInteger(1, ToBytes(A)).Multiply(LX)).Mod(LP);
+			ECCurve Curve = SBECCommon.__Global.MakeCurve(ToBytes(A), LB.ToByteArrayUnsigned(), null, 1, ToBytes(P), SBECCommon.TElECDomainParameters.SB_EC_FLD_TYPE_FP);
 			Multiply(Curve, X, Y, D, ref OutX, ref OutY);
 		}
 
