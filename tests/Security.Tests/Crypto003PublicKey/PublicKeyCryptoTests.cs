@@ -1,0 +1,204 @@
+using System;
+using System.Security.Cryptography;
+using System.Linq;
+using System.Text;
+using SBPublicKeyCrypto;
+using Xunit;
+
+namespace Security.Tests.Crypto003PublicKey
+{
+    static class SeededRandom
+    {
+        static readonly object Lock = new object();
+        static bool Done;
+
+        /// <summary>
+        /// Padding and signing take random bytes from SBRandom's global generator. SBRndInit
+        /// seeds it from the Windows Runtime, which does not run here, so the tests make and
+        /// seed it the same way without that source.
+        /// </summary>
+        internal static void Ensure()
+        {
+            lock (Lock)
+            {
+                if (Done)
+                    return;
+                SBRandom.__Global.SBRndCreate();
+                SBRandom.__Global.SBRndSeed(RandomNumberGenerator.GetBytes(32));
+                Done = true;
+            }
+        }
+    }
+
+    /// <summary>
+    /// RSA through the library's own high-level classes: a TElRSAKeyMaterial the library
+    /// generates, used by TElRSAPublicKeyCrypto on the built-in provider.
+    /// </summary>
+    public class RsaPublicKeyCryptoTests
+    {
+        static readonly Lazy<TElRSAKeyMaterial> Key = new Lazy<TElRSAKeyMaterial>(() =>
+        {
+            SeededRandom.Ensure();
+            var km = new TElRSAKeyMaterial();
+            km.Generate(1024);
+            return km;
+        });
+
+        static TElRSAPublicKeyCrypto Crypto()
+        {
+            var crypto = new TElRSAPublicKeyCrypto();
+            crypto.KeyMaterial = Key.Value;
+            crypto.InputIsHash = false;
+            crypto.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+            return crypto;
+        }
+
+        static byte[] SignDetached(TElRSAPublicKeyCrypto crypto, byte[] data)
+        {
+            byte[] sig = null;
+            int size = 0;
+            crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
+            sig = new byte[size];
+            crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
+            Array.Resize(ref sig, size);
+            return sig;
+        }
+
+        [Fact]
+        public void DetachedSignatureVerifiesAndIsPkcs1Sha256()
+        {
+            Assert.Equal(1024, Key.Value.Bits);
+            byte[] data = Encoding.ASCII.GetBytes("The quick brown fox");
+            byte[] sig = SignDetached(Crypto(), data);
+            Assert.Equal(128, sig.Length);
+            Assert.Equal(TSBPublicKeyVerificationResult.pkvrSuccess, Crypto().VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
+
+            // The platform's RSA, given the library's public numbers, accepts the same signature.
+            using (var rsa = RSA.Create())
+            {
+                rsa.ImportParameters(new RSAParameters { Modulus = Key.Value.PublicModulus, Exponent = Key.Value.PublicExponent });
+                Assert.True(rsa.VerifyData(data, sig, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+            }
+        }
+
+        [Fact]
+        public void AlteredSignatureOrDataIsRefused()
+        {
+            byte[] data = Encoding.ASCII.GetBytes("jumps over the lazy dog");
+            byte[] sig = SignDetached(Crypto(), data);
+            byte[] bad = (byte[])sig.Clone();
+            bad[bad.Length - 1] ^= 1;
+            Assert.Equal(TSBPublicKeyVerificationResult.pkvrInvalidSignature, Crypto().VerifyDetached(data, 0, data.Length, bad, 0, bad.Length));
+            byte[] other = (byte[])data.Clone();
+            other[0] ^= 1;
+            Assert.Equal(TSBPublicKeyVerificationResult.pkvrInvalidSignature, Crypto().VerifyDetached(other, 0, other.Length, sig, 0, sig.Length));
+        }
+
+        [Fact]
+        public void EncryptDecryptRoundTrip()
+        {
+            byte[] plain = Encoding.ASCII.GetBytes("session key 0123456789abcdef");
+            var crypto = Crypto();
+            byte[] enc = null;
+            int encSize = 0;
+            crypto.Encrypt(plain, 0, plain.Length, ref enc, 0, ref encSize);
+            enc = new byte[encSize];
+            crypto.Encrypt(plain, 0, plain.Length, ref enc, 0, ref encSize);
+            Array.Resize(ref enc, encSize);
+            Assert.Equal(128, enc.Length);
+            Assert.NotEqual(plain, enc[..plain.Length]);
+
+            byte[] dec = null;
+            int decSize = 0;
+            crypto.Decrypt(enc, 0, enc.Length, ref dec, 0, ref decSize);
+            dec = new byte[decSize];
+            crypto.Decrypt(enc, 0, enc.Length, ref dec, 0, ref decSize);
+            Assert.Equal(plain, dec[..decSize]);
+        }
+    }
+}
+
+namespace Security.Tests.Crypto003PublicKey
+{
+    /// <summary>
+    /// Elgamal and GOST R 34.10-2001 through their key materials and public-key cryptos, on the
+    /// built-in provider's keys.
+    /// </summary>
+    public class ElgamalAndGost2001CryptoTests
+    {
+        static byte[] SignDetached(TElPublicKeyCrypto crypto, byte[] data)
+        {
+            byte[] sig = null;
+            int size = 0;
+            crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
+            sig = new byte[size];
+            crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
+            Array.Resize(ref sig, size);
+            return sig;
+        }
+
+        static ElgamalAndGost2001CryptoTests()
+        {
+            SeededRandom.Ensure();
+        }
+
+        [Fact]
+        public void ElgamalSignsVerifiesAndEncrypts()
+        {
+            var km = new TElElGamalKeyMaterial();
+            km.Generate(512);
+            Assert.Equal(512, km.Bits);
+            var crypto = new TElElGamalPublicKeyCrypto();
+            crypto.KeyMaterial = km;
+            crypto.InputIsHash = false;
+            byte[] data = Encoding.ASCII.GetBytes("elgamal");
+            byte[] sig = SignDetached(crypto, data);
+            Assert.Equal(TSBPublicKeyVerificationResult.pkvrSuccess, crypto.VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
+            data[0] ^= 1;
+            Assert.Equal(TSBPublicKeyVerificationResult.pkvrInvalidSignature, crypto.VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
+
+            // Elgamal encrypts the message as a number; decryption gives that number back in
+            // whole 32-bit words, so a 6-byte message comes back after two zero bytes.
+            byte[] plain = Encoding.ASCII.GetBytes("secret");
+            byte[] enc = null, dec = null;
+            int encSize = 0, decSize = 0;
+            crypto.Encrypt(plain, 0, plain.Length, ref enc, 0, ref encSize);
+            enc = new byte[encSize];
+            crypto.Encrypt(plain, 0, plain.Length, ref enc, 0, ref encSize);
+            crypto.Decrypt(enc, 0, encSize, ref dec, 0, ref decSize);
+            dec = new byte[decSize];
+            crypto.Decrypt(enc, 0, encSize, ref dec, 0, ref decSize);
+            Assert.Equal(new byte[] { 0, 0 }.Concat(plain).ToArray(), dec[..decSize]);
+        }
+
+        [Fact]
+        public void Gost2001SignatureVerifiesWithTheExportedPublicKey()
+        {
+            var km = new TElGOST2001KeyMaterial();
+            km.Generate(256);
+            Assert.True(km.Valid);
+            var signer = new TElGOST2001PublicKeyCrypto();
+            signer.KeyMaterial = km;
+            signer.InputIsHash = false;
+            byte[] data = Encoding.ASCII.GetBytes("GOST R 34.10-2001");
+            byte[] sig = SignDetached(signer, data);
+            Assert.Equal(64, sig.Length);
+
+            // The public key leaves as little-endian X || Y on the CryptoPro-A curve and comes back.
+            byte[] pub = null;
+            int pubSize = 0;
+            km.SavePublic(ref pub, 0, ref pubSize);
+            pub = new byte[pubSize];
+            km.SavePublic(ref pub, 0, ref pubSize);
+            Assert.Equal(64, pubSize);
+            var other = new TElGOST2001KeyMaterial();
+            other.LoadPublic(pub, 0, pubSize);
+            var verifier = new TElGOST2001PublicKeyCrypto();
+            verifier.KeyMaterial = other;
+            verifier.InputIsHash = false;
+            Assert.Equal(TSBPublicKeyVerificationResult.pkvrSuccess, verifier.VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
+            sig[0] ^= 1;
+            Assert.Equal(TSBPublicKeyVerificationResult.pkvrInvalidSignature, verifier.VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
+        }
+    }
+}
