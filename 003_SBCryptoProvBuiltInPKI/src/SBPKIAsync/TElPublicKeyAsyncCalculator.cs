@@ -35,11 +35,6 @@ namespace SBPKIAsync
 			SBMath.__Global.LCreate(out FYK);
 		}
 
-		public TSBPublicKeyComputationTokenType TokenType
-		{
-			get { return FTokenType; }
-		}
-
 		public override void Destroy()
 		{
 			SBMath.__Global.LDestroy(ref FModulus);
@@ -51,99 +46,11 @@ namespace SBPKIAsync
 	}
 
 	/// <summary>
-	/// Makes the tokens of DSA and Elgamal operations (Begin*) and finishes an operation with
-	/// one (End*). The library keeps one instance, SBPKIAsync.__Global.GetGlobalAsyncCalculator().
+	/// Finishes a DSA or Elgamal operation with a token worked out ahead for the key (End*). The
+	/// library keeps one instance, SBPKIAsync.__Global.GetGlobalAsyncCalculator().
 	/// </summary>
 	public class TElPublicKeyAsyncCalculator : TSBDisposableBase
 	{
-		/// <summary>
-		/// A random K with 0 &lt; K &lt; Bound and, when Modulus is not null, GCD(K, Modulus) = 1;
-		/// KInv gets K^-1 mod Modulus.
-		/// </summary>
-		static void RandomK(TLInt Bound, TLInt Modulus, ref TLInt K, ref TLInt KInv)
-		{
-			TLInt Gcd;
-			SBMath.__Global.LCreate(out Gcd);
-			try
-			{
-				while (true)
-				{
-					SBMath.__Global.LGenerate(ref K, Bound.Length);
-					while (!SBMath.__Global.LGreater(Bound, K))
-						SBMath.__Global.LShr(ref K);
-					if (SBMath.__Global.LNull(K))
-						continue;
-					SBMath.__Global.LGCD(K, Modulus, ref Gcd, ref KInv);
-					if (Gcd.Length == 1 && Gcd.Digits[0] == 1)
-						break;
-				}
-			}
-			finally
-			{
-				SBMath.__Global.LDestroy(ref Gcd);
-			}
-		}
-
-		public TElPublicKeyComputationToken BeginDSASigning(TLInt P, TLInt Q, TLInt G)
-		{
-			TElPublicKeyComputationToken Result = new TElPublicKeyComputationToken(TSBPublicKeyComputationTokenType.ctDSASigning);
-			TLInt K, T;
-			SBMath.__Global.LCreate(out K);
-			SBMath.__Global.LCreate(out T);
-			try
-			{
-				SBMath.__Global.LCopy(ref Result.FModulus, Q);
-				RandomK(Q, Q, ref K, ref Result.FKInv);
-				SBMath.__Global.LMModPower(G, K, P, ref T, null, null, false);
-				SBMath.__Global.LMod(T, Q, ref Result.FR);
-			}
-			finally
-			{
-				SBMath.__Global.LDestroy(ref K);
-				SBMath.__Global.LDestroy(ref T);
-			}
-			return Result;
-		}
-
-		public TElPublicKeyComputationToken BeginElgamalSigning(TLInt P, TLInt G)
-		{
-			TElPublicKeyComputationToken Result = new TElPublicKeyComputationToken(TSBPublicKeyComputationTokenType.ctElgamalSigning);
-			TLInt K;
-			SBMath.__Global.LCreate(out K);
-			try
-			{
-				SBMath.__Global.LSub(P, 1, ref Result.FModulus);
-				RandomK(Result.FModulus, Result.FModulus, ref K, ref Result.FKInv);
-				SBMath.__Global.LMModPower(G, K, P, ref Result.FR, null, null, false);
-			}
-			finally
-			{
-				SBMath.__Global.LDestroy(ref K);
-			}
-			return Result;
-		}
-
-		public TElPublicKeyComputationToken BeginElgamalEncryption(TLInt P, TLInt G, TLInt Y)
-		{
-			TElPublicKeyComputationToken Result = new TElPublicKeyComputationToken(TSBPublicKeyComputationTokenType.ctElgamalEncryption);
-			TLInt K, Dummy;
-			SBMath.__Global.LCreate(out K);
-			SBMath.__Global.LCreate(out Dummy);
-			try
-			{
-				SBMath.__Global.LCopy(ref Result.FModulus, P);
-				RandomK(P, P, ref K, ref Dummy);
-				SBMath.__Global.LMModPower(G, K, P, ref Result.FR, null, null, false);
-				SBMath.__Global.LMModPower(Y, K, P, ref Result.FYK, null, null, false);
-			}
-			finally
-			{
-				SBMath.__Global.LDestroy(ref K);
-				SBMath.__Global.LDestroy(ref Dummy);
-			}
-			return Result;
-		}
-
 		/// <summary>
 		/// R and S of a DSA signature of the hash (its leftmost bits, as many as Q has) made with
 		/// the private key PrivKey: S = K^-1 (H + PrivKey R) mod Q.
