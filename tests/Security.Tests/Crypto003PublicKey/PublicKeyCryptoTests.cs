@@ -200,6 +200,63 @@ namespace Security.Tests.Crypto003PublicKey
             sig[0] ^= 1;
             Assert.Equal(TSBPublicKeyVerificationResult.pkvrInvalidSignature, verifier.VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
         }
+
+        static byte[] Public(TElGOST2001KeyMaterial km)
+        {
+            byte[] pub = null;
+            int size = 0;
+            km.SavePublic(ref pub, 0, ref size);
+            pub = new byte[size];
+            km.SavePublic(ref pub, 0, ref size);
+            return pub;
+        }
+
+        static byte[] Run(bool encrypt, TElGOST2001PublicKeyCrypto crypto, byte[] input)
+        {
+            byte[] output = null;
+            int size = 0;
+            if (encrypt) crypto.Encrypt(input, 0, input.Length, ref output, 0, ref size);
+            else crypto.Decrypt(input, 0, input.Length, ref output, 0, ref size);
+            output = new byte[size];
+            if (encrypt) crypto.Encrypt(input, 0, input.Length, ref output, 0, ref size);
+            else crypto.Decrypt(input, 0, input.Length, ref output, 0, ref size);
+            return output[..size];
+        }
+
+        // Key transport as the message encryptor runs it: the sender wraps the content key with an
+        // ephemeral key on the recipient's parameter sets and the recipient's public key; the
+        // recipient unwraps it with the ephemeral public key, the UKM and the MAC.
+        [Fact]
+        public void Gost2001KeyTransportUnwrapsTheKeyAndRefusesAWrongMac()
+        {
+            var recipient = new TElGOST2001KeyMaterial();
+            recipient.Generate();
+            var ephemeral = new TElGOST2001KeyMaterial();
+            ephemeral.ParamSet = recipient.ParamSet;
+            ephemeral.DigestParamSet = recipient.DigestParamSet;
+            ephemeral.EncryptionParamSet = recipient.EncryptionParamSet;
+            ephemeral.Generate();
+            byte[] cek = Enumerable.Range(0, 32).Select(i => (byte)i).ToArray();
+
+            var sender = new TElGOST2001PublicKeyCrypto();
+            sender.KeyMaterial = ephemeral;
+            sender.EphemeralKey = Public(recipient);
+            byte[] wrapped = Run(true, sender, cek);
+            Assert.Equal(32, wrapped.Length);
+            Assert.NotEqual(cek, wrapped);
+
+            var receiver = new TElGOST2001PublicKeyCrypto();
+            receiver.KeyMaterial = recipient;
+            receiver.EphemeralKey = Public(ephemeral);
+            receiver.UKM = sender.UKM;
+            receiver.CEKMAC = sender.CEKMAC;
+            Assert.Equal(cek, Run(false, receiver, wrapped));
+
+            byte[] mac = (byte[])sender.CEKMAC.Clone();
+            mac[0] ^= 1;
+            receiver.CEKMAC = mac;
+            Assert.Throws<SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError>(() => Run(false, receiver, wrapped));
+        }
     }
 }
 
