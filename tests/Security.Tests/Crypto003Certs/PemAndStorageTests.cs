@@ -49,5 +49,28 @@ namespace Security.Tests.Crypto003Certs
             Assert.Throws<SBUtils.EElLicenseError>(() => storage.Add(cert, false));
             Assert.Equal(0, storage.Count);
         }
+
+        [Fact]
+        public void ARevocationListFindsACertificateByItsSerialAlsoWhenTheSerialReadsNegative()
+        {
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            var name = new X500DistinguishedName("CN=Revoked");
+            using var made = new CertificateRequest(name, key, HashAlgorithmName.SHA256)
+                .Create(name, X509SignatureGenerator.CreateForECDsa(key), new DateTimeOffset(2024, 1, 1, 0, 0, 0, TimeSpan.Zero),
+                    new DateTimeOffset(2030, 1, 1, 0, 0, 0, TimeSpan.Zero), new byte[] { 0x05, 0x01 });
+            // .NET writes only positive serials: 05 01 becomes 85 01, which DER reads as negative.
+            byte[] raw = made.RawData;
+            int at = raw.AsSpan().IndexOf(new byte[] { 0x02, 0x02, 0x05, 0x01 });
+            raw[at + 2] = 0x85;
+            var cert = new TElX509Certificate(null);
+            cert.LoadFromBuffer(raw);
+            Assert.True(cert.NegativeSerial);
+
+            var crl = new SBCRL.TElCertificateRevocationList();
+            Assert.Equal(0, crl.Add(new byte[] { 0x85, 0x01 }));
+            Assert.True(crl.IsPresent(cert));
+            cert.LoadFromBuffer(made.RawData);
+            Assert.False(crl.IsPresent(cert));
+        }
     }
 }
