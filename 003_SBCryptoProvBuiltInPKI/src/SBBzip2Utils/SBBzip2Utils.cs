@@ -14,7 +14,6 @@ using SBRC2;
 using SBStrUtils;
 using SBDSA;
 using SBTSPCommon;
-using SBTSPClient;
 using SBZUncompressUnit;
 using SBSymmetricCrypto;
 namespace SBBzip2Utils
