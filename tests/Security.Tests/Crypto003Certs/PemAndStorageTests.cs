@@ -72,5 +72,30 @@ namespace Security.Tests.Crypto003Certs
             cert.LoadFromBuffer(made.RawData);
             Assert.False(crl.IsPresent(cert));
         }
+
+        [Theory]
+        [InlineData("DES-EDE3-CBC")]
+        [InlineData("AES-256-CBC")]
+        public void AnEncryptedOpenSslPemKeyIsDecodedWithItsPassword(string cipher)
+        {
+            using var key = RSA.Create(1024);
+            byte[] pkcs1 = key.ExportRSAPrivateKey();
+            var pair = Org.BouncyCastle.Security.DotNetUtilities.GetRsaKeyPair(key.ExportParameters(true));
+            var writer = new System.IO.StringWriter();
+            var pemWriter = new Org.BouncyCastle.OpenSsl.PemWriter(writer);
+            pemWriter.WriteObject(new Org.BouncyCastle.OpenSsl.MiscPemGenerator(pair.Private, cipher, "secret".ToCharArray(),
+                new Org.BouncyCastle.Security.SecureRandom()));
+            pemWriter.Writer.Flush();
+            byte[] pem = System.Text.Encoding.ASCII.GetBytes(writer.ToString());
+
+            byte[] der = null;
+            int size = 0;
+            string header = "";
+            Assert.Equal(SBPEM.__Global.PEM_DECODE_RESULT_NOT_ENOUGH_SPACE, SBPEM.__Global.Decode(pem, ref der, "secret", ref size, ref header));
+            der = new byte[size];
+            Assert.Equal(SBPEM.__Global.PEM_DECODE_RESULT_OK, SBPEM.__Global.Decode(pem, ref der, "secret", ref size, ref header));
+            Assert.Equal("RSA PRIVATE KEY", header);
+            Assert.Equal(pkcs1, der[..size]);
+        }
     }
 }
