@@ -1,7 +1,11 @@
 using System;
 using System.Formats.Asn1;
+using System.IO;
 using System.Text;
+using Org.BouncyCastle.Cms;
 using SBPKCS5;
+using SBPKCS7;
+using SBUtils;
 using Xunit;
 
 namespace Security.Tests.Crypto003Pkcs
@@ -36,6 +40,54 @@ namespace Security.Tests.Crypto003Pkcs
 			// RFC 6070: 25 bytes, so two HMAC-SHA1 blocks
 			byte[] Key = Pbe.DeriveKey("passwordPASSWORDpassword", 200);
 			Assert.Equal("3d2eec4fe41c849b80c8d83662c0e44a8b291a964cf2f07038", Convert.ToHexString(Key).ToLowerInvariant());
+		}
+		[Fact]
+		public void PKCS7_Load_IsRefusedWithoutLicence()
+		{
+			// (TElPKCS12Message's constructor seeds from the Windows Runtime, so PKCS#12 can't be built here.)
+			TElPKCS7Message Message = new TElPKCS7Message();
+			Assert.Throws<EElLicenseError>(() => Message.LoadFromBuffer(new byte[] { 0x30, 0x00 }));
+		}
+
+		[Fact]
+		public void SignedData_SavedMessage_ReadsBackInBouncyCastle()
+		{
+			byte[] Sha256 = { 0x60, 0x86, 0x48, 0x01, 0x65, 0x03, 0x04, 0x02, 0x01 };
+			byte[] RsaEncryption = { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x01 };
+			byte[] CommonName = { 0x55, 0x04, 0x03 };
+			byte[] ContentTypeAttr = { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x09, 0x03 };
+			byte[] DataOidValue = { 0x06, 0x09, 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x07, 0x01 };
+			TElPKCS7Message Message = new TElPKCS7Message();
+			Message.ContentType = TSBPKCS7ContentType.ctSignedData;
+			Message.SignedData.Version = 1;
+			Message.SignedData.Content = Encoding.ASCII.GetBytes("signed content");
+			TElPKCS7Signer Signer = Message.SignedData[Message.SignedData.AddSigner()];
+			Signer.Version = 1;
+			Signer.Issuer.Issuer.Add(CommonName, Encoding.ASCII.GetBytes("Test CA"), 0x0C);
+			Signer.Issuer.SerialNumber = new byte[] { 0x01, 0x23 };
+			Signer.DigestAlgorithm = Sha256;
+			Signer.DigestEncryptionAlgorithm = RsaEncryption;
+			Signer.EncryptedDigest = new byte[] { 1, 2, 3, 4 };
+			Signer.AuthenticatedAttributes.Count = 1;
+			Signer.AuthenticatedAttributes[0] = ContentTypeAttr;
+			Signer.AuthenticatedAttributes.get_Values(0).Add(DataOidValue);
+			byte[] Buffer = null;
+			int Size = 0;
+			Message.SaveToBuffer(ref Buffer, ref Size);
+			Buffer = new byte[Size];
+			Assert.True(Message.SaveToBuffer(ref Buffer, ref Size));
+
+			CmsSignedData Cms = new CmsSignedData(Buffer[..Size]);
+			MemoryStream Content = new MemoryStream();
+			Cms.SignedContent.Write(Content);
+			Assert.Equal("signed content", Encoding.ASCII.GetString(Content.ToArray()));
+			SignerInformation Info = Assert.Single(Cms.GetSignerInfos().GetSigners());
+			Assert.Equal("CN=Test CA", Info.SignerID.Issuer.ToString());
+			Assert.Equal(0x123, Info.SignerID.SerialNumber.IntValue);
+			Assert.Equal("2.16.840.1.101.3.4.2.1", Info.DigestAlgOid);
+			Assert.Equal("1.2.840.113549.1.1.1", Info.EncryptionAlgOid);
+			Assert.Equal(new byte[] { 1, 2, 3, 4 }, Info.GetSignature());
+			Assert.Equal("1.2.840.113549.1.7.1", Info.SignedAttributes[Org.BouncyCastle.Asn1.Cms.CmsAttributes.ContentType].AttrValues[0].ToString());
 		}
 	}
 }
