@@ -10,8 +10,8 @@ namespace SBX509
 		private object FKeyMaterialSource;
 
 		/// <summary>
-		/// The manager whose default provider holds the key material; null means the library's
-		/// default manager.
+		/// The manager whose default provider holds key material made from now on; null means the
+		/// library's default manager. Key material already made (with its private key) stays.
 		/// </summary>
 		public SBCryptoProv.TElCustomCryptoProviderManager CryptoProviderManager
 		{
@@ -22,7 +22,6 @@ namespace SBX509
 			set
 			{
 				FCryptoProviderManager = value;
-				FKeyMaterialSource = null;
 			}
 		}
 
