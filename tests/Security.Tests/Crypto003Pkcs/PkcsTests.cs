@@ -88,6 +88,9 @@ namespace Security.Tests.Crypto003Pkcs
 			Assert.Equal("1.2.840.113549.1.1.1", Info.EncryptionAlgOid);
 			Assert.Equal(new byte[] { 1, 2, 3, 4 }, Info.GetSignature());
 			Assert.Equal("1.2.840.113549.1.7.1", Info.SignedAttributes[Org.BouncyCastle.Asn1.Cms.CmsAttributes.ContentType].AttrValues[0].ToString());
+			// Recalculate writes the signer and reads it back: its encoding is the SignerInfo above.
+			Signer.Recalculate();
+			Assert.Equal(Info.ToSignerInfo().GetEncoded("DER"), Signer.EncodedValue);
 		}
 	}
 }
