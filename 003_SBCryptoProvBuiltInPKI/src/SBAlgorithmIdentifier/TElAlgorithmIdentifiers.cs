@@ -136,6 +136,34 @@ namespace SBAlgorithmIdentifier
 	{
 		protected override byte[][] OIDs { get { return new byte[][] { SB_OID_GOST_R3410_1994, SB_OID_GOST_R3410_2001 }; } }
 		internal override bool GetIsPublicKeyAlgorithm() { return true; }
+
+		/// <summary>
+		/// The OBJECT IDENTIFIER at Index of the parameters SEQUENCE { publicKeyParamSet,
+		/// digestParamSet, encryptionParamSet OPTIONAL } (RFC 4357); empty when there is none.
+		/// </summary>
+		private byte[] GetParamSet(int Index)
+		{
+			TElASN1ConstrainedTag Tag = new TElASN1ConstrainedTag();
+			try
+			{
+				if ((FParams == null ? 0 : FParams.Length) == 0 || !Tag.LoadFromBuffer(FParams) || Tag.Count != 1 || !Tag.GetField(0).CheckType(0x30, true))
+					return EmptyBuffer();
+				TElASN1ConstrainedTag Seq = Tag.GetField(0) as TElASN1ConstrainedTag;
+				if (Seq.Count <= Index || !Seq.GetField(Index).CheckType(6, false))
+					return EmptyBuffer();
+				return CloneBuffer((Seq.GetField(Index) as TElASN1SimpleTag).Content);
+			}
+			finally
+			{
+				Tag.Free();
+			}
+		}
+
+		public byte[] PublicKeyParamSet { get { return GetParamSet(0); } }
+
+		public byte[] DigestParamSet { get { return GetParamSet(1); } }
+
+		public byte[] EncryptionParamSet { get { return GetParamSet(2); } }
 	}
 
 	public class TElGOST3411WithGOST3410AlgorithmIdentifier : TElRawParamsAlgorithmIdentifier

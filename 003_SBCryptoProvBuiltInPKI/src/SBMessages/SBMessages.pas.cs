@@ -102,7 +102,7 @@ namespace SBMessages
 			bool Result = false;
 			try 
 			{
-				RSA = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager);
+				RSA = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager, null);
 				try 
 				{
 					KeyMaterial = new SBPublicKeyCrypto.TElRSAKeyMaterial(FCryptoProviderManager);
@@ -155,7 +155,7 @@ namespace SBMessages
 			bool Result = false;
 			try 
 			{
-				RSA = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager);
+				RSA = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager, null);
 				try 
 				{
 					KeyMaterial = new SBPublicKeyCrypto.TElRSAKeyMaterial(FCryptoProviderManager);
@@ -343,7 +343,7 @@ namespace SBMessages
 			SBPublicKeyCrypto.TElRSAKeyMaterial KeyMaterial;
 			bool Result = true;
 			try {
-				RSA = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager);
+				RSA = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager, null);
 				try 
 				{
 					KeyMaterial = new SBPublicKeyCrypto.TElRSAKeyMaterial(FCryptoProviderManager);
@@ -397,7 +397,7 @@ namespace SBMessages
 			bool Result = false;
 			try 
 			{
-				RSA = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager);
+				RSA = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager, null);
 				try 
 				{
 					KeyMaterial = new SBPublicKeyCrypto.TElRSAKeyMaterial(FCryptoProviderManager);
@@ -447,7 +447,7 @@ namespace SBMessages
 			bool Result;
 			try 
 			{
-				RSA = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager);
+				RSA = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager, null);
 				try 
 				{
 					KeyMaterial = new SBPublicKeyCrypto.TElRSAKeyMaterial(FCryptoProviderManager);
@@ -743,7 +743,7 @@ namespace SBMessages
 			bool Result = false;
 			try 
 			{
-				DSA = new SBPublicKeyCrypto.TElDSAPublicKeyCrypto(FCryptoProviderManager);
+				DSA = new SBPublicKeyCrypto.TElDSAPublicKeyCrypto(FCryptoProviderManager, null);
 				try 
 				{
 					KeyMaterial = new SBPublicKeyCrypto.TElDSAKeyMaterial(FCryptoProviderManager);
@@ -868,7 +868,7 @@ namespace SBMessages
 			bool Result = false;
 			try 
 			{
-				RSA = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager);
+				RSA = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager, null);
 				try 
 				{
 					RSA.KeyMaterial = Certificate.KeyMaterial;

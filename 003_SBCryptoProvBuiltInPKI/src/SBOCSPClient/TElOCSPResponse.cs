@@ -96,7 +96,7 @@ namespace SBOCSPClient
 			byte[] NameHash = null, KeyHash = null;
 			if (Certificate == null || !SBX509.__Global.SerialNumberCorresponds(Certificate, FSerialNumber))
 				return false;
-			__Global.GetOCSPCertID(Certificate, Issuer, FHashAlgorithm, ref NameHash, ref KeyHash);
+			SBOCSPClient.__Global.GetOCSPCertID(Certificate, Issuer, FHashAlgorithm, ref NameHash, ref KeyHash);
 			if (!SBUtils.__Global.CompareContent(NameHash, FIssuerNameHash))
 				return false;
 			// Without the issuer certificate the key hash cannot be computed; the name hash decides.
@@ -203,23 +203,23 @@ namespace SBOCSPClient
 			{
 				// OCSPResponse ::= SEQUENCE { responseStatus ENUMERATED, responseBytes [0] EXPLICIT ResponseBytes }
 				if (!Tag.LoadFromBuffer(Buffer, Offset, Size) || Tag.Count < 1 || !Tag.GetField(0).CheckType(0x30, true))
-					throw new ESecureBlackboxError(__Global.SInvalidOCSPResponse);
+					throw new ESecureBlackboxError(SBOCSPClient.__Global.SInvalidOCSPResponse);
 				Seq = Tag.GetField(0) as TElASN1ConstrainedTag;
 				if (Seq.Count < 2 || !Seq.GetField(0).CheckType(0x0a, false) || !Seq.GetField(1).CheckType(0xa0, true))
-					throw new ESecureBlackboxError(__Global.SInvalidOCSPResponse);
+					throw new ESecureBlackboxError(SBOCSPClient.__Global.SInvalidOCSPResponse);
 				Bytes = Seq.GetField(1) as TElASN1ConstrainedTag;
 				// ResponseBytes ::= SEQUENCE { responseType OBJECT IDENTIFIER, response OCTET STRING }
 				if (Bytes.Count != 1 || !Bytes.GetField(0).CheckType(0x30, true))
-					throw new ESecureBlackboxError(__Global.SInvalidOCSPResponse);
+					throw new ESecureBlackboxError(SBOCSPClient.__Global.SInvalidOCSPResponse);
 				Bytes = Bytes.GetField(0) as TElASN1ConstrainedTag;
 				if (Bytes.Count != 2 || !Bytes.GetField(0).CheckType(0x06, false) || !Bytes.GetField(1).CheckType(0x04, false) ||
 					!SBUtils.__Global.CompareContent((Bytes.GetField(0) as TElASN1SimpleTag).Content, SBOCSPCommon.__Global.SB_OCSP_OID_BASIC_RESPONSE))
-					throw new ESecureBlackboxError(__Global.SInvalidOCSPResponse);
+					throw new ESecureBlackboxError(SBOCSPClient.__Global.SInvalidOCSPResponse);
 				Basic = new TElASN1ConstrainedTag();
 				try
 				{
 					if (!Basic.LoadFromBuffer((Bytes.GetField(1) as TElASN1SimpleTag).Content) || Basic.Count < 1 || !LoadBasicResponse(Basic.GetField(0) as TElASN1ConstrainedTag))
-						throw new ESecureBlackboxError(__Global.SInvalidOCSPResponse);
+						throw new ESecureBlackboxError(SBOCSPClient.__Global.SInvalidOCSPResponse);
 				}
 				finally
 				{
@@ -259,7 +259,7 @@ namespace SBOCSPClient
 			}
 			catch (Exception)
 			{
-				throw new ESecureBlackboxError(__Global.SUnsupportedSignatureAlgorithm);
+				throw new ESecureBlackboxError(SBOCSPClient.__Global.SUnsupportedSignatureAlgorithm);
 			}
 			// The BIT STRING content starts with the count of unused bits.
 			Sig = Tag.GetField(2) as TElASN1SimpleTag;
@@ -325,7 +325,7 @@ namespace SBOCSPClient
 				if (!Single.LoadFromTag(Seq.GetField(I) as TElASN1ConstrainedTag))
 				{
 					Single.Free();
-					throw new ESecureBlackboxError(__Global.SInvalidSingleResponse);
+					throw new ESecureBlackboxError(SBOCSPClient.__Global.SInvalidSingleResponse);
 				}
 				FResponses.Add(Single);
 			}
@@ -367,7 +367,7 @@ namespace SBOCSPClient
 			if (Certificate == null)
 				return false;
 			if (FResponderKeyHash != null && FResponderKeyHash.Length > 0)
-				return SBUtils.__Global.CompareContent(__Global.publicKeyHash(Certificate), FResponderKeyHash);
+				return SBUtils.__Global.CompareContent(SBOCSPClient.__Global.publicKeyHash(Certificate), FResponderKeyHash);
 			return FResponderName.Count > 0 && SBRDN.__Global.CompareRDN(Certificate.SubjectRDN, FResponderName);
 		}
 
