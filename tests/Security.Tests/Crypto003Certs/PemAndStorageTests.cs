@@ -37,6 +37,12 @@ namespace Security.Tests.Crypto003Certs
             var back = new TElX509Certificate(null);
             Assert.Equal(SBPEM.__Global.PEM_DECODE_RESULT_OK, back.LoadFromBufferPEM(pem, 0, size, ""));
             Assert.Equal(der, back.CertificateBinary);
+
+            // PEM written by .NET, with bare line feeds, reads as well.
+            byte[] dotNetPem = System.Text.Encoding.ASCII.GetBytes(PemEncoding.WriteString("CERTIFICATE", der));
+            var fromDotNet = new TElX509Certificate(null);
+            Assert.Equal(SBPEM.__Global.PEM_DECODE_RESULT_OK, fromDotNet.LoadFromBufferPEM(dotNetPem, 0, dotNetPem.Length, ""));
+            Assert.Equal(der, fromDotNet.CertificateBinary);
         }
 
         [Fact]
