@@ -92,5 +92,37 @@ namespace Security.Tests.Crypto003Pkcs
 			Signer.Recalculate();
 			Assert.Equal(Info.ToSignerInfo().GetEncoded("DER"), Signer.EncodedValue);
 		}
+		private static byte[] JksFromBouncyCastle(byte[] Certificate, string Password)
+		{
+			Org.BouncyCastle.Security.JksStore Store = new Org.BouncyCastle.Security.JksStore();
+			Store.SetCertificateEntry("trusted ca", new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(Certificate));
+			MemoryStream Out = new MemoryStream();
+			Store.Save(Out, Password.ToCharArray());
+			return Out.ToArray();
+		}
+
+		[Fact]
+		public void JKS_Load_ReadsAKeyStoreWrittenByBouncyCastle()
+		{
+			byte[] Certificate;
+			using (System.Security.Cryptography.ECDsa Key = System.Security.Cryptography.ECDsa.Create(System.Security.Cryptography.ECCurve.NamedCurves.nistP256))
+				Certificate = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=Trusted CA", Key, System.Security.Cryptography.HashAlgorithmName.SHA256)
+					.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1)).RawData;
+			byte[] Store = JksFromBouncyCastle(Certificate, "changeit");
+
+			SBJKS.TElJKS Jks = new SBJKS.TElJKS();
+			Jks.IgnoreBadStorageSignature = false;
+			int Pos = 0;
+			Assert.Equal(0, Jks.LoadFromBuffer(Store, Store.Length, ref Pos, "changeit"));
+			Assert.Equal(Store.Length, Pos);
+			Assert.Equal(1, Jks.Entries_Count);
+			Assert.Equal("trusted ca", Jks.GetAlias(0));
+			Assert.False(Jks.get_IsPrivateKey(0));
+			Assert.Equal(Certificate, Jks.GetTrustedCertificate(0).CertificateBinary);
+
+			// The checksum covers the password: with another one the store is refused.
+			Pos = 0;
+			Assert.Equal(SBJKS.__Global.E_JKS_SIGNATURE, Jks.LoadFromBuffer(Store, Store.Length, ref Pos, "wrong"));
+		}
 	}
 }
