@@ -16,6 +16,8 @@ namespace SBJKS
 		public const int E_JKS_CHECKSUM = 7;
 		public const int E_JKS_SIGNATURE = 8;
 		public const int E_JKS_NO_SPACE = 9;
+		/// <summary>The OID of the JKS key protector (1.3.6.1.4.1.42.2.17.1.1) naming the encryption of a stored key.</summary>
+		public static readonly byte[] SB_OID_JKS_KEY_PROTECTOR = new byte[] {0x2B, 0x06, 0x01, 0x04, 0x01, 0x2A, 0x02, 0x11, 0x01, 0x01};
 		
 		internal static DateTime IncDay(DateTime ADate, int Delta)
 		{

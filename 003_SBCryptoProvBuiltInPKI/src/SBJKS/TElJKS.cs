@@ -446,9 +446,9 @@ public partial class TElJKS : TSBDisposableBase
         if (encodedKeyLength != 0) {
           size = size + 8;
           data = new TElPKCS8EncryptedPrivateKeyInfo();
-          data.EncryptionAlgorithm = SBUtils.__Global.BytesOfString("");
+          data.EncryptionAlgorithm = __Global.SB_OID_JKS_KEY_PROTECTOR;
           data.EncryptionAlgorithmParams = SBUtils.__Global.BytesOfString("\x05\x00");
-          SBUtils.__Global.Move(encodedKey, 0, data.EncryptedData, 0, encodedKeyLength);
+          data.EncryptedData = encodedKey;
           keySize = encodedKeyLength * 2;
           SBUtils.__Global.SetLength(ref key, keySize);
           data.SaveToBuffer(key, 0, ref keySize);
@@ -545,7 +545,7 @@ public partial class TElJKS : TSBDisposableBase
         if (encodedKeyLength != 0) {
           keyInfo = new TElPKCS8EncryptedPrivateKeyInfo();
           try {
-            keyInfo.EncryptionAlgorithm = SBUtils.__Global.BytesOfString("");
+            keyInfo.EncryptionAlgorithm = __Global.SB_OID_JKS_KEY_PROTECTOR;
             keyInfo.EncryptionAlgorithmParams = SBUtils.__Global.BytesOfString("\x05\x00");
             keyInfo.EncryptedData = FEntries[i].EncodedKey;
             keySize = encodedKeyLength * 2;
@@ -681,9 +681,9 @@ public partial class TElJKS : TSBDisposableBase
         if (encodedKeyLength != 0) {
           keyInfo = new TElPKCS8EncryptedPrivateKeyInfo();
           try {
-            keyInfo.EncryptionAlgorithm = SBUtils.__Global.BytesOfString("");
+            keyInfo.EncryptionAlgorithm = __Global.SB_OID_JKS_KEY_PROTECTOR;
             keyInfo.EncryptionAlgorithmParams = SBUtils.__Global.BytesOfString("\x05\x00");
-            SBUtils.__Global.Move(FEntries[i].EncodedKey, 0, keyInfo.EncryptedData, 0, encodedKeyLength);
+            keyInfo.EncryptedData = FEntries[i].EncodedKey;
             keySize = encodedKeyLength * 2;
             SBUtils.__Global.SetLength(ref wires, keySize);
             keyInfo.SaveToBuffer(wires, 0, ref keySize);

@@ -101,13 +101,17 @@ namespace Security.Tests.Crypto003Pkcs
 			return Out.ToArray();
 		}
 
+		private static byte[] SelfSignedCertificate()
+		{
+			using (System.Security.Cryptography.ECDsa Key = System.Security.Cryptography.ECDsa.Create(System.Security.Cryptography.ECCurve.NamedCurves.nistP256))
+				return new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=Trusted CA", Key, System.Security.Cryptography.HashAlgorithmName.SHA256)
+					.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1)).RawData;
+		}
+
 		[Fact]
 		public void JKS_Load_ReadsAKeyStoreWrittenByBouncyCastle()
 		{
-			byte[] Certificate;
-			using (System.Security.Cryptography.ECDsa Key = System.Security.Cryptography.ECDsa.Create(System.Security.Cryptography.ECCurve.NamedCurves.nistP256))
-				Certificate = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=Trusted CA", Key, System.Security.Cryptography.HashAlgorithmName.SHA256)
-					.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1)).RawData;
+			byte[] Certificate = SelfSignedCertificate();
 			byte[] Store = JksFromBouncyCastle(Certificate, "changeit");
 
 			SBJKS.TElJKS Jks = new SBJKS.TElJKS();
@@ -123,6 +127,24 @@ namespace Security.Tests.Crypto003Pkcs
 			// The checksum covers the password: with another one the store is refused.
 			Pos = 0;
 			Assert.Equal(SBJKS.__Global.E_JKS_SIGNATURE, Jks.LoadFromBuffer(Store, Store.Length, ref Pos, "wrong"));
+		}
+		[Fact]
+		public void JKS_Save_WritesAKeyStoreBouncyCastleReads()
+		{
+			byte[] Certificate = SelfSignedCertificate();
+			SBX509.TElX509Certificate Cert = new SBX509.TElX509Certificate((SBUtils.TSBComponentBase)null);
+			Cert.LoadFromBuffer(Certificate, 0, Certificate.Length);
+			SBJKS.TElJKS Jks = new SBJKS.TElJKS();
+			Jks.SetAlias(Jks.AddTrustedCertificate(Cert) - 1, "trusted ca");
+			int Size = Jks.GetSaveBufferSize();
+			byte[] Store = new byte[Size];
+			int Pos = 0;
+			Assert.Equal(0, Jks.SaveToBuffer(ref Store, Size, ref Pos, "changeit"));
+
+			Org.BouncyCastle.Security.JksStore Read = new Org.BouncyCastle.Security.JksStore();
+			Read.Load(new MemoryStream(Store, 0, Pos), "changeit".ToCharArray());
+			Assert.True(Read.IsCertificateEntry("trusted ca"));
+			Assert.Equal(Certificate, Read.GetCertificate("trusted ca").GetEncoded());
 		}
 	}
 }
