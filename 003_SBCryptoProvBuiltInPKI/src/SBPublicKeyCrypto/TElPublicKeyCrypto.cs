@@ -14,7 +14,7 @@ namespace SBPublicKeyCrypto
 	/// goes through WriteToOutput, either into a buffer collected for the caller or into a stream.
 	/// </summary>
 	[SBTypes.PopulateAsyncMethods(true)]
-	public abstract class TElPublicKeyCrypto : TSBDisposableBase
+	public abstract partial class TElPublicKeyCrypto : TSBDisposableBase
 	{
 		protected internal TElPublicKeyMaterial FKeyMaterial;
 		protected internal TElCustomCryptoContext FContext;

@@ -13,7 +13,7 @@ namespace SBPublicKeyCrypto
 	/// the key's properties.
 	/// </summary>
 	[SBTypes.PopulateAsyncMethods(true)]
-	public class TElRSAKeyMaterial : TElPublicKeyMaterial
+	public partial class TElRSAKeyMaterial : TElPublicKeyMaterial
 	{
 		public TElRSAKeyMaterial(TElCustomCryptoProvider Prov = null) : base(Prov)
 		{
@@ -142,7 +142,7 @@ namespace SBPublicKeyCrypto
 			return TElRSAKeyMaterial.MetaClass.fInstance;
 		}
 
-		public new class MetaClass : TElPublicKeyMaterial.MetaClass
+		public new partial class MetaClass : TElPublicKeyMaterial.MetaClass
 		{
 			internal static new readonly TElRSAKeyMaterial.MetaClass fInstance = new TElRSAKeyMaterial.MetaClass();
 
