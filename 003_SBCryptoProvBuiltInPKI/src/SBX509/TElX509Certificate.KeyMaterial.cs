@@ -27,8 +27,9 @@ namespace SBX509
 
 		/// <summary>
 		/// The subject's public key as key material of its algorithm: TElRSAKeyMaterial,
-		/// TElDSAKeyMaterial or TElECKeyMaterial (named curves). Null for a key of another
-		/// algorithm or one that cannot be read. Built again after another certificate was loaded.
+		/// TElDSAKeyMaterial, TElECKeyMaterial (named curves) or TElGOST2001KeyMaterial. Null
+		/// for a key of another algorithm or one that cannot be read. Built again after another
+		/// certificate was loaded.
 		/// </summary>
 		public SBPublicKeyCrypto.TElPublicKeyMaterial KeyMaterial
 		{
@@ -116,6 +117,25 @@ namespace SBX509
 						ec.Key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE, curve);
 						ec.LoadPublic(point, 0, point.Length);
 						return ec;
+					}
+					case SBConstants.__Global.SB_CERT_ALGORITHM_GOST_R3410_2001:
+					{
+						// The parameters name the curve, hash and cipher parameter sets; the key
+						// is the OCTET STRING in the subjectPublicKey BIT STRING (X and Y,
+						// little-endian).
+						AsnReader algorithm = new AsnReader(FSubjectPublicKeyInfo, AsnEncodingRules.DER).ReadSequence().ReadSequence();
+						algorithm.ReadEncodedValue();
+						AsnReader parameters = algorithm.ReadSequence();
+						SBPublicKeyCrypto.TElGOST2001KeyMaterial gost = new SBPublicKeyCrypto.TElGOST2001KeyMaterial(FCryptoProviderManager, null);
+						gost.ParamSet = ContentOf(parameters.ReadEncodedValue());
+						gost.DigestParamSet = ContentOf(parameters.ReadEncodedValue());
+						if (parameters.HasData)
+							gost.EncryptionParamSet = ContentOf(parameters.ReadEncodedValue());
+						byte[] blob;
+						GetPublicKeyBlob(out blob);
+						byte[] point = new AsnReader(blob, AsnEncodingRules.DER).ReadOctetString();
+						gost.LoadPublic(point, 0, point.Length);
+						return gost;
 					}
 					default:
 						return null;

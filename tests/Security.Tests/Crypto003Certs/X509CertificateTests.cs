@@ -114,5 +114,46 @@ namespace Security.Tests.Crypto003Certs
 
             Assert.Throws<SBX509.EElX509Error>(() => cert.LoadKeyFromBuffer(new byte[] { 0x30, 0x03, 0x02, 0x01, 0x00 }));
         }
+
+        [Fact]
+        public void AGost2001CertificateGivesItsParameterSetsAndKey()
+        {
+            var oid = Org.BouncyCastle.Asn1.CryptoPro.CryptoProObjectIdentifiers.GostR3410x2001CryptoProA;
+            var domain = new Org.BouncyCastle.Crypto.Parameters.ECGost3410Parameters(
+                new Org.BouncyCastle.Crypto.Parameters.ECNamedDomainParameters(oid, Org.BouncyCastle.Asn1.CryptoPro.ECGost3410NamedCurves.GetByOid(oid)),
+                oid, Org.BouncyCastle.Asn1.CryptoPro.CryptoProObjectIdentifiers.GostR3411x94CryptoProParamSet, null);
+            var generator = new Org.BouncyCastle.Crypto.Generators.ECKeyPairGenerator("ECGOST3410");
+            generator.Init(new Org.BouncyCastle.Crypto.Parameters.ECKeyGenerationParameters(domain, new Org.BouncyCastle.Security.SecureRandom()));
+            var pair = generator.GenerateKeyPair();
+            var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+            var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=GOST");
+            certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.One);
+            certGen.SetIssuerDN(name);
+            certGen.SetSubjectDN(name);
+            certGen.SetNotBefore(NotBefore.UtcDateTime);
+            certGen.SetNotAfter(NotAfter.UtcDateTime);
+            certGen.SetPublicKey(pair.Public);
+            var made = certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("GOST3411WITHECGOST3410", pair.Private));
+
+            var cert = new TElX509Certificate(null);
+            cert.LoadFromBuffer(made.GetEncoded());
+            var gost = Assert.IsType<SBPublicKeyCrypto.TElGOST2001KeyMaterial>(cert.KeyMaterial);
+            Assert.Equal(new byte[] { 0x2A, 0x85, 0x03, 0x02, 0x02, 0x23, 0x01 }, gost.ParamSet);
+            Assert.Equal(new byte[] { 0x2A, 0x85, 0x03, 0x02, 0x02, 0x1E, 0x01 }, gost.DigestParamSet);
+            byte[] key = null;
+            int size = 0;
+            gost.SavePublic(ref key, 0, ref size);
+            key = new byte[size];
+            gost.SavePublic(ref key, 0, ref size);
+            var q = ((Org.BouncyCastle.Crypto.Parameters.ECPublicKeyParameters)pair.Public).Q.Normalize();
+            byte[] expected = new byte[64];
+            byte[] x = q.AffineXCoord.GetEncoded(), y = q.AffineYCoord.GetEncoded();
+            for (int i = 0; i < 32; i++)
+            {
+                expected[i] = x[31 - i];
+                expected[32 + i] = y[31 - i];
+            }
+            Assert.Equal(expected, key[..size]);
+        }
     }
 }
