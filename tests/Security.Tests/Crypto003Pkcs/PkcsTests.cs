@@ -146,5 +146,40 @@ namespace Security.Tests.Crypto003Pkcs
 			Assert.True(Read.IsCertificateEntry("trusted ca"));
 			Assert.Equal(Certificate, Read.GetCertificate("trusted ca").GetEncoded());
 		}
+		[Fact]
+		public void EnvelopedData_SavedMessage_ReadsBackInBouncyCastle()
+		{
+			byte[] RsaEncryption = { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x01 };
+			byte[] Aes128Cbc = { 0x60, 0x86, 0x48, 0x01, 0x65, 0x03, 0x04, 0x01, 0x02 };
+			byte[] Data = { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x07, 0x01 };
+			byte[] IvParams = new byte[18];
+			IvParams[0] = 0x04;
+			IvParams[1] = 16;
+			TElPKCS7Message Message = new TElPKCS7Message();
+			Message.ContentType = TSBPKCS7ContentType.ctEnvelopedData;
+			Message.EnvelopedData.Version = 0;
+			TElPKCS7Recipient Recipient = Message.EnvelopedData[Message.EnvelopedData.AddRecipient()];
+			Recipient.Version = 0;
+			Recipient.Issuer.Issuer.Add(new byte[] { 0x55, 0x04, 0x03 }, Encoding.ASCII.GetBytes("Test CA"), 0x0C);
+			Recipient.Issuer.SerialNumber = new byte[] { 0x05 };
+			Recipient.KeyEncryptionAlgorithm = RsaEncryption;
+			Recipient.EncryptedKey = new byte[] { 9, 8, 7 };
+			Message.EnvelopedData.EncryptedContent.ContentType = Data;
+			Message.EnvelopedData.EncryptedContent.ContentEncryptionAlgorithm = Aes128Cbc;
+			Message.EnvelopedData.EncryptedContent.ContentEncryptionAlgorithmParams = IvParams;
+			Message.EnvelopedData.EncryptedContent.EncryptedContent = new byte[16];
+			byte[] Buffer = null;
+			int Size = 0;
+			Message.SaveToBuffer(ref Buffer, ref Size);
+			Buffer = new byte[Size];
+			Assert.True(Message.SaveToBuffer(ref Buffer, ref Size));
+
+			CmsEnvelopedData Cms = new CmsEnvelopedData(Buffer[..Size]);
+			Assert.Equal("2.16.840.1.101.3.4.1.2", Cms.EncryptionAlgOid);
+			RecipientInformation Info = Assert.Single(Cms.GetRecipientInfos().GetRecipients());
+			Assert.Equal("CN=Test CA", Info.RecipientID.Issuer.ToString());
+			Assert.Equal(5, Info.RecipientID.SerialNumber.IntValue);
+			Assert.Equal("1.2.840.113549.1.1.1", Info.KeyEncryptionAlgOid);
+		}
 	}
 }
