@@ -9,9 +9,5 @@ namespace SBCryptoProvBuiltInEx
 		public TElBuiltInExtendedCryptoProvider() : base()
 		{
 		}
-
-		public TElBuiltInExtendedCryptoProvider(SBCryptoProv.TElCustomCryptoProviderOptions Options) : base(Options)
-		{
-		}
 	}
 }
