@@ -27,9 +27,9 @@ namespace SBX509
 
 		/// <summary>
 		/// The subject's public key as key material of its algorithm: TElRSAKeyMaterial,
-		/// TElDSAKeyMaterial, TElECKeyMaterial (named curves) or TElGOST2001KeyMaterial. Null
-		/// for a key of another algorithm or one that cannot be read. Built again after another
-		/// certificate was loaded.
+		/// TElDSAKeyMaterial, TElECKeyMaterial (named curves), TElGOST2001KeyMaterial or
+		/// TElDHKeyMaterial (X9.42). Null for a key of another algorithm or one that cannot be
+		/// read. Built again after another certificate was loaded.
 		/// </summary>
 		public SBPublicKeyCrypto.TElPublicKeyMaterial KeyMaterial
 		{
@@ -136,6 +136,27 @@ namespace SBX509
 						byte[] point = new AsnReader(blob, AsnEncodingRules.DER).ReadOctetString();
 						gost.LoadPublic(point, 0, point.Length);
 						return gost;
+					}
+					case SBConstants.__Global.SB_CERT_ALGORITHM_DH_PUBLIC:
+					{
+						// X9.42: the domain parameters give P and G, the key is the INTEGER Y;
+						// the DH key takes them as SEQUENCE { P, G, Y }.
+						AsnReader algorithm = new AsnReader(FSubjectPublicKeyInfo, AsnEncodingRules.DER).ReadSequence().ReadSequence();
+						algorithm.ReadEncodedValue();
+						AsnReader domain = algorithm.ReadSequence();
+						byte[] blob;
+						GetPublicKeyBlob(out blob);
+						AsnWriter writer = new AsnWriter(AsnEncodingRules.DER);
+						using (writer.PushSequence())
+						{
+							writer.WriteInteger(domain.ReadIntegerBytes().Span);
+							writer.WriteInteger(domain.ReadIntegerBytes().Span);
+							writer.WriteInteger(new AsnReader(blob, AsnEncodingRules.DER).ReadIntegerBytes().Span);
+						}
+						byte[] key = writer.Encode();
+						SBPublicKeyCrypto.TElDHKeyMaterial dh = new SBPublicKeyCrypto.TElDHKeyMaterial(FCryptoProviderManager, null);
+						dh.LoadPublic(key, 0, key.Length);
+						return dh;
 					}
 					default:
 						return null;

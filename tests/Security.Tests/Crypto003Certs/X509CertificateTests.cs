@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using SBX509;
@@ -154,6 +155,41 @@ namespace Security.Tests.Crypto003Certs
                 expected[32 + i] = y[31 - i];
             }
             Assert.Equal(expected, key[..size]);
+        }
+
+        [Fact]
+        public void AnX942DiffieHellmanCertificateGivesItsKey()
+        {
+            var group = Org.BouncyCastle.Crypto.Agreement.DHStandardGroups.rfc7919_ffdhe2048;
+            var generator = new Org.BouncyCastle.Crypto.Generators.DHKeyPairGenerator();
+            generator.Init(new Org.BouncyCastle.Crypto.Parameters.DHKeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), group));
+            var generated = (Org.BouncyCastle.Crypto.Parameters.DHPublicKeyParameters)generator.GenerateKeyPair().Public;
+            // Written as an X9.42 key (dhpublicnumber), whose domain parameters carry Q.
+            var dh = new Org.BouncyCastle.Crypto.Parameters.DHPublicKeyParameters(generated.Y, group,
+                Org.BouncyCastle.Asn1.X9.X9ObjectIdentifiers.DHPublicNumber);
+            using var caKey = RSA.Create(1024);
+            var signer = Org.BouncyCastle.Security.DotNetUtilities.GetRsaKeyPair(caKey.ExportParameters(true));
+            var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+            certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.One);
+            certGen.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=CA"));
+            certGen.SetSubjectDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=DH"));
+            certGen.SetNotBefore(NotBefore.UtcDateTime);
+            certGen.SetNotAfter(NotAfter.UtcDateTime);
+            certGen.SetPublicKey(dh);
+            var made = certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WITHRSA", signer.Private));
+
+            var cert = new TElX509Certificate(null);
+            cert.LoadFromBuffer(made.GetEncoded());
+            var km = Assert.IsType<SBPublicKeyCrypto.TElDHKeyMaterial>(cert.KeyMaterial);
+            byte[] key = null;
+            int size = 0;
+            km.SavePublic(ref key, 0, ref size);
+            key = new byte[size];
+            km.SavePublic(ref key, 0, ref size);
+            var values = new System.Formats.Asn1.AsnReader(key[..size], System.Formats.Asn1.AsnEncodingRules.DER).ReadSequence();
+            Assert.Equal(group.P.ToByteArrayUnsigned(), values.ReadIntegerBytes().ToArray().SkipWhile(b => b == 0).ToArray());
+            Assert.Equal(group.G.ToByteArrayUnsigned(), values.ReadIntegerBytes().ToArray().SkipWhile(b => b == 0).ToArray());
+            Assert.Equal(dh.Y.ToByteArrayUnsigned(), values.ReadIntegerBytes().ToArray().SkipWhile(b => b == 0).ToArray());
         }
     }
 }
