@@ -181,5 +181,26 @@ namespace Security.Tests.Crypto003Pkcs
 			Assert.Equal(5, Info.RecipientID.SerialNumber.IntValue);
 			Assert.Equal("1.2.840.113549.1.1.1", Info.KeyEncryptionAlgOid);
 		}
+		[Fact]
+		public void TSP_ValidateImprint_MatchesAlgorithmAndHash()
+		{
+			byte[] Hash = System.Security.Cryptography.SHA256.HashData(Encoding.ASCII.GetBytes("timestamped"));
+			AsnWriter W = new AsnWriter(AsnEncodingRules.DER);
+			using (W.PushSequence())
+			{
+				using (W.PushSequence())
+				{
+					W.WriteObjectIdentifier("2.16.840.1.101.3.4.2.1");
+					W.WriteNull();
+				}
+				W.WriteOctetString(Hash);
+			}
+			byte[] Imprint = W.Encode();
+			SBTSPCommon.TElTSPClass Tsp = new SBTSPCommon.TElTSPClass();
+			Assert.True(Tsp.ValidateImprint(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, Hash, Imprint));
+			Assert.False(Tsp.ValidateImprint(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, Hash, Imprint));
+			Hash[0] ^= 1;
+			Assert.False(Tsp.ValidateImprint(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, Hash, Imprint));
+		}
 	}
 }
