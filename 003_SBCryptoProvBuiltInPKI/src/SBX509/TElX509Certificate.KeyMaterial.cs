@@ -27,8 +27,9 @@ namespace SBX509
 
 		/// <summary>
 		/// The subject's public key as key material of its algorithm: TElRSAKeyMaterial,
-		/// TElDSAKeyMaterial or TElECKeyMaterial (named curves). Null for a key of another
-		/// algorithm or one that cannot be read. Built again after another certificate was loaded.
+		/// TElDSAKeyMaterial, TElECKeyMaterial (named curves), TElGOST2001KeyMaterial or
+		/// TElDHKeyMaterial (X9.42). Null for a key of another algorithm or one that cannot be
+		/// read. Built again after another certificate was loaded.
 		/// </summary>
 		public SBPublicKeyCrypto.TElPublicKeyMaterial KeyMaterial
 		{
@@ -116,6 +117,46 @@ namespace SBX509
 						ec.Key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE, curve);
 						ec.LoadPublic(point, 0, point.Length);
 						return ec;
+					}
+					case SBConstants.__Global.SB_CERT_ALGORITHM_GOST_R3410_2001:
+					{
+						// The parameters name the curve, hash and cipher parameter sets; the key
+						// is the OCTET STRING in the subjectPublicKey BIT STRING (X and Y,
+						// little-endian).
+						AsnReader algorithm = new AsnReader(FSubjectPublicKeyInfo, AsnEncodingRules.DER).ReadSequence().ReadSequence();
+						algorithm.ReadEncodedValue();
+						AsnReader parameters = algorithm.ReadSequence();
+						SBPublicKeyCrypto.TElGOST2001KeyMaterial gost = new SBPublicKeyCrypto.TElGOST2001KeyMaterial(FCryptoProviderManager, null);
+						gost.ParamSet = ContentOf(parameters.ReadEncodedValue());
+						gost.DigestParamSet = ContentOf(parameters.ReadEncodedValue());
+						if (parameters.HasData)
+							gost.EncryptionParamSet = ContentOf(parameters.ReadEncodedValue());
+						byte[] blob;
+						GetPublicKeyBlob(out blob);
+						byte[] point = new AsnReader(blob, AsnEncodingRules.DER).ReadOctetString();
+						gost.LoadPublic(point, 0, point.Length);
+						return gost;
+					}
+					case SBConstants.__Global.SB_CERT_ALGORITHM_DH_PUBLIC:
+					{
+						// X9.42: the domain parameters give P and G, the key is the INTEGER Y;
+						// the DH key takes them as SEQUENCE { P, G, Y }.
+						AsnReader algorithm = new AsnReader(FSubjectPublicKeyInfo, AsnEncodingRules.DER).ReadSequence().ReadSequence();
+						algorithm.ReadEncodedValue();
+						AsnReader domain = algorithm.ReadSequence();
+						byte[] blob;
+						GetPublicKeyBlob(out blob);
+						AsnWriter writer = new AsnWriter(AsnEncodingRules.DER);
+						using (writer.PushSequence())
+						{
+							writer.WriteInteger(domain.ReadIntegerBytes().Span);
+							writer.WriteInteger(domain.ReadIntegerBytes().Span);
+							writer.WriteInteger(new AsnReader(blob, AsnEncodingRules.DER).ReadIntegerBytes().Span);
+						}
+						byte[] key = writer.Encode();
+						SBPublicKeyCrypto.TElDHKeyMaterial dh = new SBPublicKeyCrypto.TElDHKeyMaterial(FCryptoProviderManager, null);
+						dh.LoadPublic(key, 0, key.Length);
+						return dh;
 					}
 					default:
 						return null;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using SBX509;
@@ -113,6 +114,82 @@ namespace Security.Tests.Crypto003Certs
             Assert.False(withoutKey.PrivateKeyExists);
 
             Assert.Throws<SBX509.EElX509Error>(() => cert.LoadKeyFromBuffer(new byte[] { 0x30, 0x03, 0x02, 0x01, 0x00 }));
+        }
+
+        [Fact]
+        public void AGost2001CertificateGivesItsParameterSetsAndKey()
+        {
+            var oid = Org.BouncyCastle.Asn1.CryptoPro.CryptoProObjectIdentifiers.GostR3410x2001CryptoProA;
+            var domain = new Org.BouncyCastle.Crypto.Parameters.ECGost3410Parameters(
+                new Org.BouncyCastle.Crypto.Parameters.ECNamedDomainParameters(oid, Org.BouncyCastle.Asn1.CryptoPro.ECGost3410NamedCurves.GetByOid(oid)),
+                oid, Org.BouncyCastle.Asn1.CryptoPro.CryptoProObjectIdentifiers.GostR3411x94CryptoProParamSet, null);
+            var generator = new Org.BouncyCastle.Crypto.Generators.ECKeyPairGenerator("ECGOST3410");
+            generator.Init(new Org.BouncyCastle.Crypto.Parameters.ECKeyGenerationParameters(domain, new Org.BouncyCastle.Security.SecureRandom()));
+            var pair = generator.GenerateKeyPair();
+            var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+            var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=GOST");
+            certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.One);
+            certGen.SetIssuerDN(name);
+            certGen.SetSubjectDN(name);
+            certGen.SetNotBefore(NotBefore.UtcDateTime);
+            certGen.SetNotAfter(NotAfter.UtcDateTime);
+            certGen.SetPublicKey(pair.Public);
+            var made = certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("GOST3411WITHECGOST3410", pair.Private));
+
+            var cert = new TElX509Certificate(null);
+            cert.LoadFromBuffer(made.GetEncoded());
+            var gost = Assert.IsType<SBPublicKeyCrypto.TElGOST2001KeyMaterial>(cert.KeyMaterial);
+            Assert.Equal(new byte[] { 0x2A, 0x85, 0x03, 0x02, 0x02, 0x23, 0x01 }, gost.ParamSet);
+            Assert.Equal(new byte[] { 0x2A, 0x85, 0x03, 0x02, 0x02, 0x1E, 0x01 }, gost.DigestParamSet);
+            byte[] key = null;
+            int size = 0;
+            gost.SavePublic(ref key, 0, ref size);
+            key = new byte[size];
+            gost.SavePublic(ref key, 0, ref size);
+            var q = ((Org.BouncyCastle.Crypto.Parameters.ECPublicKeyParameters)pair.Public).Q.Normalize();
+            byte[] expected = new byte[64];
+            byte[] x = q.AffineXCoord.GetEncoded(), y = q.AffineYCoord.GetEncoded();
+            for (int i = 0; i < 32; i++)
+            {
+                expected[i] = x[31 - i];
+                expected[32 + i] = y[31 - i];
+            }
+            Assert.Equal(expected, key[..size]);
+        }
+
+        [Fact]
+        public void AnX942DiffieHellmanCertificateGivesItsKey()
+        {
+            var group = Org.BouncyCastle.Crypto.Agreement.DHStandardGroups.rfc7919_ffdhe2048;
+            var generator = new Org.BouncyCastle.Crypto.Generators.DHKeyPairGenerator();
+            generator.Init(new Org.BouncyCastle.Crypto.Parameters.DHKeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), group));
+            var generated = (Org.BouncyCastle.Crypto.Parameters.DHPublicKeyParameters)generator.GenerateKeyPair().Public;
+            // Written as an X9.42 key (dhpublicnumber), whose domain parameters carry Q.
+            var dh = new Org.BouncyCastle.Crypto.Parameters.DHPublicKeyParameters(generated.Y, group,
+                Org.BouncyCastle.Asn1.X9.X9ObjectIdentifiers.DHPublicNumber);
+            using var caKey = RSA.Create(1024);
+            var signer = Org.BouncyCastle.Security.DotNetUtilities.GetRsaKeyPair(caKey.ExportParameters(true));
+            var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+            certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.One);
+            certGen.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=CA"));
+            certGen.SetSubjectDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=DH"));
+            certGen.SetNotBefore(NotBefore.UtcDateTime);
+            certGen.SetNotAfter(NotAfter.UtcDateTime);
+            certGen.SetPublicKey(dh);
+            var made = certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WITHRSA", signer.Private));
+
+            var cert = new TElX509Certificate(null);
+            cert.LoadFromBuffer(made.GetEncoded());
+            var km = Assert.IsType<SBPublicKeyCrypto.TElDHKeyMaterial>(cert.KeyMaterial);
+            byte[] key = null;
+            int size = 0;
+            km.SavePublic(ref key, 0, ref size);
+            key = new byte[size];
+            km.SavePublic(ref key, 0, ref size);
+            var values = new System.Formats.Asn1.AsnReader(key[..size], System.Formats.Asn1.AsnEncodingRules.DER).ReadSequence();
+            Assert.Equal(group.P.ToByteArrayUnsigned(), values.ReadIntegerBytes().ToArray().SkipWhile(b => b == 0).ToArray());
+            Assert.Equal(group.G.ToByteArrayUnsigned(), values.ReadIntegerBytes().ToArray().SkipWhile(b => b == 0).ToArray());
+            Assert.Equal(dh.Y.ToByteArrayUnsigned(), values.ReadIntegerBytes().ToArray().SkipWhile(b => b == 0).ToArray());
         }
     }
 }
