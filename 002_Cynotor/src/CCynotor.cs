@@ -125,6 +125,8 @@ namespace Cynotor
             catch (System.Exception)
             {
             }
+            // The crypto library's random generator: seeded here, at start, from the system.
+            SBRandom.__Global.SBRndInit();
 
 
 
