@@ -962,16 +962,25 @@ namespace SBRSA
 				SBMath.__Global.LDestroy(ref decrypted);
 			}
 			// The leading zero bytes of the number are dropped; a PKCS#1 block then starts with
-			// its type byte, followed by padding up to a zero separator.
-			int index = 0;
+			// its type byte, one byte shorter than the modulus, followed by at least eight bytes
+			// of padding (0xFF for type 1) up to a zero separator.
+			int index = 0, modulusStart = 0;
 			while (index < blockSize && block[index] == 0)
 				index++;
-			if (index >= blockSize || (block[index] != 1 && block[index] != 2))
+			while (modulusStart < modulusLength && PublicModulus[modulusStart] == 0)
+				modulusStart++;
+			if (index >= blockSize || blockSize - index != modulusLength - modulusStart - 1 || (block[index] != 1 && block[index] != 2))
 				return false;
+			byte blockType = block[index];
 			index++;
+			int paddingStart = index;
 			while (index < blockSize && block[index] != 0)
+			{
+				if (blockType == 1 && block[index] != 0xFF)
+					return false;
 				index++;
-			if (index >= blockSize)
+			}
+			if (index >= blockSize || index - paddingStart < 8)
 				return false;
 			index++;
 			OutSize = blockSize - index;
