@@ -125,28 +125,12 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void EncryptUpdate(byte[] Buffer, int Index, int Size)
 		{
-			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
-			byte[] Dummy = null;
-			int Rv = 0;
-			Prov.EncryptUpdate(FContext, Buffer, Index, Size, ref Dummy, 0, ref Rv);
-			int I = FSpool == null ? 0 : FSpool.Length;
-			SetLength(ref FSpool, I + Rv);
-			Prov.EncryptUpdate(FContext, Buffer, Index, Size, ref FSpool, I, ref Rv);
-			SetLength(ref FSpool, I + Rv);
+			ContextUpdate(TSBPublicKeyOperation.pkoEncrypt, ref FSpool, Buffer, Index, Size);
 		}
 
 		protected internal override void EncryptFinal()
 		{
-			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
-			byte[] Dummy = null;
-			int Rv = 0;
-			Prov.EncryptFinal(FContext, ref Dummy, 0, ref Rv);
-			int I = FSpool == null ? 0 : FSpool.Length;
-			SetLength(ref FSpool, I + Rv);
-			Prov.EncryptFinal(FContext, ref FSpool, I, ref Rv);
-			SetLength(ref FSpool, I + Rv);
-			WriteToOutput(FSpool, 0, FSpool == null ? 0 : FSpool.Length);
-			FContext.CryptoProvider.ReleaseCryptoContext(ref FContext);
+			ContextFinal(TSBPublicKeyOperation.pkoEncrypt, ref FSpool);
 		}
 
 		protected internal override void DecryptInit()
@@ -158,28 +142,12 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void DecryptUpdate(byte[] Buffer, int Index, int Size)
 		{
-			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
-			byte[] Dummy = null;
-			int Rv = 0;
-			Prov.DecryptUpdate(FContext, Buffer, Index, Size, ref Dummy, 0, ref Rv);
-			int I = FSpool == null ? 0 : FSpool.Length;
-			SetLength(ref FSpool, I + Rv);
-			Prov.DecryptUpdate(FContext, Buffer, Index, Size, ref FSpool, I, ref Rv);
-			SetLength(ref FSpool, I + Rv);
+			ContextUpdate(TSBPublicKeyOperation.pkoDecrypt, ref FSpool, Buffer, Index, Size);
 		}
 
 		protected internal override void DecryptFinal()
 		{
-			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
-			byte[] Dummy = null;
-			int Rv = 0;
-			Prov.DecryptFinal(FContext, ref Dummy, 0, ref Rv);
-			int I = FSpool == null ? 0 : FSpool.Length;
-			SetLength(ref FSpool, I + Rv);
-			Prov.DecryptFinal(FContext, ref FSpool, I, ref Rv);
-			SetLength(ref FSpool, I + Rv);
-			WriteToOutput(FSpool, 0, FSpool == null ? 0 : FSpool.Length);
-			FContext.CryptoProvider.ReleaseCryptoContext(ref FContext);
+			ContextFinal(TSBPublicKeyOperation.pkoDecrypt, ref FSpool);
 		}
 
 		/// <summary>

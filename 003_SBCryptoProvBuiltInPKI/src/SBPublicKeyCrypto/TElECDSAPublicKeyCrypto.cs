@@ -17,10 +17,6 @@ namespace SBPublicKeyCrypto
 	{
 		private const int ECDSAAlgorithm = SB_ALGORITHM_PK_ECDSA;
 
-		private const int ProviderResultOK = 0;
-		private const int ProviderResultInvalidSignature = 1;
-		private const int ProviderResultKeyNotFound = 2;
-
 		protected internal byte[] FOID;
 		protected internal byte[] FSpool;
 		protected internal bool FPlainECDSA;
@@ -138,28 +134,12 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void SignUpdate(byte[] Buffer, int Index, int Size)
 		{
-			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
-			byte[] Dummy = null;
-			int Rv = 0;
-			Prov.SignUpdate(FContext, Buffer, Index, Size, ref Dummy, 0, ref Rv);
-			int I = FSpool == null ? 0 : FSpool.Length;
-			SetLength(ref FSpool, I + Rv);
-			Prov.SignUpdate(FContext, Buffer, Index, Size, ref FSpool, I, ref Rv);
-			SetLength(ref FSpool, I + Rv);
+			ContextUpdate(TSBPublicKeyOperation.pkoSign, ref FSpool, Buffer, Index, Size);
 		}
 
 		protected internal override void SignFinal()
 		{
-			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
-			byte[] Dummy = null;
-			int Rv = 0;
-			Prov.SignFinal(FContext, ref Dummy, 0, ref Rv);
-			int I = FSpool == null ? 0 : FSpool.Length;
-			SetLength(ref FSpool, I + Rv);
-			Prov.SignFinal(FContext, ref FSpool, I, ref Rv);
-			SetLength(ref FSpool, I + Rv);
-			WriteToOutput(FSpool, 0, FSpool == null ? 0 : FSpool.Length);
-			FContext.CryptoProvider.ReleaseCryptoContext(ref FContext);
+			ContextFinal(TSBPublicKeyOperation.pkoSign, ref FSpool);
 		}
 
 		protected internal override void VerifyInit(bool Detached, byte[] Signature, int Index, int SigSize)
@@ -171,44 +151,12 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void VerifyUpdate(byte[] Buffer, int Index, int Size)
 		{
-			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
-			byte[] Dummy = null;
-			int Rv = 0;
-			Prov.VerifyUpdate(FContext, Buffer, Index, Size, ref Dummy, 0, ref Rv);
-			int I = FSpool == null ? 0 : FSpool.Length;
-			SetLength(ref FSpool, I + Rv);
-			Prov.VerifyUpdate(FContext, Buffer, Index, Size, ref FSpool, I, ref Rv);
-			SetLength(ref FSpool, I + Rv);
+			ContextUpdate(TSBPublicKeyOperation.pkoVerify, ref FSpool, Buffer, Index, Size);
 		}
 
 		protected internal override TSBPublicKeyVerificationResult VerifyFinal()
 		{
-			TSBPublicKeyVerificationResult Result;
-			TElCustomCryptoProvider Prov = FContext.CryptoProvider;
-			byte[] Dummy = null;
-			int Rv = 0;
-			Prov.VerifyFinal(FContext, ref Dummy, 0, ref Rv);
-			int I = FSpool == null ? 0 : FSpool.Length;
-			SetLength(ref FSpool, I + Rv);
-			switch (Prov.VerifyFinal(FContext, ref FSpool, I, ref Rv))
-			{
-				case ProviderResultOK:
-					Result = TSBPublicKeyVerificationResult.pkvrSuccess;
-					break;
-				case ProviderResultInvalidSignature:
-					Result = TSBPublicKeyVerificationResult.pkvrInvalidSignature;
-					break;
-				case ProviderResultKeyNotFound:
-					Result = TSBPublicKeyVerificationResult.pkvrKeyNotFound;
-					break;
-				default:
-					Result = TSBPublicKeyVerificationResult.pkvrFailure;
-					break;
-			}
-			SetLength(ref FSpool, I + Rv);
-			WriteToOutput(FSpool, 0, FSpool == null ? 0 : FSpool.Length);
-			FContext.CryptoProvider.ReleaseCryptoContext(ref FContext);
-			return Result;
+			return ContextFinal(TSBPublicKeyOperation.pkoVerify, ref FSpool);
 		}
 
 		/// <summary>
