@@ -83,14 +83,6 @@ namespace SBPublicKeyCrypto
 			base.Destroy();
 		}
 
-		void CheckKey(bool Secret)
-		{
-			if (!(FKeyMaterial is TElECKeyMaterial))
-				throw new EElPublicKeyCryptoError(__Global.SBadKeyMaterial);
-			if (Secret ? !FKeyMaterial.SecretKey : !FKeyMaterial.PublicKey)
-				throw new EElPublicKeyCryptoError(Secret ? __Global.SSecretKeyNotFound : __Global.SPublicKeyNotFound);
-		}
-
 		protected internal override void AdjustContextProps(TElCPParameters Params)
 		{
 			base.AdjustContextProps(Params);
@@ -98,38 +90,11 @@ namespace SBPublicKeyCrypto
 			Params.Add(SBCryptoProv.__Global.SB_CTXPROP_EC_PLAIN_ECDSA, SBCryptoProvUtils.__Global.GetBufferFromBool(FPlainECDSA));
 		}
 
-		TElCustomCryptoContext OpenContext(TSBPublicKeyOperation Operation, bool Detached, byte[] Signature, int Index, int SigSize)
-		{
-			TElCPParameters FParameters = new TElCPParameters();
-			try
-			{
-				AdjustContextProps(FParameters);
-				TElCustomCryptoProvider Prov = GetSuitableCryptoProvider(Operation, ECDSAAlgorithm, FParameters);
-				switch (Operation)
-				{
-					case TSBPublicKeyOperation.pkoEncrypt:
-						return Prov.EncryptInit(ECDSAAlgorithm, 0, FKeyMaterial.FKey, FParameters);
-					case TSBPublicKeyOperation.pkoDecrypt:
-						return Prov.DecryptInit(ECDSAAlgorithm, 0, FKeyMaterial.FKey, FParameters);
-					case TSBPublicKeyOperation.pkoSign:
-					case TSBPublicKeyOperation.pkoSignDetached:
-						return Prov.SignInit(ECDSAAlgorithm, FKeyMaterial.FKey, Detached, FParameters);
-					default:
-						return Prov.VerifyInit(ECDSAAlgorithm, FKeyMaterial.FKey, Signature, Index, SigSize, FParameters);
-				}
-			}
-			finally
-			{
-				object Params = FParameters;
-				FreeAndNil(ref Params);
-			}
-		}
-
 		protected internal override void SignInit(bool Detached)
 		{
-			CheckKey(true);
+			CheckKey<TElECKeyMaterial>(true);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(Detached ? TSBPublicKeyOperation.pkoSignDetached : TSBPublicKeyOperation.pkoSign, Detached, null, 0, 0);
+			FContext = OpenContext(ECDSAAlgorithm, Detached ? TSBPublicKeyOperation.pkoSignDetached : TSBPublicKeyOperation.pkoSign, Detached, null, 0, 0);
 		}
 
 		protected internal override void SignUpdate(byte[] Buffer, int Index, int Size)
@@ -144,9 +109,9 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void VerifyInit(bool Detached, byte[] Signature, int Index, int SigSize)
 		{
-			CheckKey(false);
+			CheckKey<TElECKeyMaterial>(false);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(Detached ? TSBPublicKeyOperation.pkoVerifyDetached : TSBPublicKeyOperation.pkoVerify, Detached, Signature, Index, SigSize);
+			FContext = OpenContext(ECDSAAlgorithm, Detached ? TSBPublicKeyOperation.pkoVerifyDetached : TSBPublicKeyOperation.pkoVerify, Detached, Signature, Index, SigSize);
 		}
 
 		protected internal override void VerifyUpdate(byte[] Buffer, int Index, int Size)

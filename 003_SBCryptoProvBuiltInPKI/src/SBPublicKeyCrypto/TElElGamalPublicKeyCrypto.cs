@@ -75,52 +75,17 @@ namespace SBPublicKeyCrypto
 			base.Destroy();
 		}
 
-		void CheckKey(bool Secret)
-		{
-			if (!(FKeyMaterial is TElElGamalKeyMaterial))
-				throw new EElPublicKeyCryptoError(__Global.SBadKeyMaterial);
-			if (Secret ? !FKeyMaterial.SecretKey : !FKeyMaterial.PublicKey)
-				throw new EElPublicKeyCryptoError(Secret ? __Global.SSecretKeyNotFound : __Global.SPublicKeyNotFound);
-		}
-
 		protected internal override void AdjustContextProps(TElCPParameters Params)
 		{
 			base.AdjustContextProps(Params);
 			Params.Add(SBCryptoProv.__Global.SB_CTXPROP_HASH_ALGORITHM, GetOIDByHashAlgorithm(FHashAlg));
 		}
 
-		TElCustomCryptoContext OpenContext(TSBPublicKeyOperation Operation, bool Detached, byte[] Signature, int Index, int SigSize)
-		{
-			TElCPParameters FParameters = new TElCPParameters();
-			try
-			{
-				AdjustContextProps(FParameters);
-				TElCustomCryptoProvider Prov = GetSuitableCryptoProvider(Operation, ElGamalAlgorithm, FParameters);
-				switch (Operation)
-				{
-					case TSBPublicKeyOperation.pkoEncrypt:
-						return Prov.EncryptInit(ElGamalAlgorithm, 0, FKeyMaterial.FKey, FParameters);
-					case TSBPublicKeyOperation.pkoDecrypt:
-						return Prov.DecryptInit(ElGamalAlgorithm, 0, FKeyMaterial.FKey, FParameters);
-					case TSBPublicKeyOperation.pkoSign:
-					case TSBPublicKeyOperation.pkoSignDetached:
-						return Prov.SignInit(ElGamalAlgorithm, FKeyMaterial.FKey, Detached, FParameters);
-					default:
-						return Prov.VerifyInit(ElGamalAlgorithm, FKeyMaterial.FKey, Signature, Index, SigSize, FParameters);
-				}
-			}
-			finally
-			{
-				object Params = FParameters;
-				FreeAndNil(ref Params);
-			}
-		}
-
 		protected internal override void EncryptInit()
 		{
-			CheckKey(false);
+			CheckKey<TElElGamalKeyMaterial>(false);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(TSBPublicKeyOperation.pkoEncrypt, false, null, 0, 0);
+			FContext = OpenContext(ElGamalAlgorithm, TSBPublicKeyOperation.pkoEncrypt, false, null, 0, 0);
 		}
 
 		protected internal override void EncryptUpdate(byte[] Buffer, int Index, int Size)
@@ -135,9 +100,9 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void DecryptInit()
 		{
-			CheckKey(true);
+			CheckKey<TElElGamalKeyMaterial>(true);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(TSBPublicKeyOperation.pkoDecrypt, false, null, 0, 0);
+			FContext = OpenContext(ElGamalAlgorithm, TSBPublicKeyOperation.pkoDecrypt, false, null, 0, 0);
 		}
 
 		protected internal override void DecryptUpdate(byte[] Buffer, int Index, int Size)
@@ -152,9 +117,9 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void SignInit(bool Detached)
 		{
-			CheckKey(true);
+			CheckKey<TElElGamalKeyMaterial>(true);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(Detached ? TSBPublicKeyOperation.pkoSignDetached : TSBPublicKeyOperation.pkoSign, Detached, null, 0, 0);
+			FContext = OpenContext(ElGamalAlgorithm, Detached ? TSBPublicKeyOperation.pkoSignDetached : TSBPublicKeyOperation.pkoSign, Detached, null, 0, 0);
 		}
 
 		protected internal override void SignUpdate(byte[] Buffer, int Index, int Size)
@@ -169,9 +134,9 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void VerifyInit(bool Detached, byte[] Signature, int Index, int SigSize)
 		{
-			CheckKey(false);
+			CheckKey<TElElGamalKeyMaterial>(false);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(Detached ? TSBPublicKeyOperation.pkoVerifyDetached : TSBPublicKeyOperation.pkoVerify, Detached, Signature, Index, SigSize);
+			FContext = OpenContext(ElGamalAlgorithm, Detached ? TSBPublicKeyOperation.pkoVerifyDetached : TSBPublicKeyOperation.pkoVerify, Detached, Signature, Index, SigSize);
 		}
 
 		protected internal override void VerifyUpdate(byte[] Buffer, int Index, int Size)

@@ -83,14 +83,6 @@ namespace SBPublicKeyCrypto
 			base.Destroy();
 		}
 
-		void CheckKey(bool Secret)
-		{
-			if (!(FKeyMaterial is TElGOST2001KeyMaterial))
-				throw new EElPublicKeyCryptoError(__Global.SBadKeyMaterial);
-			if (Secret ? !FKeyMaterial.SecretKey : !FKeyMaterial.PublicKey)
-				throw new EElPublicKeyCryptoError(Secret ? __Global.SSecretKeyNotFound : __Global.SPublicKeyNotFound);
-		}
-
 		protected internal override void AdjustContextProps(TElCPParameters Params)
 		{
 			base.AdjustContextProps(Params);
@@ -114,38 +106,11 @@ namespace SBPublicKeyCrypto
 			FCEKMAC = FContext.GetContextProp(SBCryptoProv.__Global.SB_CTXPROP_GOST3410_CEK_MAC, FCEKMAC);
 		}
 
-		TElCustomCryptoContext OpenContext(TSBPublicKeyOperation Operation, bool Detached, byte[] Signature, int Index, int SigSize)
-		{
-			TElCPParameters FParameters = new TElCPParameters();
-			try
-			{
-				AdjustContextProps(FParameters);
-				TElCustomCryptoProvider Prov = GetSuitableCryptoProvider(Operation, GOSTAlgorithm, FParameters);
-				switch (Operation)
-				{
-					case TSBPublicKeyOperation.pkoEncrypt:
-						return Prov.EncryptInit(GOSTAlgorithm, 0, FKeyMaterial.FKey, FParameters);
-					case TSBPublicKeyOperation.pkoDecrypt:
-						return Prov.DecryptInit(GOSTAlgorithm, 0, FKeyMaterial.FKey, FParameters);
-					case TSBPublicKeyOperation.pkoSign:
-					case TSBPublicKeyOperation.pkoSignDetached:
-						return Prov.SignInit(GOSTAlgorithm, FKeyMaterial.FKey, Detached, FParameters);
-					default:
-						return Prov.VerifyInit(GOSTAlgorithm, FKeyMaterial.FKey, Signature, Index, SigSize, FParameters);
-				}
-			}
-			finally
-			{
-				object Params = FParameters;
-				FreeAndNil(ref Params);
-			}
-		}
-
 		protected internal override void EncryptInit()
 		{
-			CheckKey(false);
+			CheckKey<TElGOST2001KeyMaterial>(false);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(TSBPublicKeyOperation.pkoEncrypt, false, null, 0, 0);
+			FContext = OpenContext(GOSTAlgorithm, TSBPublicKeyOperation.pkoEncrypt, false, null, 0, 0);
 		}
 
 		protected internal override void EncryptUpdate(byte[] Buffer, int Index, int Size)
@@ -162,9 +127,9 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void DecryptInit()
 		{
-			CheckKey(true);
+			CheckKey<TElGOST2001KeyMaterial>(true);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(TSBPublicKeyOperation.pkoDecrypt, false, null, 0, 0);
+			FContext = OpenContext(GOSTAlgorithm, TSBPublicKeyOperation.pkoDecrypt, false, null, 0, 0);
 		}
 
 		protected internal override void DecryptUpdate(byte[] Buffer, int Index, int Size)
@@ -179,9 +144,9 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void SignInit(bool Detached)
 		{
-			CheckKey(true);
+			CheckKey<TElGOST2001KeyMaterial>(true);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(Detached ? TSBPublicKeyOperation.pkoSignDetached : TSBPublicKeyOperation.pkoSign, Detached, null, 0, 0);
+			FContext = OpenContext(GOSTAlgorithm, Detached ? TSBPublicKeyOperation.pkoSignDetached : TSBPublicKeyOperation.pkoSign, Detached, null, 0, 0);
 		}
 
 		protected internal override void SignUpdate(byte[] Buffer, int Index, int Size)
@@ -196,9 +161,9 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void VerifyInit(bool Detached, byte[] Signature, int Index, int SigSize)
 		{
-			CheckKey(false);
+			CheckKey<TElGOST2001KeyMaterial>(false);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(Detached ? TSBPublicKeyOperation.pkoVerifyDetached : TSBPublicKeyOperation.pkoVerify, Detached, Signature, Index, SigSize);
+			FContext = OpenContext(GOSTAlgorithm, Detached ? TSBPublicKeyOperation.pkoVerifyDetached : TSBPublicKeyOperation.pkoVerify, Detached, Signature, Index, SigSize);
 		}
 
 		protected internal override void VerifyUpdate(byte[] Buffer, int Index, int Size)

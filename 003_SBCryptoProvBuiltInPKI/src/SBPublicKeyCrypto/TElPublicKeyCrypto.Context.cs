@@ -5,6 +5,49 @@ namespace SBPublicKeyCrypto
 	public abstract partial class TElPublicKeyCrypto
 	{
 		/// <summary>
+		/// Refuses a key material that is not of the algorithm's kind, or that lacks the secret
+		/// (or public) part the operation needs.
+		/// </summary>
+		protected internal void CheckKey<TMaterial>(bool Secret) where TMaterial : TElPublicKeyMaterial
+		{
+			if (!(FKeyMaterial is TMaterial))
+				throw new EElPublicKeyCryptoError(__Global.SBadKeyMaterial);
+			if (Secret ? !FKeyMaterial.SecretKey : !FKeyMaterial.PublicKey)
+				throw new EElPublicKeyCryptoError(Secret ? __Global.SSecretKeyNotFound : __Global.SPublicKeyNotFound);
+		}
+
+		/// <summary>
+		/// Opens the provider context for Operation with Algorithm and this object's key, on the
+		/// provider that suits them; the context's parameters come from AdjustContextProps.
+		/// </summary>
+		protected internal TElCustomCryptoContext OpenContext(int Algorithm, TSBPublicKeyOperation Operation, bool Detached, byte[] Signature, int Index, int SigSize)
+		{
+			TElCPParameters FParameters = new TElCPParameters();
+			try
+			{
+				AdjustContextProps(FParameters);
+				TElCustomCryptoProvider Prov = GetSuitableCryptoProvider(Operation, Algorithm, FParameters);
+				switch (Operation)
+				{
+					case TSBPublicKeyOperation.pkoEncrypt:
+						return Prov.EncryptInit(Algorithm, 0, FKeyMaterial.FKey, FParameters);
+					case TSBPublicKeyOperation.pkoDecrypt:
+						return Prov.DecryptInit(Algorithm, 0, FKeyMaterial.FKey, FParameters);
+					case TSBPublicKeyOperation.pkoSign:
+					case TSBPublicKeyOperation.pkoSignDetached:
+						return Prov.SignInit(Algorithm, FKeyMaterial.FKey, Detached, FParameters);
+					default:
+						return Prov.VerifyInit(Algorithm, FKeyMaterial.FKey, Signature, Index, SigSize, FParameters);
+				}
+			}
+			finally
+			{
+				object Params = FParameters;
+				SBUtils.__Global.FreeAndNil(ref Params);
+			}
+		}
+
+		/// <summary>
 		/// One update step of the provider context (FContext) that an algorithm class opened for
 		/// Operation: the provider is asked for the output size, then appends its output to Spool.
 		/// </summary>

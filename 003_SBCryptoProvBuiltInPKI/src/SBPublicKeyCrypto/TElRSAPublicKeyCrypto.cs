@@ -95,14 +95,6 @@ namespace SBPublicKeyCrypto
 			base.Destroy();
 		}
 
-		void CheckKey(bool Secret)
-		{
-			if (!(FKeyMaterial is TElRSAKeyMaterial))
-				throw new EElPublicKeyCryptoError(__Global.SBadKeyMaterial);
-			if (Secret ? !FKeyMaterial.SecretKey : !FKeyMaterial.PublicKey)
-				throw new EElPublicKeyCryptoError(Secret ? __Global.SSecretKeyNotFound : __Global.SPublicKeyNotFound);
-		}
-
 		/// <summary>
 		/// The hash algorithm is given first: the provider resets the scheme to PKCS#1 on it, so
 		/// the scheme follows.
@@ -125,38 +117,11 @@ namespace SBPublicKeyCrypto
 				Params.Add(SBCryptoProv.__Global.SB_CTXPROP_ALGORITHM_SCHEME, (byte[])__Global.SB_ALGSCHEME_PKCS1);
 		}
 
-		TElCustomCryptoContext OpenContext(TSBPublicKeyOperation Operation, bool Detached, byte[] Signature, int Index, int SigSize)
-		{
-			TElCPParameters FParameters = new TElCPParameters();
-			try
-			{
-				AdjustContextProps(FParameters);
-				TElCustomCryptoProvider Prov = GetSuitableCryptoProvider(Operation, RSAAlgorithm, FParameters);
-				switch (Operation)
-				{
-					case TSBPublicKeyOperation.pkoEncrypt:
-						return Prov.EncryptInit(RSAAlgorithm, 0, FKeyMaterial.FKey, FParameters);
-					case TSBPublicKeyOperation.pkoDecrypt:
-						return Prov.DecryptInit(RSAAlgorithm, 0, FKeyMaterial.FKey, FParameters);
-					case TSBPublicKeyOperation.pkoSign:
-					case TSBPublicKeyOperation.pkoSignDetached:
-						return Prov.SignInit(RSAAlgorithm, FKeyMaterial.FKey, Detached, FParameters);
-					default:
-						return Prov.VerifyInit(RSAAlgorithm, FKeyMaterial.FKey, Signature, Index, SigSize, FParameters);
-				}
-			}
-			finally
-			{
-				object Params = FParameters;
-				FreeAndNil(ref Params);
-			}
-		}
-
 		protected internal override void EncryptInit()
 		{
-			CheckKey(false);
+			CheckKey<TElRSAKeyMaterial>(false);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(TSBPublicKeyOperation.pkoEncrypt, false, null, 0, 0);
+			FContext = OpenContext(RSAAlgorithm, TSBPublicKeyOperation.pkoEncrypt, false, null, 0, 0);
 		}
 
 		protected internal override void EncryptUpdate(byte[] Buffer, int Index, int Size)
@@ -171,9 +136,9 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void DecryptInit()
 		{
-			CheckKey(true);
+			CheckKey<TElRSAKeyMaterial>(true);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(TSBPublicKeyOperation.pkoDecrypt, false, null, 0, 0);
+			FContext = OpenContext(RSAAlgorithm, TSBPublicKeyOperation.pkoDecrypt, false, null, 0, 0);
 		}
 
 		protected internal override void DecryptUpdate(byte[] Buffer, int Index, int Size)
@@ -188,9 +153,9 @@ namespace SBPublicKeyCrypto
 
 		protected internal override void SignInit(bool Detached)
 		{
-			CheckKey(true);
+			CheckKey<TElRSAKeyMaterial>(true);
 			SetLength(ref FSpool, 0);
-			FContext = OpenContext(Detached ? TSBPublicKeyOperation.pkoSignDetached : TSBPublicKeyOperation.pkoSign, Detached, null, 0, 0);
+			FContext = OpenContext(RSAAlgorithm, Detached ? TSBPublicKeyOperation.pkoSignDetached : TSBPublicKeyOperation.pkoSign, Detached, null, 0, 0);
 		}
 
 		protected internal override void SignUpdate(byte[] Buffer, int Index, int Size)
@@ -210,12 +175,12 @@ namespace SBPublicKeyCrypto
 		/// </summary>
 		protected internal override void VerifyInit(bool Detached, byte[] Signature, int Index, int SigSize)
 		{
-			CheckKey(false);
+			CheckKey<TElRSAKeyMaterial>(false);
 			SetLength(ref FSpool, 0);
 			FSignatureRefused = false;
 			try
 			{
-				FContext = OpenContext(Detached ? TSBPublicKeyOperation.pkoVerifyDetached : TSBPublicKeyOperation.pkoVerify, Detached, Signature, Index, SigSize);
+				FContext = OpenContext(RSAAlgorithm, Detached ? TSBPublicKeyOperation.pkoVerifyDetached : TSBPublicKeyOperation.pkoVerify, Detached, Signature, Index, SigSize);
 			}
 			catch (EElCryptoProviderInvalidSignatureError)
 			{
