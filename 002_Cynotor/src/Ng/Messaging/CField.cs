@@ -808,12 +808,14 @@ namespace Cynotor.Ng.Messaging
       return (null != _Value) ? _Value.ToString() : string.Empty;
     }
 
+    /// <summary>
+    /// Lets go of the message, which may be a sender's own, still to be sent again; the next
+    /// decode gets a fresh one.
+    /// </summary>
     public void Clear()
     {
-      if (_Value != null)
-      {
-        _Value.Clear();
-      }
+      _Value = null;
+      _OwnBufferOf = null;
     }
 
     public Boolean Encode(ref Byte[] aBuffer, ref Int32 iBufferPos)
