@@ -970,9 +970,9 @@ namespace Cynotor.Vccb
         {
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
-                message.ieVCCBVersion.Present = true;
-                message.ieVCCBVersion.m_iVersionMax = Convert.ToInt32(vccb.EVCCBVersion.VersionMax);
-                message.ieVCCBVersion.m_iVersionMin = Convert.ToInt32(vccb.EVCCBVersion.VersionMin);
+                message.ieALVIZAVersion.Present = true;
+                message.ieALVIZAVersion.m_iVersionMax = Convert.ToInt32(vccb.EVCCBVersion.VersionMax);
+                message.ieALVIZAVersion.m_iVersionMin = Convert.ToInt32(vccb.EVCCBVersion.VersionMin);
 
                 cynotor.ng.logtrace.TraceMultiLineFunctionParameter(0, "VoipClientAndConnectionServerMessage", message);
                 message.Encode();
@@ -1294,12 +1294,12 @@ namespace Cynotor.Vccb
                     case ConnectionTypeEnum.Ssl:
                         SslConnectionAttempts++;
                         cynotor.ng.logtrace.Trace("Starting SSL connection");
-                        cynotor.ng.connections.ssl.client.Start(this, null, out _SslClient, ConnectionServerAddress, ConnectionServerPort, DataProtocol.Cynotor, true, "", "");
+                        cynotor.ng.connections.ssl.client.Start(this, null, out _SslClient, ConnectionServerAddress, ConnectionServerPort, DataProtocol.Tpkt, true, "", "");
                         break;
 
                     case ConnectionTypeEnum.Tcp:
                         cynotor.ng.logtrace.Trace("Starting TCP connection");
-                        cynotor.ng.connections.tcp.client.Start(this, null, out _TcpClient, ConnectionServerAddress, ConnectionServerPort, DataProtocol.Cynotor, "");
+                        cynotor.ng.connections.tcp.client.Start(this, null, out _TcpClient, ConnectionServerAddress, ConnectionServerPort, DataProtocol.Tpkt, "");
                         break;
 
                     case ConnectionTypeEnum.Vtp:

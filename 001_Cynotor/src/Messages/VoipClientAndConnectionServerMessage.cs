@@ -64,7 +64,7 @@ namespace Messages
 
         public AckRequest ieAckRequest;
         public AckResponse ieAckResponse;
-        public VCCBVersion ieVCCBVersion;
+        public VCCBVersion ieALVIZAVersion;
         public ErrorServerPart ieErrorServerMessage;
         public UserAccountPart ieUserAccountMessage;
         public CallControlPart ieCallControlMessage;
