@@ -77,6 +77,8 @@ namespace Cynotor.Vccb.Session.Account
           if (vccb.account.IsLoggedOn) {
             context.Logoff();
             context.state = StateAccountLogoff.Instance;
+            // The account has logged off (and dropped the connection) when Logoff returns.
+            context._State.AccountLogoffSuccess(context);
             return true;
           } else if (vccb.connection.IsConnected) {
             context.Create();
@@ -110,6 +112,7 @@ namespace Cynotor.Vccb.Session.Account
           if (vccb.account.IsLoggedOn) {
             context.Logoff();
             context.state = StateAccountLogoff.Instance;
+            context._State.AccountLogoffSuccess(context);
           } else {
             context.Create();
             context.state = StateCreateNewUser.Instance;
@@ -223,6 +226,9 @@ namespace Cynotor.Vccb.Session.Account
     private void AddEventHandlers()
     {
       using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
+        vccb.connection.ConnectErrorEvent += new Connection.ConnectErrorEventHandler(Connection_ConnectError);
+        vccb.connection.ConnectedEvent += new EventHandler(Connection_Connected);
+        vccb.connection.DisconnectedEvent += new EventHandler(Connection_Disconnected);
         vccb.connection.MessageEvent += new MessageEventHandler(Connection_Message);
       }
     }
@@ -230,6 +236,9 @@ namespace Cynotor.Vccb.Session.Account
     private void RemoveEventHandlers()
     {
       using (CLogTrace.FunctionEntry((int)TraceGroupEnum.SessionFunctionEntry)) {
+        vccb.connection.ConnectErrorEvent -= new Connection.ConnectErrorEventHandler(Connection_ConnectError);
+        vccb.connection.ConnectedEvent -= new EventHandler(Connection_Connected);
+        vccb.connection.DisconnectedEvent -= new EventHandler(Connection_Disconnected);
         vccb.connection.MessageEvent -= new MessageEventHandler(Connection_Message);
       }
     }
