@@ -8,7 +8,7 @@ namespace Security.Tests.Framework002
 {
     public class ProxySelectionTests
     {
-        private class Settings : ISettings
+        internal class Settings : ISettings
         {
             public List<VtpSettings.Proxy> Proxies = new List<VtpSettings.Proxy>();
             public List<VtpSettings.Proxy> Emergency;
@@ -35,7 +35,7 @@ namespace Security.Tests.Framework002
             public string GetDeviceId() { return "device"; }
         }
 
-        private static Settings WithProxies(int count)
+        internal static Settings WithProxies(int count)
         {
             var settings = new Settings();
             for (uint i = 1; i <= count; i++)
@@ -97,7 +97,7 @@ namespace Security.Tests.Framework002
             Assert.False(selection.TimeLimited);
         }
 
-        private static PasClientMessage Response()
+        internal static PasClientMessage Response()
         {
             var message = new PasClientMessage();
             message.ieMessageType.Present = true;

@@ -95,10 +95,12 @@ namespace Cynotor.Ng.DnsV2
                         // delivered.
                         if (_interFace == null)
                             return;
-                        // An empty answer returns without calling Success or Failed, so the client
-                        // is not told.
+                        // An empty answer is reported as failed.
                         if (endpointPairs == null || endpointPairs.Count <= 0)
+                        {
+                            _interFace.Failed(this, _ClienReference, "Empty answer");
                             return;
+                        }
 
                         List<string> _resultList = new List<string>();
                         foreach (EndpointPair endpointPair in endpointPairs)

@@ -136,7 +136,7 @@ namespace Cynotor.Ng.Connections.Udp
         }
         
         /// <summary>
-        /// Writes the whole of Data; Count is not used here.
+        /// Writes the first Count bytes of Data.
         /// </summary>
         public async void Send(Byte[] Data, int Count)
         {
@@ -147,7 +147,7 @@ namespace Cynotor.Ng.Connections.Udp
             
             using (CLogTrace.FwFunctionEntry (Activity.Udp, this, "Send"))
             {
-                Writer.WriteBytes (Data);
+                Writer.WriteBytes (new ArraySegment<Byte>(Data, 0, Count).ToArray());
             }
 
             try

@@ -150,6 +150,7 @@ namespace Cynotor.Ng.Connections.Vtp
 										clearByteByffer();
 										Buffer.BlockCopy(newBuffer, 0, recvBuffer, 0,  newBuffer.Count());
 										bytesInBuffer = newBuffer.Count();
+										rxDecodeFromProxy(connectionReference, null, 0);
 									}
 									else
 									{

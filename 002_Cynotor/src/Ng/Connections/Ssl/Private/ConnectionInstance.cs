@@ -49,13 +49,14 @@ namespace Cynotor.Ng.Connections.Ssl.Private
         }
 
         /// <summary>
-        /// Only the first count bytes of data are framed; offset is not used, so the payload is
-        /// taken from index 0.
+        /// Only the count bytes from offset are framed; they are copied out first, so the
+        /// caller's array is left as it is.
         /// </summary>
         public void Send(byte[] data, int offset, int count)
         {
             using (LogTrace.CLogTrace.FwFunctionEntry(LogTrace.Activity.SslConnection, this, "Send"))
             {
+                data = new ArraySegment<byte>(data, offset, count).ToArray();
                 if (data.Length != _HeaderSize + count)
                 {
                     Array.Resize<byte>(ref data, _HeaderSize + count);

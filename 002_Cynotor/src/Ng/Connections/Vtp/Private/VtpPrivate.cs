@@ -895,7 +895,7 @@ namespace Cynotor.Ng.Connections.Vtp.Private
 
                 // Get payload setting
                 String setting = ProxySelection.getClientSetting("Proxy_ProbePayloadBytes");
-                if (setting != null)
+                if (setting != null && setting != "-1")
                 {
                     probePayload = Int32.Parse(setting);
                 }
@@ -906,7 +906,7 @@ namespace Cynotor.Ng.Connections.Vtp.Private
 
                 // Get number-of-packets setting
                 setting = ProxySelection.getClientSetting("Proxy_NrOfProbePackets");
-                if (setting != null)
+                if (setting != null && setting != "-1")
                 {
                     numberOfProbePackets =  Int32.Parse(setting);
                 }
@@ -1022,7 +1022,7 @@ namespace Cynotor.Ng.Connections.Vtp.Private
                 // Get max roundtrip
                 int probeMaxRoundtrip = DEF_PROXY_PROBE_MAX_ALLOWED_ROUNDTRIP_MS;
                 String setting = ProxySelection.getClientSetting("Proxy_ProbeMaxAllowedRoundtripMs");
-                if (setting != null)
+                if (setting != null && setting != "-1")
                 {
                     probeMaxRoundtrip = Int32.Parse(setting);
                     setting = null;
@@ -1034,7 +1034,7 @@ namespace Cynotor.Ng.Connections.Vtp.Private
                 // Get max delay
                 int probeMaxDelay = DEF_PROXY_PROBE_MAX_ALLOWED_DELAY_MS;
                 setting = ProxySelection.getClientSetting("Proxy_ProbeMaxAllowedDelayMs");
-                if (setting != null)
+                if (setting != null && setting != "-1")
                 {
                     probeMaxDelay = Int32.Parse(setting);
                     setting = null;
@@ -1053,7 +1053,7 @@ namespace Cynotor.Ng.Connections.Vtp.Private
                 // Get jitter factor
                 double dev_sub150 = PROXY_DEVIATION_FACTOR_SUB150 / 1000.0;  // 50%
                 setting = ProxySelection.getClientSetting("Proxy_ProbeDeviationFactorSub150");
-                if (setting != null)
+                if (setting != null && setting != "-1")
                 {
                     dev_sub150 = Double.Parse(setting) / 1000.0;
                 }
@@ -1061,31 +1061,31 @@ namespace Cynotor.Ng.Connections.Vtp.Private
                 // one. The same holds for the Sub300 and Default factors. These values are in per
                 // mille and are not clamped.
                 setting = ProxySelection.getClientSetting("Proxy_ProbeDeviationFactorSub150_User");
-                if (setting != null)
+                if (setting != null && setting != "-1")
                 {
                     dev_sub150 = Double.Parse(setting) / 1000.0;
                 }
 
                 double dev_sub300 = PROXY_DEVIATION_FACTOR_SUB300 / 1000.0;  // 37.5%
                 setting = ProxySelection.getClientSetting("Proxy_ProbeDeviationFactorSub300");
-                if (setting != null)
+                if (setting != null && setting != "-1")
                 {
                     dev_sub300 = Double.Parse(setting) / 1000.0;
                 }
                 setting = ProxySelection.getClientSetting("Proxy_ProbeDeviationFactorSub300_User");
-                if (setting != null)
+                if (setting != null && setting != "-1")
                 {
                     dev_sub300 = Double.Parse(setting) / 1000.0;
                 }
 
                 double dev_default = PROXY_DEVIATION_FACTOR_DEFAULT / 1000.0;  // 25%
                 setting = ProxySelection.getClientSetting("Proxy_ProbeDeviationFactorDefault");
-                if (setting != null)
+                if (setting != null && setting != "-1")
                 {
                     dev_default = Double.Parse(setting) / 1000.0;  // 25% default
                 }
                 setting = ProxySelection.getClientSetting("Proxy_ProbeDeviationFactorDefault_User");
-                if (setting != null)
+                if (setting != null && setting != "-1")
                 {
                     dev_default = Double.Parse(setting) / 1000.0;  // 25% default
                 }

@@ -530,6 +530,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                     }
 
                     cynotor.ng.logtrace.FwTrace(Activity.Vtp, "Using new proxy list for next request");
+                    newSettings.lDns = VtpSettings.lDns;
                     VtpSettings = newSettings;
                 }
 
