@@ -72,12 +72,12 @@ namespace XamlGenerator
         /// The markup Application.LoadComponent is given, as the markup compiler writes it: each event attribute
         /// taken out and its element marked with x:ConnectionId, through which the loader calls Connect.
         /// </summary>
-        public static string Strip(string text, Func<string, bool> isHandler)
+        public static string Strip(string text, Func<XAttribute, bool> isHandler)
         {
             var doc = Parse(text);
             foreach (var el in Elements(doc))
             {
-                var events = HandlerCandidates(el.Node).Where(a => isHandler(a.Value.Trim())).ToList();
+                var events = HandlerCandidates(el.Node).Where(isHandler).ToList();
                 if (events.Count == 0) continue;
                 foreach (var a in events) a.Remove();
                 el.Node.SetAttributeValue(ConnectionIdAttribute, el.Id);
@@ -88,9 +88,10 @@ namespace XamlGenerator
 
 #if !GENERATOR
     /// <summary>
-    /// Writes the markup of each view to OutputDirectory/XamlPath. A handler is a method with parameters declared
-    /// in a file that declares the view's class, the class of its root element, or (following their base lists)
-    /// a base of these.
+    /// Writes the markup of each view to OutputDirectory/XamlPath. A handler is a method declared in a file that
+    /// declares the view's class, the class of its root element, or (following their base lists) a base of these;
+    /// one without parameters only for an attribute named as an event declared in the sources (as the Windows
+    /// events all pass parameters, a handler without them can only take such an event).
     /// </summary>
     public class XamlMarkupTask : Task
     {
@@ -102,12 +103,16 @@ namespace XamlGenerator
         {
             var methods = new Dictionary<string, HashSet<string>>();
             var bases = new Dictionary<string, HashSet<string>>();
-            var declaration = new Regex(@"\bvoid\s+(\w+)\s*\(\s*[^)\s]");
+            var declaration = new Regex(@"\bvoid\s+(\w+)\s*\(\s*([^)\s]?)");
+            var eventDeclaration = new Regex(@"\bevent\s+[\w.<>]+\s+(\w+)\s*[;{]");
+            var events = new HashSet<string>();
             var classes = new Regex(@"\bclass\s+(\w+)(?:<[^>]*>)?\s*(?::\s*(?:global::)?([\w.]+))?");
             foreach (var source in Sources ?? new ITaskItem[0])
             {
                 string text = File.ReadAllText(source.ItemSpec);
-                var declared = declaration.Matches(text).Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+                // A method without parameters is kept as "Name()".
+                var declared = declaration.Matches(text).Cast<Match>().Select(m => m.Groups[1].Value + (m.Groups[2].Length > 0 ? "" : "()")).ToList();
+                events.UnionWith(eventDeclaration.Matches(text).Cast<Match>().Select(m => m.Groups[1].Value));
                 foreach (Match c in classes.Matches(text))
                 {
                     string name = c.Groups[1].Value;
@@ -130,7 +135,8 @@ namespace XamlGenerator
 
                 string target = Path.Combine(OutputDirectory, item.GetMetadata("XamlPath"));
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
-                string markup = XamlMarkup.Strip(text, handlers.Contains);
+                string markup = XamlMarkup.Strip(text, a => handlers.Contains(a.Value.Trim())
+                    || events.Contains(a.Name.LocalName) && handlers.Contains(a.Value.Trim() + "()"));
                 if (!File.Exists(target) || File.ReadAllText(target) != markup) File.WriteAllText(target, markup);
             }
             return true;
