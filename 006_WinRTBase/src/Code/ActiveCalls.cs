@@ -90,8 +90,8 @@ namespace WinRTBase.Code
                 }
                 // vccb.connection and vccb.account are passed straight through to the Callback.
                 _CallBack = new Callback(vccb.connection, vccb.account);
-                // A failed start shows a message, but _CallBack keeps its value and gets a
-                // handler. It is cleared only when that call reports Ended.
+                // On failure the switch reads EndCause, then the field is cleared so a failed
+                // start does not block later calls.
                 if (!_CallBack.Start(ANr, BNr, ClientReference))
                 {
                     switch (ActiveCallBackCall.EndCause)
@@ -103,6 +103,8 @@ namespace WinRTBase.Code
                             Misc.MessageBoxRT("Error", "The call could not be started");
                             break;
                     }
+                    _CallBack = null;
+                    return null;
                 }
                 _CallBack.StateChanged += _CallBack_StateChanged;
                 return _CallBack;

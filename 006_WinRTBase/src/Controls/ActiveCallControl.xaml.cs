@@ -84,7 +84,7 @@ namespace WinRTBase.Controls
         /// </summary>
         private void AudioDeviceControl_SelectedCaptureDeviceChanged(object sender, EventArgs e)
         {
-            using (CLogTrace.FunctionEntry(0, null, "AudioDeviceControl_SelectedCaptureDeviceChanged"))
+            using (CLogTrace.FunctionEntry(EDebugLevel.COMPONENT, null, "AudioDeviceControl_SelectedCaptureDeviceChanged"))
             {
                 if (CaptureDeviceChanged != null)
                 {
@@ -98,7 +98,7 @@ namespace WinRTBase.Controls
         /// </summary>
         private void AudioDeviceControl_SelectedRenderDeviceChanged(object sender, EventArgs e)
         {
-            using (CLogTrace.FunctionEntry(0, null, "AudioDeviceControl_SelectedRenderDeviceChanged"))
+            using (CLogTrace.FunctionEntry(EDebugLevel.COMPONENT, null, "AudioDeviceControl_SelectedRenderDeviceChanged"))
             {
                 if (RenderDeviceChanged != null)
                 {

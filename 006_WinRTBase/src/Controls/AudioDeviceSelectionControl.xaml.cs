@@ -7,6 +7,8 @@ using Windows.Storage;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Navigation;
+using Cynotor.Ng.LogTrace;
+using WinRTBase.Code;
 
 
 namespace WinRTBase.Controls
@@ -28,15 +30,35 @@ namespace WinRTBase.Controls
 
         private void ItemClick(object sender, ItemClickEventArgs e)
         {
+            StoreDevice(e.ClickedItem as DeviceInformation);
         }
 
         private void rbPhoneNr_Checked(object sender, RoutedEventArgs e)
         {
-            
+            StoreDevice((sender as RadioButton).DataContext as DeviceInformation);
         }
 
         private void lbPhoneNumbers_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            StoreDevice(lbPhoneNumbers.SelectedItem as DeviceInformation);
+        }
+
+        /// <summary>
+        /// Saves the chosen render device in the settings, as AudioDeviceControl does; a cleared
+        /// selection saves nothing.
+        /// </summary>
+        private void StoreDevice(DeviceInformation device)
+        {
+            lock (cynotor.ng.synchronization)
+            {
+                using (CLogTrace.FunctionEntry())
+                {
+                    if (device != null)
+                    {
+                        Settings.RenderDeviceId = device.Id;
+                    }
+                }
+            }
         }
 
         /// <summary>

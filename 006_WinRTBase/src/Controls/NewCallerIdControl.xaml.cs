@@ -12,6 +12,7 @@ namespace WinRTBase.Controls
         public NewCallerIdControl()
         {
             this.InitializeComponent();
+            cbPhoneNrType.SelectedIndex = 0;
         }
 
         void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -38,8 +39,8 @@ namespace WinRTBase.Controls
         {
             get
             {
-                // With no selection, cbi is null and the next line throws; an item whose text is
-                // not listed falls to the default enum value.
+                // The list starts on its first item, so there is always a selection; an item
+                // whose text is not listed falls to the default enum value.
                 ComboBoxItem cbi = cbPhoneNrType.SelectedItem as ComboBoxItem;
                 switch (cbi.Content.ToString())
                 {

@@ -50,7 +50,7 @@ namespace WinRTBase.Controls
 		{
 			lock (cynotor.ng.synchronization)
 			{
-				using (CLogTrace.FunctionEntry(0))
+				using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
 				{
 					SettingsSignInControl.settingsSignInControl = this;
 					this.tbUsername.Text = Settings.Username;
@@ -77,14 +77,14 @@ namespace WinRTBase.Controls
 		void account_StateChanged(object sender, CAccount.StateChangedEventArgs e)
 		{
 			String newState = "";
-			using (CLogTrace.FunctionEntry(0))
+			using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
 			{
 				// Run it on the UI thread and return immediately
 				UIDispatcher.ExecuteAsync(() =>
 				{
 					lock (cynotor.ng.synchronization)
 					{
-						using (CLogTrace.FunctionEntry(0))
+						using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
 						{
 							switch (e.NewState)
 							{
@@ -141,7 +141,7 @@ namespace WinRTBase.Controls
 		{
 			lock (cynotor.ng.synchronization)
 			{
-				using (CLogTrace.FunctionEntry(0))
+				using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
 				{
 					if (vccb.state.AccountState != Cynotor.Vccb.State.AccountStateEnum.SigningIn &&
 						vccb.state.AccountState != Cynotor.Vccb.State.AccountStateEnum.SignedIn)
@@ -186,7 +186,7 @@ namespace WinRTBase.Controls
 		{
 			lock (cynotor.ng.synchronization)
 			{
-				using (CLogTrace.FunctionEntry(0))
+				using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
 				{
 					if (vccb.state.AccountState != Cynotor.Vccb.State.AccountStateEnum.SigningIn &&
 						vccb.state.AccountState != Cynotor.Vccb.State.AccountStateEnum.SignedIn)
@@ -212,7 +212,7 @@ namespace WinRTBase.Controls
 		{
 			lock (cynotor.ng.synchronization)
 			{
-				using (CLogTrace.FunctionEntry(0))
+				using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
 				{
 					vccb.account.CancelLogon();
 				}
@@ -296,7 +296,7 @@ namespace WinRTBase.Controls
 		{
 			lock (cynotor.ng.synchronization)
 			{
-				using (CLogTrace.FunctionEntry(0))
+				using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
 				{
 					vccb.account.StateChanged -= this.account_StateChanged;
 					this.tbPassword.PasswordChanged -= this.tbPassword_PasswordChanged;
@@ -306,7 +306,7 @@ namespace WinRTBase.Controls
 
 		public void SetFocus()
 		{
-			using (CLogTrace.FunctionEntry(0))
+			using (CLogTrace.FunctionEntry(CLogLevel.ExtremeDebug))
 			{
 				if (this.FocusAllowed == true)
 				{

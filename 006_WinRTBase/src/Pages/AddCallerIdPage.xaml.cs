@@ -58,6 +58,9 @@ namespace WinRTBase.Pages
             using (CLogTrace.FunctionEntry(0))
             {
                 _SystemReference = null;
+                // The account's list is what the caller id choice and SetVerified read.
+                _PhoneNrInfo.Verified = !needsVerification;
+                vccb.account.PhoneNrs.Add(_PhoneNrInfo);
                 UIDispatcher.ExecuteAsync(() =>
                 {
                     if (needsVerification)

@@ -156,6 +156,8 @@ namespace WinRTBase.Pages
             using (CLogTrace.FunctionEntry(0))
             {
                 _SystemReference = null;
+                // As the core's VerifyCode does, so the number can be chosen as caller id at once.
+                vccb.account.SetVerified(_pni.PhoneNr);
                 UIDispatcher.ExecuteAsync(() =>
                 {
                     Misc.MessageBoxRT("Caller ID verified", _pni.PhoneNr + " can now be used as caller ID.");

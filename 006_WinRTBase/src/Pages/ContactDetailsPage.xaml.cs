@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Windows.UI.Popups;
+using Windows.UI.StartScreen;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 
@@ -78,6 +80,16 @@ namespace WinRTBase.Pages
                     StartCall(CurrentContact, (e.ClickedItem as ContactPhoneNumber).sPhoneNumber);
                 }
             }
+        }
+
+        /// <summary>
+        /// Pins the contact to Start. The tile launches the app with "contacttile" and the contact's
+        /// PinHash as its id, from which App and StartPage open this page again.
+        /// </summary>
+        private async void btnPin_Click(object sender, RoutedEventArgs e)
+        {
+            SecondaryTile tile = new SecondaryTile(CurrentContact.PinHash, CurrentContact.Name, "contacttile", new Uri("ms-appx:///images/contacttile.png"), TileSize.Square150x150);
+            await tile.RequestCreateForSelectionAsync(StartPage.GetElementRect((FrameworkElement)sender), Placement.Below);
         }
 
         private void TheCallHistoryControl_CallImageClickedEvent(CallHistoryControl.CallItem item)

@@ -22,6 +22,10 @@ namespace WinRTBase.Pages
         public HistoryPage()
         {
             this.InitializeComponent();
+
+            // The labels show only while a list is empty.
+            TheCallHistoryControl.HistoryChanged += (s, e) => TheCallHistoryControl.isEmpty = TheCallHistoryControl.IsEmpty ? "No calls" : "";
+            TheConversationHistoryControl.HistoryChanged += (s, e) => TheConversationHistoryControl.isEmpty = TheConversationHistoryControl.IsEmpty ? "No messages" : "";
         }
 
         private void pageRoot_Loaded(object sender, RoutedEventArgs e)

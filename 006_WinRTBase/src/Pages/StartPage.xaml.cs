@@ -20,8 +20,9 @@ namespace WinRTBase.Pages
     /// </summary>
     public sealed partial class StartPage : LayoutAwarePage
     {
-        private LaunchActivatedEventArgs _PendingTile = null;
-        private ProtocolActivatedEventArgs _PendingProtocol = null;
+        // Static: the version info page can come first, and going back to this page makes a new one.
+        private static LaunchActivatedEventArgs _PendingTile = null;
+        private static ProtocolActivatedEventArgs _PendingProtocol = null;
 
         public StartPage()
         {

@@ -42,7 +42,9 @@ namespace WinRTBase.Controls.Debug
             {
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
-                    
+                    // A VoIP call to the number in the text box, stored as Storage stores one
+                    // without a contact.
+                    Dbs.History.Call.Insert.Start(null, out systemReference, DateTime.Now, tbDeleteCallText.Text, tbDeleteCallText.Text, Convert.ToInt16(Code.EContactType.Unknown), Convert.ToInt32(VoipCommonCodeBase.Extendable.ECallType.VoipCall), 0, 0, 0, "0");
                 }
             }
         }
@@ -120,7 +122,7 @@ namespace WinRTBase.Controls.Debug
             {
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
-                    
+                    Dbs.History.Call.Delete.Start(null, this, out systemReference, Convert.ToInt32(tbDeleteCallText.Text));
                 }
             }
         }
@@ -154,7 +156,8 @@ namespace WinRTBase.Controls.Debug
             {
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
-
+                    // The contact's name, as the contact pages read its calls.
+                    Dbs.History.Call.Delete.Start(null, this, out systemReference, tbDeleteCallText.Text, Convert.ToInt16(Code.EContactType.Contact));
                 }
             }
         }

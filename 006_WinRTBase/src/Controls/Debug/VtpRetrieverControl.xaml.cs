@@ -4,6 +4,7 @@ using Cynotor.Ng;
 using Cynotor.Ng.Connections.Vtp;
 using Cynotor.Ng.Connections.Vtp.Private;
 using Cynotor.Ng.LogTrace;
+using Cynotor.Ng.LogTrace.TraceType;
 using Windows.Foundation;
 using Windows.Globalization;
 using Windows.UI.Xaml;
@@ -51,7 +52,7 @@ namespace WinRTBase.Controls.Debug
         private void btnVtpGoogleDocsStart_Click(object sender, RoutedEventArgs e)
         {
             using (Synchronization.Lock())
-            using (CLogTrace.FunctionEntry(0, null, "btnVtpGoogleDocsStart_Click"))
+            using (CLogTrace.FunctionEntry(TraceLevel.Trace, null, "btnVtpGoogleDocsStart_Click"))
             {
                 // Start receives the field by ref and can set it, which switches the buttons on
                 // the next tick; Convert.ToInt32 throws on non-numeric text, and an empty string
@@ -63,7 +64,7 @@ namespace WinRTBase.Controls.Debug
         private void btnVtpGoogleDocsStartNext_Click(object sender, RoutedEventArgs e)
         {
             using (Synchronization.Lock())
-            using (CLogTrace.FunctionEntry(0, null, "btnVtpGoogleDocsStartNext_Click"))
+            using (CLogTrace.FunctionEntry(TraceLevel.Trace, null, "btnVtpGoogleDocsStartNext_Click"))
             {
                 GoogleDocsRetriever.StartNextAttempt(_SystemReferenceGoogleDocsRetriever);
             }
@@ -72,7 +73,7 @@ namespace WinRTBase.Controls.Debug
         private void btnVtpGoogleDocsCancel_Click(object sender, RoutedEventArgs e)
         {
             using (Synchronization.Lock())
-            using (CLogTrace.FunctionEntry(0, null, "btnVtpGoogleDocsCancel_Click"))
+            using (CLogTrace.FunctionEntry(TraceLevel.Trace, null, "btnVtpGoogleDocsCancel_Click"))
             {
                 // Cancel receives the field by ref, so it can clear it and let Start be enabled
                 // again.
@@ -84,16 +85,16 @@ namespace WinRTBase.Controls.Debug
         /// </summary>
         void IGoogleDocsRetriever.Success(Object systemReference, Object clientReference, string proxy)
         {
-            using (CLogTrace.FunctionEntry(0, null, "Success"))
+            using (CLogTrace.FunctionEntry(TraceLevel.Trace, null, "Success"))
             {
-                cynotor.ng.logtrace.TraceFunctionParameter(0, "proxy", proxy);
+                cynotor.ng.logtrace.TraceFunctionParameter(TraceLevel.Trace, "proxy", proxy);
             }
         }
         void IGoogleDocsRetriever.Error(Object systemReference, Object clientReference, string description)
         {
-            using (CLogTrace.FunctionEntry(0, null, "Error"))
+            using (CLogTrace.FunctionEntry(TraceLevel.Trace, null, "Error"))
             {
-                cynotor.ng.logtrace.TraceFunctionParameter(0, "description", description);
+                cynotor.ng.logtrace.TraceFunctionParameter(TraceLevel.Trace, "description", description);
             }
         }
     }

@@ -19,7 +19,7 @@ namespace WinRTBase.Vccb.Implementation
 
         void IContacts.AddContact(VoipClientContact voipclientcontact)
         {
-            using (CLogTrace.FunctionEntry(0, null, "AddContact"))
+            using (CLogTrace.FunctionEntry(EDebugLevel.COMPONENT, null, "AddContact"))
             {
                 Contact contact = new Contact();
 
@@ -88,7 +88,7 @@ namespace WinRTBase.Vccb.Implementation
 
         void IContacts.ClearVoipClientContacts()
         {
-            using (CLogTrace.FunctionEntry(0, null, "ClearVoipClientContacts"))
+            using (CLogTrace.FunctionEntry(EDebugLevel.COMPONENT, null, "ClearVoipClientContacts"))
             {
                 ContactList.Instance.RemoveAllVoipClientContacts();
             }
@@ -96,7 +96,7 @@ namespace WinRTBase.Vccb.Implementation
 
         void IContacts.LastContactReceived()
         {
-            using (CLogTrace.FunctionEntry(0, null, "LastContactReceived"))
+            using (CLogTrace.FunctionEntry(EDebugLevel.COMPONENT, null, "LastContactReceived"))
             {
                 // Tells the contact list the batch of AddContact calls is complete.
                 ContactList.Instance.SignalLastContactReceived();

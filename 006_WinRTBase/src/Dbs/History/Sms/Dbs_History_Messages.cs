@@ -116,7 +116,7 @@ namespace Dbs.History.Sms
             try
             {
                 string databasefile = Path.Combine(Windows.Storage.ApplicationData.Current.LocalFolder.Path, user + ".sqlite");
-                _SQLite = new SQLiteAsyncConnection(databasefile);
+                _SQLite = new SQLiteAsyncConnection(databasefile, false);
                 if (_SQLite != null)
                 {
                     // Creates the History_Messages table on first use, so the UPDATE can never

@@ -150,7 +150,7 @@ namespace Dbs.History.Sms
 
                     var filename = System.IO.Path.Combine(Windows.Storage.ApplicationData.Current.LocalFolder.Path, username + ".sqlite");
 
-                    this._SQLite = new SQLiteAsyncConnection(filename);
+                    this._SQLite = new SQLiteAsyncConnection(filename, false);
                 }
             }
 

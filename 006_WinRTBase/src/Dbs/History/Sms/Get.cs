@@ -177,7 +177,7 @@ namespace Dbs.History.Sms
 
                     string databasePath = Path.Combine(Windows.Storage.ApplicationData.Current.LocalFolder.Path, username + ".sqlite");
 
-                    _SQLite = new SQLiteAsyncConnection(databasePath);
+                    _SQLite = new SQLiteAsyncConnection(databasePath, false);
                 }
             }
 

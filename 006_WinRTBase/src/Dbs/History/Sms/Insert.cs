@@ -122,7 +122,7 @@ namespace Dbs.History.Sms
                 string[] paths = { Windows.Storage.ApplicationData.Current.LocalFolder.Path, username+".sqlite" };
                 string databasePath = System.IO.Path.Combine(paths);
 
-                _SQLite = new SQLiteAsyncConnection(databasePath);
+                _SQLite = new SQLiteAsyncConnection(databasePath, false);
 
                 if (_SQLite != null)
                 {

@@ -183,7 +183,7 @@ namespace Dbs.Settings.SmsOtherParty
 
                     String filename = System.IO.Path.Combine(Windows.Storage.ApplicationData.Current.LocalFolder.Path, username + ".sqlite");
 
-                    _SQLite = new SQLiteAsyncConnection(filename);
+                    _SQLite = new SQLiteAsyncConnection(filename, false);
                 }
             }
 
