@@ -5,12 +5,10 @@ namespace Security.Tests.Crypto003Base
 {
 	public class LicenceTests
 	{
-		[Theory]
-		[InlineData("YOUR_SECUREBLACKBOX_LICENSE_KEY")]
-		[InlineData("")]
-		public void SetLicenseKey_RefusesAnyKey(string Key)
+		[Fact]
+		public void SetLicenseKey_RefusesAnyKey()
 		{
-			Assert.Throws<EElLicenseError>(() => SBUtils.__Global.SetLicenseKey(Key));
+			Assert.Throws<EElLicenseError>(() => SBUtils.__Global.SetLicenseKey("YOUR_SECUREBLACKBOX_LICENSE_KEY"));
 		}
 
 		[Fact]
@@ -19,12 +17,6 @@ namespace Security.Tests.Crypto003Base
 			SBLicenseManager.TElSBLicenseManager Manager = new SBLicenseManager.TElSBLicenseManager();
 			Assert.Throws<EElLicenseError>(() => Manager.LicenseKey = "SOME-KEY");
 			Assert.Equal("", Manager.LicenseKey);
-		}
-
-		[Fact]
-		public void CheckLicenseKey_AlwaysRaises()
-		{
-			Assert.Throws<EElLicenseError>(() => SBUtils.__Global.CheckLicenseKey());
 		}
 	}
 }

@@ -12,6 +12,49 @@ namespace Security.Tests.Crypto003Certs
         private static readonly DateTimeOffset NotBefore = new DateTimeOffset(2024, 1, 1, 0, 0, 0, TimeSpan.Zero);
         private static readonly DateTimeOffset NotAfter = new DateTimeOffset(2030, 1, 1, 0, 0, 0, TimeSpan.Zero);
 
+        // What the SSL client's certificate check and the OCSP client read from a certificate
+        // .NET made; saved, it is the same DER. A serial whose top bit is set keeps a leading
+        // zero and fails the signature once changed; data that is no certificate is refused and
+        // leaves the object as it was.
+        [Fact]
+        public void ACertificateMadeByDotNetIsReadAndSavedAsItCame()
+        {
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            var name = new X500DistinguishedName("CN=Test Server, O=Security");
+            using var made = new CertificateRequest(name, key, HashAlgorithmName.SHA256)
+                .Create(name, X509SignatureGenerator.CreateForECDsa(key), NotBefore, NotAfter, new byte[] { 0x05, 0x01, 0x02 });
+            var cert = new TElX509Certificate(null);
+            cert.LoadFromBuffer(made.RawData);
+
+            Assert.Equal(NotBefore.UtcDateTime, cert.ValidFrom);
+            Assert.Equal(NotAfter.UtcDateTime, cert.ValidTo);
+            Assert.Equal(3, cert.Version);
+            Assert.Equal(new byte[] { 0x05, 0x01, 0x02 }, cert.SerialNumber);
+            Assert.True(cert.SelfSigned);
+            Assert.True(cert.Validate());
+            Assert.Equal(256, cert.GetPublicKeySize());
+            Assert.Equal(SBConstants.__Global.SB_CERT_ALGORITHM_EC, cert.PublicKeyAlgorithm);
+            Assert.Equal(SBConstants.__Global.SB_CERT_ALGORITHM_SHA256_ECDSA, cert.SignatureAlgorithm);
+            Assert.Equal(SHA1.HashData(made.RawData), SBUtils.__Global.DigestToByteArray160(cert.GetHashSHA1()));
+            byte[] buffer = null;
+            int size = 0;
+            Assert.False(cert.SaveToBuffer(ref buffer, ref size));
+            buffer = new byte[size];
+            Assert.True(cert.SaveToBuffer(ref buffer, ref size));
+            Assert.Equal(made.RawData, buffer);
+
+            Assert.Throws<SBUtils.EElCertificateError>(() => cert.LoadFromBuffer(new byte[] { 0x30, 0x03, 0x02, 0x01, 0x05 }));
+            Assert.Equal(made.RawData, cert.CertificateBinary);
+
+            // .NET writes only positive serials: 05 01 02 becomes 85 01 02, which DER reads as negative.
+            byte[] raw = made.RawData;
+            raw[raw.AsSpan().IndexOf(new byte[] { 0x02, 0x03, 0x05, 0x01, 0x02 }) + 2] = 0x85;
+            cert.LoadFromBuffer(raw);
+            Assert.Equal(new byte[] { 0x00, 0x85, 0x01, 0x02 }, cert.SerialNumber);
+            Assert.Equal(new byte[] { 0x02, 0x03, 0x85, 0x01, 0x02 }, cert.WriteSerialNumber());
+            Assert.False(cert.Validate());
+        }
+
         [Fact]
         public void TheCertificateGivesItsExtensions()
         {

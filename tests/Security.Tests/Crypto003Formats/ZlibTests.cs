@@ -1,83 +1,55 @@
 using System.IO;
 using System.Text;
-using SBZlib;
+using SBMessages;
 using Xunit;
 
 namespace Security.Tests.Crypto003Formats
 {
+	// Zlib as the CMS compressed-data classes run it; their public calls sit behind the licence
+	// check, so the test reaches the steps under it.
 	public class ZlibTests
 	{
-		private static byte[] Sample()
+		private class Compressor : TElMessageCompressor
+		{
+			public Stream Open(Stream Source) => CreateCompressingStream(Source);
+		}
+
+		private class Decompressor : TElMessageDecompressor
+		{
+			public bool Run(byte[] Packed, ref byte[] Out, ref int Size) => DecompressContent(Packed, ref Out, ref Size);
+		}
+
+		// The compressing stream's raw deflate (with progress reported) reads back with the
+		// platform's inflater and with DecompressContent, which first reports the room it needs.
+		[Fact]
+		public void CompressedContentRoundTrips()
 		{
 			StringBuilder S = new StringBuilder();
 			for (int i = 0; i < 2000; i++)
 				S.Append("line ").Append(i % 37).Append('\n');
-			return Encoding.ASCII.GetBytes(S.ToString());
-		}
-
-		private static byte[] Compress(byte[] Data)
-		{
-			TZlibContext Ctx = default(TZlibContext);
-			byte[] Out = new byte[Data.Length + 128];
-			uint Total = (uint)Out.Length;
-			SBZlib.__Global.InitializeCompressionEx(ref Ctx, 9, -13);
-			SBZlib.__Global.CompressEx(ref Ctx, Data, (uint)Data.Length, ref Out, ref Total);
-			byte[] Tail = new byte[Out.Length - (int)Total];
-			uint Remaining = (uint)Tail.Length;
-			SBZlib.__Global.FinalizeCompressionEx(ref Ctx, ref Tail, ref Remaining);
-			MemoryStream Res = new MemoryStream();
-			Res.Write(Out, 0, (int)Total);
-			Res.Write(Tail, 0, (int)Remaining);
-			return Res.ToArray();
-		}
-
-		[Fact]
-		public void RoundTrip_InputInTwoPieces()
-		{
-			byte[] Data = Sample();
-			byte[] Packed = Compress(Data);
-			Assert.True(Packed.Length < Data.Length / 4);
-			// Raw deflate: the stream reads back with the platform's inflater.
-			MemoryStream Plain = new MemoryStream();
-			new System.IO.Compression.DeflateStream(new MemoryStream(Packed), System.IO.Compression.CompressionMode.Decompress).CopyTo(Plain);
-			Assert.Equal(Data, Plain.ToArray());
-
-			// Decompression resumes where the first half of the input ended.
-			MemoryStream Out = new MemoryStream();
-			TZlibContext Ctx = default(TZlibContext);
-			SBZlib.__Global.InitializeDecompressionEx(ref Ctx, true);
-			int Half = Packed.Length / 2;
-			SBZlib.__Global.DecompressEx(ref Ctx, Packed, (uint)Half, (B, N, P) => { Out.Write(B, 0, N); return true; }, null);
-			byte[] Rest = new byte[Packed.Length - Half];
-			System.Array.Copy(Packed, Half, Rest, 0, Rest.Length);
-			SBZlib.__Global.DecompressEx(ref Ctx, Rest, (uint)Rest.Length, (B, N, P) => { Out.Write(B, 0, N); return true; }, null);
-			SBZlib.__Global.FinalizeDecompressionEx(ref Ctx);
-			Assert.Equal(Data, Out.ToArray());
-		}
-
-		[Fact]
-		public void Streams_RoundTripWithProgress()
-		{
-			byte[] Data = Sample();
+			byte[] Data = Encoding.ASCII.GetBytes(S.ToString());
 			long Last = 0;
-			TElZlibCompressingStream Comp = new TElZlibCompressingStream(new MemoryStream(Data), 6, 0);
+			var Comp = new Compressor { CompressionLevel = 9 };
 			Comp.OnProgress += (object Sender, long Total, long Current, ref bool Cancel) => Last = Current;
 			MemoryStream Packed = new MemoryStream();
-			Comp.CopyTo(Packed);
+			Comp.Open(new MemoryStream(Data)).CopyTo(Packed);
 			Assert.Equal(Data.Length, Last);
+			Assert.True(Packed.Length < Data.Length / 4);
 			MemoryStream Plain = new MemoryStream();
-			new TElZlibDecompressingStream(new MemoryStream(Packed.ToArray())).CopyTo(Plain);
+			new System.IO.Compression.DeflateStream(new MemoryStream(Packed.ToArray()), System.IO.Compression.CompressionMode.Decompress).CopyTo(Plain);
 			Assert.Equal(Data, Plain.ToArray());
-		}
 
-		[Fact]
-		public void CorruptData_Raises()
-		{
-			TZlibContext Ctx = default(TZlibContext);
-			SBZlib.__Global.InitializeDecompressionEx(ref Ctx, true);
+			var Dec = new Decompressor();
+			byte[] Out = new byte[10];
+			int Size = Out.Length;
+			Assert.False(Dec.Run(Packed.ToArray(), ref Out, ref Size));
+			Assert.Equal(Data.Length, Size);
+			Out = new byte[Size];
+			Assert.True(Dec.Run(Packed.ToArray(), ref Out, ref Size));
+			Assert.Equal(Data, Out);
+
 			// Block type 3 is reserved in RFC 1951.
-			byte[] Bad = new byte[] { 0x07, 0x00, 0x00 };
-			Assert.Throws<SBUtils.ESecureBlackboxError>(() => SBZlib.__Global.DecompressEx(ref Ctx, Bad, 3, (B, N, P) => true, null));
+			Assert.Throws<SBUtils.ESecureBlackboxError>(() => Dec.Run(new byte[] { 0x07, 0x00, 0x00 }, ref Out, ref Size));
 		}
 	}
 }

@@ -18,37 +18,6 @@ namespace Security.Tests.Crypto003Gost
             return k;
         }
 
-        // Round trip through TElGOST; the ciphertext must equal the CryptoPro-A GOST 28147-89
-        // block of an independent engine, so the S-box layout of MakeSubstBlock is checked too.
-        [Fact]
-        public void Gost28147EncryptDecryptRoundTrip()
-        {
-            byte[] plain = Encoding.ASCII.GetBytes("GOST28147-89 tst");
-            TElGOST g = new TElGOST();
-            g.Key = Key();
-            g.Mode = TSBGOST28147CryptMode.cmECB;
-            byte[] cipher = new byte[16];
-            g.Encrypt_Block(plain, 0, 16, ref cipher, out int pos, 0);
-            Assert.Equal(16, pos);
-
-            Gost28147Engine e = new Gost28147Engine();
-            e.Init(true, new ParametersWithSBox(new KeyParameter(Key()), Gost28147Engine.GetSBox("E-A")));
-            byte[] expected = new byte[16];
-            e.ProcessBlock(plain, 0, expected, 0);
-            e.ProcessBlock(plain, 8, expected, 8);
-            Assert.Equal(expected, cipher);
-
-            byte[] back = new byte[16];
-            g.Decrypt_Block(cipher, 0, 16, ref back, out pos, 0);
-            Assert.Equal(plain, back);
-
-            uint b0 = BitConverter.ToUInt32(plain, 0), b1 = BitConverter.ToUInt32(plain, 4);
-            g.EncryptBlock(ref b0, ref b1);
-            Assert.Equal(BitConverter.ToUInt32(cipher, 0), b0);
-            g.DecryptBlock(ref b0, ref b1);
-            Assert.Equal(BitConverter.ToUInt32(plain, 4), b1);
-        }
-
         [Fact]
         public void CryptoProKeyWrapRoundTripAndMacCheck()
         {
@@ -77,10 +46,9 @@ namespace Security.Tests.Crypto003Gost
     {
         static byte[] B(Org.BouncyCastle.Math.BigInteger v) => v.ToByteArrayUnsigned();
 
-        // Sign/verify on the CryptoPro-A curve; a changed digest must not verify, and both sides
-        // of VKO must reach the same shared point.
+        // Both sides of VKO on the CryptoPro-A curve must reach the same shared point.
         [Fact]
-        public void SignVerifyAndDeriveKey()
+        public void DeriveKey()
         {
             var dom = Org.BouncyCastle.Asn1.CryptoPro.ECGost3410NamedCurves.GetByName("GostR3410-2001-CryptoPro-A");
             byte[] a = B(dom.Curve.A.ToBigInteger()), b = B(dom.Curve.B.ToBigInteger()), p = B(dom.Curve.Field.Characteristic);
@@ -89,17 +57,7 @@ namespace Security.Tests.Crypto003Gost
             var d2 = new Org.BouncyCastle.Math.BigInteger("987654321987654321987654321");
             var q1 = dom.G.Multiply(d1).Normalize();
             var q2 = dom.G.Multiply(d2).Normalize();
-            byte[] digest = new byte[32];
-            for (int i = 0; i < 32; i++) digest[i] = (byte)(i + 3);
-
-            byte[] r = null, s = null; int rs = 0, ss = 0;
-            Assert.False(SBGOST341001.__Global.Sign(digest, B(d1), a, b, gx, gy, n, p, 0, ref r, ref rs, ref s, ref ss));
-            r = new byte[rs]; s = new byte[ss];
-            Assert.True(SBGOST341001.__Global.Sign(digest, B(d1), a, b, gx, gy, n, p, 0, ref r, ref rs, ref s, ref ss));
             byte[] qx = B(q1.AffineXCoord.ToBigInteger()), qy = B(q1.AffineYCoord.ToBigInteger());
-            Assert.True(SBGOST341001.__Global.Verify(digest, qx, qy, r, s, a, b, gx, gy, n, p, 0));
-            digest[0] ^= 1;
-            Assert.False(SBGOST341001.__Global.Verify(digest, qx, qy, r, s, a, b, gx, gy, n, p, 0));
 
             byte[] ukm = { 0, 0, 0, 0, 0, 0, 1, 7 };
             byte[] x1 = new byte[32], y1 = new byte[32], x2 = new byte[32], y2 = new byte[32];

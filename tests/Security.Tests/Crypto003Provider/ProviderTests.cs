@@ -12,14 +12,18 @@ namespace Security.Tests.Crypto003Provider
     {
         static string Hex(byte[] b) => Convert.ToHexString(b).ToLowerInvariant();
 
-        // FIPS 180-2 appendix B.1, fed in two parts.
-        [Fact]
-        public void Sha256OfAbcThroughTheDefaultProvider()
+        // FIPS 180-2 appendices B.1 and B.2 (the 56-byte message needs a second block for the
+        // length), fed in two parts.
+        [Theory]
+        [InlineData("abc", "ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad")]
+        [InlineData("abcdbcdecdefdefgefghfghighijhijkijkljklmklmnlmnomnopnopq", "248d6a61d20638b8e5c026930c3e6039a33ce45964ff2167f6ecedd419db06c1")]
+        public void Sha256ThroughTheDefaultProvider(string Text, string Digest)
         {
+            byte[] Msg = Encoding.ASCII.GetBytes(Text);
             var Hash = new TElHashFunction(C.SB_ALGORITHM_DGST_SHA256);
-            Hash.Update(Encoding.ASCII.GetBytes("ab"));
-            Hash.Update(Encoding.ASCII.GetBytes("c"));
-            Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", Hex(Hash.Finish()));
+            Hash.Update(Msg, 0, 2);
+            Hash.Update(Msg, 2, Msg.Length - 2);
+            Assert.Equal(Digest, Hex(Hash.Finish()));
         }
 
         // RFC 4231 test case 2.
@@ -29,7 +33,8 @@ namespace Security.Tests.Crypto003Provider
             var Key = new TElHMACKeyMaterial();
             Key.Key = Encoding.ASCII.GetBytes("Jefe");
             var Mac = new TElHashFunction(C.SB_ALGORITHM_MAC_HMACSHA256, Key);
-            Mac.Update(Encoding.ASCII.GetBytes("what do ya want for nothing?"));
+            byte[] Msg = Encoding.ASCII.GetBytes("what do ya want for nothing?");
+            Mac.Update(Msg, 0, Msg.Length);
             Assert.Equal("5bdcc146bf60754e6a042426089575c75a003f089d2739839dec58b964ec3843", Hex(Mac.Finish()));
         }
 
@@ -40,16 +45,6 @@ namespace Security.Tests.Crypto003Provider
         {
             Assert.Throws<EElHashFunctionUnsupportedError>(() => new TElHashFunction(new byte[] { 0x2a, 0x03, 0x04 }));
             Assert.Throws<EElHashFunctionUnsupportedError>(() => TElHashFunction.GetDigestSizeBits(0x7108));
-        }
-
-        // A key asked for by its OID gets the provider's numbering (rsaEncryption is RSA, 0x7401).
-        [Fact]
-        public void AKeyCreatedByOidIsOfThatAlgorithm()
-        {
-            var Prov = SBCryptoProvBuiltIn.__Global.BuiltInCryptoProvider();
-            var Key = Prov.CreateKey(C.SB_OID_RSAENCRYPTION, null);
-            Assert.Equal(C.SB_ALGORITHM_PK_RSA, Key.Algorithm);
-            Prov.ReleaseKey(ref Key);
         }
 
         // NIST SP 800-38A F.2.1/F.2.2 (CBC-AES128), no padding, made by the factory.

@@ -1,77 +1,46 @@
 using System;
 using System.Security.Cryptography;
-using SBECCommon;
+using System.Security.Cryptography.X509Certificates;
+using SBCryptoProv;
+using SBPublicKeyCrypto;
 using Xunit;
 
 namespace Security.Tests.Crypto003PublicKey
 {
     public class EcdsaTests
     {
-        // 1.2.840.10045.3.1.7 (prime256v1), as OID content bytes.
-        static readonly byte[] P256 = { 0x2A, 0x86, 0x48, 0xCE, 0x3D, 0x03, 0x01, 0x07 };
-
-        static TElECDomainParameters Curve()
-        {
-            var dp = new TElECDomainParameters();
-            dp.CurveOID = P256;
-            return dp;
-        }
-
-        static void Generate(TElECDomainParameters dp, out byte[] d, out byte[] qx, out byte[] qy)
-        {
-            d = null; qx = null; qy = null;
-            int dl = 0, xl = 0, yl = 0;
-            // The first call only reports the sizes.
-            Assert.False(SBECDSA.__Global.GenerateEx(dp.A, dp.B, dp.X, dp.Y, dp.N, dp.P, dp.FieldType, dp.Field, ref d, ref dl, ref qx, ref xl, ref qy, ref yl));
-            d = new byte[dl]; qx = new byte[xl]; qy = new byte[yl];
-            Assert.True(SBECDSA.__Global.GenerateEx(dp.A, dp.B, dp.X, dp.Y, dp.N, dp.P, dp.FieldType, dp.Field, ref d, ref dl, ref qx, ref xl, ref qy, ref yl));
-        }
-
+        // As TElMessageVerifier.VerifyECDSA checks a signer: the certificate's EC key, copied into
+        // a TElECKeyMaterial, verifies a DER signature over a SHA-256 digest through
+        // TElECDSAPublicKeyCrypto; a changed digest or signature is refused.
         [Fact]
-        public void SignatureVerifiesAndAlteredOneIsRefused()
+        public void SignatureOverADigestVerifiesWithTheCertificatesKey()
         {
-            var dp = Curve();
-            Assert.Equal(256, dp.FieldBits);
-            Generate(dp, out var d, out var qx, out var qy);
-            byte[] hash = SHA256.HashData(new byte[] { 1, 2, 3 });
-            byte[] r = new byte[32], s = new byte[32];
-            int rl = 32, sl = 32;
-            Assert.True(SBECDSA.__Global.SignEx(hash, d, dp.A, dp.B, dp.X, dp.Y, dp.N, dp.P, dp.FieldType, dp.Field, 1, ref r, ref rl, ref s, ref sl));
-            Assert.Equal(32, rl);
-            Assert.True(SBECDSA.__Global.VerifyEx(hash, qx, qy, r, s, dp.A, dp.B, dp.X, dp.Y, dp.N, dp.P, dp.FieldType, dp.Field, 1));
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            using var made = new CertificateRequest("CN=Signer", key, HashAlgorithmName.SHA256)
+                .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+            var cert = new SBX509.TElX509Certificate(null);
+            cert.LoadFromBuffer(made.RawData);
+            byte[] digest = SHA256.HashData(new byte[] { 1, 2, 3 });
+            byte[] sig = key.SignHash(digest, DSASignatureFormat.Rfc3279DerSequence);
 
-            // The platform's verifier agrees with the signature.
-            using (var ecdsa = ECDsa.Create(new ECParameters { Curve = ECCurve.NamedCurves.nistP256, Q = new ECPoint { X = qx, Y = qy } }))
+            TSBPublicKeyVerificationResult Verify(byte[] d, byte[] s)
             {
-                byte[] sig = new byte[64];
-                Array.Copy(r, 0, sig, 0, 32);
-                Array.Copy(s, 0, sig, 32, 32);
-                Assert.True(ecdsa.VerifyHash(hash, sig));
+                var ecdsa = new TElECDSAPublicKeyCrypto(SBConstants.__Global.SB_OID_ECDSA_SHA256, (TElCustomCryptoProviderManager)null);
+                var km = new TElECKeyMaterial((TElCustomCryptoProviderManager)null);
+                km.Assign(cert.KeyMaterial);
+                ecdsa.InputIsHash = true;
+                ecdsa.KeyMaterial = km;
+                ecdsa.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+                return ecdsa.VerifyDetached(d, 0, d.Length, s, 0, s.Length);
             }
 
-            s[31] ^= 1;
-            Assert.False(SBECDSA.__Global.VerifyEx(hash, qx, qy, r, s, dp.A, dp.B, dp.X, dp.Y, dp.N, dp.P, dp.FieldType, dp.Field, 1));
-        }
-
-        [Fact]
-        public void CompressedPointRoundTripsAndKeyIsChecked()
-        {
-            var dp = Curve();
-            Generate(dp, out var d, out var qx, out var qy);
-            byte[] buf = new byte[33];
-            int len = 33;
-            Assert.True(SBECCommon.__Global.PointToBuffer(qx, qy, dp, ref buf, ref len, true, false));
-            Assert.Equal(33, len);
-            Assert.Equal(2 + (qy[31] & 1), buf[0]);
-
-            byte[] x = new byte[32], y = new byte[32];
-            int xl = 32, yl = 32;
-            Assert.True(SBECCommon.__Global.BufferToPoint(buf, dp, ref x, ref xl, ref y, ref yl));
-            Assert.Equal(qy, y);
-
-            Assert.True(SBECCommon.__Global.ValidateKey(dp, d, qx, qy));
-            d[31] ^= 1;
-            Assert.False(SBECCommon.__Global.ValidateKey(dp, d, qx, qy));
+            Assert.Equal(TSBPublicKeyVerificationResult.pkvrSuccess, Verify(digest, sig));
+            byte[] otherDigest = (byte[])digest.Clone();
+            otherDigest[0] ^= 1;
+            Assert.Equal(TSBPublicKeyVerificationResult.pkvrInvalidSignature, Verify(otherDigest, sig));
+            byte[] otherSig = (byte[])sig.Clone();
+            otherSig[^1] ^= 1;
+            Assert.Equal(TSBPublicKeyVerificationResult.pkvrInvalidSignature, Verify(digest, otherSig));
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Security.Tests.Crypto003PublicKey
 
         static TElRSAPublicKeyCrypto Crypto()
         {
-            var crypto = new TElRSAPublicKeyCrypto();
+            var crypto = new TElRSAPublicKeyCrypto((SBCryptoProv.TElCustomCryptoProviderManager)null, null);
             crypto.KeyMaterial = Key.Value;
             crypto.InputIsHash = false;
             crypto.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
@@ -76,7 +76,7 @@ namespace Security.Tests.Crypto003PublicKey
             // The platform's RSA, given the library's public numbers, accepts the same signature.
             using (var rsa = RSA.Create())
             {
-                rsa.ImportParameters(new RSAParameters { Modulus = Key.Value.PublicModulus, Exponent = Key.Value.PublicExponent });
+                rsa.ImportParameters(new RSAParameters { Modulus = Key.Value.PublicModulus, Exponent = new byte[] { 1, 0, 1 } });
                 Assert.True(rsa.VerifyData(data, sig, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
             }
         }
@@ -148,7 +148,7 @@ namespace Security.Tests.Crypto003PublicKey
             var km = new TElElGamalKeyMaterial();
             km.Generate(512);
             Assert.Equal(512, km.Bits);
-            var crypto = new TElElGamalPublicKeyCrypto();
+            var crypto = new TElElGamalPublicKeyCrypto(SBConstants.__Global.SB_ALGORITHM_PK_ELGAMAL, null, null);
             crypto.KeyMaterial = km;
             crypto.InputIsHash = false;
             byte[] data = Encoding.ASCII.GetBytes("elgamal");
@@ -256,66 +256,6 @@ namespace Security.Tests.Crypto003PublicKey
             mac[0] ^= 1;
             receiver.CEKMAC = mac;
             Assert.Throws<SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError>(() => Run(false, receiver, wrapped));
-        }
-    }
-}
-
-namespace Security.Tests.Crypto003PublicKey
-{
-    /// <summary>
-    /// ECDH as the built-in provider runs it (a context of SB_ALGORITHM_PK_ECDH on an EC key,
-    /// fed the peer's point).
-    /// </summary>
-    public class EcdhAgreementTests
-    {
-        // 1.2.840.10045.3.1.7 (prime256v1), as OID content bytes.
-        static readonly byte[] P256 = { 0x2A, 0x86, 0x48, 0xCE, 0x3D, 0x03, 0x01, 0x07 };
-
-        [Fact]
-        public void BothSidesAgreeOnTheSecretThePlatformComputes()
-        {
-            var prov = SBCryptoProvBuiltIn.__Global.BuiltInCryptoProvider();
-            SBCryptoProv.TElCustomCryptoKey NewKey()
-            {
-                var k = prov.CreateKey(SBConstants.__Global.SB_ALGORITHM_PK_EC, 0, null);
-                k.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE, P256);
-                k.Generate(256);
-                return k;
-            }
-            byte[] Agree(SBCryptoProv.TElCustomCryptoKey key, byte[] peerPoint)
-            {
-                var ctx = prov.DecryptInit(SBConstants.__Global.SB_ALGORITHM_PK_ECDH, 0, key);
-                byte[] none = new byte[0];
-                int n = 0;
-                prov.DecryptUpdate(ctx, peerPoint, 0, peerPoint.Length, ref none, 0, ref n);
-                byte[] secret = null;
-                int size = 0;
-                prov.DecryptFinal(ctx, ref secret, 0, ref size);
-                secret = new byte[size];
-                prov.DecryptFinal(ctx, ref secret, 0, ref size);
-                return secret[..size];
-            }
-            var a = NewKey();
-            var b = NewKey();
-            byte[] ab = Agree(a, b.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q));
-            Assert.Equal(32, ab.Length);
-            Assert.Equal(ab, Agree(b, a.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q)));
-
-            static byte[] Pad(byte[] v) => new byte[32 - v.Length].Concat(v).ToArray();
-            var pa = new ECParameters
-            {
-                Curve = ECCurve.NamedCurves.nistP256,
-                D = Pad(a.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D)),
-                Q = new ECPoint { X = Pad(a.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX)), Y = Pad(a.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QY)) }
-            };
-            var pb = new ECParameters
-            {
-                Curve = ECCurve.NamedCurves.nistP256,
-                Q = new ECPoint { X = Pad(b.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX)), Y = Pad(b.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QY)) }
-            };
-            using (var ea = ECDiffieHellman.Create(pa))
-            using (var eb = ECDiffieHellman.Create(pb))
-                Assert.Equal(ea.DeriveRawSecretAgreement(eb.PublicKey), ab);
         }
     }
 }

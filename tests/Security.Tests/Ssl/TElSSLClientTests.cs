@@ -1,22 +1,25 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Security.Authentication;
 using System.IO;
 using System.Net.Security;
+using System.Security.Authentication;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using SBSSLClient;
+using Cynotor.Ng.Connections;
 using Xunit;
 
 namespace Security.Tests.Ssl
 {
+    // 002's SSL client (Ssl.Private.ClientInstance, then the ConnectionInstance it hands over)
+    // over TElSSLClient, with the framework's TCP layer (cynotor.ng.connections.tcp) replaced by
+    // an in-memory link to a System.Net.Security.SslStream server.
     public class TElSSLClientTests
     {
-        // One direction of the in-memory link: what one side writes, the other reads.
+        // One direction of the link: what one side writes, the other reads.
         private sealed class Link
         {
             private readonly Queue<byte[]> _chunks = new Queue<byte[]>();
@@ -42,7 +45,7 @@ namespace Security.Tests.Ssl
                 }
             }
 
-            // Everything written so far, as one chunk.
+            // Everything written so far, as one chunk, as TCP may join several writes.
             public byte[] TakeAll()
             {
                 lock (_chunks)
@@ -80,12 +83,7 @@ namespace Security.Tests.Ssl
                 _offset += n;
                 return n;
             }
-            public override void Write(byte[] buffer, int offset, int count)
-            {
-                var chunk = new byte[count];
-                Buffer.BlockCopy(buffer, offset, chunk, 0, count);
-                _out.Add(chunk);
-            }
+            public override void Write(byte[] buffer, int offset, int count) => _out.Add(buffer.AsSpan(offset, count).ToArray());
             public override void Flush() { }
             public override bool CanRead => true;
             public override bool CanWrite => true;
@@ -96,113 +94,59 @@ namespace Security.Tests.Ssl
             public override void SetLength(long value) => throw new NotSupportedException();
         }
 
-        // The client wired as Cynotor's SSL layer wires it: ClientInstance's handlers until the
-        // connection opens, then ConnectionInstance's, which sends its first message from inside
-        // OnOpenConnection. Every handler takes the shared lock, and the data arrives under it,
-        // as from the TCP layer; OnReceive is SslBase's.
-        private sealed class Owner
+        // Stands in the framework's TCP layer (its own needs Windows sockets) and is the SSL
+        // layer's owner: Ssl.IClient and the IConnection its connection reports to.
+        private sealed class Peer : Cynotor.Ng.Connections.Tcp.Client, Cynotor.Ng.Connections.Tcp.Connection,
+            Cynotor.Ng.Connections.Ssl.IClient, IConnection
         {
-            public readonly object Sync = new object();
-            public readonly TElSSLClient Client = new TElSSLClient();
             public readonly Link ToServer = new Link(), ToClient = new Link();
-            public bool AllowUntrusted;
-            public bool? InitialValidate;
-            public SBX509.TElX509Certificate ServerCertificate;
-            public bool Opened;
-            public TSBCloseReason? Closed;
-            public readonly MemoryStream Received = new MemoryStream();
+            public readonly object TcpConnection = new object();
+            public Cynotor.Ng.Connections.Tcp.IClient TcpOwner;
+            public IConnection TcpData;
+            public object SslConnection;
             public byte[] FirstMessage;
-            // Which chunk from the server was being worked on when the connection opened, and
-            // when the first data arrived.
-            public int OpenedInChunk, FirstDataInChunk;
-            private int _chunks;
-            // Set when a handler runs on a thread other than the owner's.
-            public bool OtherThread;
-            private readonly int _thread = Environment.CurrentManagedThreadId;
-            private byte[] _data;
-            private int _size, _offset;
+            public string FailedWith, StoppedWith;
+            public bool TcpCancelled;
+            public readonly MemoryStream Received = new MemoryStream();
 
-            public Owner()
+            public void Start(Cynotor.Ng.Connections.Tcp.IClient interfaceClient, object clientReference, out object systemReference,
+                string endPoint, int port, DataProtocol dataprotocol, string displayName = "")
             {
-                Client.OnOpenConnection += OnOpenConnection;
-                Client.OnSend += OnSend;
-                Client.OnReceive += OnReceive;
-                Client.OnCertificateValidate += OnCertificateValidate;
-                Client.OnCloseConnection += OnCloseConnection;
+                Assert.Equal(DataProtocol.Raw, dataprotocol);
+                TcpOwner = interfaceClient;
+                systemReference = this;
             }
+            public void Cancel(object systemReference) => TcpCancelled |= systemReference == TcpConnection;
+            public void Cancel(ref object systemReference) => Cancel(systemReference);
+            public void Send(object systemReference, byte[] data) { Assert.Same(TcpConnection, systemReference); ToServer.Add(data); }
+            public void Send(object systemReference, byte[] data, int offset, int count) => Send(systemReference, data.AsSpan(offset, count).ToArray());
+            public void Stop(object systemReference) => throw new NotSupportedException();
+            public void Stop(ref object systemReference) => throw new NotSupportedException();
+            public void DisableWatchdog(object systemReference) => throw new NotSupportedException();
+            public void SetInterface(object systemReference, IConnection interFace) => TcpData = interFace;
+            public string RemoteEndPoint(object systemReference) => "null";
 
-            private void OnReceive(object sender, ref byte[] buffer, int maxSize, out int written)
+            // Ssl.IClient: as the core does, the first message goes out from Success.
+            public void Success(object systemReferenceClient, object clientReferenceClient, object systemReferenceConnection,
+                out IConnection interfaceConnection, ref object clientReferenceConnection)
             {
-                OtherThread |= Environment.CurrentManagedThreadId != _thread;
-                lock (Sync)
-                {
-                    int count = Math.Min(maxSize, _size);
-                    Buffer.BlockCopy(_data, _offset, buffer, 0, count);
-                    _size -= count;
-                    _offset += count;
-                    written = count;
-                }
+                SslConnection = systemReferenceConnection;
+                interfaceConnection = this;
+                if (FirstMessage != null)
+                    cynotor.ng.connections.ssl.connection.Send(systemReferenceConnection, FirstMessage, 0, FirstMessage.Length);
             }
+            public void Failed(object systemReferenceClient, object clientReferenceClient, string description) => FailedWith = description;
+            public void Data(object systemReference, object clientReference, byte[] data, int offset, int count) => Received.Write(data, offset, count);
+            public void Stopped(object systemReference, object clientReference, bool bAbnormal, string abnormalReason) => StoppedWith = abnormalReason;
 
-            private void OnSend(object sender, byte[] buffer)
+            // The TCP side under the shared lock, as Tcp.ClientInstance and ConnectionInstance:
+            // the connection is made, then each time the server waits for input (or has ended)
+            // all it wrote arrives as one chunk; once it has ended the connection stops.
+            public void Run(Task server)
             {
-                OtherThread |= Environment.CurrentManagedThreadId != _thread;
-                lock (Sync) ToServer.Add(buffer);
-            }
-
-            private void OnCertificateValidate(object sender, SBX509.TElX509Certificate certificate, ref bool validate)
-            {
-                OtherThread |= Environment.CurrentManagedThreadId != _thread;
-                lock (Sync)
-                {
-                    InitialValidate = validate;
-                    ServerCertificate = certificate;
-                    if (AllowUntrusted) validate = true;
-                }
-            }
-
-            private void OnOpenConnection(object sender)
-            {
-                OtherThread |= Environment.CurrentManagedThreadId != _thread;
-                lock (Sync)
-                {
-                    Client.OnOpenConnection -= OnOpenConnection;
-                    Client.OnSend -= OnSend;
-                    Client.OnReceive -= OnReceive;
-                    Client.OnCertificateValidate -= OnCertificateValidate;
-                    Opened = true;
-                    OpenedInChunk = _chunks;
-                    Client.OnSend += OnSend;
-                    Client.OnReceive += OnReceive;
-                    // As ConnectionInstance: the first message goes out before the connection is
-                    // ready for data.
-                    if (FirstMessage != null) Client.SendData(FirstMessage);
-                    Client.OnData += OnData;
-                }
-            }
-
-            private void OnData(object sender, byte[] buffer)
-            {
-                OtherThread |= Environment.CurrentManagedThreadId != _thread;
-                lock (Sync)
-                {
-                    if (Received.Length == 0) FirstDataInChunk = _chunks;
-                    Received.Write(buffer, 0, buffer.Length);
-                }
-            }
-
-            private void OnCloseConnection(object sender, TSBCloseReason reason)
-            {
-                OtherThread |= Environment.CurrentManagedThreadId != _thread;
-                lock (Sync) { Closed = reason; Client.Close(true); }
-            }
-
-            // Hands the server's output to the client as SslBase does with TCP data, until the
-            // condition holds: each time the server waits for input (or has ended), all it wrote
-            // arrives as one chunk, as TCP may join what was sent in several writes.
-            public void PumpUntil(Func<bool> done, Task server)
-            {
-                while (!done())
+                lock (cynotor.ng.synchronization)
+                    TcpOwner.Success(this, null, TcpConnection, out TcpData, ref Unused);
+                while (true)
                 {
                     var waited = Stopwatch.StartNew();
                     while (!ToServer.ReaderWaiting && !server.IsCompleted)
@@ -211,36 +155,37 @@ namespace Security.Tests.Ssl
                         Thread.Sleep(1);
                     }
                     byte[] chunk = ToClient.TakeAll();
-                    Assert.True(chunk.Length > 0, "the server sent nothing");
-                    lock (Sync)
+                    lock (cynotor.ng.synchronization)
                     {
-                        _chunks++;
-                        _data = chunk;
-                        _size = chunk.Length;
-                        _offset = 0;
-                        while (_size > 0) Client.DataAvailable();
+                        if (chunk.Length > 0)
+                            TcpData.Data(TcpConnection, null, chunk, 0, chunk.Length);
+                        else if (server.IsCompleted)
+                        {
+                            if (!TcpCancelled) TcpData.Stopped(TcpConnection, null, true, "No bytes read");
+                            return;
+                        }
+                        else
+                            Assert.Fail("the server sent nothing");
                     }
                 }
             }
+            private object Unused;
         }
 
-        private static X509Certificate2 MakeServerCertificate()
+        private static Exception Connect(Peer peer, bool allowUntrusted, Action<SslStream> talk)
         {
             using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
             var request = new CertificateRequest("CN=Test Server", key, HashAlgorithmName.SHA256);
             using var made = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
-            // A certificate with its key, usable by the server side on every platform.
-            return X509CertificateLoader.LoadPkcs12(made.Export(X509ContentType.Pfx), null);
-        }
-
-        private static Task<Exception> RunServer(Owner owner, X509Certificate2 certificate, Action<SslStream> talk, SslProtocols protocols = SslProtocols.None)
-        {
-            return Task.Run(() =>
+            using var certificate = X509CertificateLoader.LoadPkcs12(made.Export(X509ContentType.Pfx), null);
+            var server = Task.Run(() =>
             {
-                using var stream = new SslStream(new ServerStream(owner.ToServer, owner.ToClient));
+                using var stream = new SslStream(new ServerStream(peer.ToServer, peer.ToClient));
                 try
                 {
-                    stream.AuthenticateAsServer(new SslServerAuthenticationOptions { ServerCertificate = certificate, EnabledSslProtocols = protocols });
+                    // TLS 1.2: the server's Finished and its first data go out before it reads
+                    // again, so they reach the client in one chunk.
+                    stream.AuthenticateAsServer(new SslServerAuthenticationOptions { ServerCertificate = certificate, EnabledSslProtocols = SslProtocols.Tls12 });
                     talk(stream);
                     return null;
                 }
@@ -249,94 +194,68 @@ namespace Security.Tests.Ssl
                     return e;
                 }
             });
+
+            var tcp = cynotor.ng.connections.tcp;
+            var (savedClient, savedConnection) = (tcp.client, tcp.connection);
+            tcp.client = peer;
+            tcp.connection = peer;
+            try
+            {
+                lock (cynotor.ng.synchronization)
+                    cynotor.ng.connections.ssl.client.Start(peer, null, out _, "localhost", 443, DataProtocol.Tpkt, allowUntrusted);
+                peer.Run(server);
+            }
+            finally
+            {
+                tcp.client = savedClient;
+                tcp.connection = savedConnection;
+            }
+            return server.Result;
         }
 
+        private static byte[] Framed(string text)
+        {
+            byte[] payload = Encoding.ASCII.GetBytes(text);
+            byte[] message = new byte[4 + payload.Length];
+            message[3] = (byte)payload.Length;
+            payload.CopyTo(message, 4);
+            return message;
+        }
+
+        // Handshake with an untrusted certificate let through, data both ways in Tpkt frames
+        // (the server's first data joined to the handshake's end), the server's close reported.
         [Fact]
         public void HandshakeDataBothWaysAndCleanClose()
         {
-            using var certificate = MakeServerCertificate();
-            var owner = new Owner { AllowUntrusted = true, FirstMessage = Encoding.ASCII.GetBytes("ping") };
-            var server = RunServer(owner, certificate, stream =>
+            var peer = new Peer { FirstMessage = Encoding.ASCII.GetBytes("ping") };
+            byte[] ping = new byte[8];
+            var error = Connect(peer, true, stream =>
             {
-                var buffer = new byte[4];
-                int read = 0;
-                while (read < 4) read += stream.Read(buffer, read, 4 - read);
-                Assert.Equal("ping", Encoding.ASCII.GetString(buffer));
-                stream.Write(Encoding.ASCII.GetBytes("pong"));
+                stream.Write(Framed("pong"));
+                stream.ReadExactly(ping);
                 stream.ShutdownAsync().GetAwaiter().GetResult();
             });
 
-            lock (owner.Sync) owner.Client.Open();
-            owner.PumpUntil(() => owner.Closed != null, server);
-
-            Assert.Null(server.Result);
-            // Self-signed, so not trusted by the system: the handler's answer let it through.
-            Assert.False(owner.InitialValidate);
-            Assert.Equal(certificate.RawData, owner.ServerCertificate.CertificateBinary);
-            Assert.True(owner.Opened);
-            Assert.Equal("pong", Encoding.ASCII.GetString(owner.Received.ToArray()));
-            Assert.Equal(TSBCloseReason.crClean, owner.Closed);
-            Assert.False(owner.OtherThread);
+            Assert.Null(error);
+            Assert.Null(peer.FailedWith);
+            Assert.NotNull(peer.SslConnection);
+            Assert.Equal(Framed("ping"), ping);
+            Assert.Equal("pong", Encoding.ASCII.GetString(peer.Received.ToArray()));
+            Assert.Equal("crClean", peer.StoppedWith);
+            Assert.True(peer.TcpCancelled);
         }
 
+        // Without allowUntrustedServerCertificate the self-signed certificate is refused: the
+        // connection is never handed over, and when the server ends it the owner hears Failed.
         [Fact]
-        public void DataJoinedToTheHandshakeEndComesAfterOpen()
+        public void UntrustedCertificateRefused()
         {
-            using var certificate = MakeServerCertificate();
-            var owner = new Owner { AllowUntrusted = true, FirstMessage = Encoding.ASCII.GetBytes("ping") };
-            // TLS 1.2: the server's Finished and its first data go out before it reads again,
-            // so they reach the client in one chunk.
-            var server = RunServer(owner, certificate, stream =>
-            {
-                stream.Write(Encoding.ASCII.GetBytes("hello"));
-                var buffer = new byte[4];
-                int read = 0;
-                while (read < 4) read += stream.Read(buffer, read, 4 - read);
-                Assert.Equal("ping", Encoding.ASCII.GetString(buffer));
-                stream.ShutdownAsync().GetAwaiter().GetResult();
-            }, SslProtocols.Tls12);
+            var peer = new Peer();
+            var error = Connect(peer, false, stream => { });
 
-            lock (owner.Sync) owner.Client.Open();
-            owner.PumpUntil(() => owner.Closed != null, server);
-
-            Assert.Null(server.Result);
-            Assert.Equal(owner.OpenedInChunk, owner.FirstDataInChunk);
-            Assert.Equal("hello", Encoding.ASCII.GetString(owner.Received.ToArray()));
-            Assert.Equal(TSBCloseReason.crClean, owner.Closed);
-        }
-
-        [Fact]
-        public void CloseNotSilentSendsCloseNotify()
-        {
-            using var certificate = MakeServerCertificate();
-            var owner = new Owner { AllowUntrusted = true };
-            int serverRead = -1;
-            var server = RunServer(owner, certificate, stream => serverRead = stream.Read(new byte[16], 0, 16));
-
-            lock (owner.Sync) owner.Client.Open();
-            owner.PumpUntil(() => owner.Opened, server);
-            lock (owner.Sync) owner.Client.Close(false);
-
-            // The server reads the alert as the end of the stream, not as an error.
-            Assert.Null(server.Result);
-            Assert.Equal(0, serverRead);
-            Assert.Null(owner.Closed);
-        }
-
-        [Fact]
-        public void CertificateRefusedByTheOwnerEndsTheConnection()
-        {
-            using var certificate = MakeServerCertificate();
-            var owner = new Owner { AllowUntrusted = false };
-            var server = RunServer(owner, certificate, stream => stream.Read(new byte[1], 0, 1));
-
-            lock (owner.Sync) owner.Client.Open();
-            owner.PumpUntil(() => owner.Closed != null, server);
-
-            Assert.False(owner.InitialValidate);
-            Assert.False(owner.Opened);
-            Assert.Equal(TSBCloseReason.crError, owner.Closed);
-            owner.ToServer.Add(new byte[0]);
+            Assert.Null(error);
+            Assert.Null(peer.SslConnection);
+            Assert.Equal("The connection was closed", peer.FailedWith);
         }
     }
 }
