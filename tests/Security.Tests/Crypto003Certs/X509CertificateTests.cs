@@ -12,6 +12,9 @@ namespace Security.Tests.Crypto003Certs
         private static readonly DateTimeOffset NotBefore = new DateTimeOffset(2024, 1, 1, 0, 0, 0, TimeSpan.Zero);
         private static readonly DateTimeOffset NotAfter = new DateTimeOffset(2030, 1, 1, 0, 0, 0, TimeSpan.Zero);
 
+        // From 2050 on the date is a GeneralizedTime.
+        private static readonly DateTimeOffset Late = new DateTimeOffset(2051, 6, 7, 8, 9, 10, TimeSpan.Zero);
+
         // What the SSL client's certificate check and the OCSP client read from a certificate
         // .NET made; saved, it is the same DER. A serial whose top bit is set keeps a leading
         // zero and fails the signature once changed; data that is no certificate is refused and
@@ -22,12 +25,12 @@ namespace Security.Tests.Crypto003Certs
             using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
             var name = new X500DistinguishedName("CN=Test Server, O=Security");
             using var made = new CertificateRequest(name, key, HashAlgorithmName.SHA256)
-                .Create(name, X509SignatureGenerator.CreateForECDsa(key), NotBefore, NotAfter, new byte[] { 0x05, 0x01, 0x02 });
+                .Create(name, X509SignatureGenerator.CreateForECDsa(key), NotBefore, Late, new byte[] { 0x05, 0x01, 0x02 });
             var cert = new TElX509Certificate(null);
             cert.LoadFromBuffer(made.RawData);
 
             Assert.Equal(NotBefore.UtcDateTime, cert.ValidFrom);
-            Assert.Equal(NotAfter.UtcDateTime, cert.ValidTo);
+            Assert.Equal(Late.UtcDateTime, cert.ValidTo);
             Assert.Equal(3, cert.Version);
             Assert.Equal(new byte[] { 0x05, 0x01, 0x02 }, cert.SerialNumber);
             Assert.True(cert.SelfSigned);

@@ -16,7 +16,7 @@ namespace Security.Tests.Crypto003Formats
 			Request.IncludeKeysInResponse = false;
 			TElDCBatchMessage Batch = new TElDCBatchMessage();
 			Batch.Add(Request, true);
-			Batch.Add(new TElDCErrorMessage(Request), false);
+			Batch.Add(new TElDCOperationResponseMessage(Request), false);
 
 			TElDCNode Node = new TElDCNode();
 			Batch.SaveToNode(Node);
@@ -29,8 +29,8 @@ namespace Security.Tests.Crypto003Formats
 			Assert.Equal("op-7", Back.OperationID);
 			Assert.Equal(new byte[] { 0x01, 0xAB, 0xFF }, Back.Source);
 			Assert.False(Back.IncludeKeysInResponse);
-			// The error message answering the request carries its name.
-			Assert.Equal("sign-1", Assert.IsType<TElDCErrorMessage>(Loaded[1]).Name);
+			// The response answering the request carries its name.
+			Assert.Equal("sign-1", Assert.IsType<TElDCOperationResponseMessage>(Loaded[1]).Name);
 		}
 
 		[Fact]

@@ -1,10 +1,3 @@
-using System;
-using System.Text;
-using Org.BouncyCastle.Crypto.Digests;
-using Org.BouncyCastle.Crypto.Engines;
-using Org.BouncyCastle.Crypto.Parameters;
-using SBGOST2814789;
-using SBGOST341194;
 using Xunit;
 
 namespace Security.Tests.Crypto003Gost
