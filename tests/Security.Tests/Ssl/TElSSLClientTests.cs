@@ -17,6 +17,8 @@ namespace Security.Tests.Ssl
     // 002's SSL client (Ssl.Private.ClientInstance, then the ConnectionInstance it hands over)
     // over TElSSLClient, with the framework's TCP layer (cynotor.ng.connections.tcp) replaced by
     // an in-memory link to a System.Net.Security.SslStream server.
+    // Swaps the framework's TCP layer, which the core's connection tests swap too: one at a time with them.
+    [Collection("SharedEncodeBuffer")]
     public class TElSSLClientTests
     {
         // One direction of the link: what one side writes, the other reads.
