@@ -268,11 +268,6 @@ namespace SBCryptoProvBuiltInPKI
 		{
 			internal static new readonly MetaClass fInstance = new MetaClass();
 
-			public static new MetaClass Instance
-			{
-				get { return fInstance; }
-			}
-
 			public override Type ActualType
 			{
 				get { return typeof(TElBuiltInDHCryptoKey); }

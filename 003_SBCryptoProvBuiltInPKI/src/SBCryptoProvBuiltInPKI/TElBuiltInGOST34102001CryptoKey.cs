@@ -174,11 +174,6 @@ namespace SBCryptoProvBuiltInPKI
 		{
 			internal static new readonly TElBuiltInGOST34102001CryptoKey.MetaClass fInstance = new TElBuiltInGOST34102001CryptoKey.MetaClass();
 
-			public static new TElBuiltInGOST34102001CryptoKey.MetaClass Instance
-			{
-				get { return fInstance; }
-			}
-
 			public override Type ActualType
 			{
 				get { return typeof(TElBuiltInGOST34102001CryptoKey); }

@@ -182,16 +182,6 @@ namespace SBCryptoProvBuiltInPKI
 			set { FInputIsHash = value; }
 		}
 
-		public bool SupportsEncryption
-		{
-			get { return GetSupportsEncryption(); }
-		}
-
-		public bool SupportsSigning
-		{
-			get { return GetSupportsSigning(); }
-		}
-
 		public virtual MetaClass GetMetaClass()
 		{
 			return MetaClass.Instance;

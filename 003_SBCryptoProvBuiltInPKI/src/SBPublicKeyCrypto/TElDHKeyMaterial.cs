@@ -92,11 +92,6 @@ namespace SBPublicKeyCrypto
 		{
 			internal static new readonly TElDHKeyMaterial.MetaClass fInstance = new TElDHKeyMaterial.MetaClass();
 
-			public static new TElDHKeyMaterial.MetaClass Instance
-			{
-				get { return fInstance; }
-			}
-
 			public override Type ActualType
 			{
 				get { return typeof(TElDHKeyMaterial); }

@@ -172,18 +172,6 @@ namespace SBPublicKeyCrypto
 				FHashAlg = HashAlg;
 		}
 
-		public override void SaveParameters(TElAlgorithmIdentifier AlgorithmIdentifier)
-		{
-			if (!MetaClass.fInstance.IsAlgorithmSupported(AlgorithmIdentifier.Algorithm))
-				throw new EElPublicKeyCryptoError(__Global.SInvalidAlgorithmIdentifier);
-		}
-
-		public bool PlainECDSA
-		{
-			get { return FPlainECDSA; }
-			set { FPlainECDSA = value; }
-		}
-
 		public override TElPublicKeyCrypto.MetaClass GetMetaClass()
 		{
 			return TElECDSAPublicKeyCrypto.MetaClass.fInstance;

@@ -93,11 +93,6 @@ namespace SBPublicKeyCrypto
 		{
 			internal static new readonly TElECKeyMaterial.MetaClass fInstance = new TElECKeyMaterial.MetaClass();
 
-			public static new TElECKeyMaterial.MetaClass Instance
-			{
-				get { return fInstance; }
-			}
-
 			public override Type ActualType
 			{
 				get { return typeof(TElECKeyMaterial); }

@@ -92,11 +92,6 @@ namespace SBPublicKeyCrypto
 		{
 			internal static new readonly TElElGamalKeyMaterial.MetaClass fInstance = new TElElGamalKeyMaterial.MetaClass();
 
-			public static new TElElGamalKeyMaterial.MetaClass Instance
-			{
-				get { return fInstance; }
-			}
-
 			public override Type ActualType
 			{
 				get { return typeof(TElElGamalKeyMaterial); }

@@ -188,12 +188,6 @@ namespace SBPublicKeyCrypto
 				throw new EElPublicKeyCryptoError(__Global.SInvalidAlgorithmIdentifier);
 		}
 
-		public override void SaveParameters(TElAlgorithmIdentifier AlgorithmIdentifier)
-		{
-			if (!MetaClass.fInstance.IsAlgorithmSupported(AlgorithmIdentifier.Algorithm))
-				throw new EElPublicKeyCryptoError(__Global.SInvalidAlgorithmIdentifier);
-		}
-
 		public override TElPublicKeyCrypto.MetaClass GetMetaClass()
 		{
 			return TElElGamalPublicKeyCrypto.MetaClass.fInstance;

@@ -119,11 +119,6 @@ namespace SBPublicKeyCrypto
 		{
 			internal static new readonly TElGOST2001KeyMaterial.MetaClass fInstance = new TElGOST2001KeyMaterial.MetaClass();
 
-			public static new TElGOST2001KeyMaterial.MetaClass Instance
-			{
-				get { return fInstance; }
-			}
-
 			public override Type ActualType
 			{
 				get { return typeof(TElGOST2001KeyMaterial); }

@@ -217,12 +217,6 @@ namespace SBPublicKeyCrypto
 				throw new EElPublicKeyCryptoError(__Global.SInvalidAlgorithmIdentifier);
 		}
 
-		public override void SaveParameters(TElAlgorithmIdentifier AlgorithmIdentifier)
-		{
-			if (!MetaClass.fInstance.IsAlgorithmSupported(AlgorithmIdentifier.Algorithm))
-				throw new EElPublicKeyCryptoError(__Global.SInvalidAlgorithmIdentifier);
-		}
-
 		public byte[] UKM
 		{
 			get { return FUKM; }

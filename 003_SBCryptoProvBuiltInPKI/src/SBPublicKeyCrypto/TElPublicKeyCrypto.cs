@@ -50,10 +50,6 @@ namespace SBPublicKeyCrypto
 			FAsyncOperationError = "";
 		}
 
-		protected TElPublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) : this(null, CryptoProvider)
-		{
-		}
-
 		protected TElPublicKeyCrypto() : this(null, null)
 		{
 		}
@@ -301,19 +297,6 @@ namespace SBPublicKeyCrypto
 			EndOperation(ref OutBuffer, OutIndex, ref OutSize);
 		}
 
-		public void Sign(byte[] InBuffer, int InIndex, int InSize, ref byte[] OutBuffer, int OutIndex, ref int OutSize)
-		{
-			if (!GetSupportsSigning())
-				throw new EElPublicKeyCryptoError(__Global.SNotASigningAlgorithm);
-			if (IsSizeQuery(InBuffer, InIndex, InSize, TSBPublicKeyOperation.pkoSign, ref OutSize))
-				return;
-			BeginOperation(null);
-			SignInit(false);
-			SignUpdate(InBuffer, InIndex, InSize);
-			SignFinal();
-			EndOperation(ref OutBuffer, OutIndex, ref OutSize);
-		}
-
 		public void SignDetached(byte[] InBuffer, int InIndex, int InSize, ref byte[] OutBuffer, int OutIndex, ref int OutSize)
 		{
 			if (!GetSupportsSigning())
@@ -327,23 +310,6 @@ namespace SBPublicKeyCrypto
 			EndOperation(ref OutBuffer, OutIndex, ref OutSize);
 		}
 
-		/// <summary>
-		/// Verifies an enveloping signature and gives the signed data in OutBuffer.
-		/// </summary>
-		public TSBPublicKeyVerificationResult Verify(byte[] InBuffer, int InIndex, int InSize, ref byte[] OutBuffer, int OutIndex, ref int OutSize)
-		{
-			if (!GetSupportsSigning())
-				throw new EElPublicKeyCryptoError(__Global.SNotASigningAlgorithm);
-			if (IsSizeQuery(InBuffer, InIndex, InSize, TSBPublicKeyOperation.pkoVerify, ref OutSize))
-				return TSBPublicKeyVerificationResult.pkvrFailure;
-			BeginOperation(null);
-			VerifyInit(false, null, 0, 0);
-			VerifyUpdate(InBuffer, InIndex, InSize);
-			TSBPublicKeyVerificationResult Result = VerifyFinal();
-			EndOperation(ref OutBuffer, OutIndex, ref OutSize);
-			return Result;
-		}
-
 		public TSBPublicKeyVerificationResult VerifyDetached(byte[] InBuffer, int InIndex, int InSize, byte[] SigBuffer, int SigIndex, int SigSize)
 		{
 			if (!GetSupportsSigning())
@@ -354,40 +320,6 @@ namespace SBPublicKeyCrypto
 			TSBPublicKeyVerificationResult Result = VerifyFinal();
 			FOutputSpool = null;
 			return Result;
-		}
-
-		#endregion
-
-		#region Stream operations
-
-		public void Encrypt(Stream InStream, Stream OutStream, int Count = 0)
-		{
-			InternalEncrypt(InStream, OutStream, Count);
-		}
-
-		public void Decrypt(Stream InStream, Stream OutStream, int Count = 0)
-		{
-			InternalDecrypt(InStream, OutStream, Count);
-		}
-
-		public void Sign(Stream InStream, Stream OutStream, int Count = 0)
-		{
-			InternalSign(InStream, OutStream, Count);
-		}
-
-		public void SignDetached(Stream InStream, Stream OutStream, int Count = 0)
-		{
-			InternalSignDetached(InStream, OutStream, Count);
-		}
-
-		public TSBPublicKeyVerificationResult Verify(Stream InStream, Stream OutStream, int Count = 0)
-		{
-			return InternalVerify(InStream, OutStream, Count);
-		}
-
-		public TSBPublicKeyVerificationResult VerifyDetached(Stream InStream, Stream SigStream, int InCount = 0, int SigCount = 0)
-		{
-			return InternalVerifyDetached(InStream, SigStream, InCount, SigCount);
 		}
 
 		#endregion
@@ -543,43 +475,6 @@ namespace SBPublicKeyCrypto
 		{
 			get { return FHashAlg; }
 			set { FHashAlg = value; }
-		}
-
-		public TSBPublicKeyCryptoEncoding InputEncoding
-		{
-			get { return FInputEncoding; }
-			set { FInputEncoding = value; }
-		}
-
-		public TSBPublicKeyCryptoEncoding OutputEncoding
-		{
-			get { return FOutputEncoding; }
-			set { FOutputEncoding = value; }
-		}
-
-		public bool SupportsEncryption
-		{
-			get { return GetSupportsEncryption(); }
-		}
-
-		public bool SupportsSigning
-		{
-			get { return GetSupportsSigning(); }
-		}
-
-		public bool Busy
-		{
-			get { return FBusy; }
-		}
-
-		public TElCustomCryptoProvider CryptoProvider
-		{
-			get { return FCryptoProvider; }
-		}
-
-		public TElCustomCryptoProviderManager CryptoProviderManager
-		{
-			get { return FCryptoProviderManager; }
 		}
 
 		public abstract TElPublicKeyCrypto.MetaClass GetMetaClass();

@@ -15,10 +15,6 @@ namespace SBPublicKeyCrypto
 		protected TElCustomCryptoProvider FCryptoProvider;
 		protected TElCustomCryptoProviderManager FCryptoProviderManager;
 
-		public TElPublicKeyCryptoFactory() : this((TElCustomCryptoProviderManager)null, null)
-		{
-		}
-
 		public TElPublicKeyCryptoFactory(TElCustomCryptoProvider CryptoProvider) : this(null, CryptoProvider)
 		{
 		}
@@ -64,38 +60,6 @@ namespace SBPublicKeyCrypto
 					return (TElPublicKeyCrypto)Cls.@new(Alg, FCryptoProviderManager, FCryptoProvider);
 			}
 			return null;
-		}
-
-		public bool IsAlgorithmSupported(byte[] OID)
-		{
-			foreach (TElPublicKeyCrypto.MetaClass Cls in FRegisteredClasses)
-			{
-				if (Cls.IsAlgorithmSupported(OID))
-					return true;
-			}
-			return false;
-		}
-
-		public bool IsAlgorithmSupported(int Alg)
-		{
-			foreach (TElPublicKeyCrypto.MetaClass Cls in FRegisteredClasses)
-			{
-				if (Cls.IsAlgorithmSupported(Alg))
-					return true;
-			}
-			return false;
-		}
-
-		public TElCustomCryptoProvider CryptoProvider
-		{
-			get { return FCryptoProvider; }
-			set { FCryptoProvider = value; }
-		}
-
-		public TElCustomCryptoProviderManager CryptoProviderManager
-		{
-			get { return FCryptoProviderManager; }
-			set { FCryptoProviderManager = value; }
 		}
 	}
 }

@@ -90,16 +90,6 @@ namespace SBPublicKeyCrypto
 			get { return FKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_M, EmptyBuffer()); }
 		}
 
-		public byte[] PublicExponent
-		{
-			get { return FKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_E, EmptyBuffer()); }
-		}
-
-		public byte[] PrivateExponent
-		{
-			get { return FKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_D, EmptyBuffer()); }
-		}
-
 		public TSBRSAKeyFormat KeyFormat
 		{
 			get
@@ -274,11 +264,6 @@ namespace SBPublicKeyCrypto
 			get { return FKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_G, EmptyBuffer()); }
 		}
 
-		public byte[] Y
-		{
-			get { return FKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Y, EmptyBuffer()); }
-		}
-
 		public byte[] X
 		{
 			get { return FKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_X, EmptyBuffer()); }
@@ -309,11 +294,6 @@ namespace SBPublicKeyCrypto
 		public new class MetaClass : TElPublicKeyMaterial.MetaClass
 		{
 			internal static new readonly TElDSAKeyMaterial.MetaClass fInstance = new TElDSAKeyMaterial.MetaClass();
-
-			public static new TElDSAKeyMaterial.MetaClass Instance
-			{
-				get { return fInstance; }
-			}
 
 			public override Type ActualType
 			{

@@ -252,15 +252,6 @@ namespace SBPublicKeyCrypto
 				FHashAlg = HashAlg;
 		}
 
-		/// <summary>
-		/// Nothing is written to the identifier; only its algorithm is checked.
-		/// </summary>
-		public override void SaveParameters(TElAlgorithmIdentifier AlgorithmIdentifier)
-		{
-			if (!MetaClass.fInstance.IsAlgorithmSupported(AlgorithmIdentifier.Algorithm))
-				throw new EElPublicKeyCryptoError(__Global.SInvalidAlgorithmIdentifier);
-		}
-
 		public TSBRSAPublicKeyCryptoType CryptoType
 		{
 			get { return FCryptoType; }

@@ -73,10 +73,10 @@ namespace Security.Tests.Crypto003PublicKey
             Assert.Equal(128, sig.Length);
             Assert.Equal(TSBPublicKeyVerificationResult.pkvrSuccess, Crypto().VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
 
-            // The platform's RSA, given the library's public numbers, accepts the same signature.
+            // The platform's RSA, given the library's modulus and its exponent 65537, accepts the same signature.
             using (var rsa = RSA.Create())
             {
-                rsa.ImportParameters(new RSAParameters { Modulus = Key.Value.PublicModulus, Exponent = Key.Value.PublicExponent });
+                rsa.ImportParameters(new RSAParameters { Modulus = Key.Value.PublicModulus, Exponent = new byte[] { 1, 0, 1 } });
                 Assert.True(rsa.VerifyData(data, sig, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
             }
         }
@@ -284,7 +284,7 @@ namespace Security.Tests.Crypto003PublicKey
             }
             byte[] Agree(SBCryptoProv.TElCustomCryptoKey key, byte[] peerPoint)
             {
-                var ctx = prov.DecryptInit(SBConstants.__Global.SB_ALGORITHM_PK_ECDH, 0, key);
+                var ctx = prov.DecryptInit(0x7409, 0, key);
                 byte[] none = new byte[0];
                 int n = 0;
                 prov.DecryptUpdate(ctx, peerPoint, 0, peerPoint.Length, ref none, 0, ref n);
