@@ -58,11 +58,6 @@ namespace SBDC
 
 		protected string FName;
 
-		protected internal static string GetMessageTypeID()
-		{
-			return TElDCBaseMessage.MetaClass.fInstance.GetMessageTypeID();
-		}
-
 		protected virtual void CustomSaveToNode(TElDCNode Node)
 		{
 		}
@@ -178,23 +173,9 @@ namespace SBDC
 			{
 				return new TElDCUnsupportedMessage();
 			}
-
-			public override Object @new(TElDCBaseMessage OrigMessage)
-			{
-				return new TElDCUnsupportedMessage(OrigMessage);
-			}
-		}
-
-		protected internal new static string GetMessageTypeID()
-		{
-			return TElDCUnsupportedMessage.MetaClass.fInstance.GetMessageTypeID();
 		}
 
 		public TElDCUnsupportedMessage() : base()
-		{
-		}
-
-		public TElDCUnsupportedMessage(TElDCBaseMessage OrigMessage) : base(OrigMessage)
 		{
 		}
 
@@ -261,23 +242,9 @@ namespace SBDC
 			{
 				return new TElDCErrorMessage();
 			}
-
-			public override Object @new(TElDCBaseMessage OrigMessage)
-			{
-				return new TElDCErrorMessage(OrigMessage);
-			}
-		}
-
-		protected internal new static string GetMessageTypeID()
-		{
-			return TElDCErrorMessage.MetaClass.fInstance.GetMessageTypeID();
 		}
 
 		public TElDCErrorMessage() : base()
-		{
-		}
-
-		public TElDCErrorMessage(TElDCBaseMessage OrigMessage) : base(OrigMessage)
 		{
 		}
 

@@ -162,11 +162,6 @@ namespace SBGOST2814789
 			{
 				get { return fInstance; }
 			}
-
-			public override Type ActualType
-			{
-				get { return typeof(TElGOST); }
-			}
 		}
 	}
 

@@ -169,11 +169,6 @@ namespace SBGOSTCommon
 		{
 			internal static readonly MetaClass fInstance = new MetaClass();
 
-			public static MetaClass Instance
-			{
-				get { return fInstance; }
-			}
-
 			public virtual Type ActualType
 			{
 				get { return typeof(TElGOSTBase); }

@@ -50,11 +50,6 @@ namespace SBHashFunction
 			Setup(Algorithm, null, Key != null ? Key.FKey : null, null, Manager, CryptoProvider);
 		}
 
-		public TElHashFunction(byte[] OID, TElHMACKeyMaterial Key, TElCustomCryptoProviderManager Manager = null, TElCustomCryptoProvider CryptoProvider = null)
-		{
-			Setup(SBConstants.__Global.GetAlgorithmByOID(OID, false), OID, Key != null ? Key.FKey : null, null, Manager, CryptoProvider);
-		}
-
 		void Setup(int Algorithm, byte[] AlgOID, TElCustomCryptoKey Key, TElCPParameters Params, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider)
 		{
 			FAlgorithm = Algorithm;
@@ -87,11 +82,6 @@ namespace SBHashFunction
 		public void Update(byte[] Buffer, int StartIndex, int Count)
 		{
 			FCryptoProvider.HashUpdate(FContext, Buffer, StartIndex, Count, FParams, null, null);
-		}
-
-		public void Update(byte[] Buffer)
-		{
-			Update(Buffer, 0, Buffer != null ? Buffer.Length : 0);
 		}
 
 		/// <summary>
@@ -144,16 +134,6 @@ namespace SBHashFunction
 			if (Result < 0)
 				throw new EElHashFunctionUnsupportedError(string.Format("Unsupported hash algorithm {0}", Algorithm));
 			return Result;
-		}
-
-		public int Algorithm
-		{
-			get { return FAlgorithm; }
-		}
-
-		public TElCustomCryptoProvider CryptoProvider
-		{
-			get { return FCryptoProvider; }
 		}
 	}
 }

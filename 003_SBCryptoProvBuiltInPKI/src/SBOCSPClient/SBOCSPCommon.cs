@@ -41,10 +41,6 @@ namespace SBOCSPCommon
 		}
 	}
 
-	public class Unit : __Global
-	{
-	}
-
 	/// <summary>What OCSP clients and servers share: the requestor name, whether certificates go with a signed message, and the signing-certificate request.</summary>
 	public class TElOCSPClass : TSBControlBase
 	{
@@ -65,14 +61,6 @@ namespace SBOCSPCommon
 			base.Destroy();
 		}
 
-		public TElGeneralName RequestorName { get { return FRequestorName; } }
-
 		public bool IncludeCertificates { get { return FIncludeCertificates; } set { FIncludeCertificates = value; } }
-
-		public event TSBOCSPCertificateNeededEvent OnCertificateNeeded
-		{
-			add { FOnCertificateNeeded = (TSBOCSPCertificateNeededEvent)Delegate.Combine(FOnCertificateNeeded, value); }
-			remove { FOnCertificateNeeded = (TSBOCSPCertificateNeededEvent)Delegate.Remove(FOnCertificateNeeded, value); }
-		}
 	}
 }

@@ -6,10 +6,6 @@ namespace SBOCSPClient
 		public abstract bool SupportsLocation(string URI);
 
 		public abstract TElOCSPClient GetClientInstance(object Validator);
-
-		protected TElCustomOCSPClientFactory()
-		{
-		}
 	}
 
 	/// <summary>
@@ -44,16 +40,6 @@ namespace SBOCSPClient
 					return Factory.GetClientInstance(Validator);
 			}
 			return null;
-		}
-
-		public void RegisterOCSPClientFactory(TElCustomOCSPClientFactory Factory)
-		{
-			FFactoryList.Add(Factory);
-		}
-
-		public void UnregisterOCSPClientFactory(TElCustomOCSPClientFactory Factory)
-		{
-			FFactoryList.Remove(Factory);
 		}
 	}
 }

@@ -26,15 +26,6 @@ namespace SBPKIAsync
 		internal TLInt FKInv;
 		internal TLInt FYK;
 
-		internal TElPublicKeyComputationToken(TSBPublicKeyComputationTokenType TokenType)
-		{
-			FTokenType = TokenType;
-			SBMath.__Global.LCreate(out FModulus);
-			SBMath.__Global.LCreate(out FR);
-			SBMath.__Global.LCreate(out FKInv);
-			SBMath.__Global.LCreate(out FYK);
-		}
-
 		public override void Destroy()
 		{
 			SBMath.__Global.LDestroy(ref FModulus);

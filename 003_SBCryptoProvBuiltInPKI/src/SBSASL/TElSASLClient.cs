@@ -54,16 +54,6 @@ namespace SBSASL
 			}
 		}
 
-		public bool Complete
-		{
-			get { return GetComplete(); }
-		}
-
-		public string MechanismName
-		{
-			get { return GetMechanismName(); }
-		}
-
 		public virtual TElSASLClient.MetaClass GetMetaClass()
 		{
 			return TElSASLClient.MetaClass.fInstance;
@@ -83,11 +73,6 @@ namespace SBSASL
 			{
 			}
 
-			static public MetaClass Instance
-			{
-				get { return fInstance; }
-			}
-
 			public virtual Type ActualType
 			{
 				get { return typeof(TElSASLClient); }
@@ -102,15 +87,7 @@ namespace SBSASL
 
 	public class EElSASLError : SBUtils.ESecureBlackboxError
 	{
-		public EElSASLError(string Message) : base(Message)
-		{
-		}
-
 		public EElSASLError(string Message, int Code, int Fake = 0) : base(Message, Code, Fake)
-		{
-		}
-
-		public EElSASLError(string Message, int Code, bool InsertCodeToErrorMessage, int Fake = 0) : base(Message, Code, InsertCodeToErrorMessage, Fake)
 		{
 		}
 	}

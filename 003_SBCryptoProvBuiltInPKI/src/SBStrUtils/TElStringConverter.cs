@@ -43,17 +43,5 @@ namespace SBStrUtils
 		{
 			return Source == null ? String.Empty : Encoding.Unicode.GetString(Source, 0, Source.Length);
 		}
-
-		public string DefCharset
-		{
-			get
-			{
-				return FDefCharset;
-			}
-			set
-			{
-				SetDefCharset(value);
-			}
-		}
 	}
 }

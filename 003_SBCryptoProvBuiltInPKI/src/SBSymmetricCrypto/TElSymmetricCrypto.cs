@@ -30,12 +30,6 @@ namespace SBSymmetricCrypto
 		{
 		}
 
-		public TElSymmetricCrypto(byte[] AlgOID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) :
-			this(SBConstants.__Global.GetAlgorithmByOID(AlgOID, false), Mode, null, CryptoProvider)
-		{
-			FAlgOID = AlgOID;
-		}
-
 		public TElSymmetricCrypto(int AlgID, TSBSymmetricCryptoMode Mode, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider)
 		{
 			FAlgorithm = AlgID;
@@ -222,16 +216,6 @@ namespace SBSymmetricCrypto
 			set { FPadding = value; }
 		}
 
-		public TSBSymmetricCryptoMode Mode
-		{
-			get { return FMode; }
-		}
-
-		public int Algorithm
-		{
-			get { return FAlgorithm; }
-		}
-
 		public int KeySize
 		{
 			get { return FKeySize; }
@@ -240,11 +224,6 @@ namespace SBSymmetricCrypto
 		public int BlockSize
 		{
 			get { return FBlockSize; }
-		}
-
-		public TElCustomCryptoProvider CryptoProvider
-		{
-			get { return FCryptoProvider; }
 		}
 
 		public event TSBProgressEvent OnProgress
@@ -317,17 +296,6 @@ namespace SBSymmetricCrypto
 		{
 		}
 
-		public TElSymmetricCryptoFactory(TElCustomCryptoProvider CryptoProvider)
-		{
-			FCryptoProvider = CryptoProvider;
-		}
-
-		public TElSymmetricCryptoFactory(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider = null)
-		{
-			FCryptoProviderManager = Manager;
-			FCryptoProvider = CryptoProvider;
-		}
-
 		/// <summary>
 		/// Key and block sizes in bytes as the provider (or the manager's providers) give them;
 		/// false when no provider knows the algorithm.
@@ -362,11 +330,6 @@ namespace SBSymmetricCrypto
 			return GetLengths(Algorithm, FCryptoProviderManager, FCryptoProvider, ref KeyLen, ref BlockLen);
 		}
 
-		public bool GetDefaultKeyAndBlockLengths(byte[] OID, ref int KeyLen, ref int BlockLen)
-		{
-			return GetDefaultKeyAndBlockLengths(SBConstants.__Global.GetAlgorithmByOID(OID, false), ref KeyLen, ref BlockLen);
-		}
-
 		/// <summary>
 		/// The crypto object, or null for an algorithm no provider supports.
 		/// </summary>
@@ -384,12 +347,6 @@ namespace SBSymmetricCrypto
 			return CreateInstance(SBConstants.__Global.GetAlgorithmByOID(OID, false), Mode);
 		}
 
-		public TElCustomCryptoProvider CryptoProvider
-		{
-			get { return FCryptoProvider; }
-			set { FCryptoProvider = value; }
-		}
-
 		public TElCustomCryptoProviderManager CryptoProviderManager
 		{
 			get { return FCryptoProviderManager; }
@@ -400,10 +357,6 @@ namespace SBSymmetricCrypto
 	public class EElSymmetricCryptoError : ESecureBlackboxError
 	{
 		public EElSymmetricCryptoError(string Message) : base(Message)
-		{
-		}
-
-		public EElSymmetricCryptoError(string Message, int Code, int Fake = 0) : base(Message, Code, Fake)
 		{
 		}
 	}

@@ -17,11 +17,6 @@ namespace SBThreading
 		}
 	}
 
-	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class Unit : __Global
-	{
-	}
-
 	/// <summary>
 	/// A worker that runs Execute on a thread of its own. Created suspended, it starts on Resume;
 	/// Terminate only sets Terminated, which Execute is expected to poll.
@@ -72,18 +67,6 @@ namespace SBThreading
 			FTerminated = true;
 		}
 
-		/// <summary>
-		/// Waits until Execute has returned (at once for a thread never started).
-		/// </summary>
-		public void WaitFor()
-		{
-			Task t;
-			lock (FLock)
-				t = FTask;
-			if (t != null)
-				t.Wait();
-		}
-
 		public bool Terminated
 		{
 			get { return FTerminated; }
@@ -108,11 +91,6 @@ namespace SBThreading
 
 			public MetaClass()
 			{
-			}
-
-			public static MetaClass Instance
-			{
-				get { return fInstance; }
 			}
 
 			public virtual Type ActualType

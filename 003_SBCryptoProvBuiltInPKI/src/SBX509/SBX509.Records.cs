@@ -7,8 +7,6 @@ namespace SBX509
 	/// </summary>
 	public struct TValidity
 	{
-		public DateTime NotBefore;
-		public DateTime NotAfter;
 	}
 
 	/// <summary>

@@ -13,17 +13,6 @@ namespace SBX509
 			}
 		}
 
-		/// <summary>
-		/// The usual parts of the issuer's name.
-		/// </summary>
-		public TName IssuerName
-		{
-			get
-			{
-				return NameOf(IssuerRDN);
-			}
-		}
-
 		private static TName NameOf(SBRDN.TElRelativeDistinguishedName RDN)
 		{
 			TName result = new TName();

@@ -294,13 +294,6 @@ namespace SBX509Ext
 			base.Destroy();
 		}
 
-		public void Assign(TElGeneralNames Source)
-		{
-			Clear();
-			for (int i = 0; i < Source.Count; i++)
-				get_Names(Add()).Assign(Source.get_Names(i));
-		}
-
 		public bool Equals(TElGeneralNames Other)
 		{
 			if (Other == null || Other.Count != Count)

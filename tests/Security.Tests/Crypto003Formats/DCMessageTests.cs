@@ -16,7 +16,7 @@ namespace Security.Tests.Crypto003Formats
 			Request.IncludeKeysInResponse = false;
 			TElDCBatchMessage Batch = new TElDCBatchMessage();
 			Batch.Add(Request, true);
-			Batch.Add(new TElDCErrorMessage(Request), false);
+			Batch.Add(new TElDCErrorMessage { Name = Request.Name }, false);
 
 			TElDCNode Node = new TElDCNode();
 			Batch.SaveToNode(Node);
@@ -29,7 +29,7 @@ namespace Security.Tests.Crypto003Formats
 			Assert.Equal("op-7", Back.OperationID);
 			Assert.Equal(new byte[] { 0x01, 0xAB, 0xFF }, Back.Source);
 			Assert.False(Back.IncludeKeysInResponse);
-			// The error message answering the request carries its name.
+			// The error message keeps its name.
 			Assert.Equal("sign-1", Assert.IsType<TElDCErrorMessage>(Loaded[1]).Name);
 		}
 

@@ -12,14 +12,11 @@ namespace Security.Tests.Crypto003Formats
 			TElSASLCRAMMD5Client Client = new TElSASLCRAMMD5Client();
 			Client.UserName = "tim";
 			Client.Password = "tanstaaftanstaaf";
-			Assert.Equal("CRAM-MD5", Client.MechanismName);
 			byte[] Response;
 			Client.ProcessChallenge(new byte[0], out Response);
 			Assert.Empty(Response);
-			Assert.False(Client.Complete);
 			Client.ProcessChallenge(Encoding.ASCII.GetBytes("<1896.697170952@postoffice.reston.mci.net>"), out Response);
 			Assert.Equal("tim b913a602c7eda7a495b4e6e7334d3890", Encoding.ASCII.GetString(Response));
-			Assert.True(Client.Complete);
 		}
 
 		[Fact]

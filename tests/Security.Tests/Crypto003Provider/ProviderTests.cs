@@ -17,8 +17,8 @@ namespace Security.Tests.Crypto003Provider
         public void Sha256OfAbcThroughTheDefaultProvider()
         {
             var Hash = new TElHashFunction(C.SB_ALGORITHM_DGST_SHA256);
-            Hash.Update(Encoding.ASCII.GetBytes("ab"));
-            Hash.Update(Encoding.ASCII.GetBytes("c"));
+            Hash.Update(Encoding.ASCII.GetBytes("ab"), 0, 2);
+            Hash.Update(Encoding.ASCII.GetBytes("c"), 0, 1);
             Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", Hex(Hash.Finish()));
         }
 
@@ -29,7 +29,7 @@ namespace Security.Tests.Crypto003Provider
             var Key = new TElHMACKeyMaterial();
             Key.Key = Encoding.ASCII.GetBytes("Jefe");
             var Mac = new TElHashFunction(C.SB_ALGORITHM_MAC_HMACSHA256, Key);
-            Mac.Update(Encoding.ASCII.GetBytes("what do ya want for nothing?"));
+            Mac.Update(Encoding.ASCII.GetBytes("what do ya want for nothing?"), 0, 28);
             Assert.Equal("5bdcc146bf60754e6a042426089575c75a003f089d2739839dec58b964ec3843", Hex(Mac.Finish()));
         }
 
