@@ -13,13 +13,5 @@ namespace SBBzip2
 		public EElBzip2Error(string Message) : base(Message)
 		{
 		}
-
-		public EElBzip2Error(string Message, int Code, int Fake = 0) : base(Message, Code, Fake)
-		{
-		}
-
-		public EElBzip2Error(string Message, int Code, bool InsertCodeToErrorMessage, int Fake = 0) : base(Message, Code, InsertCodeToErrorMessage, Fake)
-		{
-		}
 	}
 }

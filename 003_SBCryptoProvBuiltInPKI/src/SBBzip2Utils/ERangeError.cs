@@ -9,15 +9,7 @@ namespace SBBzip2Utils
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 	public class ERangeError : Exception
 	{
-		public ERangeError()
-		{
-		}
-
 		public ERangeError(string message) : base(message)
-		{
-		}
-
-		public ERangeError(string message, Exception innerException) : base(message, innerException)
 		{
 		}
 	}

@@ -176,9 +176,4 @@ namespace SBBzlib
 			return SBBzip2Types.__Global.BZ_OK;
 		}
 	}
-
-	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class Unit : __Global
-	{
-	}
 }

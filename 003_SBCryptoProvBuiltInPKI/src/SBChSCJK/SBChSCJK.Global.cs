@@ -25,11 +25,6 @@ namespace SBChSCJK
 		public static ushort[] GB_18030_Uni_Ranges;
 	}
 
-	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class Unit : __Global
-	{
-	}
-
 	public partial class TPlGB_18030Code
 	{
 		/// <summary>

@@ -54,11 +54,6 @@ public class __Global
 		return Encoding.Default.WebName;
 	}
 }
-
-[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-public class Unit : __Global
-{
-}
 }
 
 namespace SBChSConv {

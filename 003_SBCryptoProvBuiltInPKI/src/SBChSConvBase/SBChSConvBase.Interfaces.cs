@@ -19,11 +19,8 @@ namespace SBChSConvBase
 		uint WriteLineBegin();
 		uint WriteLineEnd();
 		uint WriteString(byte[] Str);
-		bool CanConvert(uint Char);
 		int ConvertFromUCS(uint Char);
 		int ConvertToUCS(Stream Stream, out uint Char);
-		int ConvertBufferToUCS(byte[] Buffer, int Offset, int Count, bool IsLastChunk, out uint Char);
-		string GetCategory();
 		string GetDescription();
 		string GetName();
 	}
@@ -54,9 +51,6 @@ namespace SBChSConvBase
 	/// </summary>
 	public struct TPlUCSToMultiByteItem
 	{
-		public byte Page;
-
-		public byte Char;
 	}
 
 	public partial class TPlCharset

@@ -26,13 +26,7 @@ namespace SBConstants
 		public const int SB_ALGORITHM_CNT_AES256 = 0x7007;
 		public const int SB_ALGORITHM_CNT_IDENTITY = 0x700A;
 		public const int SB_ALGORITHM_CNT_BLOWFISH = 0x7010;
-		public const int SB_ALGORITHM_CNT_TWOFISH = 0x7011;
-		public const int SB_ALGORITHM_CNT_CAMELLIA = 0x7012;
 		public const int SB_ALGORITHM_CNT_CAST128 = 0x7013;
-		public const int SB_ALGORITHM_CNT_SERPENT = 0x7015;
-		public const int SB_ALGORITHM_CNT_TWOFISH128 = 0x7016;
-		public const int SB_ALGORITHM_CNT_TWOFISH192 = 0x7017;
-		public const int SB_ALGORITHM_CNT_TWOFISH256 = 0x7018;
 		public const int SB_ALGORITHM_CNT_CAMELLIA128 = 0x7019;
 		public const int SB_ALGORITHM_CNT_CAMELLIA192 = 0x701A;
 		public const int SB_ALGORITHM_CNT_CAMELLIA256 = 0x701B;
@@ -41,8 +35,6 @@ namespace SBConstants
 		public const int SB_ALGORITHM_CNT_SERPENT256 = 0x701E;
 		public const int SB_ALGORITHM_CNT_SEED = 0x7020;
 		public const int SB_ALGORITHM_CNT_RABBIT = 0x7021;
-		/// <summary>A symmetric key not yet bound to a cipher (the default of TElSymmetricKeyMaterial).</summary>
-		public const int SB_ALGORITHM_CNT_SYMMETRIC = 0x7022;
 		public const int SB_ALGORITHM_CNT_GOST_28147_1989 = 0x7023;
 		public const int SB_ALGORITHM_CNT_LAST = 0x70FF;
 
@@ -63,7 +55,6 @@ namespace SBConstants
 		public const int SB_ALGORITHM_DGST_LAST = 0x71FF;
 
 		// password-based encryption (0x72xx)
-		public const int SB_ALGORITHM_PBE_FIRST = 0x7201;
 		public const int SB_ALGORITHM_PBE_SHA1_RC4_128 = 0x7201;
 		public const int SB_ALGORITHM_PBE_SHA1_RC4_40 = 0x7202;
 		public const int SB_ALGORITHM_PBE_SHA1_3DES = 0x7203;
@@ -75,11 +66,8 @@ namespace SBConstants
 		public const int SB_ALGORITHM_P5_PBE_MD5_RC2 = 0x7224;
 		public const int SB_ALGORITHM_P5_PBE_SHA1_DES = 0x7225;
 		public const int SB_ALGORITHM_P5_PBE_SHA1_RC2 = 0x7226;
-		public const int SB_ALGORITHM_P5_PBES1 = 0x7241;
 		public const int SB_ALGORITHM_P5_PBES2 = 0x7242;
-		public const int SB_ALGORITHM_P5_PBKDF1 = 0x7251;
 		public const int SB_ALGORITHM_P5_PBKDF2 = 0x7252;
-		public const int SB_ALGORITHM_PBE_LAST = 0x72FF;
 
 		// MACs (0x73xx)
 		public const int SB_ALGORITHM_MAC_FIRST = 0x7301;
@@ -90,8 +78,6 @@ namespace SBConstants
 		public const int SB_ALGORITHM_MAC_HMACSHA512 = 0x7305;
 		public const int SB_ALGORITHM_MAC_HMACMD5 = 0x7306;
 		public const int SB_ALGORITHM_MAC_HMACRIPEMD = 0x7307;
-		/// <summary>An HMAC key not yet bound to a digest (the default of TElHMACKeyMaterial).</summary>
-		public const int SB_ALGORITHM_HMAC = 0x7308;
 		public const int SB_ALGORITHM_MAC_UMAC32 = 0x7310;
 		public const int SB_ALGORITHM_MAC_UMAC64 = 0x7311;
 		public const int SB_ALGORITHM_MAC_UMAC96 = 0x7312;
@@ -108,7 +94,6 @@ namespace SBConstants
 		public const int SB_ALGORITHM_PK_EC = 0x7405;
 		public const int SB_ALGORITHM_PK_ECDSA = 0x7406;
 		public const int SB_ALGORITHM_PK_DH = 0x7407;
-		public const int SB_ALGORITHM_PK_ECDH = 0x7409;
 		public const int SB_ALGORITHM_PK_GOST_R3410_2001 = 0x740A;
 		public const int SB_ALGORITHM_PK_LAST = 0x74FF;
 
@@ -301,7 +286,6 @@ namespace SBConstants
 		public static readonly byte[] SB_OID_FLD_CUSTOM = Text("fld-custom@mivazo.com");
 
 		// byte strings of text formats (line ends, PEM armour)
-		public static readonly byte[] CRByteArray = new byte[] {0x0D};
 		public static readonly byte[] LFByteArray = new byte[] {0x0A};
 		public static readonly byte[] CRLFByteArray = new byte[] {0x0D, 0x0A};
 		public static readonly byte[] LFLFByteArray = new byte[] {0x0A, 0x0A};
@@ -650,10 +634,5 @@ namespace SBConstants
 		{
 			return FindOID(PBETable, Algorithm);
 		}
-	}
-
-	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class Unit : __Global
-	{
 	}
 }

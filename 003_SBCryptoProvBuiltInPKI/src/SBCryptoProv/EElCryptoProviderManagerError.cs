@@ -11,13 +11,5 @@ namespace SBCryptoProv
         public EElCryptoProviderManagerError(string Message) : base(Message)
         {
         }
-
-        public EElCryptoProviderManagerError(string Message, int Code, int Fake = 0) : base(Message, Code, Fake)
-        {
-        }
-
-        public EElCryptoProviderManagerError(string Message, int Code, bool InsertCodeToErrorMessage, int Fake = 0) : base(Message, Code, InsertCodeToErrorMessage, Fake)
-        {
-        }
     }
 }

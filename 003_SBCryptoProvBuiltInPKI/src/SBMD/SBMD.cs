@@ -16,13 +16,6 @@ namespace SBMD
 		public uint BufSize;
 		public byte[] Checksum;
 		public byte[] State;
-
-		public void Initialize()
-		{
-			Buffer = new byte[16];
-			Checksum = new byte[16];
-			State = new byte[16];
-		}
 	}
 
 	/// <summary>
@@ -35,11 +28,6 @@ namespace SBMD
 		public byte[] Buffer;
 		public uint BufSize;
 		public uint A, B, C, D;
-
-		public void Initialize()
-		{
-			Buffer = new byte[64];
-		}
 	}
 
 	public partial class __Global

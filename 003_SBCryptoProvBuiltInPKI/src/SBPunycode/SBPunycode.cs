@@ -193,9 +193,4 @@ namespace SBPunycode
 			return string.Join(".", labels);
 		}
 	}
-
-	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class Unit : __Global
-	{
-	}
 }

@@ -16,11 +16,6 @@ namespace SBRIPEMD
 		public uint MessageSizeLo;
 		public uint MessageSizeHi;
 		public uint h1, h2, h3, h4, h5;
-
-		public void Initialize()
-		{
-			Buffer = new byte[64];
-		}
 	}
 
 	public partial class __Global

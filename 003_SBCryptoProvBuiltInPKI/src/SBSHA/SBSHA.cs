@@ -15,11 +15,6 @@ namespace SBSHA
 		public byte[] Buffer;
 		public uint BufSize;
 		public uint A, B, C, D, E;
-
-		public void Initialize()
-		{
-			Buffer = new byte[64];
-		}
 	}
 
 	public partial class __Global

@@ -211,11 +211,6 @@ namespace SBStrUtils
 			return -1;
 		}
 
-		public static int SBPos(byte[] SubP, byte[] P)
-		{
-			return SBPos(SubP, P, 0);
-		}
-
 		/// <summary>1-based position of SubStr in S, or 0.</summary>
 		public static int Pos(string SubStr, string S)
 		{
@@ -235,11 +230,6 @@ namespace SBStrUtils
 		}
 
 		public static string IntToStr(int Value)
-		{
-			return Value.ToString(CultureInfo.InvariantCulture);
-		}
-
-		public static string IntToStr(long Value)
 		{
 			return Value.ToString(CultureInfo.InvariantCulture);
 		}
@@ -290,19 +280,9 @@ namespace SBStrUtils
 			return S == null ? String.Empty : S.ToLowerInvariant();
 		}
 
-		public static string UpperCase(string S)
-		{
-			return S == null ? String.Empty : S.ToUpperInvariant();
-		}
-
 		public static string StringToLower(string S)
 		{
 			return LowerCase(S);
-		}
-
-		public static string StringToUpper(string S)
-		{
-			return UpperCase(S);
 		}
 
 		/// <summary>The bytes with ASCII letters a-z raised to A-Z.</summary>
@@ -404,10 +384,5 @@ namespace SBStrUtils
 				m++;
 			return m == M.Length;
 		}
-	}
-
-	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class Unit : __Global
-	{
 	}
 }

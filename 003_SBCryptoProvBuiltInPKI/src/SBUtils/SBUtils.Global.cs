@@ -390,15 +390,6 @@ namespace SBUtils
 			return CloneBuffer(Arr);
 		}
 
-		public static T[] CloneArray<T>(T[] Arr)
-		{
-			if (Arr == null)
-			{
-				return new T[0];
-			}
-			return (T[])Arr.Clone();
-		}
-
 		public static byte[] SubArray(byte[] Arr, int Index, int Count)
 		{
 			return CloneBuffer(Arr, Index, Count);
@@ -487,17 +478,7 @@ namespace SBUtils
 			return (A < B) ? A : B;
 		}
 
-		public static int Max(int A, int B)
-		{
-			return (A > B) ? A : B;
-		}
-
 		public static long Max(long A, long B)
-		{
-			return (A > B) ? A : B;
-		}
-
-		public static uint Max(uint A, uint B)
 		{
 			return (A > B) ? A : B;
 		}
@@ -729,13 +710,6 @@ namespace SBUtils
 		public static byte[] GetByteArrayFromWordBE(int Value)
 		{
 			return new byte[] { (byte)(Value >> 8), (byte)Value };
-		}
-
-		public static byte[] GetByteArrayFromDWordLE(uint Value)
-		{
-			byte[] Result = new byte[4];
-			GetByteArrayFromDWordLE(Value, Result, 0);
-			return Result;
 		}
 
 		public static byte[] GetByteArrayFromDWordBE(uint Value)
@@ -974,11 +948,6 @@ namespace SBUtils
 			return FinishTime(S, Pos, Year, false, ToLocal, UTCTime);
 		}
 
-		public static DateTime UTCTimeToDateTime(string UTCTime)
-		{
-			return UTCTimeToDateTime(UTCTime, false);
-		}
-
 		/// <summary>
 		/// Parses an ASN.1 GeneralizedTime, "YYYYMMDDhh[mm[ss[.fff]]]" optionally followed by
 		/// "Z" or an offset. Text without zone is taken as UTC. Malformed text raises
@@ -1105,11 +1074,6 @@ namespace SBUtils
 				Value = DateTime.SpecifyKind(Value, DateTimeKind.Local).ToUniversalTime();
 			}
 			return Value.ToString("yyMMddHHmmss", CultureInfo.InvariantCulture) + "Z";
-		}
-
-		public static string DateTimeToUTCTime(DateTime Value)
-		{
-			return DateTimeToUTCTime(Value, false);
 		}
 
 		/// <summary>

@@ -15,13 +15,6 @@ namespace SBWhirlpool
 		public byte[] Buffer;
 		public ulong[] State;
 		public uint BufferSize;
-
-		public void Initialize()
-		{
-			BitsHashed = new byte[32];
-			Buffer = new byte[64];
-			State = new ulong[8];
-		}
 	}
 
 	public partial class __Global

@@ -170,9 +170,4 @@ namespace SBZlib
 			Context.Input = null;
 		}
 	}
-
-	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class Unit : __Global
-	{
-	}
 }

@@ -4,7 +4,6 @@ using SBUtils;
 namespace csISO_8859_9 {
   [StructLayout(LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
   public static class __Global {
-    internal const string SISO_8859_9 =  "Turkish (ISO-8859-9)";
     internal static bool bIsInit = false;
     /// <summary>
     /// Guarded by bIsInit so the charset is registered at most once per process.

@@ -4,7 +4,6 @@ using SBUtils;
 namespace csKOI8R {
   [StructLayout(LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
   public static class __Global {
-    internal const string SKOI8R =  "Cyrillic (KOI8-R)";
     internal static bool bIsInit = false;
     /// <summary>
     /// Guarded by bIsInit so the charset is registered at most once per process.

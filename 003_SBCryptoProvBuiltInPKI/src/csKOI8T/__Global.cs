@@ -4,7 +4,6 @@ using SBUtils;
 namespace csKOI8T {
   [StructLayout(LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
   public static class __Global {
-    internal const string SKOI8T =  "Cyrillic/Tajik (KOI8-T)";
     internal static bool bIsInit = false;
     /// <summary>
     /// Guarded by bIsInit so the charset is registered at most once per process.

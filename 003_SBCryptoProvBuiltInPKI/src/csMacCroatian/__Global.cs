@@ -4,7 +4,6 @@ using SBUtils;
 namespace csMacCroatian {
   [StructLayout(LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
   public static class __Global {
-    internal const string SMacCroatian =  "Croatian (Mac)";
     internal static bool bIsInit = false;
     /// <summary>
     /// Guarded by bIsInit so the charset is registered at most once per process.
