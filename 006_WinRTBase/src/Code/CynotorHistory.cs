@@ -139,7 +139,7 @@ namespace WinRTBase.Code
     /// stored as object and enumerated as object, so the type argument does not constrain what is
     /// added.
     /// </summary>
-    class GroupInfoList<T> : List<object>
+    public class GroupInfoList<T> : List<object>
     {
         public object Key { get; set; }
 

@@ -2,7 +2,7 @@ using System;
 
 namespace WinRTBase.Code
 {
-    class RecentlyContacted
+    public class RecentlyContacted
     {
         private Dbs.History.Call.Record _call;
         private Dbs.History.Sms.Record _sms;
