@@ -154,7 +154,8 @@ namespace SBCryptoProvBuiltInSym
         /// <summary>
         /// GCM set-up (NIST SP 800-38D): H = E(0), the pre-counter block J0 from the nonce (a
         /// 12-byte nonce gives nonce || 0^31 || 1, another length its GHASH), the first counter
-        /// inc32(J0) in FVector and a zero hash state.
+        /// inc32(J0) in FVector and a zero hash state. Both modes start in the associated-data
+        /// phase, which setting AssociatedData to false ends.
         /// </summary>
         protected void InitializeGCM()
         {
@@ -191,6 +192,7 @@ namespace SBCryptoProvBuiltInSym
             FAEADY = new byte[16];
             FAEADASize = 0;
             FAEADPSize = 0;
+            FAssociatedData = true;
         }
 
         /// <summary>
@@ -234,6 +236,7 @@ namespace SBCryptoProvBuiltInSym
             }
             FAEADASize = 0;
             FAEADPSize = 0;
+            FAssociatedData = true;
         }
 
         /// <summary>

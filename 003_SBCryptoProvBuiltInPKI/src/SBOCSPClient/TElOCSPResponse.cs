@@ -423,8 +423,14 @@ namespace SBOCSPClient
 				{
 					return SB_OCSP_ERROR_INVALID_PARAMETERS;
 				}
-				if (PK.VerifyDetached(FTBSResponseData, 0, FTBSResponseData.Length, FSignature, 0, FSignature.Length) == SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess)
-					return 0;
+				try
+				{
+					if (PK.VerifyDetached(FTBSResponseData, 0, FTBSResponseData.Length, FSignature, 0, FSignature.Length) == SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess)
+						return 0;
+				}
+				catch (Exception)
+				{
+				}
 				return SB_OCSP_ERROR_INVALID_RESP_SIGNATURE;
 			}
 			finally

@@ -170,8 +170,8 @@ namespace SBPublicKeyCrypto
 
 		/// <summary>
 		/// The built-in provider refuses a signature that does not open under the key (bad
-		/// padding) when the context is made; that makes the verification's result
-		/// pkvrInvalidSignature, with no context.
+		/// padding), or whose content is no digest of the hash algorithm, when the context is
+		/// made; that makes the verification's result pkvrInvalidSignature, with no context.
 		/// </summary>
 		protected internal override void VerifyInit(bool Detached, byte[] Signature, int Index, int SigSize)
 		{
@@ -182,7 +182,7 @@ namespace SBPublicKeyCrypto
 			{
 				FContext = OpenContext(RSAAlgorithm, Detached ? TSBPublicKeyOperation.pkoVerifyDetached : TSBPublicKeyOperation.pkoVerify, Detached, Signature, Index, SigSize);
 			}
-			catch (EElCryptoProviderInvalidSignatureError)
+			catch (EElCryptoProviderError)
 			{
 				FSignatureRefused = true;
 			}

@@ -961,22 +961,21 @@ namespace SBRSA
 				SBMath.__Global.LDestroy(ref modulus);
 				SBMath.__Global.LDestroy(ref decrypted);
 			}
-			// The leading zero bytes of the number are dropped; a PKCS#1 block then starts with
-			// its type byte, one byte shorter than the modulus, followed by at least eight bytes
-			// of padding (0xFF for type 1) up to a zero separator.
+			// The leading zero bytes of the number are dropped; a PKCS#1 block made with the
+			// private key then starts with its type byte 1, one byte shorter than the modulus,
+			// followed by at least eight bytes of 0xFF padding up to a zero separator.
 			int index = 0, modulusStart = 0;
 			while (index < blockSize && block[index] == 0)
 				index++;
 			while (modulusStart < modulusLength && PublicModulus[modulusStart] == 0)
 				modulusStart++;
-			if (index >= blockSize || blockSize - index != modulusLength - modulusStart - 1 || (block[index] != 1 && block[index] != 2))
+			if (index >= blockSize || blockSize - index != modulusLength - modulusStart - 1 || block[index] != 1)
 				return false;
-			byte blockType = block[index];
 			index++;
 			int paddingStart = index;
 			while (index < blockSize && block[index] != 0)
 			{
-				if (blockType == 1 && block[index] != 0xFF)
+				if (block[index] != 0xFF)
 					return false;
 				index++;
 			}

@@ -24,6 +24,9 @@ namespace SBSymmetricCrypto
 		protected int FKeySize;
 		protected int FBlockSize;
 		protected TSBProgressEvent FOnProgress;
+		protected byte[] FNonce;
+		protected byte[] FAssociatedData;
+		protected int FPayloadSize;
 
 		public TElSymmetricCrypto(int AlgID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) :
 			this(AlgID, Mode, null, CryptoProvider)
@@ -75,14 +78,30 @@ namespace SBSymmetricCrypto
 			return Result;
 		}
 
+		bool IsAEAD
+		{
+			get { return FMode == TSBSymmetricCryptoMode.cmGCM || FMode == TSBSymmetricCryptoMode.cmCCM; }
+		}
+
 		/// <summary>
-		/// The context properties the provider's context is made with.
+		/// The context properties the provider's context is made with: GCM and CCM take the
+		/// nonce and a tag of one block, CCM also the sizes of associated data and payload.
 		/// </summary>
 		protected virtual TElCPParameters MakeParams()
 		{
 			TElCPParameters Params = new TElCPParameters();
 			Params.Add(SBCryptoProv.__Global.SB_CTXPROP_PADDING_TYPE,
 				FPadding == TSBSymmetricCipherPadding.cpPKCS5 ? BufferTypeOfString("pkcs#5") : EmptyBuffer());
+			if (IsAEAD)
+			{
+				Params.Add(SBCryptoProv.__Global.SB_CTXPROP_AEAD_NONCE, FNonce ?? EmptyBuffer());
+				Params.Add(SBCryptoProv.__Global.SB_CTXPROP_AEAD_TAG_SIZE, SBCryptoProvUtils.__Global.GetBufferFromInteger(FBlockSize));
+			}
+			if (FMode == TSBSymmetricCryptoMode.cmCCM)
+			{
+				Params.Add(SBCryptoProv.__Global.SB_CTXPROP_CCM_ASSOCIATED_DATA_SIZE, SBCryptoProvUtils.__Global.GetBufferFromInteger(FAssociatedData == null ? 0 : FAssociatedData.Length));
+				Params.Add(SBCryptoProv.__Global.SB_CTXPROP_CCM_PAYLOAD_SIZE, SBCryptoProvUtils.__Global.GetBufferFromInteger(FPayloadSize));
+			}
 			return Params;
 		}
 
@@ -105,6 +124,20 @@ namespace SBSymmetricCrypto
 			{
 				object Obj = Params;
 				FreeAndNil(ref Obj);
+			}
+			if (IsAEAD)
+			{
+				// The context starts with the associated data; setting the property ends it.
+				byte[] Out = new byte[1];
+				int Size = 1;
+				if (FAssociatedData != null && FAssociatedData.Length > 0)
+				{
+					if (Encrypt)
+						EncryptUpdate(FAssociatedData, 0, FAssociatedData.Length, ref Out, 0, ref Size);
+					else
+						DecryptUpdate(FAssociatedData, 0, FAssociatedData.Length, ref Out, 0, ref Size);
+				}
+				FContext.SetContextProp(SBCryptoProv.__Global.SB_CTXPROP_AEAD_ASSOCIATED_DATA, SBCryptoProvUtils.__Global.GetBufferFromBool(false));
 			}
 		}
 
@@ -163,7 +196,9 @@ namespace SBSymmetricCrypto
 		/// </summary>
 		void Run(bool Encrypt, byte[] InBuffer, int InIndex, int InSize, ref byte[] OutBuffer, int OutIndex, ref int OutSize)
 		{
-			int Needed = InSize + (Encrypt && FPadding == TSBSymmetricCipherPadding.cpPKCS5 && FBlockSize > 1 ? FBlockSize : 0);
+			int Needed = InSize + (Encrypt && (FPadding == TSBSymmetricCipherPadding.cpPKCS5 || IsAEAD) && FBlockSize > 1 ? FBlockSize : 0);
+			// CCM is told the payload size before it starts: the input, less the tag on decryption.
+			FPayloadSize = Encrypt ? InSize : InSize - FBlockSize;
 			if (OutSize < Needed)
 			{
 				OutSize = Needed;
@@ -214,6 +249,24 @@ namespace SBSymmetricCrypto
 		{
 			get { return FKeyMaterial; }
 			set { FKeyMaterial = value; }
+		}
+
+		/// <summary>
+		/// The GCM or CCM nonce; the key material's IV stays empty in these modes.
+		/// </summary>
+		public byte[] Nonce
+		{
+			get { return FNonce; }
+			set { FNonce = value; }
+		}
+
+		/// <summary>
+		/// Data the GCM or CCM tag covers but that is not encrypted.
+		/// </summary>
+		public byte[] AssociatedData
+		{
+			get { return FAssociatedData; }
+			set { FAssociatedData = value; }
 		}
 
 		public TSBSymmetricCipherPadding Padding

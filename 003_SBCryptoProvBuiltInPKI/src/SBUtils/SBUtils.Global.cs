@@ -79,19 +79,23 @@ namespace SBUtils
 			throw new EElLicenseError("No valid license key has been set", SB_LICENSE_ERROR_NO_KEY, true);
 		}
 
+		/// <summary>
+		/// The licence key's version, user and company: no key can be set, so each raises
+		/// EElLicenseError as CheckLicenseKey does.
+		/// </summary>
 		public static int GetVersion()
 		{
-			return 0;
+			throw new EElLicenseError("No valid license key has been set", SB_LICENSE_ERROR_NO_KEY, true);
 		}
 
 		public static string GetUserName()
 		{
-			return "";
+			throw new EElLicenseError("No valid license key has been set", SB_LICENSE_ERROR_NO_KEY, true);
 		}
 
 		public static string GetCompanyName()
 		{
-			return "";
+			throw new EElLicenseError("No valid license key has been set", SB_LICENSE_ERROR_NO_KEY, true);
 		}
 
 		#endregion
