@@ -166,8 +166,8 @@ namespace SBSymmetricCrypto
 		}
 
 		/// <summary>
-		/// Ends the encryption: the padded last block goes to OutBuffer and the context is
-		/// released.
+		/// Ends the encryption: the padded last block (GCM and CCM: the last bytes and the tag)
+		/// goes to OutBuffer and the context is released.
 		/// </summary>
 		public void FinalizeEncryption(ref byte[] OutBuffer, int OutIndex, ref int OutSize)
 		{
