@@ -65,6 +65,8 @@ namespace Messages
         public AckRequest ieAckRequest;
         public AckResponse ieAckResponse;
         public VCCBVersion ieALVIZAVersion;
+        // The debug panel (VtpControl) names the same element so.
+        public VCCBVersion ieVCCBVersion { get { return ieALVIZAVersion; } }
         public ErrorServerPart ieErrorServerMessage;
         public UserAccountPart ieUserAccountMessage;
         public CallControlPart ieCallControlMessage;

@@ -308,10 +308,10 @@ namespace WinRTBase.Controls.Debug
                 uaMsg.ieMessageType.m_eMessageType.Value = Messages.UserAccountMessage.EMessageType.UserAccount;
 
                 Messages.VoipClientAndConnectionServerMessage msg = new Messages.VoipClientAndConnectionServerMessage();
-                msg.ieALVIZAVersion.Present = true;
+                msg.ieVCCBVersion.Present = true;
                 // Advertises that this side accepts versions 2 through 3.
-                msg.ieALVIZAVersion.m_iVersionMax = 3;
-                msg.ieALVIZAVersion.m_iVersionMin = 2;
+                msg.ieVCCBVersion.m_iVersionMax = 3;
+                msg.ieVCCBVersion.m_iVersionMin = 2;
                 msg.ieUserAccountMessage.Present = true;
                 msg.ieUserAccountMessage.Message = uaMsg;
 
