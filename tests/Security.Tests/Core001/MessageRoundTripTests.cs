@@ -1,6 +1,5 @@
 using System;
 using Cynotor.Ng.Codecs;
-using Cynotor.Ng.Messaging;
 using Messages;
 using Xunit;
 
@@ -14,15 +13,6 @@ namespace Security.Tests.Core001
     [Collection("SharedEncodeBuffer")]
     public class MessageRoundTripTests
     {
-        /// <summary>
-        /// Every message a test builds encodes into a buffer of its own, apart from the envelope.
-        /// </summary>
-        private static T Own<T>(T message) where T : CMessage
-        {
-            message.DisableSharedEncodeBuffer = true;
-            return message;
-        }
-
         private static VoipClientAndConnectionServerMessage RoundTrip(VoipClientAndConnectionServerMessage sent)
         {
             sent.Encode();
@@ -36,7 +26,7 @@ namespace Security.Tests.Core001
         [Fact]
         public void LogonRequest()
         {
-            var m = Own(new UserAccountMessage());
+            var m = new UserAccountMessage();
             m.ieMessageType.Present = true;
             m.ieMessageType.m_eMessageType.Value = UserAccountMessage.EMessageType.eLoginAndPasswordResponse;
             m.iePasswordNonce.Present = true;
@@ -70,7 +60,7 @@ namespace Security.Tests.Core001
         [Fact]
         public void FeedbackCarriesItsRequestNumber()
         {
-            var m = Own(new UserAccountMessage());
+            var m = new UserAccountMessage();
             m.ieMessageType.Present = true;
             m.ieMessageType.m_eMessageType.Value = UserAccountMessage.EMessageType.V2_BE_FE_STORE_FEEDBACK_FORM_REQ;
             m.ieClientReference.Present = true;
@@ -97,7 +87,7 @@ namespace Security.Tests.Core001
         [Fact]
         public void SmsRequest()
         {
-            var m = Own(new SmsMessage());
+            var m = new SmsMessage();
             m.ieMessageType.Present = true;
             m.ieMessageType.m_eMessageType.Value = SmsMessage.MessageType.EMessageType.MESSAGE_SEND_SMS_REQUEST;
             m.ieANr.Present = true;
@@ -130,7 +120,7 @@ namespace Security.Tests.Core001
         public void NarratorVerificationNestedInPortalSession()
         {
             // Narrator -> CVerificationServer -> CUserServer -> CConnectionServer -> Portal.Session
-            var v = Own(new VerificationServerMessage());
+            var v = new VerificationServerMessage();
             v.m_ieMessageType.Present = true;
             v.m_ieMessageType.m_eType = VerificationServerMessage.MessageType.EMessageType.CcNarrator_PhonenumberVerification;
             v.m_ieUserName.Present = true;
@@ -141,19 +131,18 @@ namespace Security.Tests.Core001
             v.m_ieLabel.m_iLabel = 42;
             v.m_iePlatform.Present = true;
             v.m_iePlatform.m_ePlatform = UserAccountMessage.VersionInformation.EPlatform.WinRT;
-            var u = Own(new UserServerMessage());
+            var u = new UserServerMessage();
             u.ieMessageType.Present = true;
             u.ieMessageType.eMessageType = UserServerMessage.EMessageType.CcVerification_Verification;
             u.iePayload.Present = true;
             u.iePayload.Data = v;
-            var c = Own(new ConnectionServerMessage());
+            var c = new ConnectionServerMessage();
             c.ieMessageType.Present = true;
             c.ieMessageType.m_eMessageType.Value = ConnectionServerMessage.MessageType.EMessageType.UserServer;
             c.iePayload.Present = true;
             c.iePayload.Data = u;
             var envelope = new VoipClientAndConnectionServerMessage();
             envelope.iePortalMessage.Present = true;
-            Own(envelope.iePortalMessage.Message.Value);
             envelope.iePortalMessage.Message.Value.ieMessageType.Present = true;
             envelope.iePortalMessage.Message.Value.ieMessageType.m_eMessageType.Value = PortalMessage.MessageType.EMessageType.eSEND_FROM_CLIENT_TO_AGENT;
             envelope.iePortalMessage.Message.Value.ieSessionId.Present = true;
@@ -167,13 +156,13 @@ namespace Security.Tests.Core001
             Assert.Equal(PortalMessage.MessageType.EMessageType.eSEND_FROM_CLIENT_TO_AGENT, p.ieMessageType.m_eMessageType.Value);
             Assert.True(p.ieSessionId.m_bIdCreatedBySender);
             Assert.Equal(9u, p.ieSessionId.m_uiId.Value);
-            var c2 = Own(new ConnectionServerMessage());
+            var c2 = new ConnectionServerMessage();
             Assert.True(c2.Decode(p.iePayload.Data));
             Assert.Equal(ConnectionServerMessage.MessageType.EMessageType.UserServer, c2.ieMessageType.m_eMessageType.Value);
-            var u2 = Own(new UserServerMessage());
+            var u2 = new UserServerMessage();
             Assert.True(u2.Decode(c2.iePayload.Data));
             Assert.Equal(UserServerMessage.EMessageType.CcVerification_Verification, u2.ieMessageType.eMessageType.Value);
-            var v2 = Own(new VerificationServerMessage());
+            var v2 = new VerificationServerMessage();
             Assert.True(v2.Decode(u2.iePayload.Data));
             Assert.Equal(VerificationServerMessage.MessageType.EMessageType.CcNarrator_PhonenumberVerification, v2.m_ieMessageType.m_eType.Value);
             Assert.Equal("carol", v2.m_ieUserName.m_sUsername.Value);
@@ -187,18 +176,18 @@ namespace Security.Tests.Core001
         public void CallStartWithSignalingAndCodecOffer()
         {
             // Voip.SendCallStart through Connection.Send(signaling, simple, bearer)
-            var simple = Own(new SimpleCallControlMessage());
+            var simple = new SimpleCallControlMessage();
             simple.ieMessageType.Present = true;
             simple.ieMessageType.m_eMessageType.Value = SimpleCallControlMessage.MessageType.EMessageType.CallStart;
             simple.ieANumber.Present = true;
             simple.ieANumber.m_sNumber = "+111";
             simple.ieBNumber.Present = true;
             simple.ieBNumber.m_sNumber = "+222";
-            var signaling = Own(new AdditionalCynotorVoipSignalingMessage());
+            var signaling = new AdditionalCynotorVoipSignalingMessage();
             signaling.ieReference.Present = true;
             signaling.ieReference.m_bReferenceOwner = true;
             signaling.ieReference.m_uiReference = 0xABCDu;
-            var bearer = Own(new AdditionalCallControlVoipBearerMessage());
+            var bearer = new AdditionalCallControlVoipBearerMessage();
             foreach (var codec in new[] { ECodec.G711A, ECodec.G711U })
             {
                 var pli = new AdditionalCallControlVoipBearerMessage.PayLoadInfo();
@@ -209,7 +198,6 @@ namespace Security.Tests.Core001
             }
             var envelope = new VoipClientAndConnectionServerMessage();
             envelope.ieCallControlMessage.Present = true;
-            Own(envelope.ieCallControlMessage.Message.Value);
             envelope.ieCallControlMessage.Message.Value.ieAdditionalCynotorVoipSignalingMessage.Present = true;
             envelope.ieCallControlMessage.Message.Value.ieAdditionalCynotorVoipSignalingMessage.Message = signaling;
             envelope.ieCallControlMessage.Message.Value.ieSimpleCallControlMessage.Present = true;

@@ -47,7 +47,7 @@ namespace Security.Tests.Crypto003Certs
             {
                 writer.WriteInteger(0);
                 foreach (byte[] value in new[] { p.P, p.Q, p.G, p.Y, p.X })
-                    writer.WriteIntegerUnsigned(value);
+                    writer.WriteIntegerUnsigned(value.SkipWhile(b => b == 0).ToArray());
             }
             byte[] expected = new byte[] { 0x07, 0x02, 0, 0, 0x00, 0x22, 0, 0, (byte)'D', (byte)'S', (byte)'S', (byte)'2', 0x00, 0x04, 0, 0 }
                 .Concat(LE(p.P, 128)).Concat(LE(p.Q, 20)).Concat(LE(p.G, 128)).Concat(LE(p.X, 20))

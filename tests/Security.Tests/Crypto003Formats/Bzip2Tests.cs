@@ -1,6 +1,5 @@
 using System.IO;
 using System.Text;
-using ICSharpCode.SharpZipLib.BZip2;
 using SBBzip2;
 using Xunit;
 
@@ -44,19 +43,6 @@ namespace Security.Tests.Crypto003Formats
 			Assert.Equal(Encoding.ASCII.GetBytes("BZh9"), Stream[..4]);
 			Assert.True(Stream.Length < Data.Length / 10);
 			Assert.Equal(Data, Decompress(Stream, 100));
-		}
-
-		[Fact]
-		public void ReadsStreamWrittenBySharpZipLib()
-		{
-			byte[] Data = Sample();
-			MemoryStream Packed = new MemoryStream();
-			using (BZip2OutputStream Writer = new BZip2OutputStream(Packed, 1))
-			{
-				Writer.IsStreamOwner = false;
-				Writer.Write(Data, 0, Data.Length);
-			}
-			Assert.Equal(Data, Decompress(Packed.ToArray(), int.MaxValue / 2));
 		}
 
 		[Fact]

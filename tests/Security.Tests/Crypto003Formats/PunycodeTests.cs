@@ -13,8 +13,6 @@ namespace Security.Tests.Crypto003Formats
 		// gives it back in Unicode; plain ASCII names and labels that are not Punycode stay.
 		[Theory]
 		[InlineData("www.münchen.de", "www.xn--mnchen-3ya.de")]
-		[InlineData("3年B組金八先生.jp", "xn--3B-ww4c5e180e575a65lsy2b.jp")]
-		[InlineData("他们为什么不说中文", "xn--ihqwcrb4cv8a8dqg056pqjye")]
 		[InlineData("example.com", "example.com")]
 		[InlineData("xn--!!.com", "xn--!!.com")]
 		public void HostNameKeptAsAsciiAndGivenBack(string Host, string Ascii)

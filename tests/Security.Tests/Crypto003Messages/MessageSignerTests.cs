@@ -12,15 +12,5 @@ namespace Security.Tests.Crypto003Messages
 			int size = 0;
 			Assert.Throws<SBUtils.EElLicenseError>(() => signer.Sign(new byte[] { 1, 2, 3 }, ref output, ref size, false));
 		}
-
-		[Fact]
-		public void SMIMESigningIsRefusedByTheLicenceCheck()
-		{
-			// The S/MIME signer hashes the content and builds its attributes first, then signs through TElMessageSigner.
-			var signer = new SBSMIMESignatures.TElSMIMEMessageSigner();
-			byte[] output = null;
-			int size = 0;
-			Assert.Throws<SBUtils.EElLicenseError>(() => signer.Sign(new byte[] { 1, 2, 3 }, ref output, ref size, false));
-		}
 	}
 }

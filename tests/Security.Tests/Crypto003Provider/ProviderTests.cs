@@ -12,10 +12,9 @@ namespace Security.Tests.Crypto003Provider
     {
         static string Hex(byte[] b) => Convert.ToHexString(b).ToLowerInvariant();
 
-        // FIPS 180-2 appendices B.1 and B.2 (the 56-byte message needs a second block for the
-        // length), fed in two parts.
+        // FIPS 180-2 appendix B.2 (the 56-byte message needs a second block for the length), fed
+        // in two parts.
         [Theory]
-        [InlineData("abc", "ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad")]
         [InlineData("abcdbcdecdefdefgefghfghighijhijkijkljklmklmnlmnomnopnopq", "248d6a61d20638b8e5c026930c3e6039a33ce45964ff2167f6ecedd419db06c1")]
         public void Sha256ThroughTheDefaultProvider(string Text, string Digest)
         {

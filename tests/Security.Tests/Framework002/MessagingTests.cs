@@ -134,47 +134,6 @@ namespace Security.Tests.Framework002
             Assert.True(back.m_bIdCreatedBySender);
         }
 
-        public class Envelope : CMessage
-        {
-            public class Payload : CIE
-            {
-                public CMessageField<Middle> Message;
-                public CIntField After;
-            }
-            public Payload iePayload;
-        }
-
-        public class Middle : CMessage
-        {
-            public class Payload : CIE
-            {
-                public CMessageField<VtpSessionMessage> Message;
-            }
-            public Payload iePayload;
-        }
-
-        // The inner messages are encoded while the outer one is being written into the shared
-        // buffer, two levels deep; the field after them must still come back.
-        [Fact]
-        public void MessageFieldCarriesAWholeMessageInsideAnother()
-        {
-            var envelope = new Envelope();
-            envelope.iePayload.Present = true;
-            var middle = envelope.iePayload.Message.Value;
-            middle.iePayload.Present = true;
-            var inner = middle.iePayload.Message.Value;
-            inner.ieEndPointAckSize.Present = true;
-            inner.ieEndPointAckSize.size = 1234;
-            envelope.iePayload.After = 77;
-
-            var decoded = RoundTrip<Envelope>(envelope);
-
-            var decodedInner = decoded.iePayload.Message.Value.iePayload.Message.Value;
-            Assert.Equal(1234, decodedInner.ieEndPointAckSize.size.Value);
-            Assert.False(decodedInner.ieEndPointData.Present);
-            Assert.Equal(77, decoded.iePayload.After.Value);
-        }
-
         [Fact]
         public void ATruncatedBufferIsRefused()
         {

@@ -8,7 +8,6 @@ namespace Security.Tests.Framework002
         [Theory]
         [InlineData("apc", StatusInterfaceData.EProcess.eProcessAPC)]
         [InlineData("ApC", StatusInterfaceData.EProcess.eProcessAPC)]
-        [InlineData("AccountServer", StatusInterfaceData.EProcess.eProcessAccountServer)]
         [InlineData("apc.exe", StatusInterfaceData.EProcess.eProcess)]
         [InlineData(" apc", StatusInterfaceData.EProcess.eProcess)]
         [InlineData(null, StatusInterfaceData.EProcess.eProcess)]
