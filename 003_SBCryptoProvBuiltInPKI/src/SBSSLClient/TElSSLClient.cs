@@ -142,7 +142,15 @@ namespace SBSSLClient
 			FPumpThread = Environment.CurrentManagedThreadId;
 			try
 			{
-				FStream.Write(Buffer, 0, Buffer.Length);
+				try
+				{
+					FStream.Write(Buffer, 0, Buffer.Length);
+				}
+				catch (ObjectDisposedException)
+				{
+					// The peer has closed: the send is dropped.
+					return;
+				}
 				Pump(true);
 			}
 			finally

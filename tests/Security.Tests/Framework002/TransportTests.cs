@@ -58,15 +58,23 @@ namespace Security.Tests.Framework002
             cynotor.ng.connections.ssl.connection = sslConnection;
         }
 
-        // Starts the VTP client on one stored proxy and brings its link up: the client identifies
-        // itself and sends the first echo request of the probe.
-        private IConnection Connect(Dictionary<string, string> options)
+        // Starts the VTP client on its stored proxies (one unless told) and brings the link to the
+        // first up.
+        private IConnection Connect(Dictionary<string, string> options, int proxies = 1)
         {
-            var settings = ProxySelectionTests.WithProxies(1);
+            var settings = ProxySelectionTests.WithProxies(proxies);
             settings.Options = options;
-            object vtp, reference = null;
-            IConnection proxy;
+            object vtp;
             cynotor.ng.connections.vtp.client.Start(null, null, out vtp, settings);
+            return LinkUp();
+        }
+
+        // The link the client is connecting comes up: it identifies itself and sends the first
+        // echo request of the probe.
+        private IConnection LinkUp()
+        {
+            object reference = null;
+            IConnection proxy;
             link.Caller.Success(null, null, link, out proxy, ref reference);
             return proxy;
         }
@@ -133,6 +141,21 @@ namespace Security.Tests.Framework002
 
             Assert.Equal(3, link.Sent.Count);
             Assert.Equal(EMessageType.PasServerSessionRequest, link.Sent[2].ieMessageType.m_eMessageType.Value);
+        }
+
+        // Half a frame read before the proxy link is lost is dropped: the next link's first answer
+        // ends a one-packet probe, which opens the PAS session.
+        [Fact]
+        public void AHalfFrameFromALostProxyIsDropped()
+        {
+            IConnection proxy = Connect(new Dictionary<string, string> { { "Proxy_NrOfProbePackets", "1" } }, 2);
+            byte[] read = EchoResponses(1);
+            proxy.Data(link, null, read, 0, read.Length / 2);
+            proxy.Stopped(link, null, true, "lost");
+            proxy = LinkUp();
+            proxy.Data(link, null, read, 0, read.Length);
+
+            Assert.Equal(EMessageType.PasServerSessionRequest, link.Sent[^1].ieMessageType.m_eMessageType.Value);
         }
     }
 }

@@ -106,7 +106,7 @@ namespace Security.Tests.Ssl
             public Cynotor.Ng.Connections.Tcp.IClient TcpOwner;
             public IConnection TcpData;
             public object SslConnection;
-            public byte[] FirstMessage;
+            public byte[] FirstMessage, Reply;
             public string FailedWith, StoppedWith;
             public bool TcpCancelled;
             public readonly MemoryStream Received = new MemoryStream();
@@ -138,7 +138,13 @@ namespace Security.Tests.Ssl
                     cynotor.ng.connections.ssl.connection.Send(systemReferenceConnection, FirstMessage, 0, FirstMessage.Length);
             }
             public void Failed(object systemReferenceClient, object clientReferenceClient, string description) => FailedWith = description;
-            public void Data(object systemReference, object clientReference, byte[] data, int offset, int count) => Received.Write(data, offset, count);
+            // Received keeps the data; a Reply goes back from inside the handler.
+            public void Data(object systemReference, object clientReference, byte[] data, int offset, int count)
+            {
+                Received.Write(data, offset, count);
+                if (Reply != null)
+                    cynotor.ng.connections.ssl.connection.Send(systemReference, Reply, 0, Reply.Length);
+            }
             public void Stopped(object systemReference, object clientReference, bool bAbnormal, string abnormalReason) => StoppedWith = abnormalReason;
 
             // The TCP side under the shared lock, as Tcp.ClientInstance and ConnectionInstance:
@@ -245,6 +251,24 @@ namespace Security.Tests.Ssl
             Assert.Equal("pong", Encoding.ASCII.GetString(peer.Received.ToArray()));
             Assert.Equal("crClean", peer.StoppedWith);
             Assert.True(peer.TcpCancelled);
+        }
+
+        // The server's last data and its close_notify arrive in one read and the data handler
+        // replies: the reply is dropped and the close is reported.
+        [Fact]
+        public void ReplyToTheLastDataBeforeCloseIsDropped()
+        {
+            var peer = new Peer { FirstMessage = Encoding.ASCII.GetBytes("ping"), Reply = Encoding.ASCII.GetBytes("ack") };
+            var error = Connect(peer, true, stream =>
+            {
+                stream.ReadExactly(new byte[8]);
+                stream.Write(Framed("bye"));
+                stream.ShutdownAsync().GetAwaiter().GetResult();
+            });
+
+            Assert.Null(error);
+            Assert.Equal("bye", Encoding.ASCII.GetString(peer.Received.ToArray()));
+            Assert.Equal("crClean", peer.StoppedWith);
         }
 
         // Without allowUntrustedServerCertificate the self-signed certificate is refused: the

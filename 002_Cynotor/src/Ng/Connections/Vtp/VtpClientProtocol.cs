@@ -54,6 +54,7 @@ namespace Cynotor.Ng.Connections.Vtp
 					channels[i].State = ChannelInfo.StateEnum.STATE_FREE;
 				}
 				channelsInUse = 0;
+				clearByteByffer();
 			}
 		}
 
