@@ -46,8 +46,8 @@ namespace SBChSConvBase
 	}
 
 	/// <summary>
-	/// One entry of a Unicode-to-multibyte table: the page holding the last byte and that byte
-	/// (cToMultiByteSize bytes, page first).
+	/// The entry type CSBChSConv.inc.cs names for a Unicode-to-multibyte table. It has no fields:
+	/// GenerateBackTable keeps that table as bytes, cToMultiByteSize a code point, page first.
 	/// </summary>
 	public struct TPlUCSToMultiByteItem
 	{

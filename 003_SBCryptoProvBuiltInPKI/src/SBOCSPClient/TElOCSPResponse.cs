@@ -423,14 +423,8 @@ namespace SBOCSPClient
 				{
 					return SB_OCSP_ERROR_INVALID_PARAMETERS;
 				}
-				try
-				{
-					if (PK.VerifyDetached(FTBSResponseData, 0, FTBSResponseData.Length, FSignature, 0, FSignature.Length) == SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess)
-						return 0;
-				}
-				catch (Exception)
-				{
-				}
+				if (PK.VerifyDetached(FTBSResponseData, 0, FTBSResponseData.Length, FSignature, 0, FSignature.Length) == SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess)
+					return 0;
 				return SB_OCSP_ERROR_INVALID_RESP_SIGNATURE;
 			}
 			finally

@@ -853,6 +853,9 @@ namespace SBRSA
 			SBUtils.__Global.PointerToLInt(ref modulus, PublicModulus, PublicModulus == null ? 0 : ((System.Array) PublicModulus).Length);
 			SBMath.__Global.LMModPower(message, exponent, modulus, ref encrypted, null, null, false);
 			SBUtils.__Global.LIntToPointerTrunc(encrypted, ref OutBuffer, ref OutSize);
+			SBUtils.__Global.Move(OutBuffer, 0, OutBuffer, blockLength - OutSize, OutSize);
+			SBUtils.__Global.ZeroMemory(OutBuffer, 0, blockLength - OutSize);
+			OutSize = blockLength;
 			SBMath.__Global.LDestroy(ref message);
 			SBMath.__Global.LDestroy(ref exponent);
 			SBMath.__Global.LDestroy(ref modulus);
