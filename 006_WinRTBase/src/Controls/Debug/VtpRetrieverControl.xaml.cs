@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices.WindowsRuntime;
+using cynotor.ng;
 using Cynotor.Ng;
 using Cynotor.Ng.Connections.Vtp;
 using Cynotor.Ng.Connections.Vtp.Private;
@@ -87,14 +88,14 @@ namespace WinRTBase.Controls.Debug
         {
             using (CLogTrace.FunctionEntry(TraceLevel.Trace, null, "Success"))
             {
-                cynotor.ng.logtrace.TraceFunctionParameter(TraceLevel.Trace, "proxy", proxy);
+                logtrace.TraceFunctionParameter(TraceLevel.Trace, "proxy", proxy);
             }
         }
         void IGoogleDocsRetriever.Error(Object systemReference, Object clientReference, string description)
         {
             using (CLogTrace.FunctionEntry(TraceLevel.Trace, null, "Error"))
             {
-                cynotor.ng.logtrace.TraceFunctionParameter(TraceLevel.Trace, "description", description);
+                logtrace.TraceFunctionParameter(TraceLevel.Trace, "description", description);
             }
         }
     }

@@ -1,3 +1,4 @@
+using Messages = cynotor.messages.WinRT;
 
 namespace Cynotor.Vccb.Portal.ConnectionServer.LocalAccessServer
 {
