@@ -86,10 +86,16 @@ namespace WinRTBase.Pages
         /// Pins the contact to Start. The tile launches the app with "contacttile" and the contact's
         /// PinHash as its id, from which App and StartPage open this page again.
         /// </summary>
-        private async void btnPin_Click(object sender, RoutedEventArgs e)
+        private void btnPin_Click(object sender, RoutedEventArgs e)
         {
-            SecondaryTile tile = new SecondaryTile(CurrentContact.PinHash, CurrentContact.Name, "contacttile", new Uri("ms-appx:///images/contacttile.png"), TileSize.Square150x150);
-            await tile.RequestCreateForSelectionAsync(StartPage.GetElementRect((FrameworkElement)sender), Placement.Below);
+            lock (cynotor.ng.synchronization)
+            {
+                using (CLogTrace.FunctionEntry(0))
+                {
+                    SecondaryTile tile = new SecondaryTile(CurrentContact.PinHash, CurrentContact.Name, "contacttile", new Uri("ms-appx:///images/contacttile.png"), TileSize.Square150x150);
+                    tile.RequestCreateForSelectionAsync(StartPage.GetElementRect((FrameworkElement)sender), Placement.Below);
+                }
+            }
         }
 
         private void TheCallHistoryControl_CallImageClickedEvent(CallHistoryControl.CallItem item)

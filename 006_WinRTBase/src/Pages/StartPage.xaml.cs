@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Windows.ApplicationModel.Activation;
 using Windows.Foundation;
+using Windows.UI.Popups;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
@@ -234,7 +235,7 @@ namespace WinRTBase.Pages
                 {
                     if ((ActiveCalls.Instance.ActiveVoipCall == null) && (ActiveCalls.Instance.ActiveCallBackCall == null))
                     {
-                        Misc.Navigate(typeof(ActiveCallPage), new ActiveCallPage.NavigationParameter() { Contact = contact, Destination = phone });
+                        AskAndCall(contact, phone);
                     }
                     else
                     {
@@ -251,6 +252,25 @@ namespace WinRTBase.Pages
                 else
                 {
                     Misc.Navigate(typeof(NonContactDetailsPage), phone);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The question App.MakeCall asks before a tel: link dials; Cancel places no call. The
+        /// account may have signed out while it was open.
+        /// </summary>
+        private async void AskAndCall(Contact contact, string phone)
+        {
+            MessageDialog messageDialog = new MessageDialog(phone + " will be called, are you sure?", "Other program initiated a call");
+            messageDialog.Commands.Add(new UICommand("OK"));
+            messageDialog.Commands.Add(new UICommand("Cancel"));
+            IUICommand response = await messageDialog.ShowAsync();
+            lock (cynotor.ng.synchronization)
+            {
+                if ((response.Label == "OK") && vccb.account.IsLoggedOn)
+                {
+                    Misc.Navigate(typeof(ActiveCallPage), new ActiveCallPage.NavigationParameter() { Contact = contact, Destination = phone });
                 }
             }
         }

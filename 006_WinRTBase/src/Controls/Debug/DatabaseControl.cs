@@ -157,7 +157,7 @@ namespace WinRTBase.Controls.Debug
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
                     // The contact's name, as the contact pages read its calls.
-                    Dbs.History.Call.Delete.Start(null, this, out systemReference, tbDeleteCallText.Text, Convert.ToInt16(Code.EContactType.Contact));
+                    Dbs.History.Call.Delete.Start(null, this, out systemReference, tbDeleteCallText.Text, Convert.ToInt16(Code.EContactType.VoipContact));
                 }
             }
         }
