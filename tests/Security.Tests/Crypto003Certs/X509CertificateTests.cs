@@ -15,10 +15,11 @@ namespace Security.Tests.Crypto003Certs
         // From 2050 on the date is a GeneralizedTime.
         private static readonly DateTimeOffset Late = new DateTimeOffset(2051, 6, 7, 8, 9, 10, TimeSpan.Zero);
 
-        // What the SSL client's certificate check and the OCSP client read from a certificate
-        // .NET made; saved, it is the same DER. A serial whose top bit is set keeps a leading
-        // zero and fails the signature once changed; data that is no certificate is refused and
-        // leaves the object as it was.
+        // What LoadFromBuffer reads from a certificate .NET made (validity, version, serial,
+        // names, algorithms, public key, signature) and what the OCSP client takes from one
+        // (issuer name, serial, public key, the DER saved back); saved, it is the same DER. A
+        // serial whose top bit is set keeps a leading zero and fails the signature once changed;
+        // data that is no certificate is refused and leaves the object as it was.
         [Fact]
         public void ACertificateMadeByDotNetIsReadAndSavedAsItCame()
         {
