@@ -1,15 +1,21 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cynotor.Ng.Connections;
 using Cynotor.Vccb;
+using Cynotor.Vccb.Session.Call;
+using Cynotor.Vccb.Session.Messaging;
 using Messages;
+using VoipCommonCodeBase.Extension;
 using Xunit;
 
 namespace Security.Tests.Core001
 {
     /// <summary>
-    /// The core's own Connection, linked over TCP to a transport that records what it is given.
-    /// The messages are filled as the call jobs (Voip) fill their shared instances.
+    /// The core joined as winrtbase.Init joins it (004's audio extension, vccb.Start, the account's
+    /// sign-in over the connection), with the TCP layer replaced by a link that records what it is
+    /// given and the host interfaces 006 fills with Windows objects by a plain host. The connection
+    /// server's replies go in through the connection's Data.
     /// </summary>
     // Every message encodes into one process-wide buffer by default: message tests run one at a time.
     [Collection("SharedEncodeBuffer")]
@@ -37,97 +43,185 @@ namespace Security.Tests.Core001
             public string RemoteEndPoint(object systemReference) { return ""; }
         }
 
+        /// <summary>
+        /// What 006's Misc and Storage read from and write to Windows.
+        /// </summary>
+        private sealed class Host : IMisc, IStorage
+        {
+            public UserAccountMessage.ConnectionType.EConnectionType GetConnectionType(out string Description) { Description = ""; return UserAccountMessage.ConnectionType.EConnectionType.Wired; }
+            public string GetDeviceId() { return "device"; }
+            public string GetDeviceManufacturer() { return "maker"; }
+            public string GetDeviceModel() { return "model"; }
+            public string GetOsVersion() { return "6.3"; }
+            public void UpdateTileLogon() { }
+            public void UpdateTileLogoff() { }
+            public void GetLanguages(out UserAccountMessage.Language.ELanguageType LanguageType, out string AppLanguage, out string DeviceLanguage)
+            {
+                LanguageType = UserAccountMessage.Language.ELanguageType.ThreeLetterFormat;
+                AppLanguage = DeviceLanguage = "eng";
+            }
+            public UserAccountMessage.VersionInformation.EPlatform Platform { get { return UserAccountMessage.VersionInformation.EPlatform.WinRT; } }
+            public void StartPhoneCallTask(string displayname, string number) { }
+            public void Store(Voip call) { }
+            public void Store(Callback call) { }
+            public void Store(GeoCall call) { }
+            public void Store(Sms sms) { }
+            public void Update(uint smsid, int status) { }
+        }
+
         private readonly RecordingLink _Link = new RecordingLink();
+        private readonly Host _Host = new Host();
         private readonly Cynotor.Ng.Connections.Tcp.Private.Tcp _Tcp = cynotor.ng.connections.tcp;
         private readonly Cynotor.Ng.Connections.Tcp.Client _Client;
         private readonly Cynotor.Ng.Connections.Tcp.Connection _Connection;
 
+        /// <summary>
+        /// Signed in with a label that has VoIP calls and no SMS; what the sign-in sent is dropped.
+        /// </summary>
         public ConnectionSendTests()
         {
             _Client = _Tcp.client;
             _Connection = _Tcp.connection;
             _Tcp.client = _Link;
             _Tcp.connection = _Link;
+            vccb.extensions.audio = new AudioExtension();
+            // Without error-server statistics: an error message another test left stored is not
+            // reported over the link when the first reply is handled.
+            vccb.Start("cs.example.invalid", _Host, _Host, null, null, null, false, "softdialer", 3, 7, 42);
             vccb.connection.SetConnectionParameters(null, null, Connection.ConnectionTypeEnum.Tcp, null, null);
-            vccb.connection.Start();
+
+            vccb.account.Logon("alice", "5f4dcc3b");
             IConnection unused;
             object reference = null;
             ((Cynotor.Ng.Connections.Tcp.IClient)vccb.connection).Success(_Link, null, _Link, out unused, ref reference);
+            ReceiveAccount(UserAccountMessage.EMessageType.eAccessAllowed);
+            ReceiveAccount(UserAccountMessage.EMessageType.eUserResponse);
+            Assert.True(vccb.account.IsLoggedOn);
+            _Link.Sent.Clear();
         }
 
         public void Dispose()
         {
+            vccb.account.Logoff();
             vccb.connection.Cancel();
             vccb.connection.SetConnectionParameters(null, null, null, null, null);
             _Tcp.client = _Client;
             _Tcp.connection = _Connection;
         }
 
-        private VoipClientAndConnectionServerMessage Sent(int index)
+        private void Receive(VoipClientAndConnectionServerMessage m)
+        {
+            m.Encode();
+            ((IConnection)vccb.connection).Data(_Link, null, m.EncodedBuffer, 0, m.EncodedBufferSize);
+        }
+
+        // The access allowed reads the nonce, the user response the label's options.
+        private void ReceiveAccount(UserAccountMessage.EMessageType type)
+        {
+            var m = new VoipClientAndConnectionServerMessage();
+            m.ieUserAccountMessage.Present = true;
+            var a = m.ieUserAccountMessage.Message.Value;
+            a.ieMessageType.Present = true;
+            a.ieMessageType.m_eMessageType = type;
+            a.ieUserResponse.Present = true;
+            a.ieUserResponse.m_eResponse = UserAccountMessage.UserResponse.EResponse.eOk;
+            a.iePasswordNonce.Present = true;
+            a.iePasswordNonce.m_cNonceValue = "nonce-1";
+            a.iePasswordNonce.m_uc64TimerTick = 1UL;
+            a.ieOptions.Present = true;
+            a.ieOptions.m_bVoipCall = true;
+            a.ieOptions.m_bSMS = false;
+            Receive(m);
+        }
+
+        private void Receive(CallControlMessage c)
+        {
+            var m = new VoipClientAndConnectionServerMessage();
+            m.ieCallControlMessage.Present = true;
+            m.ieCallControlMessage.Message = c;
+            Receive(m);
+        }
+
+        private void ReceiveCall(SimpleCallControlMessage.MessageType.EMessageType type)
+        {
+            var c = new CallControlMessage();
+            c.ieSimpleCallControlMessage.Present = true;
+            c.ieSimpleCallControlMessage.Message.Value.ieMessageType.Present = true;
+            c.ieSimpleCallControlMessage.Message.Value.ieMessageType.m_eMessageType = type;
+            Receive(c);
+        }
+
+        // The charge info reads the setup charge and tariff (in millionths), the call summary the totals.
+        private void ReceiveSignaling(AdditionalCynotorVoipSignalingMessage.MessageType.EMessageType type)
+        {
+            var c = new CallControlMessage();
+            c.ieAdditionalCynotorVoipSignalingMessage.Present = true;
+            var s = c.ieAdditionalCynotorVoipSignalingMessage.Message.Value;
+            s.ieMessageType.Present = true;
+            s.ieMessageType.m_eMessageType = type;
+            s.ieChargeInfo.Present = true;
+            s.ieChargeInfo.m_i64SetupCharge = 250000L;
+            s.ieChargeInfo.m_i64Tariff = 100000L;
+            s.ieTotalChargeForCall.Present = true;
+            s.ieTotalChargeForCall.m_uiCallDuration = 30u;
+            s.ieTotalChargeForCall.m_i64Charge = 120L;
+            Receive(c);
+        }
+
+        private CallControlMessage Sent(int index)
         {
             var m = new VoipClientAndConnectionServerMessage();
             Assert.True(m.Decode(_Link.Sent[index], 0, _Link.Sent[index].Length));
             Assert.True(m.ieALVIZAVersion.Present);
-            return m;
-        }
-
-        private static AdditionalCynotorVoipSignalingMessage Signaling(VoipClientAndConnectionServerMessage m)
-        {
-            Assert.True(m.ieCallControlMessage.Message.Value.ieAdditionalCynotorVoipSignalingMessage.Present);
-            return m.ieCallControlMessage.Message.Value.ieAdditionalCynotorVoipSignalingMessage.Message.Value;
-        }
-
-        // As Voip.SendDtmfMessage.
-        private static void SendDtmf(string digit)
-        {
-            AdditionalCynotorVoipSignalingMessage.Instance.Clear();
-            AdditionalCynotorVoipSignalingMessage.Instance.ieMessageType.Present = true;
-            AdditionalCynotorVoipSignalingMessage.Instance.ieMessageType.m_eMessageType = AdditionalCynotorVoipSignalingMessage.MessageType.EMessageType.Dtmf;
-            AdditionalCynotorVoipSignalingMessage.Instance.ieDtmf.Present = true;
-            AdditionalCynotorVoipSignalingMessage.Instance.ieDtmf.m_sDtmf = digit;
-            AdditionalCynotorVoipSignalingMessage.Instance.ieReference.Present = true;
-            AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_uiReference = 7u;
-            vccb.connection.Send(AdditionalCynotorVoipSignalingMessage.Instance);
+            Assert.True(m.ieCallControlMessage.Present);
+            return m.ieCallControlMessage.Message.Value;
         }
 
         [Fact]
-        public void TwoDtmfDigitsInARowBothGoOutWhole()
+        public void ACallGoesOutWithItsStartBothDtmfDigitsAndItsEnd()
         {
-            SendDtmf("1");
-            SendDtmf("2");
+            var call = new Voip();
+            Assert.True(call.Start("31201234567", null, null, null));
+            ReceiveCall(SimpleCallControlMessage.MessageType.EMessageType.CallRinging);
+            ReceiveCall(SimpleCallControlMessage.MessageType.EMessageType.CallConnected);
+            call.Dtmf("1", false);
+            call.Dtmf("2", false);
+            ReceiveSignaling(AdditionalCynotorVoipSignalingMessage.MessageType.EMessageType.ChargeInfo);
+            call.End();
+            ReceiveSignaling(AdditionalCynotorVoipSignalingMessage.MessageType.EMessageType.CallSummary);
 
+            Assert.Equal(0.25m, call.ChargeInfo.SetupCharge);
+            Assert.Equal(Voip.StateEnum.Ended, call.CurrentState);
             // The link to the connection server is framed by a plain 4-byte length.
             Assert.Equal(DataProtocol.Tpkt, _Link.Protocol);
-            Assert.Equal("1", Signaling(Sent(0)).ieDtmf.m_sDtmf.Value);
-            Assert.Equal("2", Signaling(Sent(1)).ieDtmf.m_sDtmf.Value);
-            Assert.Equal(7u, Signaling(Sent(1)).ieReference.m_uiReference.Value);
+            Assert.Equal(4, _Link.Sent.Count);
+            var start = Sent(0);
+            Assert.Equal(SimpleCallControlMessage.MessageType.EMessageType.CallStart, start.ieSimpleCallControlMessage.Message.Value.ieMessageType.m_eMessageType.Value);
+            Assert.Equal("31201234567", start.ieSimpleCallControlMessage.Message.Value.ieBNumber.m_sNumber.Value);
+            Assert.Equal(vccb.extensions.audio.GetSupportedCodecs().Select(c => c.Codec),
+                start.ieAdditionalCallControlVoipBearerMessage.Message.Value.iePayLoadInfo.Select(p => p.m_eCodec.Value));
+            uint reference = start.ieAdditionalCynotorVoipSignalingMessage.Message.Value.ieReference.m_uiReference.Value;
+            // A field the message went out without reads null.
+            Assert.Equal("1", Sent(1).ieAdditionalCynotorVoipSignalingMessage.Message.Value.ieDtmf.m_sDtmf?.Value);
+            Assert.Equal("2", Sent(2).ieAdditionalCynotorVoipSignalingMessage.Message.Value.ieDtmf.m_sDtmf?.Value);
+            var end = Sent(3);
+            Assert.Equal(SimpleCallControlMessage.MessageType.EMessageType.CallEnd, end.ieSimpleCallControlMessage.Message.Value.ieMessageType.m_eMessageType?.Value);
+            Assert.Equal(SimpleCallControlMessage.EndCause.EEndCause.NormalClearing, end.ieSimpleCallControlMessage.Message.Value.ieEndCause.m_eEndCause.Value);
+            Assert.Equal(reference, end.ieAdditionalCynotorVoipSignalingMessage.Message.Value.ieReference.m_uiReference?.Value);
+            // The charge info received during the call does not ride on its end.
+            Assert.False(end.ieAdditionalCynotorVoipSignalingMessage.Message.Value.ieChargeInfo.Present);
         }
 
         [Fact]
-        public void AChargeInfoReceivedAfterADtmfDoesNotRideOnTheCallEnd()
+        public void AnSmsTheLabelRefusesLetsTheSignOutThrough()
         {
-            SendDtmf("5");
-            var reply = new VoipClientAndConnectionServerMessage();
-            reply.ieCallControlMessage.Present = true;
-            var charge = reply.ieCallControlMessage.Message.Value;
-            charge.ieAdditionalCynotorVoipSignalingMessage.Present = true;
-            charge.ieAdditionalCynotorVoipSignalingMessage.Message.Value.ieTotalChargeForCall.Present = true;
-            charge.ieAdditionalCynotorVoipSignalingMessage.Message.Value.ieTotalChargeForCall.m_i64Charge = 120L;
-            reply.Encode();
-            ((IConnection)vccb.connection).Data(_Link, null, reply.EncodedBuffer, 0, reply.EncodedBufferSize);
+            var sms = new Sms(vccb.connection, vccb.account);
+            sms.Start("31201234567", "hello");
 
-            // As Voip.SendCallEndMessage, which sets only the reference of the signalling message.
-            SimpleCallControlMessage.Instance.Clear();
-            SimpleCallControlMessage.Instance.ieMessageType.Present = true;
-            SimpleCallControlMessage.Instance.ieMessageType.m_eMessageType.Value = SimpleCallControlMessage.MessageType.EMessageType.CallEnd;
-            AdditionalCynotorVoipSignalingMessage.Instance.ieReference.Present = true;
-            AdditionalCynotorVoipSignalingMessage.Instance.ieReference.m_uiReference = 7u;
-            vccb.connection.Send(AdditionalCynotorVoipSignalingMessage.Instance, SimpleCallControlMessage.Instance);
-
-            var end = Sent(1);
-            Assert.Equal(SimpleCallControlMessage.MessageType.EMessageType.CallEnd, end.ieCallControlMessage.Message.Value.ieSimpleCallControlMessage.Message.Value.ieMessageType.m_eMessageType.Value);
-            Assert.Equal(7u, Signaling(end).ieReference.m_uiReference.Value);
-            Assert.False(Signaling(end).ieTotalChargeForCall.Present);
+            Assert.Equal(Sms.SmsResultEnum.ServiceNotAllowdForThisLabel, sms.SmsResult);
+            Assert.Empty(_Link.Sent);
+            vccb.account.Logoff();
+            Assert.False(vccb.connection.IsConnected);
         }
     }
 }

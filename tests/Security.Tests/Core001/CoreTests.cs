@@ -5,6 +5,8 @@ using Xunit;
 
 namespace Security.Tests.Core001
 {
+    // The stored message is the core's one; a reply the connection tests feed clears it: one at a time with them.
+    [Collection("SharedEncodeBuffer")]
     public class ErrorServerInfoTests
     {
         [Fact]
@@ -48,6 +50,8 @@ namespace Security.Tests.Core001
 
 namespace Security.Tests.Core001
 {
+    // vccb.Start sets the host interfaces and audio the connection tests sign in and call through: one at a time with them.
+    [Collection("SharedEncodeBuffer")]
     public class VccbTests
     {
         [Fact]

@@ -184,6 +184,7 @@ namespace Cynotor.Vccb.Session.Messaging
 							context.SmsResult = SmsResultEnum.ServiceNotAllowdForThisLabel;
 						}
 					}
+					context.RemoveEventHandlers();
 					return false;
 				}
 			}
