@@ -31,6 +31,44 @@ namespace Security.Tests.Crypto003PublicKey
     }
 
     /// <summary>
+    /// The library's two-call form: the first call gives the size, the second fills the buffer.
+    /// </summary>
+    static class TwoCalls
+    {
+        internal static byte[] SignDetached(TElPublicKeyCrypto crypto, byte[] data)
+        {
+            byte[] sig = null;
+            int size = 0;
+            crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
+            sig = new byte[size];
+            crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
+            return sig[..size];
+        }
+
+        internal static byte[] Run(bool encrypt, TElPublicKeyCrypto crypto, byte[] input)
+        {
+            byte[] output = null;
+            int size = 0;
+            if (encrypt) crypto.Encrypt(input, 0, input.Length, ref output, 0, ref size);
+            else crypto.Decrypt(input, 0, input.Length, ref output, 0, ref size);
+            output = new byte[size];
+            if (encrypt) crypto.Encrypt(input, 0, input.Length, ref output, 0, ref size);
+            else crypto.Decrypt(input, 0, input.Length, ref output, 0, ref size);
+            return output[..size];
+        }
+
+        internal static byte[] Public(TElGOST2001KeyMaterial km)
+        {
+            byte[] pub = null;
+            int size = 0;
+            km.SavePublic(ref pub, 0, ref size);
+            pub = new byte[size];
+            km.SavePublic(ref pub, 0, ref size);
+            return pub[..size];
+        }
+    }
+
+    /// <summary>
     /// RSA through the library's own high-level classes: a TElRSAKeyMaterial the library
     /// generates, used by TElRSAPublicKeyCrypto on the built-in provider.
     /// </summary>
@@ -53,23 +91,12 @@ namespace Security.Tests.Crypto003PublicKey
             return crypto;
         }
 
-        static byte[] SignDetached(TElRSAPublicKeyCrypto crypto, byte[] data)
-        {
-            byte[] sig = null;
-            int size = 0;
-            crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
-            sig = new byte[size];
-            crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
-            Array.Resize(ref sig, size);
-            return sig;
-        }
-
         [Fact]
         public void DetachedSignatureVerifiesAndIsPkcs1Sha256()
         {
             Assert.Equal(1024, Key.Value.Bits);
             byte[] data = Encoding.ASCII.GetBytes("The quick brown fox");
-            byte[] sig = SignDetached(Crypto(), data);
+            byte[] sig = TwoCalls.SignDetached(Crypto(), data);
             Assert.Equal(128, sig.Length);
             Assert.Equal(TSBPublicKeyVerificationResult.pkvrSuccess, Crypto().VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
 
@@ -85,7 +112,7 @@ namespace Security.Tests.Crypto003PublicKey
         public void AlteredDataIsRefused()
         {
             byte[] data = Encoding.ASCII.GetBytes("jumps over the lazy dog");
-            byte[] sig = SignDetached(Crypto(), data);
+            byte[] sig = TwoCalls.SignDetached(Crypto(), data);
             byte[] other = (byte[])data.Clone();
             other[0] ^= 1;
             Assert.Equal(TSBPublicKeyVerificationResult.pkvrInvalidSignature, Crypto().VerifyDetached(other, 0, other.Length, sig, 0, sig.Length));
@@ -96,21 +123,10 @@ namespace Security.Tests.Crypto003PublicKey
         {
             byte[] plain = Encoding.ASCII.GetBytes("session key 0123456789abcdef");
             var crypto = Crypto();
-            byte[] enc = null;
-            int encSize = 0;
-            crypto.Encrypt(plain, 0, plain.Length, ref enc, 0, ref encSize);
-            enc = new byte[encSize];
-            crypto.Encrypt(plain, 0, plain.Length, ref enc, 0, ref encSize);
-            Array.Resize(ref enc, encSize);
+            byte[] enc = TwoCalls.Run(true, crypto, plain);
             Assert.Equal(128, enc.Length);
             Assert.NotEqual(plain, enc[..plain.Length]);
-
-            byte[] dec = null;
-            int decSize = 0;
-            crypto.Decrypt(enc, 0, enc.Length, ref dec, 0, ref decSize);
-            dec = new byte[decSize];
-            crypto.Decrypt(enc, 0, enc.Length, ref dec, 0, ref decSize);
-            Assert.Equal(plain, dec[..decSize]);
+            Assert.Equal(plain, TwoCalls.Run(false, crypto, enc));
         }
     }
 }
@@ -123,17 +139,6 @@ namespace Security.Tests.Crypto003PublicKey
     /// </summary>
     public class ElgamalAndGost2001CryptoTests
     {
-        static byte[] SignDetached(TElPublicKeyCrypto crypto, byte[] data)
-        {
-            byte[] sig = null;
-            int size = 0;
-            crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
-            sig = new byte[size];
-            crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
-            Array.Resize(ref sig, size);
-            return sig;
-        }
-
         static ElgamalAndGost2001CryptoTests()
         {
             SeededRandom.Ensure();
@@ -149,7 +154,7 @@ namespace Security.Tests.Crypto003PublicKey
             crypto.KeyMaterial = km;
             crypto.InputIsHash = false;
             byte[] data = Encoding.ASCII.GetBytes("elgamal");
-            byte[] sig = SignDetached(crypto, data);
+            byte[] sig = TwoCalls.SignDetached(crypto, data);
             Assert.Equal(TSBPublicKeyVerificationResult.pkvrSuccess, crypto.VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
             data[0] ^= 1;
             Assert.Equal(TSBPublicKeyVerificationResult.pkvrInvalidSignature, crypto.VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
@@ -157,15 +162,8 @@ namespace Security.Tests.Crypto003PublicKey
             // Elgamal encrypts the message as a number; decryption gives that number back in
             // whole 32-bit words, so a 6-byte message comes back after two zero bytes.
             byte[] plain = Encoding.ASCII.GetBytes("secret");
-            byte[] enc = null, dec = null;
-            int encSize = 0, decSize = 0;
-            crypto.Encrypt(plain, 0, plain.Length, ref enc, 0, ref encSize);
-            enc = new byte[encSize];
-            crypto.Encrypt(plain, 0, plain.Length, ref enc, 0, ref encSize);
-            crypto.Decrypt(enc, 0, encSize, ref dec, 0, ref decSize);
-            dec = new byte[decSize];
-            crypto.Decrypt(enc, 0, encSize, ref dec, 0, ref decSize);
-            Assert.Equal(new byte[] { 0, 0 }.Concat(plain).ToArray(), dec[..decSize]);
+            byte[] enc = TwoCalls.Run(true, crypto, plain);
+            Assert.Equal(new byte[] { 0, 0 }.Concat(plain).ToArray(), TwoCalls.Run(false, crypto, enc));
         }
 
         [Fact]
@@ -178,46 +176,20 @@ namespace Security.Tests.Crypto003PublicKey
             signer.KeyMaterial = km;
             signer.InputIsHash = false;
             byte[] data = Encoding.ASCII.GetBytes("GOST R 34.10-2001");
-            byte[] sig = SignDetached(signer, data);
+            byte[] sig = TwoCalls.SignDetached(signer, data);
             Assert.Equal(64, sig.Length);
 
             // The public key leaves as little-endian X || Y on the CryptoPro-A curve and comes back.
-            byte[] pub = null;
-            int pubSize = 0;
-            km.SavePublic(ref pub, 0, ref pubSize);
-            pub = new byte[pubSize];
-            km.SavePublic(ref pub, 0, ref pubSize);
-            Assert.Equal(64, pubSize);
+            byte[] pub = TwoCalls.Public(km);
+            Assert.Equal(64, pub.Length);
             var other = new TElGOST2001KeyMaterial();
-            other.LoadPublic(pub, 0, pubSize);
+            other.LoadPublic(pub, 0, pub.Length);
             var verifier = new TElGOST2001PublicKeyCrypto();
             verifier.KeyMaterial = other;
             verifier.InputIsHash = false;
             Assert.Equal(TSBPublicKeyVerificationResult.pkvrSuccess, verifier.VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
             sig[0] ^= 1;
             Assert.Equal(TSBPublicKeyVerificationResult.pkvrInvalidSignature, verifier.VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
-        }
-
-        static byte[] Public(TElGOST2001KeyMaterial km)
-        {
-            byte[] pub = null;
-            int size = 0;
-            km.SavePublic(ref pub, 0, ref size);
-            pub = new byte[size];
-            km.SavePublic(ref pub, 0, ref size);
-            return pub;
-        }
-
-        static byte[] Run(bool encrypt, TElGOST2001PublicKeyCrypto crypto, byte[] input)
-        {
-            byte[] output = null;
-            int size = 0;
-            if (encrypt) crypto.Encrypt(input, 0, input.Length, ref output, 0, ref size);
-            else crypto.Decrypt(input, 0, input.Length, ref output, 0, ref size);
-            output = new byte[size];
-            if (encrypt) crypto.Encrypt(input, 0, input.Length, ref output, 0, ref size);
-            else crypto.Decrypt(input, 0, input.Length, ref output, 0, ref size);
-            return output[..size];
         }
 
         // Key transport as the message encryptor runs it: the sender wraps the content key with an
@@ -237,22 +209,22 @@ namespace Security.Tests.Crypto003PublicKey
 
             var sender = new TElGOST2001PublicKeyCrypto();
             sender.KeyMaterial = ephemeral;
-            sender.EphemeralKey = Public(recipient);
-            byte[] wrapped = Run(true, sender, cek);
+            sender.EphemeralKey = TwoCalls.Public(recipient);
+            byte[] wrapped = TwoCalls.Run(true, sender, cek);
             Assert.Equal(32, wrapped.Length);
             Assert.NotEqual(cek, wrapped);
 
             var receiver = new TElGOST2001PublicKeyCrypto();
             receiver.KeyMaterial = recipient;
-            receiver.EphemeralKey = Public(ephemeral);
+            receiver.EphemeralKey = TwoCalls.Public(ephemeral);
             receiver.UKM = sender.UKM;
             receiver.CEKMAC = sender.CEKMAC;
-            Assert.Equal(cek, Run(false, receiver, wrapped));
+            Assert.Equal(cek, TwoCalls.Run(false, receiver, wrapped));
 
             byte[] mac = (byte[])sender.CEKMAC.Clone();
             mac[0] ^= 1;
             receiver.CEKMAC = mac;
-            Assert.Throws<SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError>(() => Run(false, receiver, wrapped));
+            Assert.Throws<SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError>(() => TwoCalls.Run(false, receiver, wrapped));
         }
     }
 }
