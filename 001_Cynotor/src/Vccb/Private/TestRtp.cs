@@ -188,12 +188,11 @@ namespace Cynotor.Vccb.Private
                         _sIcmp += "fdgdfg";
                     }
 
-                    // The slot is passed by value before its fields are filled, so the client
-                    // reference seen in callbacks holds the default attempt number 0 and bActive
-                    // false.
-                    cynotor.ng.dnsV2.Start(this, _pDnsQueryInfoList[_iNumberOfDnsQueryAttempts], out udpConnectionReference, Cynotor.Ng.DnsV2.QueryTypeEnum.HOST, _sIcmp);
+                    // The slot is passed by value after its attempt number is filled, so the client
+                    // reference seen in callbacks identifies this attempt.
                     _pDnsQueryInfoList[_iNumberOfDnsQueryAttempts].bActive = true;
                     _pDnsQueryInfoList[_iNumberOfDnsQueryAttempts].iAttemptNumber = _iNumberOfDnsQueryAttempts;
+                    cynotor.ng.dnsV2.Start(this, _pDnsQueryInfoList[_iNumberOfDnsQueryAttempts], out udpConnectionReference, Cynotor.Ng.DnsV2.QueryTypeEnum.HOST, _sIcmp);
                     _pDnsQueryInfoList[_iNumberOfDnsQueryAttempts].pSystemReference = udpConnectionReference;
                     _iNumberOfDnsQueryAttempts++;
                     // Recorded for diagnostics after each attempt so the count survives even if
@@ -375,6 +374,8 @@ namespace Cynotor.Vccb.Private
             {
                 // Resets the attempt count so the next host gets the full set of DNS attempts.
                 _iNumberOfDnsQueryAttempts = 0;
+                Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramDnsAttemptInterval, this, null, out _SystemReferenceTimerDnsAttemptInterval);
+                Cynotor.Ng.TimersV2.CTimers.Instance.Start(paramTotalDnsTimeoutMs, this, null, out _SystemReferenceTimerTotalDnsTimeout);
                 SelectNext();
             }
         }
