@@ -185,6 +185,12 @@ namespace Cynotor.Vccb.Session.Call
                     return false;
                 }
             }
+
+            // A sign-out reported while Start adds the handlers to a signed-out account is
+            // ignored; Start then returns false.
+            internal override void Disconnected(Callback context)
+            {
+            }
             private static StateNull _instance = new StateNull();
         }
 
@@ -581,9 +587,10 @@ namespace Cynotor.Vccb.Session.Call
         }
         private void CallSummary()
         {
-            // Duration comes from _ts, which is only set when ConnectDuration is read after B-side
-            // answer; if it was never read, the total is zero. Example: a _ts of 95.6 seconds
-            // rounds to 96.
+            // Duration is measured from B-side answer up to now; if the B side never answered, the
+            // total is zero. Example: a _ts of 95.6 seconds rounds to 96.
+            if (ConnectStart != null)
+                _ts = System.DateTime.UtcNow - (System.DateTime)ConnectStart;
             _TotalDuration = System.Convert.ToUInt32(_ts.TotalSeconds);
         }
         public DateTime CallStart { get { return (DateTime)_CallStart; } }
