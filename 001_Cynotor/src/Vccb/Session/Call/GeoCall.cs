@@ -58,8 +58,8 @@ namespace Cynotor.Vccb.Session.Call
             internal static StateNull Instance { get { return _instance; } }
 
             /// <summary>
-            /// Handlers are attached before the sign-in check, so a false return leaves them
-            /// attached while the state stays Null.
+            /// Handlers are attached before the sign-in check and removed again on a false return,
+            /// while the state stays Null.
             /// </summary>
             internal override bool Start(GeoCall context, string ANr, string BNr, string DisplayName, int IsoCountry)
             {
@@ -68,7 +68,10 @@ namespace Cynotor.Vccb.Session.Call
                     context.AddEventHandlers();
                     // If we hasn't logged in, return immediately and say that it failed
                     if (context.AccountState != CAccount.StateChangedEventArgs.StateEnum.SignedIn)
+                    {
+                        context.RemoveEventHandlers();
                         return false;
+                    }
 
 
                     context.Number = BNr;
@@ -77,11 +80,10 @@ namespace Cynotor.Vccb.Session.Call
                     // The request is sent before the state moves to RequestingGeoCall. A reply
                     // raised synchronously during Send would still reach StateNull and throw.
                     context.SendGeoCallRequestMessage(ANr, BNr, IsoCountry);
-                    // Setting the state raises StateChanged. _CallStart is still null at that
-                    // moment, so a handler that reads CallStart then gets an
-                    // InvalidOperationException from the empty nullable.
-                    context.state = StateRequestingGeoCall.Instance;
+                    // Setting the state raises StateChanged, so _CallStart is set first for a
+                    // handler that reads CallStart.
                     context._CallStart = DateTime.Now;
+                    context.state = StateRequestingGeoCall.Instance;
                     return true;
                 }
             }
@@ -98,7 +100,10 @@ namespace Cynotor.Vccb.Session.Call
                     context.AddEventHandlers();
                     // If we hasn't logged in, return immediately and say that it failed
                     if (context.AccountState != CAccount.StateChangedEventArgs.StateEnum.SignedIn)
+                    {
+                        context.RemoveEventHandlers();
                         return false;
+                    }
 
 
                     context.Number = BNr;
@@ -106,10 +111,14 @@ namespace Cynotor.Vccb.Session.Call
                     context._ClientReference = ClientReference;
 
                     context.SendGeoCallRequestMessage(ANr, BNr, IsoCountry);
-                    context.state = StateRequestingGeoCall.Instance;
                     context._CallStart = DateTime.Now;
+                    context.state = StateRequestingGeoCall.Instance;
                     return true;
                 }
+            }
+
+            internal override void SignedOut(GeoCall context)
+            {
             }
         }
 
@@ -150,6 +159,13 @@ namespace Cynotor.Vccb.Session.Call
             /// to.
             /// </summary>
             internal override void Disconnected(GeoCall context)
+            {
+                context.ResponseError = ResponseErrorEnum.ConnectionLost;
+                context.RemoveEventHandlers();
+                context.state = StateEnded.Instance;
+            }
+
+            internal override void SignedOut(GeoCall context)
             {
                 context.ResponseError = ResponseErrorEnum.ConnectionLost;
                 context.RemoveEventHandlers();
@@ -310,8 +326,8 @@ namespace Cynotor.Vccb.Session.Call
 
         #region account state change event management
         /// <summary>
-        /// Only a change to Null is forwarded, as a sign-out. No state overrides SignedOut, so this
-        /// throws for every state that is still subscribed.
+        /// Only a change to Null is forwarded, as a sign-out. StateNull and StateRequestingGeoCall
+        /// override SignedOut; StateEnded is no longer subscribed.
         /// </summary>
         private void _Account_StateChanged(object sender, CAccount.StateChangedEventArgs e)
         {
