@@ -117,6 +117,7 @@ namespace Cynotor.Vccb.Session.ConnectionServer
 			{
 				using (CLogTrace.FunctionEntry(0))
 				{
+					context._IRelayToLocalAccessServer.Failed("Disconnected");
 					context.RemoveEventHandlers();
 					context.state = StateEnded.Instance;
 				}
