@@ -81,7 +81,10 @@ namespace Cynotor.Vccb.Session.Messaging
 			{
 				Resend = false;
 				_Interface = itf;
-				_State.Start(this, BNr, Text, clientReference);
+				if (!_State.Start(this, BNr, Text, clientReference) && _Interface != null)
+				{
+					_Interface.Failed(clientReference, "SMS could not be started", SmsResult == SmsResultEnum.ServiceNotAllowdForThisLabel ? SmsResult : SmsResultEnum.SystemError);
+				}
 			}
 		}
 
@@ -153,6 +156,11 @@ namespace Cynotor.Vccb.Session.Messaging
 		{
 			internal static StateNull Instance { get { return _instance; } }
 			private static StateNull _instance = new StateNull();
+			// Nothing is pending before a successful Start; the sign-out reported while the
+			// handlers are added to a signed-out account is ignored.
+			internal override void SignedOut(Sms context)
+			{
+			}
 			internal override bool Start(Sms context, string bnr, string text, object clientreference)
 			{
 				using (logtrace.CLogTrace.FunctionEntry(0))
