@@ -89,6 +89,7 @@ namespace Cynotor.Vccb.Session.Profile
                         context.state = StateSendingRequest.Instance;
                         return true;
                     }
+                    context.RemoveEventHandlers();
                     return false;
                 }
             }
