@@ -80,8 +80,15 @@ namespace Cynotor.Vccb.Session.Verification
                         context.state = StateRequestingCode.Instance;
                         return true;
                     }
+                    context.RemoveEventHandlers();
                     return false;
                 }
+            }
+
+            // A sign-out reported while Start adds the handlers to a signed-out account is
+            // ignored; Start then returns false.
+            internal override void SignedOut(RequestCode context)
+            {
             }
         }
 
