@@ -266,7 +266,17 @@ namespace Cynotor.Ng
 				using(CLogTrace.FwFunctionEntry(Activity.General))
 				{
 					if (!_Init_Step3())
+					{
+						// Undo step 1 in reverse order so nothing stays running.
+						configuration.Exit();
+						fcr.Exit();
+						timersv2.Exit();
+						timers.Exit();
+						dns.Exit();
+						logtrace.Exit();
+						threadpool.Exit();
 						return false;
+					}
 				}
 			}
 			return true;
