@@ -213,8 +213,8 @@ namespace Cynotor.Ng.Configuration.Private
                     {
                         return false;
                     }
-                    // When both value bindings are unset the whole comparison ends true here, so
-                    // later entries in the list are not compared.
+                    // When both value bindings are unset their values are skipped and the
+                    // comparison goes on with later entries in the list.
                     if (!(vbind.IsSet == false && vbindTo.IsSet == false))
                     {
                         if (vbind.StringValue != vbindTo.StringValue)
@@ -226,7 +226,7 @@ namespace Cynotor.Ng.Configuration.Private
                             return false;
                         }
                     }
-                    else return true;
+                    else continue;
                 }
             }
 
