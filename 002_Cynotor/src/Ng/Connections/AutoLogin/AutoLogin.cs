@@ -47,19 +47,34 @@ namespace Cynotor.Ng.Connections.AutoLogin
         /// </summary>
         public async void Start()
         {
-            HttpClient httpClient = new HttpClient();
-            Uri uri = new Uri(BaseUrl);
+            string responseContent;
+            try
+            {
+                HttpClient httpClient = new HttpClient();
+                Uri uri = new Uri(BaseUrl);
 
-            httpClient.BaseAddress = uri;
+                httpClient.BaseAddress = uri;
 
-            string httpContent = string.Format("productnr={0}&user={1}", _WxxProductNr, _Username);
+                string httpContent = string.Format("productnr={0}&user={1}", _WxxProductNr, _Username);
 
-            var content = new StringContent(httpContent);
-            content.Headers.ContentType = System.Net.Http.Headers.MediaTypeHeaderValue.Parse("application/x-www-form-urlencoded");
-            content.Headers.ContentEncoding.Add("UTF-8");
+                var content = new StringContent(httpContent);
+                content.Headers.ContentType = System.Net.Http.Headers.MediaTypeHeaderValue.Parse("application/x-www-form-urlencoded");
+                content.Headers.ContentEncoding.Add("UTF-8");
 
-            HttpResponseMessage response = await httpClient.PostAsync("", content);
-            var responseContent = await response.Content.ReadAsStringAsync();
+                HttpResponseMessage response = await httpClient.PostAsync("", content);
+                responseContent = await response.Content.ReadAsStringAsync();
+            }
+            catch (Exception ex)
+            {
+                lock (cynotor.ng.synchronization)
+                {
+                    if (AutoLoginCompleted != null)
+                    {
+                        AutoLoginCompleted(this, new AutoLoginEventArgs(ex, ""));
+                    }
+                }
+                return;
+            }
 
             this.NonceRequestCompleted(responseContent);
         }
