@@ -87,6 +87,11 @@ namespace Cynotor.Ng.Connections
                     if (_StoredData.count == _CountRequiredToProcess)
                     {
                         ProcessStoredStreamData();
+
+                        if (_Status == EStatus.ProtocolError)
+                        {
+                            return;
+                        }
                     }
                 }
 
