@@ -113,18 +113,21 @@ namespace Cynotor.Ng.Connections.Tcp
         {
             using(CLogTrace.FwFunctionEntry(Activity.TcpConnection, this, "SendV2"))
             {
-                if(_socket != null)
+                lock(cynotor.ng.synchronization)
                 {
-                    // Only Tpkt and Cynotor frames carry a length header; any other protocol sends
-                    // the raw bytes unframed.
-                    if(_DataProtocol == DataProtocol.Tpkt || _DataProtocol == DataProtocol.Cynotor)
+                    if(_socket != null)
                     {
-                        // The header goes out as its own write before the payload. Both writes are
-                        // started without waiting, so the two-step order depends on the writes
-                        // being queued in the order they are started.
-                        SendBuffer(DataProtocolHeader.Message(_DataProtocol, count), 0, _HeaderSize);
+                        // Only Tpkt and Cynotor frames carry a length header; any other protocol sends
+                        // the raw bytes unframed.
+                        if(_DataProtocol == DataProtocol.Tpkt || _DataProtocol == DataProtocol.Cynotor)
+                        {
+                            // The header goes out as its own write before the payload. Both writes are
+                            // started without waiting, so the two-step order depends on the writes
+                            // being queued in the order they are started.
+                            SendBuffer(DataProtocolHeader.Message(_DataProtocol, count), 0, _HeaderSize);
+                        }
+                        SendBuffer(data, offset, count);
                     }
-                    SendBuffer(data, 0, count);
                 }
             }
         }
@@ -152,9 +155,13 @@ namespace Cynotor.Ng.Connections.Tcp
                 // as soon as this returns.
                 System.Buffer.BlockCopy(data, offset, TempDataBuffer, 0, count);
 
-                // Throws NullReferenceException if the socket has already been disposed and
-                // cleared. That happens before the try block, so the failure goes to the caller.
-                dataWriter = new DataWriter(_socket.OutputStream);
+                // Nothing is written if the socket has already been disposed and cleared.
+                var socket = _socket;
+                if(socket == null)
+                {
+                    return;
+                }
+                dataWriter = new DataWriter(socket.OutputStream);
                 dataWriter.WriteBytes(TempDataBuffer);
             }
 
@@ -223,8 +230,11 @@ namespace Cynotor.Ng.Connections.Tcp
                                             if(_iConnection != null)
                                             {
                                                 _iConnection.Stopped(this, _ClientReference, true, "async error");
-                                                _socket.Dispose();
-                                                _socket = null;
+                                                if(_socket != null)
+                                                {
+                                                    _socket.Dispose();
+                                                    _socket = null;
+                                                }
                                             }
 
                                             break;
