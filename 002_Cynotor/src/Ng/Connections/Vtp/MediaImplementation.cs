@@ -55,14 +55,20 @@ namespace Cynotor.Ng.Connections.Vtp
 		}
 
 		/// <summary>
-		/// offset is not forwarded; sendData takes count bytes from the start of data.
+		/// sendData takes count bytes from the start of its buffer, so a non-zero offset is copied out first.
 		/// </summary>
 		void Media.Send (object systemReference, byte [] data, int offset, int count)
 		{
             using (CLogTrace.FwFunctionEntry (Activity.Vtp, this, "Send"))
             {
                 Private.VtpSession vtpSession = systemReference as Private.VtpSession;
-		        vtpSession.sendData(data, count);
+                byte [] payload = data;
+                if (offset != 0)
+                {
+                    payload = new byte [count];
+                    System.Array.Copy(data, offset, payload, 0, count);
+                }
+		        vtpSession.sendData(payload, count);
             }
 		}
 		
