@@ -71,8 +71,8 @@ namespace Cynotor.Ng.Connections.Vtp.Private.Statistics
                         Message.ieProxyStatistics.RecordList[i].AppliedPayloadSizeBytes = this.Statistics[i].AppliedPayloadSizeBytes;
                         Message.ieProxyStatistics.RecordList[i].MeasuredRoundtripMs = this.Statistics[i].MeasuredRoundtripMs;
                         Message.ieProxyStatistics.RecordList[i].MeasuredDelayMs = this.Statistics[i].MeasuredDelayMs;
-                        Message.ieProxyStatistics.RecordList[i].AverageDelayMs.Value = (decimal)(this.Statistics[i].AverageDelayMs == Double.NaN ? Double.NegativeInfinity : this.Statistics[i].AverageDelayMs);
-                        Message.ieProxyStatistics.RecordList[i].DelayStdDeviation.Value = (decimal)(this.Statistics[i].StandardDeviation == Double.NaN ? Double.NegativeInfinity : this.Statistics[i].StandardDeviation);
+                        Message.ieProxyStatistics.RecordList[i].AverageDelayMs.Value = Double.IsNaN(this.Statistics[i].AverageDelayMs) ? Decimal.MinValue : (decimal)this.Statistics[i].AverageDelayMs;
+                        Message.ieProxyStatistics.RecordList[i].DelayStdDeviation.Value = Double.IsNaN(this.Statistics[i].StandardDeviation) ? Decimal.MinValue : (decimal)this.Statistics[i].StandardDeviation;
 
                     }
                 }
