@@ -998,8 +998,10 @@ namespace Cynotor.Ng.Connections.Vtp.Private
             {
                 cynotor.ng.logtrace.FwTrace(Activity.Vtp, "PacketNumber = {0}", packetNumber);
 
-                // Reaching or passing the configured count marks the last reply.
-                if (packetNumber >= numberOfProbePackets)
+                // Reaching or passing the configured count marks the last reply. Counts above 255
+                // wrap in the frame byte, so once every packet is sent the reply whose frame byte
+                // matches the count modulo 256 marks it.
+                if (packetNumber >= numberOfProbePackets || (echoCounter >= numberOfProbePackets && packetNumber == (Byte) numberOfProbePackets))
                 {
                     return true;
                 }
