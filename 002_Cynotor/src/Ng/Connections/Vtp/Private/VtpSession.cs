@@ -138,8 +138,8 @@ namespace Cynotor.Ng.Connections.Vtp.Private
         {
             using ( CLogTrace.FwFunctionEntry ( Activity.Vtp, this, "sendMessage" ) )
             {
-                // Sent without encryption, unlike TCP sendData.
-                VtpClientProtocol.sendSessionMessage ( Channel, message, false );
+                // Sent with the session's encryption flag, like TCP sendData.
+                VtpClientProtocol.sendSessionMessage ( Channel, message, _EncryptionRequired );
             }
         }
 
