@@ -72,9 +72,9 @@ namespace Cynotor.Ng.Connections.Vtp.Sessions
         public override void vtpSessionConnectError (string error)
         {
             using (CLogTrace.FwFunctionEntry (Activity.Vtp, this)) {
-                // The error reaches the subclass only if the TCP link had been reported as
-                // connected. An error before that point is not passed on.
-                if (Connected) {
+                // The error reaches the subclass only if the TCP link had not yet been reported
+                // as connected. An error after that point is not passed on.
+                if (!Connected) {
                     tcpSessionConnectError (error);
                 }
                 Connected = false;
@@ -133,7 +133,7 @@ namespace Cynotor.Ng.Connections.Vtp.Sessions
                                 Connected = true;
                                 break;
                             case VtpTcpProxyMessage.MessageType.EMessageType.NotifyConnectError:
-                                if (Connected)
+                                if (!Connected)
                                 {
                                     // The proxy's connect error carries no text, so the subclass
                                     // receives an empty string here.
