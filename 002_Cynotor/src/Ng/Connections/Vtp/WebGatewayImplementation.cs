@@ -65,9 +65,11 @@ namespace Cynotor.Ng.Connections.Vtp
             {
                 VtpSession vtpSession = systemReference as VtpSession;
 
-                // Only count is passed on, so the offset is not used and bytes are taken from the
-                // start of data.
-                vtpSession.sendData(data, count);
+                // sendData takes no offset, so the requested slice is copied to the start of a new
+                // array first.
+                byte[] slice = new byte[count];
+                System.Array.Copy(data, offset, slice, 0, count);
+                vtpSession.sendData(slice, count);
             }
         }
     }
