@@ -57,14 +57,16 @@ namespace Cynotor.Ng.Connections.Vtp
         }
 
 		/// <summary>
-		/// Only count is passed on; sendData receives the array from its start.
+		/// The slice at offset is copied out; sendData receives the copy from its start.
 		/// </summary>
 		void ConnectionServer.Send (object systemReference, byte [] data, int offset, int count)
 		{
             using (CLogTrace.FwFunctionEntry (Activity.Vtp, this, "Send"))
             {
                 Private.VtpSession vtpSession = systemReference as Private.VtpSession;
-		        vtpSession.sendData(data, count);
+		        byte [] slice = new byte [count];
+		        System.Array.Copy(data, offset, slice, 0, count);
+		        vtpSession.sendData(slice, count);
             }
 		}
 		
