@@ -427,7 +427,7 @@ namespace Cynotor.Ng.DependencyV2.Private
                 }
                 // Up is reported only once the subscription has reached Created, keeping the order
                 // created then up.
-                if (AllUp)
+                if (AllUp || subscription.Dependencies.All(dependencyName => this._depencies[dependencyName].IsUp))
                 {
                     if (subscription.MyState == DependencySubscription.State.Created)
                     {
@@ -455,14 +455,14 @@ namespace Cynotor.Ng.DependencyV2.Private
                 // Stored so dependencies coming up later are put into EnforcedDown instead of
                 // reported up.
                 _UserEnforcedDown = down;
-                foreach (DependencyData data in _depencies.Values)
+                foreach (DependencyData data in _depencies.Values.ToList())
                 {
                     data.IsUserEnforcedDown = down;
                     // Subscriptions are changed only when some dependency is up; with none up, no
                     // subscriber is told.
                     if (data.IsUp == true)
                     {
-                        foreach (DependencySubscription subscription in _subscriptions.Values)
+                        foreach (DependencySubscription subscription in _subscriptions.Values.ToList())
                         {
                             // Only Up subscriptions are forced down and only EnforcedDown ones
                             // come back up, so Down ones stay down.
@@ -496,7 +496,7 @@ namespace Cynotor.Ng.DependencyV2.Private
 
                 // ToLower makes the name match case-insensitive, like the dictionary comparer.
                 String Name = dependency.ToLower();
-                foreach (DependencySubscription subscription in _subscriptions.Values)
+                foreach (DependencySubscription subscription in _subscriptions.Values.ToList())
                 {
                     if (subscription.MyState == DependencySubscription.State.NotCreated)
                     {
@@ -544,7 +544,7 @@ namespace Cynotor.Ng.DependencyV2.Private
                 CLogTrace.Instance.FwTraceFunctionParameter(Activity.Dependency, "Dependency", dependency);
 
                 String Name = dependency.ToLower();
-                foreach (DependencySubscription subscription in _subscriptions.Values)
+                foreach (DependencySubscription subscription in _subscriptions.Values.ToList())
                 {
                     // A subscription still NotCreated cannot go up; it must first be reported
                     // created.
@@ -598,11 +598,11 @@ namespace Cynotor.Ng.DependencyV2.Private
                 CLogTrace.Instance.FwTraceFunctionParameter(Activity.Dependency, "Dependency", dependency);
 
                 String Name = dependency.ToLower();
-                foreach (DependencySubscription subscription in _subscriptions.Values)
+                foreach (DependencySubscription subscription in _subscriptions.Values.ToList())
                 {
-                    // NotCreated subscriptions are also reported down if they contain the name,
-                    // since only Down and Created are skipped.
-                    if (subscription.MyState != DependencySubscription.State.Down && subscription.MyState != DependencySubscription.State.Created)
+                    // NotCreated, Down and Created subscriptions are skipped; only those that are
+                    // up or enforced down are reported down.
+                    if (subscription.MyState != DependencySubscription.State.Down && subscription.MyState != DependencySubscription.State.Created && subscription.MyState != DependencySubscription.State.NotCreated)
                     {
                         Boolean found = false;
                         foreach (String dependent in subscription.Dependencies)
