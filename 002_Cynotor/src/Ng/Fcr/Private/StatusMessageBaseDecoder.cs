@@ -40,7 +40,7 @@ namespace Cynotor.Ng.Fcr.Private
 
         public void Skip(UInt16 size)
         {
-            if (iPos + size < iBufLen)
+            if (iPos + size <= iBufLen)
                 iPos += size;
         }
 
