@@ -201,10 +201,10 @@ namespace Cynotor.Ng.Fcr.Private
         /// <param name="iFixedLength">Length of the output data</param>
         public void Encode(string Value, int iFixedLength)
         {
-            // Each char is written as its low byte, then zeros pad up to iFixedLength: "ab" with
+            // Up to iFixedLength chars are written as their low byte, then zeros pad up to iFixedLength: "ab" with
             // length 4 gives 61 62 00 00.
-            foreach (char c in Value)
-                _encodeBuf.Add((byte)c);
+            for (int i = 0; i < Value.Length && i < iFixedLength; i++)
+                _encodeBuf.Add((byte)Value[i]);
 
             for (int i = 0; i < (iFixedLength - Value.Length); i++)
                 _encodeBuf.Add(0);
