@@ -89,6 +89,8 @@ namespace Cynotor.Ng.LogTrace
             { cynotor.ng.connections.tcp.client.Cancel(_SystemReferenceClient); _SystemReferenceClient = null; }
             if( _SystemReferenceConnection != null )
             { cynotor.ng.connections.tcp.connection.Cancel(_SystemReferenceConnection); _SystemReferenceConnection = null; }
+            if (_SystemReferenceTimer != null)
+            { cynotor.ng.timersv2.Cancel(_SystemReferenceTimer); _SystemReferenceTimer = null; }
 
             StartConnection();
         }
