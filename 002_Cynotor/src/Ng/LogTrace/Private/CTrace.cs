@@ -359,9 +359,13 @@ namespace Cynotor.Ng.LogTrace.Private
                {
                   if ((_oParams != null) && (_oParams.Length > 0))
                   {
-                     // Throws FormatException if the format string and the argument count do not
-                     // match; this runs on the worker thread.
-                     _sText = string.Format(_sText, _oParams);
+                     // If the format string and the arguments do not match, the unformatted text
+                     // is traced; this runs on the worker thread.
+                     try
+                     {
+                        _sText = string.Format(_sText, _oParams);
+                     }
+                     catch (FormatException) { }
                      _oParams = null;
                   }
 
