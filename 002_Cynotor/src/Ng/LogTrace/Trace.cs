@@ -86,7 +86,7 @@ namespace Cynotor.Ng.LogTrace
             if (TraceStatus[(int)applicationPart] == null) TraceStatus[(int)applicationPart] = new List<bool>();
             // Make sure the array is at least big enough 
             while (TraceStatus[(int)applicationPart].Count <= activity) 
-            { TraceStatus[(int)applicationPart].Add((applicationPart == ApplicationPart.Application && cynotor.InitParameters.ApplicationTraceActivityEnumType == null) ? true : false); } 
+            { TraceStatus[(int)applicationPart].Add(!(applicationPart == ApplicationPart.Framework || (applicationPart == ApplicationPart.Application && cynotor.InitParameters.ApplicationTraceActivityEnumType != null))); } 
             // Set our enabled status for the requested activity
             TraceStatus[(int)applicationPart][activity] = enable;
             // Finally tell any interested state that tracing has changed
