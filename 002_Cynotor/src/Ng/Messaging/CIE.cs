@@ -322,6 +322,11 @@ namespace Cynotor.Ng.Messaging
                         if (iFlag == true)
                         {
                             // Read length
+                            if (iBufferPos + 4 > pbBuffer.Length)
+                            {
+                                // Length of sub-message is not completely received
+                                return false;
+                            }
                             int iLen = (pbBuffer[iBufferPos] << 24)
                                  + (pbBuffer[iBufferPos + 1] << 16)
                                  + (pbBuffer[iBufferPos + 2] << 8)
