@@ -144,6 +144,7 @@ namespace Cynotor.Ng.Messaging
                 item.Clear();
                 InnerList.RemoveAt(InnerList.Count - 1);
             }
+            base.Clear();
             for (int Counter = 0; Counter < len; Counter++)
             {
                 if (iBufferPos < 0 || pbBuffer.Length - iBufferPos < 4)
@@ -158,7 +159,8 @@ namespace Cynotor.Ng.Messaging
                     InnerList.Add(new T());
                 }
                 IIE Item = InnerList[Counter];
-                Item.Decode(ref pbBuffer, ref iBufferPos, internalSize);
+                if (!Item.Decode(ref pbBuffer, ref iBufferPos, internalSize))
+                    return false;
                 if (InnerList[Counter] != null)
                 {
                     InnerList[Counter].Present = true;
