@@ -214,6 +214,7 @@ namespace Cynotor.Ng.Messaging
                 Buffer.BlockCopy(rawData, 0, aBuffer, iBufferPos, rawData.Length);
                 iBufferPos += rawData.Length;
             }
+            m_uiEncodedMessageLength = iBufferPos - iStartOfMessage;
         }
 
         public Boolean Decode(CBinaryField cField)
@@ -280,7 +281,7 @@ namespace Cynotor.Ng.Messaging
             }
 
             //Parse the whole message and try to find the corresponding IE in m_cDecodeDictionary
-            while(offset < Length - 12)
+            while(offset <= Length - 12)
             {
                 int iOldOffset = offset;
                 Int64 iIEHashNumber = (((long)pbBuffer[offset++]) << 56 |
