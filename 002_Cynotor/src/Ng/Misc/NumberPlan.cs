@@ -2491,7 +2491,7 @@ namespace Cynotor.Ng.Misc
                 return true;
             }
 
-            if (PhoneNumber.StartsWith("261"))
+            if (PhoneNumber.StartsWith("264"))
             {
                 Country = ECountry.cNamibia;
                 return true;
@@ -3987,7 +3987,7 @@ namespace Cynotor.Ng.Misc
                     return EResult.resNDP_Unavailable;
 
                 case ECountry.cNamibia:
-                    CC = "261";
+                    CC = "264";
                     return EResult.resComplete;
 
                 case ECountry.cNauru:
