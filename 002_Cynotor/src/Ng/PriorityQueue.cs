@@ -33,8 +33,9 @@ namespace Cynotor.Ng
 				foreach ( var Kvp in Queues )
 					Kvp.Value.Clear();
 
-				// Count is not reset here, so after Clear it still reports the old total.
+				// Count is reset here, so after Clear it reports zero.
 				Queues.Clear();
+				Count = 0;
 			}
 		}
 
