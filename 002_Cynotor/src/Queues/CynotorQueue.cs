@@ -75,13 +75,15 @@ namespace Cynotor.Queues
 		{
 			T tObject = default( T );
 
-			while( Read( out tObject ) == EReadResult.eOk )
+			EReadResult eResult;
+			while( ( eResult = Read( out tObject ) ) != EReadResult.eShutdown )
 			{
-				// The field is read twice, so a handler removed between the check and the call can
+				// The field is read once into a local, so a handler removed concurrently cannot
 				// leave a null invocation.
-				if( be != null )
+				DequeuedCallback bCopy = be;
+				if( eResult == EReadResult.eOk && bCopy != null )
 				{
-					be.Invoke( tObject );
+					bCopy.Invoke( tObject );
 				}
 			}
 		}
