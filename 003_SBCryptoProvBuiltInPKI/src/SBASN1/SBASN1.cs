@@ -140,18 +140,18 @@ public partial class __Global {
 
   /// <summary>
   /// Concatenates already-encoded elements under one constructed tag. The total length is summed in
-  /// a ushort, so a total over 65535 wraps and gives a wrong header.
+  /// an int and written as a definite length.
   /// </summary>
   public static byte[] WritePrimitiveSeq(byte Tag, byte[][] Strings) {
     int i = 0;
-    ushort l = 0;
+    int l = 0;
     int pos = 0;
     byte[] S = null;
     byte[] result;
     pos = 0;
     l = 0;
     for (i = 0; i <= ((Strings!=null)?((System.Array)Strings).Length:0)-1; i++)
-      l = (ushort)(l + ((Strings[i]!=null)?((System.Array)Strings[i]).Length:0));
+      l = l + ((Strings[i]!=null)?((System.Array)Strings[i]).Length:0);
     try
     {
       S = WriteSize((uint)l);
@@ -235,8 +235,8 @@ public partial class __Global {
 
   /// <summary>
   /// Splits Number into big-endian bytes, dropping unused high bytes. For example, 300 becomes
-  /// {01,2C}. Because the shift keeps the sign, a negative value never reaches 0 and the loop does
-  /// not end.
+  /// {01,2C}. The shift is unsigned, so a negative value is written as its 32-bit unsigned
+  /// equivalent.
   /// </summary>
   public static byte[] WriteInteger(int Number, byte TagID = asn1Integer) {
     byte[] IntVal = null;
@@ -254,7 +254,7 @@ public partial class __Global {
         if (Number == 0)
           break;
         IntVal[i] = (byte)(Number & 255);
-        Number = Number >> 8;
+        Number = (int)((uint)Number >> 8);
         i = i - 1;
       }
 
@@ -351,8 +351,8 @@ public partial class __Global {
 
   /// <summary>
   /// Encodes a DER definite length. Values below 128 use short form. Values of 128..255 use 0x81
-  /// plus one byte, for example 200 -&gt; 81 C8. Anything larger uses 0x82 plus two big-endian
-  /// bytes, so sizes above 65535 are cut to their low 16 bits.
+  /// plus one byte, for example 200 -&gt; 81 C8. Anything larger uses 0x80 plus the count of
+  /// big-endian length bytes that follow, for example 0x82 plus two bytes up to 65535.
   /// </summary>
   public static byte[] WriteSize(uint Size) {
     byte[] result;
@@ -371,10 +371,11 @@ public partial class __Global {
       }
       else
       {
-        result = new byte[3];
-        result[0] = 130;
-        result[1] = (byte)(Size >> 8);
-        result[2] = (byte)(Size & 255);
+        int n = (Size < 65536) ? 2 : ((Size < 16777216) ? 3 : 4);
+        result = new byte[n + 1];
+        result[0] = (byte)(128 + n);
+        for (int k = 1; k <= n; k++)
+          result[k] = (byte)(Size >> (8 * (n - k)));
       }
     }
 
@@ -406,8 +407,7 @@ public partial class __Global {
   }
 
   /// <summary>
-  /// The length header comes from the character count, while the body is UTF-8. Non-ASCII text
-  /// would produce more bytes than are copied.
+  /// The body is the UTF-8 encoding of Data, and the length header is its byte count.
   /// </summary>
   public static byte[] WriteOctetString(string Data) {
     byte[] tmp = null;
@@ -415,12 +415,12 @@ public partial class __Global {
     byte[] result;
     try
     {
-      L = WriteSize((uint)(((Data!=null)?Data.Length:0)));
-      result = new byte[1 + ((L!=null)?((System.Array)L).Length:0) + ((Data!=null)?Data.Length:0)];
+      tmp = System.Text.Encoding.UTF8.GetBytes(Data);
+      L = WriteSize((uint)(((tmp!=null)?((System.Array)tmp).Length:0)));
+      result = new byte[1 + ((L!=null)?((System.Array)L).Length:0) + ((tmp!=null)?((System.Array)tmp).Length:0)];
       result[0] = asn1OctetStr;
       SBUtils.__Global.Move(L, 0, result, 1, (L!=null)?((System.Array)L).Length:0);
-      tmp = System.Text.Encoding.UTF8.GetBytes(Data);
-      SBUtils.__Global.Move(tmp, 0, result, 1 + ((L!=null)?((System.Array)L).Length:0), ((Data!=null)?Data.Length:0));
+      SBUtils.__Global.Move(tmp, 0, result, 1 + ((L!=null)?((System.Array)L).Length:0), ((tmp!=null)?((System.Array)tmp).Length:0));
     }
     finally
     {
