@@ -319,7 +319,7 @@ public class TElASN1SimpleTag : TElASN1CustomTag
                 {
                     // Reads continue until the source returns zero bytes, so the loop ends only on
                     // an empty read.
-                    sl = FDataSource.Read(buf, 0, buf != null ? buf.Length : 0, 0);
+                    sl = FDataSource.Read(buf, 0, buf != null ? buf.Length : 0, UnknownSize() ? 0 : contentLength);
                     contentLength += sl;
                     if (sl > 0)
                     {
