@@ -404,7 +404,13 @@ namespace SBASN1Tree {
 				if (!FUnknownSize) {
 					SBUtils.__Global.SetLength(ref result, (int)(FContentSize));
 					FContentStream.Position = FContentOffset;
-					sz = FContentStream.Read(result, 0, result?.Length ?? 0);
+					sz = 0;
+					while (sz < (result?.Length ?? 0)) {
+						n = FContentStream.Read(result, sz, (result?.Length ?? 0) - sz);
+						if (n <= 0)
+							break;
+						sz += n;
+					}
 					SBUtils.__Global.SetLength(ref result, sz);
 				} else {
 					SBUtils.__Global.SetLength(ref result, 0);
