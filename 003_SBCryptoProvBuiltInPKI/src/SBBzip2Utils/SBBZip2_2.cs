@@ -54,7 +54,7 @@ namespace SBBzip2Utils
       // length.
       if ((Index >= Data_Length) || (Index < 0))
       {
-        new ERangeError("Out of index!");
+        throw new ERangeError("Out of index!");
         Result = 0;
       }
       else
@@ -67,7 +67,7 @@ namespace SBBzip2Utils
     {
       if ((Index >= Data_Length) || (Index < 0))
       {
-        new ERangeError("Out of index!");
+        throw new ERangeError("Out of index!");
         return;
       }
 
