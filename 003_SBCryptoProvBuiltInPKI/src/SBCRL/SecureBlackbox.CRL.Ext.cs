@@ -127,9 +127,11 @@ namespace SBCRL
         _temp[3] = (byte)(Value & 255);
         int i;
         // Strips leading zero bytes so the stored content is minimal, e.g. 300 becomes 01 2C.
-        // Value is nonzero here, so at least one byte always remains. No 0x00 pad is added for a
-        // set top bit, so negative values keep all four bytes.
+        // Value is nonzero here, so at least one byte always remains. A positive value whose
+        // leading byte has its top bit set keeps one 0x00 pad; negative values keep all four bytes.
         for (i = 0; _temp[i] == 0 && i < 4; i++) ;
+        if (Value > 0 && (_temp[i] & 0x80) != 0)
+          i--;
         SetLength(ref FBinaryNumber, 4 - i);
         Move(_temp, i, FBinaryNumber, 0, FBinaryNumber.Length);
         ReleaseArray(ref _temp);
