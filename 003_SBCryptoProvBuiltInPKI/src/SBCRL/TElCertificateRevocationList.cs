@@ -204,11 +204,11 @@ namespace SBCRL
 			if (Tag.GetField(I).IsConstrained && Tag.GetField(I).TagId == ASN1_SEQUENCE)
 			{
 				// The revoked list's own result becomes the method's result; a failure here is
-				// only returned after the extensions check, or straight away if nothing follows.
+				// returned straight away.
 				result = ParseRevokedCertificates(Tag.GetField(I) as SBASN1Tree.TElASN1ConstrainedTag);
 				I++;
 			}
-			if (I >= Tag.Count)
+			if (result != CRL_NO_ERROR || I >= Tag.Count)
 			{
 				return result;
 			}
@@ -292,9 +292,13 @@ namespace SBCRL
 				item = new TElRevocationItem();
 				if (curr.Count == 3)
 				{
-					// The extension load result is overwritten by the success code after the loop,
-					// so it only affects the result when a later entry fails.
+					// A failed extension load rejects the entry and ends parsing with that result.
 					result = item.Extensions.LoadFromTag((curr.GetField(2) as SBASN1Tree.TElASN1ConstrainedTag));
+					if (result != CRL_NO_ERROR)
+					{
+						item.Free();
+						return result;
+					}
 				}
 				item.SerialNumber = snum;
 				item.RevocationDate = rdate;
