@@ -78,13 +78,13 @@ namespace SBChSCJK
 		}
 		
 		/// <summary>
-		/// Sub-charsets 0 and 1 get no shift, and index 2 and above get 128. TPlEUC_JP overrides
+		/// Sub-charset 0 gets no shift, and index 1 and above get 128. TPlEUC_JP overrides
 		/// this with its own table.
 		/// </summary>
 		protected internal override int GetCharsetShift(int Index)
 		{
 			int result;
-			if (Index < 2)
+			if (Index < 1)
 				result = 0;
 			else
 				result = 128;
@@ -363,6 +363,8 @@ namespace SBChSCJK
 		protected internal override void Reset()
 		{
 			base.Reset();
+			FActiveGroup = 0;
+			FActiveIndex = -1;
 			FActive = FCharsets[0];
 			FNextActive = FActive;
 		}
