@@ -142,7 +142,7 @@ public partial class TPlConverter : TSBDisposableBase
 				// is fetched so the loop can tell real end of input from a bad byte.
 				if (fSrc.ConvertToUCS(Source, out Char) == 0 && Char == 65533) {
 					bool Read = false;
-					Char = fInBuffer.GetByte(Source, ref Read);
+					fInBuffer.GetByte(Source, ref Read);
 					if (!Read)
 						break;
 					// Bit 4 turns any bad character into EPlConvError; a 65533 char is reported as
