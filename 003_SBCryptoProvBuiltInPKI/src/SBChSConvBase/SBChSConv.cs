@@ -19,8 +19,8 @@ namespace SBChSConvBase
 
 		/// <summary>
 		/// Returns the conversion table for GetResID(), loading it from embedded resources on first
-		/// use and caching it in the shared ConversionTablesHashTable. The table is read without
-		/// the lock first, so the common cached case never blocks.
+		/// use and caching it in the shared ConversionTablesHashTable. The cached table is looked
+		/// up under a short lock first, before any loading is attempted.
 		/// </summary>
 		protected TPlConversionTable GetConversionTableFromResource()
 		{
@@ -33,11 +33,14 @@ namespace SBChSConvBase
 
 
 			string resid=GetResID();
-			ind1 =__Global.ConversionTablesHashTable.IndexOf(resid);
-			if (ind1 >= 0)
-                o = (TPlConversionTable)__Global.ConversionTablesHashTable.get_Objects(ind1);
-            else
-			    o = null;
+			lock (__Global.ConversionTablesHashTable)
+			{
+				ind1 =__Global.ConversionTablesHashTable.IndexOf(resid);
+				if (ind1 >= 0)
+					o = (TPlConversionTable)__Global.ConversionTablesHashTable.get_Objects(ind1);
+				else
+					o = null;
+			}
 			// Not found in cache. Take the lock and look again, because another thread may have
 			// loaded the same table between the first lookup and Monitor.Enter.
 			if (o == null)
@@ -138,11 +141,14 @@ namespace SBChSConvBase
             if (__Global.ConversionTablesHashTable == null)
                 return __Global.cNilConvTable;
 			resid=GetResID();
-			ind =__Global.ConversionTablesHashTable.IndexOf(resid);
-			if (ind >= 0)
-				return (TPlConversionTable)__Global.ConversionTablesHashTable.get_Objects(ind);
-			else
-				return (TPlConversionTable)__Global.cNilConvTable;
+			lock (__Global.ConversionTablesHashTable)
+			{
+				ind =__Global.ConversionTablesHashTable.IndexOf(resid);
+				if (ind >= 0)
+					return (TPlConversionTable)__Global.ConversionTablesHashTable.get_Objects(ind);
+				else
+					return (TPlConversionTable)__Global.cNilConvTable;
+			}
 		}
 
 		#endregion
