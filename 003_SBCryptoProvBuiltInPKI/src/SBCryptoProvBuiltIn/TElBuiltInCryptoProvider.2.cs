@@ -1487,8 +1487,11 @@ namespace SBCryptoProvBuiltIn
 			FRandomAccess.WaitToWrite();
 			try
 			{
-				// StartIndex is not passed on; the generator is given only the buffer and Size.
-				FRandom.Generate(ref Buffer, Size);
+				// The generator fills a temporary buffer, which is copied into Buffer at StartIndex.
+				byte[] tmp = new byte[Size];
+				FRandom.Generate(ref tmp, Size);
+				SBUtils.__Global.Move(tmp, 0, Buffer, StartIndex, Size);
+				SBUtils.__Global.ReleaseArray(ref tmp);
 			}
 			finally
 			{
