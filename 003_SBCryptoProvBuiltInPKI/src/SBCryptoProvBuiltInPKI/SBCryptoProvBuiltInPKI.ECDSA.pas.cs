@@ -670,10 +670,11 @@ namespace SBCryptoProvBuiltInPKI
 			{
 				throw new EElBuiltInCryptoProviderError("Bad key material");
 			}
-			Result = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(FKeyMaterial.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_N, null), 0);
+			byte[] NBuf = FKeyMaterial.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_N, null);
+			Result = ((NBuf != null) ? NBuf.Length : 0);
 			if (Result > 0)
 			{
-				// For example, a key property value of 32 gives 2*32+16 = 80. Zero or negative
+				// For example, a 32-byte curve order gives 2*32+16 = 80. Zero or negative
 				// values are returned unchanged.
 				Result = (Result * 2) + 16;
 			}
