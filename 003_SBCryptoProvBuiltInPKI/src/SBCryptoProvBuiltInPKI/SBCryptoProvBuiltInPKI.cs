@@ -285,6 +285,15 @@ namespace SBCryptoProvBuiltInPKI
                     // gives 66.
                     int diff = (FKeyMaterial as TElBuiltInECCryptoKey).FDomainParameters.FieldBits;
                     diff = (diff + 7) >> 3;
+                    if (resLen < diff)
+                    {
+                        byte[] padded = new byte[diff];
+                        Move(d, 0, padded, diff - resLen, resLen);
+                        ReleaseBuffer(ref d);
+                        d = padded;
+                        resLen = diff;
+                    }
+
                     WriteToOutput(d, resLen - diff, diff);
                 }
                 finally
@@ -559,6 +568,11 @@ namespace SBCryptoProvBuiltInPKI
         public override void SignInit(bool Detached)
         {
             if (FKeyMaterial == null)
+            {
+                throw new EElBuiltInCryptoProviderError("Bad key material");
+            }
+
+            if (!FKeyMaterial.IsSecret)
             {
                 throw new EElBuiltInCryptoProviderError("Bad key material");
             }
