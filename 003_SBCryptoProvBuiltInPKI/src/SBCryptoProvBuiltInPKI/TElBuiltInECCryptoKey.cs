@@ -356,7 +356,7 @@ internal class TElBuiltInECCryptoKey : TElBuiltInCryptoKey
 						else
 							Public = SBStrUtils.__Global.TrimLeadingZeros((ECPrivKey.GetField(0) as SBASN1Tree.TElASN1SimpleTag).Content);
 						SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, Public);
-						FPublicKey = true;
+						FPublicKey = ((FQX != null) ? FQX.Length : 0) > 0 && ((FQY != null) ? FQY.Length : 0) > 0;
 						break;
 					}
 					if (I == stop___3)
@@ -712,8 +712,7 @@ internal class TElBuiltInECCryptoKey : TElBuiltInCryptoKey
 			if (FPublicKey && ((FQX != null) ? FQX.Length : 0) > 0 && ((FQY != null) ? FQY.Length : 0) > 0)
 			{
 				// FQ is a cache of the encoded point. Whenever FQX or FQY are set directly, it
-				// must be emptied or replaced. SetKeyProp(EC_QX/EC_QY) does neither, so a value
-				// cached earlier would still be returned.
+				// must be emptied or replaced. SetKeyProp(EC_QX/EC_QY) empties it.
 				if (((FQ != null) ? FQ.Length : 0) > 0)
 				{
 					SBUtils.__Global.SetLength(ref Val, (FQ != null) ? FQ.Length : 0);
@@ -914,6 +913,7 @@ internal class TElBuiltInECCryptoKey : TElBuiltInCryptoKey
 											if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_QX))
 		{
 			FQX = SBUtils.__Global.CloneBuffer(Value);
+			SBUtils.__Global.SetLength(ref FQ, 0);
 			// The public flag becomes true only once both coordinates are non-empty, so QX and QY
 			// may be set in either order.
 			FPublicKey = ((FQX != null) ? FQX.Length : 0) > 0 && ((FQY != null) ? FQY.Length : 0) > 0;
@@ -922,6 +922,7 @@ internal class TElBuiltInECCryptoKey : TElBuiltInCryptoKey
 											if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_QY))
 		{
 			FQY = SBUtils.__Global.CloneBuffer(Value);
+			SBUtils.__Global.SetLength(ref FQ, 0);
 			FPublicKey = ((FQX != null) ? FQX.Length : 0) > 0 && ((FQY != null) ? FQY.Length : 0) > 0;
 		}
 		else
@@ -1021,8 +1022,8 @@ internal class TElBuiltInECCryptoKey : TElBuiltInCryptoKey
 			{
 				return Result;
 			}
-			// Every field is compared, including D, even when PublicOnly is set, so a key with a
-			// secret part never equals its public-only copy. Source values come through
+			// Every field is compared except D, which is skipped when PublicOnly is set. Source
+			// values come through
 			// GetKeyProp, which gives empty values for missing parts, and these compare equal to
 			// our empty fields.
 			Result = SBUtils.__Global.CompareContent(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT), Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT));
@@ -1039,7 +1040,7 @@ internal class TElBuiltInECCryptoKey : TElBuiltInCryptoKey
 			C = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Y);
 			Result = ((Result) && ((FDomainParameters.Y != null) ? FDomainParameters.Y.Length : 0) == ((C != null) ? C.Length : 0)) && SBUtils.__Global.CompareMem(FDomainParameters.Y, 0, C, 0, (FDomainParameters.Y != null) ? FDomainParameters.Y.Length : 0);
 			C = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D);
-			Result = ((Result) && ((FD != null) ? FD.Length : 0) == ((C != null) ? C.Length : 0)) && SBUtils.__Global.CompareMem(FD, 0, C, 0, (FD != null) ? FD.Length : 0);
+			Result = (Result) && (PublicOnly || (((FD != null) ? FD.Length : 0) == ((C != null) ? C.Length : 0) && SBUtils.__Global.CompareMem(FD, 0, C, 0, (FD != null) ? FD.Length : 0)));
 			C = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX);
 			Result = ((Result) && ((FQX != null) ? FQX.Length : 0) == ((C != null) ? C.Length : 0)) && SBUtils.__Global.CompareMem(FQX, 0, C, 0, (FQX != null) ? FQX.Length : 0);
 			C = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QY);
