@@ -626,8 +626,8 @@ namespace SBCryptoProvBuiltInPKI
 		}
 
 		/// <summary>
-		/// Keys of another algorithm are never equal. All values, including X, are compared even
-		/// when PublicOnly is true, and C, D and x0 are not compared.
+		/// Keys of another algorithm are never equal. All values are compared, except X when
+		/// PublicOnly is true, and C, D and x0 are not compared.
 		/// </summary>
 		public override bool Equals(TElCustomCryptoKey Source, bool PublicOnly, TElCPParameters Params = null)
 		{
@@ -647,8 +647,11 @@ namespace SBCryptoProvBuiltInPKI
 				result = result && ( FQ == null ? 0 : FQ.Length ) == ( tmp == null ? 0 : tmp.Length ) && SBUtils.__Global.CompareMem( FQ, 0, tmp, 0, FQ == null ? 0 : FQ.Length );
 				tmp = Source.GetKeyProp( SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_A, null );
 				result = result && ( FA == null ? 0 : FA.Length ) == ( tmp == null ? 0 : tmp.Length ) && SBUtils.__Global.CompareMem( FA, 0, tmp, 0, FA == null ? 0 : FA.Length );
-				tmp = Source.GetKeyProp( SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_X, null );
-				result = result && ( FX == null ? 0 : FX.Length ) == ( tmp == null ? 0 : tmp.Length ) && SBUtils.__Global.CompareMem( FX, 0, tmp, 0, FX == null ? 0 : FX.Length );
+				if ( !PublicOnly )
+				{
+					tmp = Source.GetKeyProp( SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_X, null );
+					result = result && ( FX == null ? 0 : FX.Length ) == ( tmp == null ? 0 : tmp.Length ) && SBUtils.__Global.CompareMem( FX, 0, tmp, 0, FX == null ? 0 : FX.Length );
+				}
 				tmp = Source.GetKeyProp( SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_Y, null );
 				result = result && ( FY == null ? 0 : FY.Length ) == ( tmp == null ? 0 : tmp.Length ) && SBUtils.__Global.CompareMem( FY, 0, tmp, 0, FY == null ? 0 : FY.Length );
 				tmp = Source.GetKeyProp( SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_PARAMSET, null );
