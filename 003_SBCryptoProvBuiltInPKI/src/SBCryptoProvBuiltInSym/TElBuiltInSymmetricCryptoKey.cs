@@ -232,8 +232,9 @@ public class TElBuiltInSymmetricCryptoKey : SBCryptoProvBuiltIn.TElBuiltInCrypto
             }
 
             // The copy starts from the provider-only constructor, then takes over the mode, IV and
-            // key value. The algorithm field is left at 0 in the copy.
+            // key value. The algorithm field is copied as well.
             result = new TElBuiltInSymmetricCryptoKey(FCryptoProvider);
+            (result as TElBuiltInSymmetricCryptoKey).FAlgorithm = FAlgorithm;
             (result as TElBuiltInSymmetricCryptoKey).Mode = FMode;
             (result as TElBuiltInSymmetricCryptoKey).IV = FIV;
             (result as TElBuiltInSymmetricCryptoKey).Value = FValue;
