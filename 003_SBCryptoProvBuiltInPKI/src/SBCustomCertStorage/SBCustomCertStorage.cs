@@ -469,8 +469,9 @@ namespace SBCustomCertStorage
 			FSubjectRDN = new TElRelativeDistinguishedName();
 			FEmailAddresses = new TElStringList();
 			// The default public key hash algorithm is set here; the certificate hash algorithm
-			// keeps 0 until it is assigned.
+			// takes the same default.
 			FPublicKeyHashAlgorithm = 28929;
+			FCertificateHashAlgorithm = 28929;
 		}
 		
 		public TElCertificateLookup() : this((Component) null)
