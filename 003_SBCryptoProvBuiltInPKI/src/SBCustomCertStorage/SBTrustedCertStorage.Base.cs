@@ -317,11 +317,10 @@ namespace SBCustomCertStorage
 					for (I = 0; I <= (_this.GetCount() - 1); I++)
 					{
 						CACert = _this.GetCertificates(I);
-						if (CheckCACertDates)
+						if (CheckCACertDates && _this.IsIssuerCertificate(Certificate, CACert))
 						{
-							// With CheckCACertDates, the dates of every stored certificate are
-							// checked, not only the issuer's, so any expired entry in the storage
-							// invalidates the result.
+							// With CheckCACertDates, the dates of each stored certificate that
+							// issues the validated one are checked.
 							if(SBUtils.__Global.DateTimeToOADate(CACert.ValidFrom) > CheckMoment)
 							{
 								Reason = Reason | 4;
@@ -411,10 +410,10 @@ namespace SBCustomCertStorage
 			{
 				SBUtils.__Global.SetLength(ref _buffer, _size);
 				Data = SBUtils.__Global.StringOfBytes(Buffer);
-				// Cuts the fixed BEGIN CERTIFICATE and END CERTIFICATE markers off both ends by
-				// length alone. Any other label, or text around the block, leaves the wrong
-				// characters behind.
-				Data = Data.Substring("-----BEGIN CERTIFICATE-----".Length, Data.Length - "-----BEGIN CERTIFICATE-----".Length - "-----END CERTIFICATE-----".Length);
+				// Keeps the text between the end of the BEGIN line and the start of the END line,
+				// whatever the label.
+				int PemStart = Data.IndexOf("-----", Data.IndexOf("-----BEGIN ") + 11) + 5;
+				Data = Data.Substring(PemStart, Data.IndexOf("-----END ", PemStart) - PemStart);
 				SBEncoding.__Global.Base64Decode(SBUtils.__Global.BytesOfString(Data), ref _buffer, ref _size);
 			}
 			else
@@ -1521,9 +1520,9 @@ namespace SBCustomCertStorage
 		{
 			int I;
 			int result = -1;
-			// A boundary is five '-' bytes. The scan stops at Size-6, so dashes in the last five
-			// bytes are not found.
-			for (I = Start; I <= (Size - 6); I++)
+			// A boundary is five '-' bytes. The scan stops at Size-5, the last position where five
+			// bytes fit.
+			for (I = Start; I <= (Size - 5); I++)
 			{
 				if ((Buf[I] == 45) && (Buf[I + 1] == 45) && (Buf[I + 2] == 45) && (Buf[I + 3] == 45) && (Buf[I + 4] == 45))
 				{
