@@ -381,14 +381,14 @@ public class __Global
         SBUtils.__Global.SetLength(ref Buf, 0);
         if (X[0] >= 128)
           {
-            SBUtils.__Global.SetLength(ref Buf, (X == null ? 0 : X.Length) + 1);
+            SBUtils.__Global.SetLength(ref Buf, XSize + 1);
             Buf[0] = 0;
-            SBUtils.__Global.Move(X, 0, Buf, 1, X == null ? 0 : X.Length);
+            SBUtils.__Global.Move(X, 0, Buf, 1, XSize);
           }
         else
           {
-            SBUtils.__Global.SetLength(ref Buf, X == null ? 0 : X.Length);
-            SBUtils.__Global.Move(X, 0, Buf, 0, X == null ? 0 : X.Length);
+            SBUtils.__Global.SetLength(ref Buf, XSize);
+            SBUtils.__Global.Move(X, 0, Buf, 0, XSize);
           }
 
         Field.Content = SBUtils.__Global.CloneBuffer(Buf);
@@ -683,10 +683,10 @@ public class __Global
     SBMath.__Global.LCreate(out LX);
     try
       {
-        SBUtils.__Global.PointerToLInt(ref LP, P, P == null ? 0 : P.Length);
-        SBUtils.__Global.PointerToLInt(ref LG, G, G == null ? 0 : G.Length);
-        SBUtils.__Global.PointerToLInt(ref LQ, Q, Q == null ? 0 : Q.Length);
-        SBUtils.__Global.PointerToLInt(ref LX, X, X == null ? 0 : X.Length);
+        SBUtils.__Global.PointerToLInt(ref LP, P, PSize);
+        SBUtils.__Global.PointerToLInt(ref LG, G, GSize);
+        SBUtils.__Global.PointerToLInt(ref LQ, Q, QSize);
+        SBUtils.__Global.PointerToLInt(ref LX, X, XSize);
         // The checks reject G, Q or X greater than P, and Q of 0 or 1. Q is the modulus for K and
         // for K's inverse, so it must be larger than 1.
         if ((SBMath.__Global.LGreater(LG, LP)) || SBMath.__Global.LGreater(LQ, 
