@@ -596,7 +596,7 @@ namespace SBElgamal
 						return Result;
 					}
 					Cur = Tmp.GetField(0) as TElASN1ConstrainedTag;
-					if (Cur.TagId != 48)
+					if ((Cur == null) || (Cur.TagId != 48))
 					{
 						Result = false;
 						return Result;
