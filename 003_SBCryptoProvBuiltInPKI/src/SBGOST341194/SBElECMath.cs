@@ -42,9 +42,10 @@ namespace SBGOST341194
 		internal static
 		void Init_C()
 		{
-			// C[0] doubles as the initialised flag, so all three rows are filled together. A
-			// concurrent first call from two constructors can see C[0] set before C[1] holds its
-			// copy of C3.
+			// C[0] doubles as the initialised flag, so all three rows are filled together. The
+			// check and the fill run under a lock on C, so a concurrent first call from two
+			// constructors sees every row complete.
+			lock(C)
 			if(C[0] == null)
 			{
 				TElGOSTMD . MetaClass . Instance . SetLength_BA(ref C[0], c_GOST_DigestSize);
@@ -413,11 +414,13 @@ namespace SBGOST341194
 			{
 				if(Index >= Count)
 					break;
-				// The number of bytes Read returns is ignored. A short read still hashes ReadBytes
-				// bytes from Buf, including stale contents.
-				Source . Read(Buf, 0, (System . Int32)ReadBytes);
-				Update(Buf, 0, ReadBytes);
-				Index = Index + ReadBytes;
+				// Only the bytes Read returns are hashed. A read of no bytes ends the loop at the end
+				// of the data.
+				System . Int32 Got = Source . Read(Buf, 0, (System . Int32)ReadBytes);
+				if(Got <= 0)
+					break;
+				Update(Buf, 0, (System . UInt32)Got);
+				Index = Index + (System . UInt32)Got;
 				// The chunk shrinks only when fewer than 16384 bytes remain. With Count = Index it
 				// becomes 0, and the loop then exits at the top.
 				if(Index + 16384 > Count)
