@@ -375,6 +375,19 @@ namespace SBHMAC
         }
 
 
+        // Reads until Count bytes are stored or the stream has no more data.
+        private static void ReadMACStreamBlock(System.IO.Stream Stream, byte[] Buffer, int Offset, int Count)
+        {
+            while (Count > 0)
+            {
+                int n = Stream.Read(Buffer, Offset, Count);
+                if (n <= 0)
+                    break;
+                Offset += n;
+                Count -= n;
+            }
+        }
+
         /* MD5HMAC */
         public static SBTypes.TMessageDigest128 HashMACMD5(System.IO.Stream Stream, byte[] Key, uint Count = 0)
         {
@@ -449,7 +462,7 @@ namespace SBHMAC
                 {
                     SBUtils.__Global.Move(nKey, 0, tBlock, 0, (nKey) == null ? 0 : (nKey).Length);
                     blocksize = (int)SBUtils.__Global.Min((4096 - ((nKey) == null ? 0 : (nKey).Length)), Count);
-                    Stream.Read(tBlock, (nKey == null) ? 0 : (nKey as System.Array).Length, blocksize);
+                    ReadMACStreamBlock(Stream, tBlock, (nKey == null) ? 0 : (nKey as System.Array).Length, blocksize);
                     Count -= (uint)blocksize;
 
                     blocksize = blocksize + ((nKey) == null ? 0 : (nKey).Length);
@@ -458,7 +471,7 @@ namespace SBHMAC
                 else
                 {
                     blocksize = (int)SBUtils.__Global.Min(4096, Count);
-                    Stream.Read(tBlock, 0, blocksize);
+                    ReadMACStreamBlock(Stream, tBlock, 0, blocksize);
                     Count -= (uint)blocksize;
                 }
 
