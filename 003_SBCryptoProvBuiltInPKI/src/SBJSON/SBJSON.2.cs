@@ -256,6 +256,8 @@ namespace SBJSON
                 // result holds only the source's names.
                 this.Clear();
                 FValues.Assign((Source as TElJsonObject).FValues);
+                for (int I = 0; I < FValues.Count; I++)
+                    FValues.set_Objects(I, (FValues.get_Objects(I) as TElJsonEntity).Clone());
             };
         }
 
