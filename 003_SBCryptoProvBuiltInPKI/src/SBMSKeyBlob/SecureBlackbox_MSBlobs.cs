@@ -585,7 +585,7 @@ namespace SBMSKeyBlob
 						Temp[0] = 0;
 						StartPos = 1;
 					}
-					SBUtils.__Global.SetLength(ref Temp, ExpLen);
+					SBUtils.__Global.SetLength(ref Temp, ExpLen + StartPos);
 					SBUtils.__Global.Move(Exponent, 0, Temp, StartPos, (((byte[])Temp == null) ? 0 : ((System.Array)Temp).Length) - StartPos);
 					Child.Content = SBUtils.__Global.CloneBuffer(Temp);
 					return Tag.SaveToBuffer(ref OutBuffer, ref OutSize);
