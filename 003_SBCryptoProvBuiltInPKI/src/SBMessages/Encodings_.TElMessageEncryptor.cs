@@ -164,15 +164,15 @@ namespace SBMessages
 		}
 
 		/// <summary>
-		/// This ignores the capability list and always returns RC2 with 40 bits. It is only called
-		/// when the AlgorithmSelected option bit is cleared, and it overwrites both FAlgorithm and
-		/// FBitsInKey.
+		/// This ignores the capability list and returns the configured Algorithm and BitsInKey. It
+		/// is only called when the AlgorithmSelected option bit is cleared, and its result is
+		/// written back to FAlgorithm and FBitsInKey.
 		/// </summary>
 		protected int ChooseEncryptionAlgorithm(TSBLongwordPair[][] Algs, ref int Bits)
 		{
 			int result;
-			result = AlgorithmRC2;
-			Bits = 40;
+			result = FAlgorithm;
+			Bits = FBitsInKey;
 			return result;
 		}
 
@@ -430,6 +430,34 @@ namespace SBMessages
 		    else
 		        EnvData.EncryptedContent.ContentEncryptionAlgorithmParams = 
 		            (byte[])((TBufferTypeConst)'\u0004' + (char)((short)(IV != null ? IV.Length : 0)) + IV);
+		}
+
+		private byte[] BuildGOSTAlgorithmParams(byte[] IV)
+		{
+			byte[] algParams = null;
+			SBASN1Tree.TElASN1ConstrainedTag seq = new SBASN1Tree.TElASN1ConstrainedTag();
+			try
+			{
+				seq.TagId = 0x30;
+				SBASN1Tree.TElASN1SimpleTag el = (seq.GetField(seq.AddField(false)) as SBASN1Tree.TElASN1SimpleTag);
+				el.TagId = 0x04;
+				el.Content = IV;
+				el = (seq.GetField(seq.AddField(false)) as SBASN1Tree.TElASN1SimpleTag);
+				el.TagId = 0x06;
+				el.Content = FGOSTParamSet;
+				int sz = 0;
+				seq.SaveToBuffer(ref algParams, 0, ref sz);
+				SBUtils.__Global.SetLength(ref algParams, sz);
+				seq.SaveToBuffer(ref algParams, 0, ref sz);
+				SBUtils.__Global.SetLength(ref algParams, sz);
+			}
+			finally
+			{
+				object TempObj = seq;
+				SBUtils.__Global.FreeAndNil(ref TempObj);
+				seq = (SBASN1Tree.TElASN1ConstrainedTag)TempObj;
+			}
+			return algParams;
 		}
 
 		protected System.IO.Stream CreateEncryptingStream(System.IO.Stream Source, long SourceCount, byte[] Key, byte[] IV)
@@ -711,6 +739,8 @@ namespace SBMessages
 		            FillRC2Params((contentKey != null ? contentKey.Length : 0), IV);
 		    else if (FAlgorithm == AlgorithmRC4)
 		         EncryptedData.EncryptedContent.ContentEncryptionAlgorithmParams = SBUtils.__Global.BytesOfString("\u0005\0");
+		    else if (FAlgorithm == AlgorithmGOST28147)
+		        EncryptedData.EncryptedContent.ContentEncryptionAlgorithmParams = BuildGOSTAlgorithmParams(IV);
 		    else
 		        EncryptedData.EncryptedContent.ContentEncryptionAlgorithmParams = 
 		            (byte[])((TBufferTypeConst)'\u0004' + (char)((short)(IV != null ? IV.Length : 0)) + IV);
@@ -943,6 +973,8 @@ namespace SBMessages
 		            FillRC2Params((contentKey != null)?(contentKey.Length):(0), IV);
 		    else if (FAlgorithm == AlgorithmRC4)
 		         EncryptedData.EncryptedContent.ContentEncryptionAlgorithmParams = SBUtils.__Global.BytesOfString("\u0005\0");
+		    else if (FAlgorithm == AlgorithmGOST28147)
+		        EncryptedData.EncryptedContent.ContentEncryptionAlgorithmParams = BuildGOSTAlgorithmParams(IV);
 		    else
 		        EncryptedData.EncryptedContent.ContentEncryptionAlgorithmParams = 
 		            (byte[])((TBufferTypeConst)'\u0004' + (char)((short)((IV != null)?(IV.Length):(0))) + IV);
@@ -1068,7 +1100,7 @@ namespace SBMessages
 		    {
 		        return FEncryptionOptions;
 		    }
-		    // Bit 1 keeps the chosen Algorithm; clearing it lets the size estimate pick RC2/40.
+		    // Bit 1 keeps the chosen Algorithm; clearing it lets the size estimate pick the algorithm.
 		    // Bit 2 omits the outer message wrapper, but only in the buffer overload that uses
 		    // recipients.
 		    set
