@@ -903,7 +903,7 @@ namespace SBMessages
 					SBUtils.__Global.SetLength(ref Buf, 32768);
 					while (TotalBytesCommon < (TotalBytesIn + InCount))
 					{
-						ReadN = InStream.Read(Buf, 0, Buf == null ? 0 : Buf.Length);
+						ReadN = InStream.Read(Buf, 0, (int)Math.Min(Buf == null ? 0 : Buf.Length, TotalBytesIn + InCount - TotalBytesCommon));
 						if (ReadN > 0)
 						{
 							CurHash.Update(Buf, 0, ReadN);
@@ -913,6 +913,8 @@ namespace SBMessages
 							if (!DoProgress(InStream.Length, TotalBytesCommon))
 								RaiseCancelledByUserError();
 						}
+						else
+							break;
 					}
 
 					HV = CurHash.Finish();
