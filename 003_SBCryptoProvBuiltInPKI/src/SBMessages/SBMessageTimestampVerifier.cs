@@ -142,6 +142,9 @@ public class TElMessageTimestampVerifier : TElMessageProcessor
             
             // Every timestamp is parsed before any chain check runs. The first one that fails to
             // parse is freed and the method returns, leaving earlier ones in FTimestamps.
+            for (i = 0; i <= FTimestamps.Count - 1; i++)
+                (FTimestamps[i] as global::SBTSPClient.TElClientTSPInfo).Free();
+            FTimestamps.Clear();
             for (i = 0; i <= Message.TimestampedData.TimestampCount - 1; i++)
             {
                 Timestamp = new global::SBTSPClient.TElClientTSPInfo();
@@ -149,9 +152,8 @@ public class TElMessageTimestampVerifier : TElMessageProcessor
                 Read = Timestamp.ParseCMS(Message.TimestampedData[i].EncodedTimestamp);
                 if (Read == 0)
                 {
-                    // FTimestamps is never cleared here, so a second Verify on the same instance
-                    // appends to the earlier list. TimestampCount and the indexer then read across
-                    // both runs.
+                    // FTimestamps is cleared before this loop, so TimestampCount and the indexer
+                    // cover only the current run.
                     FTimestamps.Add(Timestamp);
                 }
                 else
@@ -248,8 +250,8 @@ public class TElMessageTimestampVerifier : TElMessageProcessor
                     ein = 0;
                     global::SBUtils.__Global.SetLength(ref Buffer, 32768);
 
-                    // The loop stops only when the read offset reaches Size. A source that keeps
-                    // returning zero before then makes the loop spin without end.
+                    // The loop stops when the read offset reaches Size, or when the source
+                    // returns zero before then.
                     while (ein < Message.TimestampedData.DataSource.Size)
                     {
                         Read = Message.TimestampedData.DataSource.Read(Buffer, 0, Buffer == null ? 0 : Buffer.Length, ein);
@@ -260,6 +262,8 @@ public class TElMessageTimestampVerifier : TElMessageProcessor
                             if (!DoProgress(Message.TimestampedData.DataSource.Size, ein))
                                 RaiseCancelledByUserError();
                         }
+                        else
+                            break;
                     }
                 }
                 else if (DataStream != null)
@@ -270,8 +274,8 @@ public class TElMessageTimestampVerifier : TElMessageProcessor
                     if (DataCount == 0)
                         DataCount = DataStream.Length - DataStream.Position;
                     global::SBUtils.__Global.SetLength(ref Buffer, 32768);
-                    // As above, the loop runs until DataCount bytes arrive, and a stream that ends
-                    // early returns 0 on every pass.
+                    // The loop runs until DataCount bytes arrive, or stops when the stream ends
+                    // early and Read returns 0.
                     while (ein < DataCount)
                     {
                         Read = DataStream.Read(Buffer, 0, Buffer == null ? 0 : Buffer.Length);
@@ -284,6 +288,8 @@ public class TElMessageTimestampVerifier : TElMessageProcessor
                             if (!DoProgress(Message.TimestampedData.DataSource.Size, ein))
                                 RaiseCancelledByUserError();
                         }
+                        else
+                            break;
                     }
                 }
 
