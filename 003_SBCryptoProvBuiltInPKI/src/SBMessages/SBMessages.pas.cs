@@ -520,7 +520,7 @@ namespace SBMessages
 					Result = false;
 					return Result;
 				}
-				DecSize = ExponentSize;
+				DecSize = ModulusSize;
 				SBUtils.__Global.SetLength(ref Decrypted, DecSize);
 				if (!SBRSA.__Global.Decrypt(Signer.EncryptedDigest, Exponent, Modulus, ref Decrypted, ref DecSize, null))
 				{
