@@ -267,11 +267,9 @@ namespace SBMessages
                     return SB_PKCS7_ERROR_SIGNER_ALG_UNSUPPORTED;
                 }
 
-                // The value already hashed is hashed again under the signer's hash algorithm
-                // before PSS verification. An empty result means the hash algorithm is
-                // unsupported.
-                realDigest = CalculateDigest(hashValue, 0, hashValue == null ? 0 : hashValue.Length, hashAlg,
-                    null, null, false);
+                // The value already hashed is used as it is for PSS verification. An empty
+                // value is reported as an unsupported algorithm.
+                realDigest = hashValue;
 
                 if (realDigest == null || realDigest.Length == 0)
                 {
@@ -550,9 +548,8 @@ namespace SBMessages
                                 else
                                 {
                                     // The first mismatching signer ends the check. An exception
-                                    // for a later signer only sets the result and the loop goes
-                                    // on, so an earlier failure is not overwritten but a later
-                                    // success can replace an unsupported-algorithm result.
+                                    // for any signer also ends it, with an unsupported-algorithm
+                                    // result.
                                     return SB_PKCS7_ERROR_DIGEST_INVALID;
                                 }
                             }
@@ -565,7 +562,7 @@ namespace SBMessages
                     }
                     catch (System.Exception)
                     {
-                        result = SB_PKCS7_ERROR_SIGNER_ALG_UNSUPPORTED;
+                        return SB_PKCS7_ERROR_SIGNER_ALG_UNSUPPORTED;
                     }
                 }
             }
@@ -1271,9 +1268,19 @@ namespace SBMessages
                         }
                         else
                         {
-                            digestStream = null;
+                            digestStream = new MemoryStream();
+                            for (i = 0; i <= (msg.SignedData.ContentPartCount - 1); i++)
+                            {
+                                position = 0;
+                                while (position < msg.SignedData.get_ContentParts(i).Size)
+                                {
+                                    read = msg.SignedData.get_ContentParts(i).Read(buffer, 0, buffer == null ? 0 : buffer.Length, position);
+                                    digestStream.Write(buffer, 0, (int)read);
+                                    position += read;
+                                }
+                            }
                             digestOffset = 0;
-                            digestCount = 0;
+                            digestCount = digestStream.Length;
                         }
 
                         result = VerifyMessageDigests(msg, digestStream, digestOffset, digestCount);
