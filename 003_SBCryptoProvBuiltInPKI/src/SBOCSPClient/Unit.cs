@@ -40,21 +40,28 @@ namespace SBOCSPClient
         internal const string SUnsupportedSignatureAlgorithm = "Unsupported signature algorithm";
         internal static TElOCSPClientManager OCSPClientManager = null;
         internal static int OCSPClientManagerUseCount;
+        private static readonly object OCSPClientManagerLock = new object();
         public static TElOCSPClientManager OCSPClientManagerAddRef() 
         {
+            lock (OCSPClientManagerLock)
+            {
             if (OCSPClientManager == null) { InitializeOCSPClientManager();}
             OCSPClientManagerUseCount++;
             TElOCSPClientManager result = OCSPClientManager;
             return result;
+            }
         }//* OCSPClientManagerAddRef */
         public static void OCSPClientManagerRelease()
         {
+            lock (OCSPClientManagerLock)
+            {
             OCSPClientManagerUseCount--;
             if (OCSPClientManagerUseCount == 0)
             {
                 object tmpVar = (object)OCSPClientManager;
                 SBUtils.__Global.FreeAndNil(ref tmpVar);
                 OCSPClientManager = (TElOCSPClientManager)(tmpVar);
+            }
             }
         }//* OCSPClientManagerRelease */
         //* SHA-1 digest function */
