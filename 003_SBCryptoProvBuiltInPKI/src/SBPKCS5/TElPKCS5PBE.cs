@@ -818,8 +818,9 @@ namespace SBPKCS5
                 FPseudoRandomFunction = 29441;
                 FPseudoRandomFunctionSize = 20;
                 FHashFunction = 28929; /* SHA-1 */
-                SetLength(ref FIV, 8);
-                SBRndGenerate(FIV, 0, 8);
+                int IVLen = (FAlgorithm == 28677 || FAlgorithm == 28678 || FAlgorithm == 28679) ? 16 : 8;
+                SetLength(ref FIV, IVLen);
+                SBRndGenerate(FIV, 0, IVLen);
                 FVersion = TSBPKCS5Version.sbP5v2;
                 Tag = new TElASN1ConstrainedTag();
                 try
