@@ -987,9 +987,10 @@ namespace SBPKCS7
 				CTag.LoadFromBufferSingle(Buf, 0, (Buf != null) ? Buf.Length : 0);
 				if ((Ts.EncodedCRL != null) && (Ts.EncodedCRL.Length > 0))
 				{
-					Buf = Ts.EncodedCRL;
-					CTag = Tag.GetField(Tag.AddField(true)) as TElASN1ConstrainedTag;
-					CTag.LoadFromBuffer(Buf, 0, (Buf != null) ? Buf.Length : 0);
+					// The CRL is a whole DER element, so it is written as it is, without a header.
+					TElASN1SimpleTag STag = Tag.GetField(Tag.AddField(false)) as TElASN1SimpleTag;
+					STag.WriteHeader = false;
+					STag.Content = Ts.EncodedCRL;
 				}
 				int Size = 0;
 				// Buf is reused here as the output buffer. Its earlier contents have already been
