@@ -297,9 +297,9 @@ namespace SBPKCS7
 				try 
 				{
 					// FOffset is where this part begins inside the stream, so offset 10 into a
-					// part at 500 seeks to 510. The stream read itself is not clamped to FSize.
+					// part at 500 seeks to 510. The stream read is clamped to what remains of FSize.
 					FStream.Position = (long)(StartOffset + FOffset);
-					result = FStream.Read(Buffer, StartIndex, Count);
+					result = FStream.Read(Buffer, StartIndex, (int)Min((long)(Count), (long)(FSize - StartOffset)));
 				}
 				finally
 				{
