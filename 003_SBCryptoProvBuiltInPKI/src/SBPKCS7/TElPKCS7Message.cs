@@ -363,6 +363,21 @@ namespace SBPKCS7
 				if (((Tag as SBASN1Tree.TElASN1ConstrainedTag).GetField(3) is SBASN1Tree.TElASN1ConstrainedTag) &&
 				(Tag as SBASN1Tree.TElASN1ConstrainedTag).GetField(3).TagId == 0xa1 && (Tag as SBASN1Tree.TElASN1ConstrainedTag).Count > 4)
 			{
+				try 
+				{
+					self.ProcessCRLs(((Tag as SBASN1Tree.TElASN1ConstrainedTag).GetField(3) as SBASN1Tree.TElASN1ConstrainedTag),
+						FSignedData.FCRLStorage);
+					Size = 0;
+					(Tag as SBASN1Tree.TElASN1ConstrainedTag).GetField(3).SaveToBuffer(ref FSignedData.FEncodedCRLs, ref Size);
+					SBUtils.__Global.SetLength(ref FSignedData.FEncodedCRLs, Size);
+					(Tag as SBASN1Tree.TElASN1ConstrainedTag).GetField(3).SaveToBuffer(ref FSignedData.FEncodedCRLs, ref Size);
+					SBUtils.__Global.SetLength(ref FSignedData.FEncodedCRLs, Size);
+				}
+				catch (System.Exception) 
+				{
+					result = 7695;
+					return result;
+				}
 				if (((Tag as SBASN1Tree.TElASN1ConstrainedTag).GetField(4) is SBASN1Tree.TElASN1ConstrainedTag) &&
 					(Tag as SBASN1Tree.TElASN1ConstrainedTag).GetField(4).TagId == 0x31)
 					result = self.ProcessSignerInfos(((Tag as SBASN1Tree.TElASN1ConstrainedTag).GetField(4)), SignedData.FSignerList);
@@ -2192,8 +2207,8 @@ namespace SBPKCS7
 			Tag.UndefSize = FUseUndefSize;
 			TmpTag = (Tag.GetField(Tag.AddField(false)) as SBASN1Tree.TElASN1SimpleTag);
 			TmpTag.TagId = 2;
-			// The version is taken from FSignedAndEnvelopedData, not from FAuthenticatedData.
-			TmpTag.Content = SBUtils.__Global.GetByteArrayFromByte((byte)FSignedAndEnvelopedData.FVersion);
+			// The version is taken from FAuthenticatedData.
+			TmpTag.Content = SBUtils.__Global.GetByteArrayFromByte((byte)FAuthenticatedData.FVersion);
 
 			DataTag = (Tag.GetField(Tag.AddField(true)) as SBASN1Tree.TElASN1ConstrainedTag);
 			self.SaveRecipientInfos(DataTag, FAuthenticatedData.FRecipientList);
