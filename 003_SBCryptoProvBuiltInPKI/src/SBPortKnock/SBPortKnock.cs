@@ -253,12 +253,12 @@ using SBStringList;
 			else
 				CurrList = FBeforeList;
 			
-			// Address must not be null here. Null is not equal to "", so it would be chosen over
-			// ConnectionAddress.
-			if (FAddress != "")
+			// A null or empty Address counts as unset, so ConnectionAddress is used in that case.
+			if (!string.IsNullOrEmpty(FAddress))
 				addr = FAddress;
 			else
 				addr = ConnectionAddress;
+			FSocket.Address = addr;
 			
 			// Proxy settings are copied onto the inner socket on every call, so changes made
 			// between knocks take effect on the next Knock.
@@ -783,16 +783,19 @@ using SBStrUtils;
 			}
 			else if (parts.Length == 8)
 			{
-				SBUtils.__Global.SetLength(ref ret, 8);
+				SBUtils.__Global.SetLength(ref ret, 16);
 				for (i = 0; i <= 7; i++)
 				{
 					try
 					{
-						ret[i] = (byte)Int32.Parse(parts[i], System.Globalization.NumberStyles.HexNumber);
+						int group = Int32.Parse(parts[i], System.Globalization.NumberStyles.HexNumber);
+						ret[2 * i] = (byte)((group >> 8) & 0xFF);
+						ret[2 * i + 1] = (byte)(group & 0xFF);
 					}
 					catch (Exception)
 					{
-						ret[i] = 0;
+						ret[2 * i] = 0;
+						ret[2 * i + 1] = 0;
 					}
 				}
 			}
