@@ -792,7 +792,13 @@ namespace SBRDN
 				TempSeparator = "";
 			}
 			for (int i1 = 0, stop = RDN.Count - 1; i1 <= stop; i1++) {
-				i = FOIDs.IndexOf(RDN.get_OIDs(i1));
+				i = -1;
+				for (int k = 0, stopk = FOIDs.Count - 1; k <= stopk; k++) {
+					if (SBUtils.__Global.CompareContent(FOIDs[k] as byte[], RDN.get_OIDs(i1))) {
+						i = k;
+						break;
+					}
+				}
 				if (i >= 0) {
 					prefix = FPrefixes[i];
 				}
