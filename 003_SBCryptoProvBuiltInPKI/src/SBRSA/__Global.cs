@@ -1146,6 +1146,11 @@ namespace SBRSA
 			{
 				index++;
 			}
+			if (index >= ((decrypted == null) ? 0 : ((System.Array) decrypted).Length))
+			{
+				result = false;
+				return result;
+			}
 			SBUtils.__Global.Move(decrypted, index + 1, OutBuffer, 0, (decrypted == null ? 0 : ((System.Array) decrypted).Length) - index - 1);
 			OutSize = ((decrypted == null) ? 0 : ((System.Array) decrypted).Length) - index - 1;
 			result = true;
@@ -1849,7 +1854,7 @@ namespace SBRSA
 				return result;
 			}
 			SBMath.__Global.LCreate(out modulusInt);
-			SBUtils.__Global.PointerToLInt(ref modulusInt, PublicModulus, PublicModulusSize);
+			SBUtils.__Global.PointerToLInt(ref modulusInt, PublicModulus, PublicModulusStart, PublicModulusSize);
 			modulusBits = (int) SBMath.__Global.LBitCount(modulusInt);
 			SBMath.__Global.LDestroy(ref modulusInt);
 			if (modulusBits == 0)
