@@ -332,13 +332,13 @@ public static partial class SBSet
                         }
                     }
                     first = 0;
-                    last = b.fValue.Length - 1;
+                    last = set.fValue.Length - 1;
                     if (first <= last)
                     {
                         int i = first;
                         while (true)
                         {
-                            set.fValue[i] = (byte)(set.fValue[i] & b.fValue[i]);
+                            set.fValue[i] = (byte)(set.fValue[i] & ((i < b.fValue.Length) ? b.fValue[i] : 0));
                             if (i == last)
                             {
                                 break;
