@@ -368,8 +368,8 @@ namespace SBSocket
 		{
 			// AppendData first compacts the unread bytes to index 0, then copies Data after them.
 			// Afterwards FBufStart is 0 and FBufLen equals the buffer length.
-			SBUtils.__Global.SetLength(ref FBuffer, DataLen + (FBufLen - FBufStart));
 			SBUtils.__Global.Move(FBuffer, FBufStart, FBuffer, 0, FBufLen - FBufStart);
+			SBUtils.__Global.SetLength(ref FBuffer, DataLen + (FBufLen - FBufStart));
 			SBUtils.__Global.Move(Data, Start, FBuffer, FBufLen - FBufStart, DataLen);
 			FBufStart = 0;
 			FBufLen = FBuffer?.Length ?? 0;
@@ -816,7 +816,7 @@ namespace SBSocket
 				{
 					// Timeout is shared by the send and read phases, measured from one start tick.
 					// A Timeout of 0 means wait without limit.
-					mi = (Timeout - (int)curTick) * 1000;
+					mi = Timeout - (int)curTick;
 				}
 				r = -1;
 				try
@@ -872,7 +872,7 @@ namespace SBSocket
 				}
 				else
 				{
-					mi = (Timeout - (int)curTick) * 1000;
+					mi = Timeout - (int)curTick;
 				}
 
 				r = -1;
@@ -1682,6 +1682,7 @@ namespace SBSocket
 				catch (Exception)
 				{
 					Received = 0;
+					LastNetError = SB_SOCKERR_SOCKET_ERROR;
 					_result = SB_SOCKERR_SOCKET_ERROR;
 				}
 
@@ -1999,6 +2000,10 @@ namespace SBSocket
 						oldLen = result?.Length ?? 0;
 						SBUtils.__Global.SetLength(ref result, oldLen + received);
 						SBUtils.__Global.Move(buf, 0, result, oldLen, received);
+					}
+					else
+					{
+						break;
 					}
 					elapsed = elapsed + (int)Math.Round((DateTime.Now - started).TotalMilliseconds + 0.5);
 				}
