@@ -653,7 +653,7 @@ public class TElReadCachingStream : System.IO.Stream, System.IDisposable, IElDis
 
   public override long Position {
     get {
-      long result = FStream.Position;
+      long result = FStream.Position - (FDataInCache - FNextDataInCache);
       return result;
     }
 
@@ -737,7 +737,7 @@ public class TElReadCachingStream : System.IO.Stream, System.IDisposable, IElDis
         FNextDataInCache = (int)(FNextDataInCache + Offset);
         Result = FStream.Position - (FDataInCache - FNextDataInCache);
       } else {
-        Result = FStream.Seek(Offset, Origin);
+        Result = FStream.Seek(Offset - (FDataInCache - FNextDataInCache), Origin);
         FNextDataInCache = 0;
         FDataInCache = 0;
       }
@@ -786,7 +786,9 @@ public class TElWriteCachingStream : System.IO.Stream, System.IDisposable, IElDi
   /// Pending bytes are flushed before resizing so no buffered data is lost.
   /// </summary>
   protected void SetCacheSize(int Value) {
-    Flush();
+    if (FStream != null) {
+      Flush();
+    }
 
     SBUtils.__Global.SetLength(ref FCache, Value);
     FCacheSize = Value;
@@ -794,6 +796,9 @@ public class TElWriteCachingStream : System.IO.Stream, System.IDisposable, IElDi
   }
   
   protected void SetStream(System.IO.Stream Stream) {
+    if ((FStream != null) && (FDataInCache > 0)) {
+      Flush();
+    }
     FStream = Stream;
     FDataInCache = 0;
   }
@@ -865,14 +870,14 @@ public class TElWriteCachingStream : System.IO.Stream, System.IDisposable, IElDi
 
   public override long Length {
     get {
-      long result = FStream.Length;
+      long result = SBUtils.__Global.Max(FStream.Length, FStream.Position + FDataInCache);
       return result;
     }
   }
 
   public override long Position {
     get {
-      long result = FStream.Position;
+      long result = FStream.Position + FDataInCache;
       return result;
     }
 
