@@ -131,7 +131,7 @@ public class TElStringList : SBUtils.ArrayList {
 			if (L > 0) {
 				string S;
 				while (true) {
-					if (I >= L)
+					if (I > L)
 						break;
 					if (Value[I - 1] != '\r' && Value[I - 1] != '\n') {
 						I++;
@@ -145,7 +145,7 @@ public class TElStringList : SBUtils.ArrayList {
 					I++;
 					// If the break just consumed was a CR followed by LF, the LF is skipped as
 					// well. This stops an empty line from appearing between them.
-					if ((I> 1 && Value[I - 2] == '\r') && Value[I - 1] == '\n') {
+					if ((I> 1 && I <= L && Value[I - 2] == '\r') && Value[I - 1] == '\n') {
 						StrStart++;
 						I++;
 					}
@@ -154,7 +154,7 @@ public class TElStringList : SBUtils.ArrayList {
 				// this adds "b". A trailing "\r\n" leaves nothing more to add here, so re-reading
 				// GetText output does not create an extra empty line.
 				if (I > StrStart) {
-					S = Value.Substring(StrStart - 1, I - StrStart + 1);
+					S = Value.Substring(StrStart - 1, I - StrStart);
 					_this.Add(S);
 				}
 			}
@@ -512,7 +512,7 @@ public class TElStringList : SBUtils.ArrayList {
 	/// </summary>
 	public int LastIndexOf(string Value) {
 		TElStringList _this = this;
-		int Result = _this.LastIndexOf(Value, _this.Count - 1, _this.Count);
+		int Result = _this.LastIndexOf(Value, 0, _this.Count);
 		return Result;
 	}
 	
