@@ -849,7 +849,7 @@ namespace SBUMAC
 					// every word fed to Poly64 below the prime range.
 					if ((Get_UINT64 (Data_In, i) >> L1_PAD_BOUNDARY) == 0xFFFFFFFF)
 					{
-						Ctx.Poly_Accum[i] = Poly64 (Ctx.Poly_Accum[i], Ctx.Poly_Key_8[i], 0xFFFFFFFFFFFFFFFCL);
+						Ctx.Poly_Accum[i] = Poly64 (Ctx.Poly_Accum[i], Ctx.Poly_Key_8[i], p64 - 1);
 						Ctx.Poly_Accum[i] = Poly64 (Ctx.Poly_Accum[i], Ctx.Poly_Key_8[i], Get_UINT64 (Data_In, i) - 59);
 					}
 					else
