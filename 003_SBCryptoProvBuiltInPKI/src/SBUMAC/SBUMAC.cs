@@ -431,6 +431,8 @@ namespace SBUMAC
             }
             __Global.PDF_gen_XOR(ref fPDF, Nonce, ref Tag, fOutputLen);
 
+            Reset();
+
             SBUtils.__Global.ReleaseArrays(ref Offset, ref Tag2);
         }
         //---------------------------------------------------------------------------
