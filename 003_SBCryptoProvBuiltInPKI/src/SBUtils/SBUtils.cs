@@ -460,8 +460,8 @@ namespace SBUtils
 		}
 
 		/// <summary>
-		/// Unlike the overloads above, a null comparer is passed through here;
-		/// TElInternalObjectComparer then falls back to a null generic comparer.
+		/// As in the overloads above, a null comparer sorts the range with the default
+		/// ordering.
 		/// </summary>
 		public virtual void Sort(int Index, int Count, IComparer Comparer)
 		{
@@ -469,7 +469,7 @@ namespace SBUtils
 			try
 			{
 				C.Init(Comparer);
-				FList.Sort(Index, Count, C);
+				FList.Sort(Index, Count, Comparer != null ? C : null);
 			}
 			finally
 			{
