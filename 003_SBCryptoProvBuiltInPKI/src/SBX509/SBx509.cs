@@ -500,13 +500,16 @@ namespace SBCustomFSAdapter
 		
 		private int FindDirectorySeparator(string Path, int Start)
 		{
-			// The second separator is searched only when the first is absent from the rest of the
-			// path, so in "a/b\c" starting at 0 the backslash at index 3 is found before the slash
-			// at index 1. Mixed separators can therefore split out of order.
+			// Both separators are searched and the nearer one is returned, so in "a/b\c" starting
+			// at 0 the slash at index 1 is found before the backslash at index 3.
 			int result = Path.IndexOf(FPathSeparator, Start);
-			if (result < 0 && FPathSeparator2 != 0)
+			if (FPathSeparator2 != 0)
 			{
-				result = Path.IndexOf(FPathSeparator2, Start);
+				int result2 = Path.IndexOf(FPathSeparator2, Start);
+				if (result2 >= 0 && (result < 0 || result2 < result))
+				{
+					result = result2;
+				}
 			}
 			if (result < 0)
 			{
@@ -1025,12 +1028,13 @@ namespace SBCustomFSAdapter
 		public override void Destroy()
 		{
 			TElCustomFileSystemAdapter _self = this;
-			// Closes the most recently opened handle first; each FileClose removes that entry, so
-			// the loop shrinks the list by one per pass. This relies on IsAccessible being true:
-			// otherwise ReleaseHandle returns early and the list does not shrink.
+			// Closes the most recently opened handle first; each entry is removed before it is
+			// closed, so the loop shrinks the list by one per pass even when IsAccessible is false.
 			while (FOpenedFiles.Count > 0)
 			{
-				_self.FileClose(FOpenedFiles[FOpenedFiles.Count - 1]);
+				object Handle = FOpenedFiles[FOpenedFiles.Count - 1];
+				FOpenedFiles.RemoveAt(FOpenedFiles.Count - 1);
+				_self.FileClose(Handle);
 			}
 			object Obj = FOpenedFiles;
 			SBUtils.__Global.FreeAndNil(ref Obj);
