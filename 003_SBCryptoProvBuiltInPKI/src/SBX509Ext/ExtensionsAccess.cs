@@ -951,7 +951,7 @@ namespace SBX509Ext
 										// Trims buf to the length written, so each stored value is
 										// exactly one DER-encoded element.
 										SBUtils.__Global.SetLength(ref buf, len);
-										this.FAttributes.get_Values(i).Add(buf);
+										this.FAttributes.get_Values(this.FAttributes.Count - 1).Add(buf);
 									}
 								}
 							}
