@@ -872,6 +872,12 @@ namespace SBX509
                             Reason |= SBX509.__Global.vrInvalidSignature;
                         }
                     }
+                    else
+                    {
+                        Reason |= SBX509.__Global.vrUnknownCA;
+                        if (result != TSBCertificateValidity.cvInvalid)
+                            result = TSBCertificateValidity.cvNotValidated;
+                    }
                 }
             }
             return result;
