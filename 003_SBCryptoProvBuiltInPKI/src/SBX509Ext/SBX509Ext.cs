@@ -80,12 +80,14 @@ namespace SBX509Ext
                                 var subsubtag = subtag.GetField(i) as TElASN1ConstrainedTag;
                                 int j = 0;
                                 byte[] oid;
+                                byte[] qualifierOid;
                                 // A PolicyInformation whose first field is not an OID is skipped
                                 // without error. Only a non-SEQUENCE element of the outer list
                                 // raises an error.
                                 if (j < subsubtag.Count && subsubtag.GetField(j).CheckType(6, false))
                                 {
                                     oid = (subsubtag.GetField(j) as TElASN1SimpleTag).Content;
+                                    int entryCount = FList.Count;
                                     j++;
                                     if (j < subsubtag.Count && subsubtag.GetField(j).CheckType(48, true))
                                     {
@@ -105,10 +107,10 @@ namespace SBX509Ext
                                                 j = 0;
                                                 if (j < subsubsubtag.Count && subsubsubtag.GetField(j).CheckType(6, false))
                                                 {
-                                                    // This overwrites oid, which held the policy OID,
-                                                    // with the qualifier OID. The entries added below
-                                                    // store this qualifier OID as PolicyIdentifier.
-                                                    oid = (subsubsubtag.GetField(j) as TElASN1SimpleTag).Content;
+                                                    // The qualifier OID is kept apart from oid, which
+                                                    // holds the policy OID. The entries added below
+                                                    // store the policy OID as PolicyIdentifier.
+                                                    qualifierOid = (subsubsubtag.GetField(j) as TElASN1SimpleTag).Content;
                                                     j++;
                                                     // A qualifier that has only an OID, or whose OID is
                                                     // neither CPS nor user notice, or whose value has
@@ -117,18 +119,18 @@ namespace SBX509Ext
                                                     if (j < subsubsubtag.Count)
                                                     {
                                                         int idx;
-                                                        if (SBUtils.__Global.CompareContent(oid, SBConstants.__Global.SB_OID_QT_CPS) &&
+                                                        if (SBUtils.__Global.CompareContent(qualifierOid, SBConstants.__Global.SB_OID_QT_CPS) &&
                                                             subsubsubtag.GetField(j).CheckType(22, false))
                                                         {
                                                             // One list entry is created per recognised
                                                             // qualifier, not per policy. A policy with no
                                                             // qualifiers, or with only unrecognised ones, adds
-                                                            // nothing to FList.
+                                                            // one entry holding only its OID.
                                                             idx = FList.Add(new TElSinglePolicyInformation());
                                                             (FList[idx] as TElSinglePolicyInformation).PolicyIdentifier = oid;
                                                             (FList[idx] as TElSinglePolicyInformation).FCPSURI = SBUtils.__Global.StringOfBytes((subsubsubtag.GetField(j) as TElASN1SimpleTag).Content);
                                                         }
-                                                        else if (SBUtils.__Global.CompareContent(oid, SBConstants.__Global.SB_OID_QT_UNOTICE) &&
+                                                        else if (SBUtils.__Global.CompareContent(qualifierOid, SBConstants.__Global.SB_OID_QT_UNOTICE) &&
                                                             subsubsubtag.GetField(j).CheckType(48, true))
                                                         {
                                                             idx = FList.Add(new TElSinglePolicyInformation());
@@ -140,6 +142,11 @@ namespace SBX509Ext
                                             }
                                             k++;
                                         }
+                                    }
+                                    if (FList.Count == entryCount)
+                                    {
+                                        int policyIdx = FList.Add(new TElSinglePolicyInformation());
+                                        (FList[policyIdx] as TElSinglePolicyInformation).PolicyIdentifier = oid;
                                     }
                                 }
                             }
