@@ -72,7 +72,7 @@ namespace csISO_8859_5
     protected internal override string GetAliases()
     {
       string Result;
-      Result = "iso-8859-5,csISOLatin5,csISOLatinCyrillic,cyrillic,ISO_8859-5,ISO_8859-5:1988,iso-ir-144,l5,latin5,28595";
+      Result = "iso-8859-5,csISOLatinCyrillic,cyrillic,ISO_8859-5,ISO_8859-5:1988,iso-ir-144,28595";
       return Result;
     }
 
