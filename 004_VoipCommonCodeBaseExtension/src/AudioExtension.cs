@@ -317,9 +317,12 @@ namespace VoipCommonCodeBase.Extension
 				if(!FirstCaptureDataReceived) {
 					FirstCaptureDataReceived = true;
 				}
-				// This assumes StartCapture has set _CaptureInterface; StopCapture clears it
-				// before cancelling capture.
-				_CaptureInterface.Data(data,0,dataSize);
+				// StopCapture clears _CaptureInterface before cancelling capture; data arriving
+				// in between is dropped.
+				Cynotor.Vccb.ICapture captureInterface = _CaptureInterface;
+				if(captureInterface != null) {
+					captureInterface.Data(data,0,dataSize);
+				}
 			}
 		}
 
@@ -366,9 +369,9 @@ namespace VoipCommonCodeBase.Extension
 					samples = null;
 					if(DataNeededResult == null) {
 						// DataNeededResult only grows, so after a larger request it stays longer
-						// than bufferFrameCount*2 and the whole length is copied and played.
-						// Example: 480 frames asks for 960 bytes, but a buffer grown to 1920
-						// earlier sends 1920.
+						// than bufferFrameCount*2; only the bytes of this request are copied and played.
+						// Example: 480 frames asks for 960 bytes, and a buffer grown to 1920
+						// earlier still sends 960.
 						DataNeededResult = new byte[bufferFrameCount*2];
 					} else if(DataNeededResult.Length < bufferFrameCount*2) {
 						Array.Resize(ref DataNeededResult, (int)bufferFrameCount*2);
@@ -381,8 +384,9 @@ namespace VoipCommonCodeBase.Extension
 						if(_EchoCanceller != null) {
 							EchoCanceller.Feed(_EchoCanceller, samples, samples.Length);
 						}
-						Buffer.BlockCopy(samples,0,DataNeededResult,0,DataNeededResult.Length);
-						NativeAudio.Render.Play(_Render, DataNeededResult, 0, (UInt64)DataNeededResult.Length);
+						int byteCount = Math.Min(samples.Length * 2, (int)bufferFrameCount * 2);
+						Buffer.BlockCopy(samples,0,DataNeededResult,0,byteCount);
+						NativeAudio.Render.Play(_Render, DataNeededResult, 0, (UInt64)byteCount);
 					}
 				} else {
 					cynotor.ng.logtrace.Trace(0, "Waiting for PlayoutScheduler");
