@@ -392,7 +392,7 @@ namespace TheApp
                     // Login is checked again after the dialog closes, because the account may have
                     // logged out while the question was open. Cancel, or any state other than
                     // LoggedIn, ends here without a call.
-                    if ((response.Label == "OK") &&
+                    if ((response != null) && (response.Label == "OK") &&
                          (vccb.state.AccountState == State.AccountStateEnum.SignedIn))
                     {
                         // Navigation to the call page goes through UIDispatcher, so the frame is
