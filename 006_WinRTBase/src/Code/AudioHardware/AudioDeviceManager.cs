@@ -133,9 +133,9 @@ namespace WinRTBase.Code.AudioHardware
 					}
 					else
 					{
-						// Single expects exactly one captured device with this Id; an empty Id
-						// means the system has no default and is handled above.
-						cynotor.ng.logtrace.Trace("Default CaptureDevice: {0}", CaptureDevices.Single(x => x.Id == args.Id).Name);
+						// The first captured device with this Id is named, or none if it is not in
+						// the list; an empty Id means the system has no default and is handled above.
+						cynotor.ng.logtrace.Trace("Default CaptureDevice: {0}", CaptureDevices.Where(x => x.Id == args.Id).Select(x => x.Name).FirstOrDefault());
 					}
 
 					// Only changes to the communications role matter to this class, matching the
@@ -181,7 +181,7 @@ namespace WinRTBase.Code.AudioHardware
 					}
 					else
 					{
-						cynotor.ng.logtrace.Trace("Default RenderDevice: {0}", RenderDevices.Single(x => x.Id == args.Id).Name);
+						cynotor.ng.logtrace.Trace("Default RenderDevice: {0}", RenderDevices.Where(x => x.Id == args.Id).Select(x => x.Name).FirstOrDefault());
 					}
 
 					// Only changes to the communications role matter to this class, matching the
@@ -241,9 +241,9 @@ namespace WinRTBase.Code.AudioHardware
 			{
 				using (CLogTrace.FunctionEntry(0, null, "RenderDevicesWatcher_DeviceUpdated"))
 				{
-					// Single expects the updated device to be in the list exactly once. The update
+					// The updated device may be in the list more than once or not at all. The update
 					// itself is only logged; the list entry is left unchanged.
-					cynotor.ng.logtrace.TraceFunctionParameter(0, "Name", RenderDevices.Single(x => x.Id == args.Id).Name);
+					cynotor.ng.logtrace.TraceFunctionParameter(0, "Name", RenderDevices.Where(x => x.Id == args.Id).Select(x => x.Name).FirstOrDefault());
 					CLogTrace.Instance.Log("Audio device update received for Render device: {0}", args.Id);
 				}
 			}
@@ -255,7 +255,7 @@ namespace WinRTBase.Code.AudioHardware
 			{
 				using (CLogTrace.FunctionEntry(0, null, "RenderDevicesWatcher_DeviceRemoved"))
 				{
-					cynotor.ng.logtrace.TraceFunctionParameter(0, "Name", RenderDevices.Single(x => x.Id == args.Id).Name);
+					cynotor.ng.logtrace.TraceFunctionParameter(0, "Name", RenderDevices.Where(x => x.Id == args.Id).Select(x => x.Name).FirstOrDefault());
 
 					var isDefaultDeviceOut = false;
 					var rmRenderDevices = new List<DeviceInfo>();
@@ -271,10 +271,10 @@ namespace WinRTBase.Code.AudioHardware
 
 							// Notice that we are overwriting the value isDefaultDeviceOut
 							// In case there are many copies of the device in the list (that may be the case)
-							// We use the status from the orginal DeviceInfo object. We may fail, but its not a big deal as we will
+							// We use the current default id reported by the system. We may fail, but its not a big deal as we will
 							// be get a change event when a new device becomes the default device.
 
-							if (d.IsDefaultCommunicationDevice)
+							if (d.Id == GetDefaultRenderDeviceId())
 							{
 								isDefaultDeviceOut = true;
 							}
@@ -393,9 +393,9 @@ namespace WinRTBase.Code.AudioHardware
 			{
 				using (CLogTrace.FunctionEntry(0, null, "CaptureDevicesWatcher_DeviceUpdated"))
 				{
-					// Single expects the updated device to be in the list exactly once. The update
+					// The updated device may be in the list more than once or not at all. The update
 					// itself is only logged; the list entry is left unchanged.
-					cynotor.ng.logtrace.TraceFunctionParameter(0, "Name", CaptureDevices.Single(x => x.Id == args.Id).Name);
+					cynotor.ng.logtrace.TraceFunctionParameter(0, "Name", CaptureDevices.Where(x => x.Id == args.Id).Select(x => x.Name).FirstOrDefault());
 					CLogTrace.Instance.Log("Audio device update received for Capture device: {0}", args.Id);
 				}
 			}
@@ -409,7 +409,7 @@ namespace WinRTBase.Code.AudioHardware
 				{
 					cynotor.ng.logtrace.TraceFunctionParameter(0, "Id        ", args.Id);
 					cynotor.ng.logtrace.TraceFunctionParameter(0, "Properties", args.Properties);
-					cynotor.ng.logtrace.TraceFunctionParameter(0, "Name      ", CaptureDevices.Single(x => x.Id == args.Id).Name);
+					cynotor.ng.logtrace.TraceFunctionParameter(0, "Name      ", CaptureDevices.Where(x => x.Id == args.Id).Select(x => x.Name).FirstOrDefault());
 
 					var isDefaultDeviceOut = false;
 					var rmCaptureDevices = new List<DeviceInfo>();
@@ -422,10 +422,10 @@ namespace WinRTBase.Code.AudioHardware
 
 							// Notice that we are overwriting the value isDefaultDeviceOut
 							// In case there are many copies of the device in the list (that may be the case)
-							// We use the status from the orginal DeviceInfo object. We may fail, but its not a big deal as we will
+							// We use the current default id reported by the system. We may fail, but its not a big deal as we will
 							// be get a change event when a new device becomes the default device.
 
-							if (d.IsDefaultCommunicationDevice)
+							if (d.Id == GetDefaultCaptureDeviceId())
 							{
 								isDefaultDeviceOut = true;
 							}
