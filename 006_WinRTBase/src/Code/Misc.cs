@@ -464,6 +464,7 @@ namespace WinRTBase.Code
                     case 248:
                     case 249:
                     case 252:
+                    case 8364:
                         continue;
                 }
 
@@ -481,8 +482,8 @@ namespace WinRTBase.Code
 
                 _MessageDialog.Commands.Add(new UICommand("OK"));
                 await _MessageDialog.ShowAsync();
+                _MessageDialog = null;
             }
-            _MessageDialog = null;
         }
 
         public enum EVerificationType
