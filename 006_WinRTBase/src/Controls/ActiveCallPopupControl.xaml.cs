@@ -225,18 +225,20 @@ namespace WinRTBase.Controls
                 // just closes.
                 if (this._Call.GetType() == typeof(Voip))
                 {
+                    Voip voipCall = this._Call as Voip;
                     UIDispatcher.ExecuteAsync(() =>
                     {
-                        // The lambda reads _Call when it runs, after Close below has set it to
-                        // null, so the page may get a null call.
-                        Misc.Navigate(typeof(Pages.ActiveCallPage), new Pages.ActiveCallPage.NavigationParameter() { Call = this._Call as Cynotor.Vccb.Session.Call.Voip });
+                        // The lambda uses the call captured above, since Close below sets _Call
+                        // to null before the lambda runs.
+                        Misc.Navigate(typeof(Pages.ActiveCallPage), new Pages.ActiveCallPage.NavigationParameter() { Call = voipCall });
                     });
                 }
                 else if (this._Call.GetType() == typeof(Callback))
                 {
+                    Callback callbackCall = this._Call as Callback;
                     UIDispatcher.ExecuteAsync(() =>
                     {
-                        Misc.Navigate(typeof(Pages.ActiveCallBackPage), new Pages.ActiveCallBackPage.NavigationParameter() { Call = this._Call as Cynotor.Vccb.Session.Call.Callback });
+                        Misc.Navigate(typeof(Pages.ActiveCallBackPage), new Pages.ActiveCallBackPage.NavigationParameter() { Call = callbackCall });
                     });
                 }
 
