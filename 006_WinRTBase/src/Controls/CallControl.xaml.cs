@@ -198,8 +198,12 @@ namespace WinRTBase.Controls
                         }
 
                         // Reached only when a verified saved callback number exists or the
-                        // selector is disabled, so the subtitle may still read "No number" here
-                        // and is passed on as the A-number.
+                        // selector is disabled; without a verified number the callback stops here.
+                        if (string.IsNullOrEmpty(ANr))
+                        {
+                            MessageBoxRT("No callback number", "Please add and verify a callback number first.");
+                            return;
+                        }
                         ANr = btnCallback.SubTitle;
 
                         string BNr = tbPhoneNumber.Text;
