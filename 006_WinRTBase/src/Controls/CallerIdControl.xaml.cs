@@ -170,7 +170,7 @@ namespace WinRTBase.Controls {
                     } else {
                         // A selection cleared while a tap is open is reported to the host as the
                         // tap closing.
-                        PhoneNumberTapClosed(nri, e);
+                        if (PhoneNumberTapClosed != null) PhoneNumberTapClosed(nri, e);
                         state = 0;
                     }
                     break;
@@ -198,7 +198,7 @@ namespace WinRTBase.Controls {
                 // change that follows this click raises nothing.
                 case 1:
                 {
-                    PhoneNumberTapClosed(null, e);
+                    if (PhoneNumberTapClosed != null) PhoneNumberTapClosed(null, e);
                     state = 2;
                     break;
                 }
