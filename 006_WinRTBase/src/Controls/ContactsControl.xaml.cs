@@ -57,6 +57,8 @@ namespace WinRTBase.Controls
 
 		private void UserControl_Loaded(object sender, RoutedEventArgs e)
 		{
+			ContactList.Instance.Changed -= ContactList_Changed;
+			ContactList.Instance.Changed += ContactList_Changed;
 			BindContacts();
 		}
 
@@ -77,6 +79,8 @@ namespace WinRTBase.Controls
 
 		private void UserControl_Unloaded(object sender, RoutedEventArgs e)
 		{
+			ContactList.Instance.Changed -= ContactList_Changed;
+			_Timer.Stop();
 			cvs1.Source = null;
 		}
 
