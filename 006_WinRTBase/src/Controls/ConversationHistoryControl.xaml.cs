@@ -132,8 +132,9 @@ namespace WinRTBase.Controls
 
         private void ConversationHistory_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Throws NullReferenceException if nobody has subscribed.
-            ConversationSelectionChanged();
+            // Does nothing if nobody has subscribed.
+            if (ConversationSelectionChanged != null)
+                ConversationSelectionChanged();
         }
 
         private void ConversationHistory_ItemClick(object sender, ItemClickEventArgs e)
