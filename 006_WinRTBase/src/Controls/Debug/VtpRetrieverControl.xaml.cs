@@ -56,9 +56,12 @@ namespace WinRTBase.Controls.Debug
             using (CLogTrace.FunctionEntry(TraceLevel.Trace, null, "btnVtpGoogleDocsStart_Click"))
             {
                 // Start receives the field by ref and can set it, which switches the buttons on
-                // the next tick; Convert.ToInt32 throws on non-numeric text, and an empty string
-                // is not read as zero.
-                GoogleDocsRetriever.Start(this, null,ref _SystemReferenceGoogleDocsRetriever, Convert.ToInt32(tbIndex.Text));
+                // the next tick; non-numeric text or an empty string starts nothing, and an empty
+                // string is not read as zero.
+                int index;
+                if (!int.TryParse(tbIndex.Text, out index))
+                    return;
+                GoogleDocsRetriever.Start(this, null,ref _SystemReferenceGoogleDocsRetriever, index);
             }
         }
 
