@@ -123,6 +123,8 @@ namespace WinRTBase.Controls
 
 			// Set here, before the dispatch, so the Click raised on release is suppressed even if
 			// the hold handler has not run yet.
+			if (FromHold)
+				return;
 			FromHold = true;
 			PointerRoutedEventArgs e = ClientReference as PointerRoutedEventArgs;
 			UIDispatcher.ExecuteAsync(() => { ExecuteKeyHold(e); });
