@@ -51,6 +51,14 @@ namespace WinRTBase.Controls
                         {
                             SettingsAccountOverviewControl.settingsAccountOverViewControl.UserName = string.Format("Welcome back: {0}", vccb.account.DisplayName);
                             SettingsAccountOverviewControl.settingsAccountOverViewControl.CurrentCallerId = Settings.CallerId;
+                            vccb.account.BalanceChangedEvt -=
+                                SettingsAccountOverviewControl.settingsAccountOverViewControl.account_BalanceChangedEvt;
+                            vccb.account.BalanceChangedEvt +=
+                                SettingsAccountOverviewControl.settingsAccountOverViewControl.account_BalanceChangedEvt;
+                            ContactList.Instance.Changed -=
+                                SettingsAccountOverviewControl.settingsAccountOverViewControl.ContactList_Changed;
+                            ContactList.Instance.Changed +=
+                                SettingsAccountOverviewControl.settingsAccountOverViewControl.ContactList_Changed;
                         }
                     }
                 });
