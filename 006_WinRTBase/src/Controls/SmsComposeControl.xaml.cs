@@ -278,7 +278,8 @@ namespace WinRTBase.Controls {
         private void cbOtherPartyNumbers_SelectionChanged (object sender, SelectionChangedEventArgs e) {
             lock (cynotor.ng.synchronization) {
                 using (CLogTrace.FunctionEntry()) {
-                    m_OtherPartySelectionChangedHandler(this.cbOtherPartyNumbers.SelectedItem.ToString());
+                    if (m_OtherPartySelectionChangedHandler != null && this.cbOtherPartyNumbers.SelectedItem != null)
+                        m_OtherPartySelectionChangedHandler(this.cbOtherPartyNumbers.SelectedItem.ToString());
                 }
             }
         }
