@@ -59,7 +59,7 @@ namespace WinRTBase.Controls
                 md.Commands.Add(new UICommand("Retry", null));
             }
             // The dialog is shown only while the control is visible; if the download failed while
-            // hidden, md is ignored and parsing continues with error still null.
+            // hidden, no dialog is shown and nothing is parsed.
             if (md != null && (this.Visibility == Visibility.Visible))
             {
                 await md.ShowAsync();
@@ -69,6 +69,7 @@ namespace WinRTBase.Controls
                 this.CloseClick.Invoke(this, null);
                 return;
             }
+            if (md != null) return;
 
             // "DisclaimerText" children become the general text; every other child is a group of
             // releases. Within a release, "Version" sets the version and any other element becomes
