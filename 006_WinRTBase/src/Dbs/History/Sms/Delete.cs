@@ -59,7 +59,10 @@ namespace Dbs.History.Sms
                 // Cancel only detaches the callback; the deletion already started still runs to
                 // completion, it just reports to no one. The reference must be one returned by
                 // Start, since a null or other object fails here.
-                _this._Interface = null;
+                lock (cynotor.ng.synchronization)
+                {
+                    _this._Interface = null;
+                }
             }
         }
 
