@@ -77,7 +77,10 @@ namespace Dbs.History.Sms
             using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
             {
                 Get iGet = systemReference as Get;
-                iGet._Interface = null;
+                lock (cynotor.ng.synchronization)
+                {
+                    iGet._Interface = null;
+                }
             }
         }
 
