@@ -51,8 +51,11 @@ namespace Dbs.History.Sms
                 Insert iInsert = systemReference as Insert;
                 // Clearing the client reference as well as the interface stops a cancelled request
                 // from keeping the caller's object alive while the insert finishes.
-                iInsert._Interface = null;
-                iInsert._ClientReference = null;
+                lock (cynotor.ng.synchronization)
+                {
+                    iInsert._Interface = null;
+                    iInsert._ClientReference = null;
+                }
             }
         }
 
