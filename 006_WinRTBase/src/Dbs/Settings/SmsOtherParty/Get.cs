@@ -50,7 +50,10 @@ namespace Dbs.Settings.SmsOtherParty
                 Get get = systemReference as Get;
 
                 // Disable interface
-                get._Interface = null;
+                lock (cynotor.ng.synchronization)
+                {
+                    get._Interface = null;
+                }
             }
         }
 
