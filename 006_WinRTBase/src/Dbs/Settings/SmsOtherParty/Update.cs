@@ -24,10 +24,12 @@ namespace Dbs.Settings.SmsOtherParty
       public static void Cancel(
          object systemReference)
       {
+         lock (cynotor.ng.synchronization)
          using (CLogTrace.FunctionEntry())
          {
             Update i_instance = systemReference as Update;
             i_instance._ClientReference = null;
+            i_instance._Interface = null;
          }
       }
       /// <summary>
