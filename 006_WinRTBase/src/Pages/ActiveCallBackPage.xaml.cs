@@ -64,11 +64,13 @@ namespace WinRTBase.Pages
                     // Only one of these two casts can succeed. If the page is given a
                     // NavigationParameter, _theActiveCall is cleared here and set again in
                     // pageRoot_Loaded from NavigationParameter.Call or a new call. If it is given
-                    // a Callback directly, _NavigationParameter stays null.
+                    // a Callback directly, it is wrapped in a NavigationParameter with Call set.
                     _NavigationParameter = navigationParameter as NavigationParameter;
 
                     //And also the callback
                     _theActiveCall = navigationParameter as Cynotor.Vccb.Session.Call.Callback;
+                    if (_NavigationParameter == null && _theActiveCall != null)
+                        _NavigationParameter = new NavigationParameter { Call = _theActiveCall };
 
                     //Close Active call popup
                     ActiveCallPopupControl.Instance.Close();
