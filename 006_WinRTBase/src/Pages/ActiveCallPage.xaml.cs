@@ -105,9 +105,9 @@ namespace WinRTBase.Pages
                     // shared through TheActiveCallControl.
                     Controls.ActiveCallControl.TheActiveCallControl.Error = false;
 
-                    if (_NavigationParameter.Call != null)
+                    if (_NavigationParameter == null || _NavigationParameter.Call != null)
                     {
-                        _theActiveCall = _NavigationParameter.Call;
+                        _theActiveCall = (_NavigationParameter == null) ? _theActiveCall : _NavigationParameter.Call;
 
                         // Handlers are attached before the state is inspected, so a state change
                         // that fires after this point is still seen.
