@@ -117,7 +117,7 @@ namespace WinRTBase.Pages
         }
 
         /// <summary>
-        /// ConversationHistoryControl raises this without a null check, so it needs a handler.
+        /// A selection change needs nothing here; a click is handled by ConversationSelected.
         /// </summary>
         private void TheConversationHistoryControl_ConversationSelectionChanged()
         {

@@ -33,8 +33,7 @@ namespace WinRTBase.Pages
         }
 
         /// <summary>
-        /// CallerIdControl raises PhoneNumberTapClosed without a null check, so both taps are
-        /// handled here; choosing the caller id is done inside the control.
+        /// Both taps need nothing here; choosing the caller id is done inside the control.
         /// </summary>
         private void TheCallerIdControl_PhoneNumberTap(object sender, RoutedEventArgs e)
         {

@@ -63,7 +63,9 @@ namespace Dbs.History.Call
                 Delete delete = systemReference as Delete;
                 // Assumes systemReference came from Start; any other object makes delete null
                 // here.
-                delete._Interface = null;
+                lock (cynotor.ng.synchronization) {
+                    delete._Interface = null;
+                }
             }
 		}
 		

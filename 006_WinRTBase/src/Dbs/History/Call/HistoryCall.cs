@@ -135,7 +135,10 @@ namespace Dbs.History.Call
             using (CLogTrace.FunctionEntry())
             {
                 Get owner = systemReference as Get;
-                owner._Interface = null;
+                lock (CSynchronization.Instance)
+                {
+                    owner._Interface = null;
+                }
             }
         }
 

@@ -27,15 +27,17 @@ namespace Dbs.History.Sms
         }
 
         /// <summary>
-        /// Clears only the stored client reference. The query keeps running and the interface still
-        /// gets its callback with the reference captured at start.
+        /// Clears the stored client reference and the interface. The query keeps running, but no
+        /// callback follows.
         /// </summary>
         static public void Cancel(object systemReference)
         {
+            lock (cynotor.ng.synchronization)
             using (CLogTrace.FunctionEntry(0, null, "Cancel"))
             {
                 Update upd = systemReference as Update;
                 upd._ClientReference = null;
+                upd._Interface = null;
             }
         }
 

@@ -63,10 +63,13 @@ namespace Dbs.Settings.SmsOtherParty
                 Insert insert = systemReference as Insert;
 
                 // Disable interface
-                insert._Interface       = null;
-                // The client reference is cleared too, so a callback that was already checked
-                // would still receive null for it.
-                insert._ClientReference = null;
+                lock (cynotor.ng.synchronization)
+                {
+                    insert._Interface       = null;
+                    // The client reference is cleared too, so a cancelled request does not keep
+                    // the caller's object alive.
+                    insert._ClientReference = null;
+                }
             }
         }
         //
