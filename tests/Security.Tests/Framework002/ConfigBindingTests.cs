@@ -45,5 +45,20 @@ namespace Security.Tests.Framework002
             Assert.Equal(Make(3), Make(3));
             Assert.NotEqual(Make(3), Make(4));
         }
+
+        // An unset value binding ahead of the others does not end the comparison: the later
+        // bindings are still compared.
+        [Fact]
+        public void BindingsAfterAnUnsetValueBindingAreStillCompared()
+        {
+            ConfigBinding Make(uint value)
+            {
+                var binding = new ConfigBinding();
+                binding.SetValueBinding(false, new ValueBind(), "Extra");
+                binding.SetValueBinding(new DwordBind(), "Retries", value);
+                return binding;
+            }
+            Assert.NotEqual(Make(3), Make(4));
+        }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Cynotor.Ng.Connections;
 using Cynotor.Ng.Connections.Ssl;
 using Cynotor.Ng.Connections.Vtp.messages;
+using Cynotor.Ng.Connections.Vtp.Private;
 using Cynotor.Ng.Connections.Vtp.proxy;
 using Xunit;
 using EMessageType = Cynotor.Ng.Connections.Vtp.messages.VtpClientMessage.MessageType.EMessageType;
@@ -141,6 +142,29 @@ namespace Security.Tests.Framework002
 
             Assert.Equal(3, link.Sent.Count);
             Assert.Equal(EMessageType.PasServerSessionRequest, link.Sent[2].ieMessageType.m_eMessageType.Value);
+        }
+
+        // A probe of more than 255 packets ends at the last answer, though its frame byte has
+        // wrapped (packet 300 carries 44).
+        [Fact]
+        public void AProbeOfMoreThan255PacketsEndsAtTheLastAnswer()
+        {
+            var settings = ProxySelectionTests.WithProxies(1);
+            settings.Options = new Dictionary<string, string> { { "Proxy_NrOfProbePackets", "300" } };
+            object vtp;
+            cynotor.ng.connections.vtp.client.Start(null, null, out vtp, settings);
+            IConnection proxy = LinkUp();
+            for (int packet = 1; packet <= 300; packet++)
+            {
+                if (packet > 1)
+                {
+                    ((VtpPrivate)vtp).sendEchoRequest();
+                }
+                byte[] read = EchoResponses((byte)packet);
+                proxy.Data(link, null, read, 0, read.Length);
+            }
+
+            Assert.Equal(EMessageType.PasServerSessionRequest, link.Sent[^1].ieMessageType.m_eMessageType.Value);
         }
 
         // Half a frame read before the proxy link is lost is dropped: the next link's first answer
