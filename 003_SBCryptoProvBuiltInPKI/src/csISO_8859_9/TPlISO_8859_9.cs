@@ -18,7 +18,7 @@ public class TPlISO_8859_9 : SBChSConvBase.TPlASCII
 	{string Result;
 		// Comma-separated aliases, including a numeric alias; any of these names resolves to this
 		// charset.
-		Result = "iso-8859-9,ISO_8859-9,ISO_8859-9:1989,iso-ir-148,28599";
+		Result = "iso-8859-9,csISOLatin5,ISO_8859-9,ISO_8859-9:1989,iso-ir-148,l5,latin5,28599";
 		return Result;
 	}
 	
