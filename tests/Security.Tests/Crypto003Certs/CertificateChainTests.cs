@@ -57,5 +57,21 @@ namespace Security.Tests.Crypto003Certs
             Assert.Equal(TSBCertificateValidity.cvInvalid, forged.Validate(ref reason, moment));
             Assert.Equal(SBX509.__Global.vrInvalidSignature, reason);
         }
+
+        // A chain that ends below its root (the leaf alone) is not validated, not OK.
+        [Fact]
+        public void AChainWithoutItsRootIsNotValidated()
+        {
+            using var rootKey = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            using var leafKey = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            using var leaf = new CertificateRequest("CN=Leaf", leafKey, HashAlgorithmName.SHA256)
+                .Create(new X500DistinguishedName("CN=Root"), X509SignatureGenerator.CreateForECDsa(rootKey), NotBefore, NotAfter, new byte[] { 9 });
+
+            var chain = new TElX509CertificateChain();
+            Assert.True(chain.Add(Load(leaf)));
+            int reason = 0;
+            Assert.Equal(TSBCertificateValidity.cvNotValidated, chain.Validate(ref reason, new DateTime(2025, 6, 1, 0, 0, 0, DateTimeKind.Utc)));
+            Assert.Equal(SBX509.__Global.vrUnknownCA, reason);
+        }
     }
 }

@@ -82,6 +82,36 @@ namespace Security.Tests.Crypto003Certs
             Assert.Equal("ops@example.org", altName.Content[altName.Content.FindNameByType(TSBGeneralName.gnRFC822Name)].RFC822Name);
         }
 
+        // Certificate policies: a policy without qualifiers is kept, and a CPS qualifier's entry
+        // carries its policy's OID, not the qualifier's.
+        [Fact]
+        public void EachPolicyIsReadWithItsOwnOid()
+        {
+            var writer = new System.Formats.Asn1.AsnWriter(System.Formats.Asn1.AsnEncodingRules.DER);
+            using (writer.PushSequence())
+            {
+                using (writer.PushSequence())
+                    writer.WriteObjectIdentifier("2.23.140.1.2.1");
+                using (writer.PushSequence())
+                {
+                    writer.WriteObjectIdentifier("1.2.3.4");
+                    using (writer.PushSequence())
+                    using (writer.PushSequence())
+                    {
+                        writer.WriteObjectIdentifier("1.3.6.1.5.5.7.2.1");
+                        writer.WriteCharacterString(System.Formats.Asn1.UniversalTagNumber.IA5String, "http://cps.example.org");
+                    }
+                }
+            }
+            var policies = new TElCertificatePoliciesExtension();
+            policies.Value = writer.Encode();
+
+            Assert.Equal(2, policies.Count);
+            Assert.Equal(new byte[] { 0x67, 0x81, 0x0C, 0x01, 0x02, 0x01 }, policies[0].PolicyIdentifier);
+            Assert.Equal(new byte[] { 0x2A, 0x03, 0x04 }, policies[1].PolicyIdentifier);
+            Assert.Equal("http://cps.example.org", policies[1].CPSURI);
+        }
+
         [Fact]
         public void AValueOfTheWrongShapeIsRefused()
         {

@@ -15,5 +15,14 @@ namespace Security.Tests.Crypto003Constants
             SBSet.Set<byte> bytes = new byte[] { 200, 3 };
             Assert.Equal(new byte[] { 3, 200 }, (byte[])bytes);
         }
+
+        // The intersection holds only common members, also where the left set is the longer one.
+        [Fact]
+        public void IntersectionKeepsOnlyCommonMembers()
+        {
+            SBSet.Set<byte> left = new byte[] { 3, 200 };
+            SBSet.Set<byte> right = new byte[] { 3 };
+            Assert.Equal(new byte[] { 3 }, (byte[])(left * right));
+        }
     }
 }
