@@ -268,7 +268,7 @@ namespace WinRTBase.Pages
             IUICommand response = await messageDialog.ShowAsync();
             lock (cynotor.ng.synchronization)
             {
-                if ((response.Label == "OK") && vccb.account.IsLoggedOn)
+                if ((response != null) && (response.Label == "OK") && vccb.account.IsLoggedOn)
                 {
                     Misc.Navigate(typeof(ActiveCallPage), new ActiveCallPage.NavigationParameter() { Contact = contact, Destination = phone });
                 }

@@ -54,6 +54,12 @@ namespace Cynotor.Vccb.Session.Verification
                     }
                 }
             }
+
+            // A sign-out reported while Start adds the handlers to a signed-out account is
+            // ignored; Start then returns false.
+            internal override void SignedOut(VerifyCode context)
+            {
+            }
         }
 
         private class StateVerifyingCode : State
