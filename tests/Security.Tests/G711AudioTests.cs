@@ -28,5 +28,14 @@ namespace Security.Tests
             // 0xD5: segment 0 -> 8; 0xFA: (15 << 4) + 8 + 256 = 504, << 1 = 1008; 0xAA: 504 << 6 = 32256
             Assert.Equal(new short[] { 8, 1008, -1008, 32256 }, pcm);
         }
+
+        // Capture data arriving while no capture interface is set (before StartCapture or after
+        // StopCapture) is dropped instead of throwing on the native capture thread.
+        [Fact]
+        public void CaptureDataWithoutCaptureInterfaceIsDropped()
+        {
+            NativeAudio.ICapture capture = new VoipCommonCodeBase.Extension.AudioExtension();
+            capture.Data(null, null, new byte[320], 320);
+        }
     }
 }

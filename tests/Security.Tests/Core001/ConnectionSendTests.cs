@@ -223,5 +223,35 @@ namespace Security.Tests.Core001
             vccb.account.Logoff();
             Assert.False(vccb.connection.IsConnected);
         }
+
+        private sealed class SmsResult : ISms
+        {
+            public Sms.SmsResultEnum? Failed;
+            void ISms.Failed(object clientReference, string description, Sms.SmsResultEnum smsResult) { Failed = smsResult; }
+            void ISms.Success(object clientReference, Sms.SmsResultEnum smsResult) { }
+        }
+
+        // An SMS the label refuses at its start tells its caller so, instead of leaving it waiting.
+        [Fact]
+        public void AnSmsTheLabelRefusesReportsFailedToItsCaller()
+        {
+            var result = new SmsResult();
+            new Sms(vccb.connection, vccb.account).Start(null, "31201234567", "hello", result);
+
+            Assert.Equal(Sms.SmsResultEnum.ServiceNotAllowdForThisLabel, result.Failed);
+        }
+
+        // A sign-out while the geo call waits for its answer ends the call as a lost connection.
+        [Fact]
+        public void AGeoCallEndsWhenTheAccountSignsOut()
+        {
+            var call = new GeoCall(vccb.connection, vccb.account);
+            Assert.True(call.Start("31201234567", "31207654321", "Bob", 528));
+
+            vccb.account.Logoff();
+
+            Assert.Equal(GeoCall.StateEnum.Ended, call.CurrentState);
+            Assert.Equal(GeoCall.ResponseErrorEnum.ConnectionLost, call.ResponseError);
+        }
     }
 }
