@@ -147,5 +147,39 @@ namespace Security.Tests.Framework002
             Assert.False(new WebGatewayMessage().Decode(message.EncodedBuffer, message.EncodedBufferSize - 1));
             Assert.True(new WebGatewayMessage().Decode(message.EncodedBuffer, message.EncodedBufferSize));
         }
+
+        // An IE the receiving message does not know is kept and goes out again when that message
+        // is encoded, byte for byte.
+        [Fact]
+        public void AnUnknownIeIsEncodedAgain()
+        {
+            var message = new WebGatewayMessage();
+            message.ieUrl.Present = true;
+            message.ieUrl.url = "http://example/x";
+            message.Encode();
+            byte[] wire = message.EncodedBuffer.AsSpan(0, message.EncodedBufferSize).ToArray();
+
+            var other = new ManagementServiceMessage();
+            Assert.True(other.Decode(wire, wire.Length));
+            other.Encode();
+
+            Assert.Equal(wire, other.EncodedBuffer.AsSpan(0, other.EncodedBufferSize).ToArray());
+        }
+
+        // An IE that ends right after the present flag of an IE nested in it has no room for the
+        // nested length; decoding must not read past the buffer.
+        [Fact]
+        public void AnIeEndingAtANestedPresentFlagDoesNotThrow()
+        {
+            var message = new PasClientMessage();
+            message.ieAddressRetrieverStatistics.Present = true;
+            message.ieAddressRetrieverStatistics.RecordList[0].Present = true;
+            message.Encode();
+            // The 8-byte hash, a length of 2, the IE's present flag and its list's present flag.
+            byte[] cut = message.EncodedBuffer.AsSpan(0, 14).ToArray();
+            cut[8] = 0; cut[9] = 0; cut[10] = 0; cut[11] = 2;
+
+            Assert.Null(Record.Exception(() => new PasClientMessage().Decode(cut, cut.Length)));
+        }
     }
 }
