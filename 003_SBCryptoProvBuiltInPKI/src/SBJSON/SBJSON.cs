@@ -1014,8 +1014,10 @@ namespace SBJSON
 			{
 				Clear();
 				Length = SourceArray.Length;
-				// Copies references only, so both arrays share the same item objects.
-				System.Array.Copy(SourceArray.FItems, 0, FItems, 0, this.Length);
+				// Each item is cloned, so the two arrays share no item objects. Null slots stay null.
+				for (int I = 0; I < this.Length; I++)
+					if (SourceArray.FItems[I] != null)
+						FItems[I] = SourceArray.FItems[I].Clone();
 			}
 		}
 
