@@ -42,6 +42,33 @@ namespace Security.Tests.Crypto003Pkcs
 			Assert.Equal("3d2eec4fe41c849b80c8d83662c0e44a8b291a964cf2f07038", Convert.ToHexString(Key).ToLowerInvariant());
 		}
 		[Fact]
+		public void PBES2_NewAes128Parameters_CarryA16ByteIV()
+		{
+			// AES-CBC takes a 16-byte IV, so PBES2 parameters made for AES-128 must carry one.
+			Security.Tests.Crypto003PublicKey.SeededRandom.Ensure();
+			TElPKCS5PBE Pbe = new TElPKCS5PBE(SBConstants.__Global.SB_ALGORITHM_CNT_AES128, SBConstants.__Global.SB_ALGORITHM_DGST_SHA1);
+			AsnReader Params = new AsnReader(Pbe.EncryptionAlgorithmParams, AsnEncodingRules.DER).ReadSequence();
+			Params.ReadSequence();
+			AsnReader Scheme = Params.ReadSequence();
+			Assert.Equal("2.16.840.1.101.3.4.1.2", Scheme.ReadObjectIdentifier());
+			Assert.Equal(16, Scheme.ReadOctetString().Length);
+		}
+		[Fact]
+		public void TimestampedData_TimestampAndCRL_WritesTheCRLAsOneElement()
+		{
+			// TimeStampAndCRL is SEQUENCE { timestamp, crl }: the CRL follows the timestamp as it is.
+			byte[] Timestamp = { 0x30, 0x03, 0x02, 0x01, 0x01 };
+			byte[] Crl = { 0x30, 0x03, 0x02, 0x01, 0x02 };
+			TElPKCS7TimestampedData Data = new TElPKCS7TimestampedData();
+			TElPKCS7TimestampAndCRL Ts = Data[Data.AddTimestamp()];
+			Ts.EncodedTimestamp = Timestamp;
+			Ts.EncodedCRL = Crl;
+			AsnReader Entry = new AsnReader(Data.WriteTimestampAndCRL(Ts), AsnEncodingRules.DER).ReadSequence();
+			Entry.ReadEncodedValue();
+			Assert.Equal(Crl, Entry.ReadEncodedValue().ToArray());
+			Assert.False(Entry.HasData);
+		}
+		[Fact]
 		public void PKCS7_Load_IsRefusedWithoutLicence()
 		{
 			// (TElPKCS12Message's constructor seeds from the Windows Runtime, so PKCS#12 can't be built here.)
