@@ -77,8 +77,8 @@ namespace SBBzip2Utils
 	
 	
 	/// <summary>
-	/// Fixed-length array of long values, set to zero on creation. Index checks leave reads of a
-	/// bad index returning 0 and writes to a bad index having no effect.
+	/// Fixed-length array of long values, set to zero on creation. Reads and writes of a bad index
+	/// throw ERangeError.
 	/// </summary>
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 	public class TSBDataArray : TSBDisposableBase
@@ -105,7 +105,7 @@ namespace SBBzip2Utils
 		public long GetArrayData(int Index) {
 			long result;
 			if ((Index >= Data_Length) || (Index < 0)) {
-				new ERangeError("Out of index!");
+				throw new ERangeError("Out of index!");
 				result = 0;
 			}
 			else {
@@ -119,7 +119,7 @@ namespace SBBzip2Utils
 		/// </summary>
 		public void SetArrayData(long Data, int Index) {
 			if ((Index >= Data_Length) || (Index < 0)) {
-				new ERangeError("Out of index!");
+				throw new ERangeError("Out of index!");
 			}
 			else {
 				Data_Array.SetValue(Data, Index);

@@ -357,6 +357,8 @@ namespace SBCRL
 					
 					I++;
 				}
+				if (Value > 0 && (Buffer[I] & 0x80) != 0)
+					I--;
 				
 				SBUtils.__Global.SetLength(ref FBinaryNumber, 4 - I);
 				SBUtils.__Global.Move(Buffer, I, FBinaryNumber, 0, ((FBinaryNumber != null) ? FBinaryNumber.Length : 0));
