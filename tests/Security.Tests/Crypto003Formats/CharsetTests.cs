@@ -32,6 +32,15 @@ namespace Security.Tests.Crypto003Formats
 			Assert.False(Conv.IsConvertToUnicode(new byte[] { 0x41, 0xC3 }, out Dest, 0));
 		}
 
+		// With option 2 a bad source byte is dropped, not written as the character of its value.
+		[Fact]
+		public void BadByteIsDroppedWithOption2()
+		{
+			string Dest;
+			new TPlConverter("utf-8", "utf-16").ConvertToUnicode(new byte[] { 0x41, 0xFF, 0x42 }, out Dest, 2);
+			Assert.Equal("AB", Dest);
+		}
+
 		[Fact]
 		public void Utf7_Rfc2152Example()
 		{
