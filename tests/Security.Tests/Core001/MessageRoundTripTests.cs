@@ -6,7 +6,7 @@ using Xunit;
 namespace Security.Tests.Core001
 {
     /// <summary>
-    /// Each message a job sends, filled as the job fills it and wrapped as Connection.Send wraps it,
+    /// Each message the core sends, filled as the core fills it and wrapped as Connection.Send wraps it,
     /// is encoded and decoded back into a fresh envelope, as the receiving side does.
     /// </summary>
     // Every message encodes into one process-wide buffer by default: message tests run one at a time.
