@@ -15,16 +15,16 @@ namespace Cynotor.Ng.LogTrace
       public TraceEnabler()
       {
          _TraceEnabled = cynotor.ng.logtrace.trace.Enabled;
-         _ApplicationPartEnabled = Trace.Enabled(ApplicationPart.Framework);
-         _ActivityEnabled = Trace.Enabled(ApplicationPart.Framework, Activity.General);
          if (_TraceEnabled == false)
          {
             cynotor.ng.logtrace.TraceEnabled = true;
          }
+         _ApplicationPartEnabled = Trace.Enabled(ApplicationPart.Framework);
          if (_ApplicationPartEnabled == false)
          {
             Trace.Enable(ApplicationPart.Framework, true);
          }
+         _ActivityEnabled = Trace.Enabled(ApplicationPart.Framework, Activity.General);
          if (_ActivityEnabled == false)
          {
             Trace.Enable(ApplicationPart.Framework, Activity.General, true);

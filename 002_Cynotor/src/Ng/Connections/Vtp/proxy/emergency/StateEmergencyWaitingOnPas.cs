@@ -30,10 +30,10 @@ namespace Cynotor.Ng.Connections.Vtp.proxy.emergency
                 // PasDisconnecting, which does not handle pasResponseTimerFired.
                 Context.stopPasResponseTimer();
                 Context.savePasResponse(message);
+                setState(StateEmergencyPasDisconnecting.Instance);
                 // Closing the session leads to noMoreActiveSessions, which PasDisconnecting turns
                 // into a restart.
                 Context.disconnectPasSession();
-                setState(StateEmergencyPasDisconnecting.Instance);
             }
         }
 

@@ -25,8 +25,8 @@ namespace Cynotor.Ng.Connections.Vtp.proxy.enforced
                 // The timer is stopped before leaving so it cannot fire in PasDisconnecting.
                 Context.stopPasResponseTimer();
                 Context.savePasResponse(message);
-                Context.disconnectPasSession();
                 setState(StateEnforcedPasDisconnecting.Instance);
+                Context.disconnectPasSession();
             }
         }
 
