@@ -240,7 +240,7 @@ namespace Cynotor.Vccb
 						case UserAccountMessage.EMessageType.eBalanceInformation:
 							if( e.UserAccountMessage.ieBalance.Present )
 							{
-								Balance = ( (decimal)e.UserAccountMessage.ieBalance.m_i64Balance.Value / (decimal)( 100 * -1000) );
+								Balance = ( (decimal)e.UserAccountMessage.ieBalance.m_i64Balance.Value / (decimal)( 100 * 1000) );
 								CurrencySymbol = e.UserAccountMessage.ieBalance.m_sCurrency.Value;
 								CurrencySymbol=CurrencySymbol.Replace("EUR","€");
 								CurrencySymbol=CurrencySymbol.Replace("USD","$");
@@ -468,7 +468,10 @@ namespace Cynotor.Vccb
 		private void StopKeepAliveTimer()
 		{
 			using (CLogTrace.FunctionEntry()) {
-				cynotor.ng.timersv2.Cancel( _SystemReferenceKeepAliveTimer );
+				if( _SystemReferenceKeepAliveTimer != null )
+				{
+					cynotor.ng.timersv2.Cancel( _SystemReferenceKeepAliveTimer );
+				}
 				_SystemReferenceKeepAliveTimer = null;
 			}
 		}

@@ -240,7 +240,6 @@ namespace Cynotor.Vccb
                     {
                         context.BeginConnect();
                         vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Connecting;
-                        context.state = Instance;
                     }
                 }
             }

@@ -115,7 +115,8 @@ namespace Security.Tests.Core001
             ((IConnection)vccb.connection).Data(_Link, null, m.EncodedBuffer, 0, m.EncodedBufferSize);
         }
 
-        // The access allowed reads the nonce, the user response the label's options.
+        // The access allowed reads the nonce, the user response the label's options, the balance
+        // information the balance (in hundred-thousandths) and its currency.
         private void ReceiveAccount(UserAccountMessage.EMessageType type)
         {
             var m = new VoipClientAndConnectionServerMessage();
@@ -131,6 +132,9 @@ namespace Security.Tests.Core001
             a.ieOptions.Present = true;
             a.ieOptions.m_bVoipCall = true;
             a.ieOptions.m_bSMS = false;
+            a.ieBalance.Present = true;
+            a.ieBalance.m_i64Balance = 1234500L;
+            a.ieBalance.m_sCurrency = "EUR";
             Receive(m);
         }
 
@@ -239,6 +243,49 @@ namespace Security.Tests.Core001
             new Sms(vccb.connection, vccb.account).Start(null, "31201234567", "hello", result);
 
             Assert.Equal(Sms.SmsResultEnum.ServiceNotAllowdForThisLabel, result.Failed);
+        }
+
+        // A credit the server reports reaches the account's listeners as that credit.
+        [Fact]
+        public void ABalanceFromTheServerReachesItsListenersAsACredit()
+        {
+            ReceiveAccount(UserAccountMessage.EMessageType.eBalanceInformation);
+
+            decimal? balance = null;
+            CAccount.BalanceChangedEvent read = b => balance = b;
+            vccb.account.BalanceChangedEvt += read;
+            vccb.account.BalanceChangedEvt -= read;
+            Assert.Equal(12.345m, balance);
+        }
+
+        // A reconnect while the configured TCP link is still connecting starts the link again,
+        // and the sign-in goes on over it.
+        [Fact]
+        public void AReconnectWhileConnectingSignsInOverTheNewLink()
+        {
+            vccb.account.Logoff();
+            vccb.account.Logon("alice", "5f4dcc3b");
+
+            vccb.connection.Reconnect();
+
+            IConnection unused;
+            object reference = null;
+            ((Cynotor.Ng.Connections.Tcp.IClient)vccb.connection).Success(_Link, null, _Link, out unused, ref reference);
+            ReceiveAccount(UserAccountMessage.EMessageType.eAccessAllowed);
+            ReceiveAccount(UserAccountMessage.EMessageType.eUserResponse);
+            Assert.True(vccb.account.IsLoggedOn);
+        }
+
+        // A sign-out before the server answers the sign-in ends it and cancels the link.
+        [Fact]
+        public void ASignOutWhileSigningInCancelsTheLink()
+        {
+            vccb.account.Logoff();
+            vccb.account.Logon("alice", "5f4dcc3b");
+
+            vccb.account.Logoff();
+
+            Assert.NotEqual(Cynotor.Vccb.State.ConnectionStateEnum.Connecting, vccb.state.ConnectionState);
         }
 
         // A sign-out while the geo call waits for its answer ends the call as a lost connection.
