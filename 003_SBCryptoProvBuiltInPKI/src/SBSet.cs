@@ -366,7 +366,7 @@ public static partial class SBSet
         }
 
         /// <summary>
-        /// A null operand counts as empty. The loop covers only a's bytes, and any byte past b's
+        /// A null operand counts as empty. The loop covers only b's bytes, and any byte past a's
         /// end reads as zero.
         /// </summary>
         public static bool operator >=(Set<T> a, Set<T> b)
@@ -386,7 +386,7 @@ public static partial class SBSet
                     b = new Set<T>();
                 }
                 int first = 0;
-                int last = a.fValue.Length - 1;
+                int last = b.fValue.Length - 1;
                 if (first <= last)
                 {
                     for (int i = first; i <= last; i++)
@@ -409,8 +409,8 @@ public static partial class SBSet
                         {
                             right = 0;
                         }
-                        // True for byte i only when every bit a has there is also set in b.
-                        if ((left & right) != ((i < a.fValue.Length) ? a.fValue[i] : 0))
+                        // True for byte i only when every bit b has there is also set in a.
+                        if ((left & right) != ((i < b.fValue.Length) ? b.fValue[i] : 0))
                         {
                             return false;
                         }

@@ -60,19 +60,19 @@ namespace SBPublicKeyCrypto
         }
 
         /// <summary>
-        /// Runs when the worker thread ends. It copies the thread's outcome and raises the event
-        /// before setting FAsyncOperationFinished. EndGenerate polls that flag, so the result
-        /// fields are already set when it sees true.
+        /// Runs when the worker thread ends. It copies the thread's outcome and sets
+        /// FAsyncOperationFinished before raising the event, so a handler may call EndGenerate.
+        /// EndGenerate polls that flag, so the result fields are already set when it sees true.
         /// </summary>
         protected internal void OnThreadTerminate(object Sender)
         {
             FAsyncOperationSucceeded = ((TElPublicKeyMaterialWorkingThread)FWorkingThread).Success;
             FAsyncOperationError = ((TElPublicKeyMaterialWorkingThread)FWorkingThread).ErrorMessage;
+            FAsyncOperationFinished = true;
 
             if (FOnAsyncOperationFinished != null)
                 FOnAsyncOperationFinished(this, FAsyncOperationSucceeded);
 
-            FAsyncOperationFinished = true;
             // The thread frees itself on termination, so the reference is dropped here, not freed.
             FWorkingThread = null;
         }

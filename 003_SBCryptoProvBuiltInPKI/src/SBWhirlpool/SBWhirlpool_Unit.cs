@@ -1162,12 +1162,6 @@ namespace SBChSConvBase
                 // caller to resend.
                 if (cnt <= 0)
                     break;
-                // Source bytes are counted as consumed before the output space check, so a
-                // character that does not fit is still included in the result even though nothing
-                // is written for it.
-                result = result + cnt;
-                SrcOffset = SrcOffset + cnt;
-                SrcCount = SrcCount - cnt;
                 // UCSCharIgnore marks input that produces no output; its bytes are consumed but no
                 // char is written.
                 if (Ch != (uint)__Global.UCSCharIgnore)
@@ -1198,6 +1192,11 @@ namespace SBChSConvBase
                         again = again + 1;
                     }
                 }
+                // Source bytes are counted as consumed only after the output space check, so a
+                // character that does not fit is left unconsumed for the caller to resend.
+                result = result + cnt;
+                SrcOffset = SrcOffset + cnt;
+                SrcCount = SrcCount - cnt;
             }
             // again counts the chars written, not the bytes consumed; the result returned holds
             // the bytes.

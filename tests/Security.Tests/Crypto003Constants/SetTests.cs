@@ -24,5 +24,17 @@ namespace Security.Tests.Crypto003Constants
             SBSet.Set<byte> right = new byte[] { 3 };
             Assert.Equal(new byte[] { 3 }, (byte[])(left * right));
         }
+
+        // A set of several members is a superset (>=) of a set holding one of them, not a subset (<=).
+        [Fact]
+        public void SupersetAndSubsetAreNotSwapped()
+        {
+            SBSet.Set<byte> several = new byte[] { 3, 200 };
+            SBSet.Set<byte> one = new byte[] { 3 };
+            Assert.True(several >= one);
+            Assert.False(one >= several);
+            Assert.True(one <= several);
+            Assert.False(several <= one);
+        }
     }
 }

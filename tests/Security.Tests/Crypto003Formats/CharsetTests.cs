@@ -54,6 +54,22 @@ namespace Security.Tests.Crypto003Formats
 			Assert.Equal("A\u2262\u0391.", Dest);
 		}
 
+		// A character needing a surrogate pair, with room for one char only, stays unconsumed
+		// and comes whole on the next call.
+		[Fact]
+		public void CharacterThatDoesNotFitIsNotConsumed()
+		{
+			byte[] Src = { 0x90, 0x30, 0x81, 0x30 }; // U+10000 in GB 18030
+			var Charset = new SBChSCJK.TPlGB_18030Code(true); // four-byte codes beyond the BMP need no tables
+			char[] Dst = new char[2];
+			int DstCount = 1;
+			Assert.Equal(0, Charset.ConvertBufferToUTF16(Src, 0, Src.Length, true, ref Dst, 0, ref DstCount));
+			Assert.Equal(0, DstCount);
+			DstCount = 2;
+			Assert.Equal(4, Charset.ConvertBufferToUTF16(Src, 0, Src.Length, true, ref Dst, 0, ref DstCount));
+			Assert.Equal("\U00010000", new string(Dst, 0, DstCount));
+		}
+
 		[Fact]
 		public void Utf16BigEndianByteOrderMark()
 		{

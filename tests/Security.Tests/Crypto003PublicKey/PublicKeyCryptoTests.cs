@@ -192,6 +192,18 @@ namespace Security.Tests.Crypto003PublicKey
             Assert.Equal(TSBPublicKeyVerificationResult.pkvrInvalidSignature, verifier.VerifyDetached(data, 0, data.Length, sig, 0, sig.Length));
         }
 
+        // The usual completion pattern: the finished handler collects the result with EndGenerate.
+        [Fact]
+        public void EndGenerateInTheFinishedHandlerReturns()
+        {
+            var km = new TElGOST2001KeyMaterial();
+            var done = new System.Threading.ManualResetEventSlim();
+            km.OnAsyncOperationFinished += (sender, success) => { km.EndGenerate(); done.Set(); };
+            km.BeginGenerate(256);
+            Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(km.Valid);
+        }
+
         // Key transport as the message encryptor runs it: the sender wraps the content key with an
         // ephemeral key on the recipient's parameter sets and the recipient's public key; the
         // recipient unwraps it with the ephemeral public key, the UKM and the MAC.
