@@ -798,12 +798,11 @@ namespace SBChSCJK
                     }
                 }
             }
-            // On failure every byte read is pushed back (one extra ReturnByte when the count
-            // reaches zero matches the byte whose read failed), so the caller can retry with
-            // another charset.
+            // On failure every byte read is pushed back (a read that failed consumed nothing),
+            // so the caller can retry with another charset.
             if (!_success)
             {
-                while (true)
+                while (fResult > 0)
                 {
                     _this.Buffer.ReturnByte();
                     if (fResult > 0)

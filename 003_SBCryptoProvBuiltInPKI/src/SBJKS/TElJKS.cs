@@ -87,8 +87,9 @@ public partial class TElJKS : TSBDisposableBase
         if (length != readCount) {
           return 2;
         }
-        int bufferPos = 0;
-        result = LoadCertFromBuffer(header, headerSize, ref bufferPos, ref Cert);
+        // The bytes are hashed as they are read; LoadCertFromBuffer would hash them again.
+        Cert.LoadFromBuffer(buff, 0, length);
+        result = 0;
       }
       else {
         result = 6;

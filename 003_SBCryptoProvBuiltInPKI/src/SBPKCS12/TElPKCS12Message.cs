@@ -2204,6 +2204,7 @@ namespace SBPKCS12
 			FCertEncryptionAlgorithm = 29189;
 			FCRLEncryptionAlgorithm = 29189;
 			FKeyEncryptionAlgorithm = 29187;
+			FIterations = 2048;
 			FCryptoProviderManager = null;
 		}
 

@@ -77,5 +77,20 @@ namespace Security.Tests.Crypto003Formats
 			new TPlConverter("utf-16", "utf-8").Convert(new byte[] { 0xFE, 0xFF, 0x04, 0x1F }, out byte[] Utf8, 0);
 			Assert.Equal(new byte[] { 0xD0, 0x9F }, Utf8);
 		}
+
+		[Fact]
+		public void Gb18030FourByteFailure_GivesBackOnlyTheBytesItRead()
+		{
+			// A byte taken before the four-byte code (as a prefix would be) stays taken when the
+			// code fails: 0x81 0x30 0x81 0x2F fails the range check of its last byte.
+			TPlConvBuffer Buffer = new TPlConvBuffer();
+			SBChSConvBase.IPlCharset Code = new SBChSCJK.TPlGB_18030Code(0);
+			Code.SetBuffer(Buffer);
+			System.IO.MemoryStream Source = new System.IO.MemoryStream(new byte[] { 0x41, 0x81, 0x30, 0x81, 0x2F });
+			bool Read = false;
+			Buffer.GetByte(Source, ref Read);
+			Assert.Equal(0, Code.ConvertToUCS(Source, out uint Char));
+			Assert.Equal(0x81, Buffer.GetByte(Source, ref Read));
+		}
 	}
 }

@@ -174,6 +174,26 @@ namespace Security.Tests.Crypto003Pkcs
 			Assert.Equal(Certificate, Read.GetCertificate("trusted ca").GetEncoded());
 		}
 		[Fact]
+		public void JKS_CertificateReadFromStream_IsHashedOnce()
+		{
+			// A certificate record as the store holds it: type "X.509", length, DER bytes.
+			byte[] Certificate = SelfSignedCertificate();
+			byte[] Record = new byte[11 + Certificate.Length];
+			Record[1] = 5;
+			Encoding.ASCII.GetBytes("X.509").CopyTo(Record, 2);
+			System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(Record.AsSpan(7), Certificate.Length);
+			Certificate.CopyTo(Record, 11);
+			SBJKS.TElJKS Jks = new SBJKS.TElJKS();
+			System.Reflection.FieldInfo Sha = typeof(SBJKS.TElJKS).GetField("FSha", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			SBSHA.__Global.InitializeSHA1(out SBSHA.TSHA1Context Context);
+			Sha.SetValue(Jks, Context);
+			object[] Args = { new MemoryStream(Record), new SBX509.TElX509Certificate((SBUtils.TSBComponentBase)null) };
+			Assert.Equal(0, typeof(SBJKS.TElJKS).GetMethod("LoadCertFromStream", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Jks, Args));
+			Assert.Equal(Certificate, ((SBX509.TElX509Certificate)Args[1]).CertificateBinary);
+			Context = (SBSHA.TSHA1Context)Sha.GetValue(Jks);
+			Assert.Equal(System.Security.Cryptography.SHA1.HashData(Record), SBUtils.__Global.DigestToByteArray160(SBSHA.__Global.FinalizeSHA1(ref Context)));
+		}
+		[Fact]
 		public void EnvelopedData_SavedMessage_ReadsBackInBouncyCastle()
 		{
 			byte[] RsaEncryption = { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x01 };
