@@ -711,8 +711,8 @@ namespace SBCertValidator
 					if (CRL.Validate(SignerCert) != 0)
 						return Result;
 				   
-					// Found set by the lookup means the signer came from checked, chain or trusted
-					// storage, and those signers are accepted without building their chain again.
+					// Found set by the lookup means the signer came from checked or trusted storage,
+					// and those signers are accepted without building their chain again.
 					if (!Found)
 					{
 						if (!CertificatePresentInStack(SignerCert))
@@ -1042,8 +1042,8 @@ namespace SBCertValidator
 
 		/// <summary>
 		/// Looks up a signer by subject name and, if given, key identifier. The search order is:
-		/// additional certificates (not trusted), checked, chain, trusted (these set Trusted), then
-		/// known (not trusted). An empty identifier matches by name only.
+		/// additional certificates (not trusted), checked (sets Trusted), chain (not trusted),
+		/// trusted (sets Trusted), then known (not trusted). An empty identifier matches by name only.
 		/// </summary>
 		protected internal SBX509.TElX509Certificate FindSignerCertificate(SBCustomCertStorage.TElCustomCertStorage AdditionalCertificates,
 			SBRDN.TElRelativeDistinguishedName Signer, byte[] SignerKeyIdentifier, ref bool Trusted)
@@ -1087,7 +1087,6 @@ namespace SBCertValidator
 				if (i != -1)
 				{
 					Result = FChainCertificates[i];
-					Trusted = true;
 					return Result;
 				}
 
@@ -1128,8 +1127,8 @@ namespace SBCertValidator
 		/// <summary>
 		/// Finds the issuer of Certificate in the same store order as FindSignerCertificate, then
 		/// in the retrieved-CA cache, and finally by downloading from the CA-issuer locations in
-		/// the authority information access extension. Only the checked, chain and trusted stores
-		/// set Trusted.
+		/// the authority information access extension. Only the checked and trusted stores set
+		/// Trusted.
 		/// </summary>
 		protected internal SBX509.TElX509Certificate FindCA(SBCustomCertStorage.TElCustomCertStorage AdditionalCertificates,
 			SBX509.TElX509Certificate Certificate, ref bool Trusted)
@@ -1165,7 +1164,6 @@ namespace SBCertValidator
 			if (i != -1)
 			{
 				Result = FChainCertificates[i];
-				Trusted = true;
 				return Result;
 			}
 

@@ -310,12 +310,12 @@ namespace SBMessages
             // Countersignatures are checked only on a top-level call when the option is on. The
             // recursive call for a countersignature passes Countersign = true, so nesting never
             // goes past one level and timestamps are not checked for countersigners.
-            if (!FVerifyCountersignatures || Countersign)
+            if (Countersign)
                 return currentResult;
 
             // Countersignatures are looked at only when the main signature verified; otherwise
             // FCSVerificationResults keeps whatever the last call left there.
-            if (currentResult == SB_PKCS7_ERROR_SUCCESS)
+            if (FVerifyCountersignatures && currentResult == SB_PKCS7_ERROR_SUCCESS)
             {
                 ArrayList csList = new ArrayList();
                 try

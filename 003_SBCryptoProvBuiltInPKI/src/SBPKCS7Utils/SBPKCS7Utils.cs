@@ -503,8 +503,8 @@ namespace SBPKCS7Utils
 				SBUtils.__Global.SetLength(ref Arr2, Len);
 				SBUtils.__Global.Move(A, 0, Arr1, 0, Size1);
 				SBUtils.__Global.Move(B, 0, Arr2, 0, Size2);
-				SBUtils.__Global.FillChar(Arr1, (int)(Len - Size1), (byte)0, 0);
-				SBUtils.__Global.FillChar(Arr2, (int)(Len - Size2), (byte)0, 0);
+				SBUtils.__Global.FillChar(Arr1, (int)(Len - Size1), (byte)0, Size1);
+				SBUtils.__Global.FillChar(Arr2, (int)(Len - Size2), (byte)0, Size2);
 				Result = 0;
 				i = 0;
 				int stop = Len - 1;

@@ -604,9 +604,9 @@ namespace SBX509Ext
 			{
 				useq.Add(SBASN1.__Global.WriteOID(__Global.SB_CERT_OID_QUALIFIER_CPS));
 				useq.Add(SBASN1.__Global.WriteStringPrimitive(0x16, P.CPSURI));
+				pseq.Add(SBASN1.__Global.WriteSequence(useq));
 			}
 
-			pseq.Add(SBASN1.__Global.WriteSequence(useq));
 			if ((P.UserNotice.Organization != null && P.UserNotice.Organization.Length > 0) || (P.UserNotice.ExplicitText != null && P.UserNotice.ExplicitText.Length > 0) || (P.UserNotice.NoticeNumbers != null && P.UserNotice.NoticeNumbers.Length > 0))
 			{
 				useq.Clear();
@@ -633,7 +633,8 @@ namespace SBX509Ext
 				pseq.Add(SBASN1.__Global.WriteSequence(useq));
 			}
 
-			upseq.Add(SBASN1.__Global.WriteSequence(pseq));
+			if (pseq.Count > 0)
+				upseq.Add(SBASN1.__Global.WriteSequence(pseq));
 			result = SBASN1.__Global.WriteSequence(upseq);
 			return result;
 		}

@@ -112,6 +112,23 @@ namespace Security.Tests.Crypto003Certs
             Assert.Equal("http://cps.example.org", policies[1].CPSURI);
         }
 
+        // A policy without a CPS URI gets no empty qualifier: alone it is just its OID, and with
+        // a user notice that notice is its first qualifier.
+        [Fact]
+        public void APolicyWithoutCpsUriIsWrittenWithoutAnEmptyQualifier()
+        {
+            var writer = new TElExtensionWriter(null);
+            var policy = new TElSinglePolicyInformation { PolicyIdentifier = new byte[] { 0x2A, 0x03, 0x04 } };
+            Assert.Equal(new byte[] { 0x30, 0x05, 0x06, 0x03, 0x2A, 0x03, 0x04 }, writer.WritePolicyInformation(policy));
+
+            policy.UserNotice.Organization = "Security";
+            policy.UserNotice.NoticeNumbers = new[] { 1 };
+            policy.UserNotice.ExplicitText = "Test policy";
+            var read = new System.Formats.Asn1.AsnReader(writer.WritePolicyInformation(policy), System.Formats.Asn1.AsnEncodingRules.DER).ReadSequence();
+            Assert.Equal("1.2.3.4", read.ReadObjectIdentifier());
+            Assert.Equal("1.3.6.1.5.5.7.2.2", read.ReadSequence().ReadSequence().ReadObjectIdentifier());
+        }
+
         [Fact]
         public void AValueOfTheWrongShapeIsRefused()
         {
