@@ -91,13 +91,19 @@ namespace Security.Tests.Core001
             vccb.connection.SetConnectionParameters(null, null, Connection.ConnectionTypeEnum.Tcp, null, null);
 
             vccb.account.Logon("alice", "5f4dcc3b");
+            LinkUpAndSignIn();
+            _Link.Sent.Clear();
+        }
+
+        // The link comes up and the server lets the sign-in through.
+        private void LinkUpAndSignIn()
+        {
             IConnection unused;
             object reference = null;
             ((Cynotor.Ng.Connections.Tcp.IClient)vccb.connection).Success(_Link, null, _Link, out unused, ref reference);
             ReceiveAccount(UserAccountMessage.EMessageType.eAccessAllowed);
             ReceiveAccount(UserAccountMessage.EMessageType.eUserResponse);
             Assert.True(vccb.account.IsLoggedOn);
-            _Link.Sent.Clear();
         }
 
         public void Dispose()
@@ -268,12 +274,7 @@ namespace Security.Tests.Core001
 
             vccb.connection.Reconnect();
 
-            IConnection unused;
-            object reference = null;
-            ((Cynotor.Ng.Connections.Tcp.IClient)vccb.connection).Success(_Link, null, _Link, out unused, ref reference);
-            ReceiveAccount(UserAccountMessage.EMessageType.eAccessAllowed);
-            ReceiveAccount(UserAccountMessage.EMessageType.eUserResponse);
-            Assert.True(vccb.account.IsLoggedOn);
+            LinkUpAndSignIn();
         }
 
         // A sign-out before the server answers the sign-in ends it and cancels the link.
