@@ -866,6 +866,8 @@ namespace Cynotor.Vccb
 					vccb.connection.Cancel();
 					context._Username = "";
 					context._PasswordHash = "";
+					context._AccessToken = "";
+					context._UserId = "";
 					context.state = StateNull.Instance;
 					context.RemoveEventHandlers();
 

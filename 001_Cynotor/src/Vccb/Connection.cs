@@ -462,13 +462,14 @@ namespace Cynotor.Vccb
             }
 
             /// <summary>
-            /// A drop of an established link only reports Disconnected and returns to Null; it does
-            /// not reconnect here.
+            /// A drop of an established link stops what is left of it (the VTP client, a pending
+            /// retest), reports Disconnected and returns to Null; it does not reconnect here.
             /// </summary>
             internal override void ConnectError(Connection context, string Description)
             {
                 using (Cynotor.Ng.LogTrace.CLogTrace.FunctionEntry())
                 {
+                    context.CancelConnect();
                     vccb.state.ConnectionState = Cynotor.Vccb.State.ConnectionStateEnum.Null;
                     context.state = StateNull.Instance;
                     if (context.DisconnectedEvent != null)
@@ -1388,6 +1389,10 @@ namespace Cynotor.Vccb
                 {
                     cynotor.ng.connections.vtp.connectionserver.Cancel(ref _VtpConnection);
                     cynotor.ng.logtrace.Trace("vtp connection server session canceled");
+                }
+                if (_SystemReferenceVtpSelector != null)
+                {
+                    VtpConnectionSelector.Cancel(ref _SystemReferenceVtpSelector);
                 }
                 if (_SystemReferenceVtpTimer != null)
                 {

@@ -44,6 +44,27 @@ namespace Security.Tests.Core001
         }
 
         /// <summary>
+        /// The VTP client and its connection-server session, recording which clients are cancelled.
+        /// </summary>
+        private sealed class RecordingVtp : Cynotor.Ng.Connections.Vtp.Client, Cynotor.Ng.Connections.Vtp.ConnectionServer
+        {
+            public readonly List<object> CancelledClients = new List<object>();
+
+            public void Start(Cynotor.Ng.Connections.Vtp.IClient interFace, object clientReference, out object systemReference,
+                Cynotor.Ng.Connections.Vtp.ISettings settings, string vtpProxy = null) { systemReference = new object(); }
+            public void Cancel(ref object systemReference) { CancelledClients.Add(systemReference); systemReference = null; }
+            void Cynotor.Ng.Connections.Vtp.ConnectionServer.Cancel(ref object systemReferenceConnection) { systemReferenceConnection = null; }
+            public bool IsConnected(object systemReference) { return true; }
+            public bool Start(object systemReferenceClient, Cynotor.Ng.Connections.Vtp.IConnectionServer interFace, object clientReferenceConnection, out object systemReferenceConnection)
+            {
+                systemReferenceConnection = this;
+                return true;
+            }
+            public void Send(object systemReference, byte[] data) { }
+            public void Send(object systemReference, byte[] data, int offset, int count) { }
+        }
+
+        /// <summary>
         /// What 006's Misc and Storage read from and write to Windows.
         /// </summary>
         private sealed class Host : IMisc, IStorage
@@ -74,6 +95,9 @@ namespace Security.Tests.Core001
         private readonly Cynotor.Ng.Connections.Tcp.Private.Tcp _Tcp = cynotor.ng.connections.tcp;
         private readonly Cynotor.Ng.Connections.Tcp.Client _Client;
         private readonly Cynotor.Ng.Connections.Tcp.Connection _Connection;
+        private readonly Cynotor.Ng.Connections.Vtp.Private.Vtp _Vtp = cynotor.ng.connections.vtp;
+        private readonly Cynotor.Ng.Connections.Vtp.Client _VtpClient;
+        private readonly Cynotor.Ng.Connections.Vtp.ConnectionServer _VtpConnectionServer;
 
         /// <summary>
         /// Signed in with a label that has VoIP calls and no SMS; what the sign-in sent is dropped.
@@ -82,6 +106,8 @@ namespace Security.Tests.Core001
         {
             _Client = _Tcp.client;
             _Connection = _Tcp.connection;
+            _VtpClient = _Vtp.client;
+            _VtpConnectionServer = _Vtp.connectionserver;
             _Tcp.client = _Link;
             _Tcp.connection = _Link;
             vccb.extensions.audio = new AudioExtension();
@@ -101,6 +127,12 @@ namespace Security.Tests.Core001
             IConnection unused;
             object reference = null;
             ((Cynotor.Ng.Connections.Tcp.IClient)vccb.connection).Success(_Link, null, _Link, out unused, ref reference);
+            SignIn();
+        }
+
+        // The server lets the sign-in through.
+        private void SignIn()
+        {
             ReceiveAccount(UserAccountMessage.EMessageType.eAccessAllowed);
             ReceiveAccount(UserAccountMessage.EMessageType.eUserResponse);
             Assert.True(vccb.account.IsLoggedOn);
@@ -113,6 +145,8 @@ namespace Security.Tests.Core001
             vccb.connection.SetConnectionParameters(null, null, null, null, null);
             _Tcp.client = _Client;
             _Tcp.connection = _Connection;
+            _Vtp.client = _VtpClient;
+            _Vtp.connectionserver = _VtpConnectionServer;
         }
 
         private void Receive(VoipClientAndConnectionServerMessage m)
@@ -300,6 +334,107 @@ namespace Security.Tests.Core001
 
             Assert.Equal(GeoCall.StateEnum.Ended, call.CurrentState);
             Assert.Equal(GeoCall.ResponseErrorEnum.ConnectionLost, call.ResponseError);
+        }
+
+        private sealed class FeedbackResult : Cynotor.Vccb.Session.SendFeedback.ISendFeedback
+        {
+            public bool Succeeded;
+            public void Success() { Succeeded = true; }
+            public void Failed(string Error) { }
+        }
+
+        // A Cancel after the server's reply has ended the feedback request finds nothing to end.
+        [Fact]
+        public void AFeedbackCancelledAfterItsReplyEndsQuietly()
+        {
+            var result = new FeedbackResult();
+            var feedback = new Cynotor.Vccb.Session.SendFeedback(vccb.connection);
+            Assert.True(feedback.Start("alice", 0, "no sound on calls", result));
+            var request = new VoipClientAndConnectionServerMessage();
+            Assert.True(request.Decode(_Link.Sent[0], 0, _Link.Sent[0].Length));
+
+            var m = new VoipClientAndConnectionServerMessage();
+            m.ieUserAccountMessage.Present = true;
+            var a = m.ieUserAccountMessage.Message.Value;
+            a.ieMessageType.Present = true;
+            a.ieMessageType.m_eMessageType = UserAccountMessage.EMessageType.V2_BE_FE_STORE_FEEDBACK_FORM_REQ;
+            a.ieClientReference.Present = true;
+            a.ieClientReference.m_uiRequestNr = request.ieUserAccountMessage.Message.Value.ieClientReference.m_uiRequestNr.Value;
+            a.ieResult.Present = true;
+            a.ieResult.m_bSuccess = true;
+            Receive(m);
+
+            Assert.True(result.Succeeded);
+            feedback.Cancel();
+        }
+
+        private UserAccountMessage SentAccount(int index)
+        {
+            var m = new VoipClientAndConnectionServerMessage();
+            Assert.True(m.Decode(_Link.Sent[index], 0, _Link.Sent[index].Length));
+            Assert.True(m.ieUserAccountMessage.Present);
+            return m.ieUserAccountMessage.Message.Value;
+        }
+
+        // A password sign-in after a cancelled social-network sign-in asks for the password
+        // logon, not for the cancelled one's.
+        [Fact]
+        public void APasswordSignInAfterACancelledSocialSignInSendsThePasswordLogon()
+        {
+            vccb.account.Logoff();
+            vccb.account.FacebookLogon("access-token", "user-id");
+            vccb.account.CancelLogon();
+            vccb.account.Logon("alice", "5f4dcc3b");
+            _Link.Sent.Clear();
+
+            LinkUpAndSignIn();
+
+            Assert.Equal(UserAccountMessage.EMessageType.eLogRequest, SentAccount(0).ieMessageType.m_eMessageType.Value);
+            Assert.False(SentAccount(0).ieFacebookAccessProperties.Present);
+        }
+
+        // A call ended before the remote end answered, while dialing or by a lost link while
+        // ringing, leaves the shared count of started calls where it was, having counted the call
+        // while it ran.
+        [Fact]
+        public void ACallEndedBeforeItsAnswerLeavesTheCountOfStartedCalls()
+        {
+            int before = Voip.NumberOfStartedCalls;
+
+            var dialing = new Voip();
+            Assert.True(dialing.Start("31201234567", null, null, null));
+            Assert.Equal(before + 1, Voip.NumberOfStartedCalls);
+            dialing.End();
+            Assert.Equal(Voip.StateEnum.Ended, dialing.CurrentState);
+            Assert.Equal(before, Voip.NumberOfStartedCalls);
+
+            var ringing = new Voip();
+            Assert.True(ringing.Start("31201234567", null, null, null));
+            ReceiveCall(SimpleCallControlMessage.MessageType.EMessageType.CallRinging);
+            ((IConnection)vccb.connection).Stopped(_Link, null, true, "reset");
+            Assert.Equal(Voip.EndCauseEnum.ConnectionLost, ringing.EndCause);
+            Assert.Equal(before, Voip.NumberOfStartedCalls);
+        }
+
+        // A VTP link that drops stops its VTP client before the sign-in starts a new one.
+        [Fact]
+        public void ADroppedVtpLinkCancelsItsVtpClient()
+        {
+            var vtp = new RecordingVtp();
+            _Vtp.client = vtp;
+            _Vtp.connectionserver = vtp;
+            vccb.account.Logoff();
+            vccb.connection.SetConnectionParameters(null, null, Connection.ConnectionTypeEnum.Vtp, null, null);
+            vccb.account.Logon("alice", "5f4dcc3b");
+            object client = vccb.connection.GetVtpClient();
+            ((Cynotor.Ng.Connections.Vtp.IClient)vccb.connection).Connected(client, null);
+            ((Cynotor.Ng.Connections.Vtp.IConnectionServer)vccb.connection).Connected(vtp, null);
+            SignIn();
+
+            ((Cynotor.Ng.Connections.Vtp.IConnectionServer)vccb.connection).Failed(vtp, null, "session lost");
+
+            Assert.Equal(new[] { client }, vtp.CancelledClients);
+            Assert.NotSame(client, vccb.connection.GetVtpClient());
         }
     }
 }

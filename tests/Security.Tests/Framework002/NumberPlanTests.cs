@@ -17,5 +17,16 @@ namespace Security.Tests.Framework002
             NumberPlan.GetIDP_NDP_CC(NumberPlan.ECountry.cNamibia, ref idp, ref ndp, ref cc);
             Assert.Equal("264", cc);
         }
+
+        // In a country with CC and NDP a number given as CC, NDP and number loses the NDP; one
+        // without the CC in front stays as it is.
+        [Theory]
+        [InlineData("49030123", "4930123")]
+        [InlineData("030123", "030123")]
+        public void CleanNationalDialingPrefixDropsTheNdpAfterTheCc(string number, string cleaned)
+        {
+            NumberPlan.CleanNationalDialingPrefix(ref number, NumberPlan.ECountry.cGermany);
+            Assert.Equal(cleaned, number);
+        }
     }
 }

@@ -162,5 +162,69 @@ namespace Security.Tests.Framework002
             Assert.Equal(kept, record != null);
             if (kept) Assert.Equal((uint)port, record.Endpoint.Port);
         }
+
+        // A proxy found usable makes its own group the start of later searches: index 4 with
+        // group size 2 starts the next search at 4, not at 0.
+        [Fact]
+        public void AUsableProxyMakesItsGroupTheSearchStart()
+        {
+            var settings = WithProxies(6);
+            settings.TimedStartPosition = 4;
+            var selection = new ProxySelection(settings);
+
+            selection.proxyAppearsUsable(selection.getProxy());
+
+            Assert.Equal(4, settings.TimedStartPosition);
+            Assert.Equal("p5", Next(selection));
+        }
+
+        // The proxies reported as failed are the group size proxies just before the connected
+        // one: index 5 reports indices 3 and 4, and the third pick of a search, taken as the
+        // search enters the next group, reports the two tried before it.
+        [Theory]
+        [InlineData(4, false, 2, "p4 p5")]
+        [InlineData(0, true, 3, "p1 p2")]
+        public void TheProxiesTriedBeforeTheConnectedOneAreReportedFailed(int start, bool slowdownOver, int picks, string failed)
+        {
+            var settings = WithProxies(6);
+            settings.TimedStartPosition = start;
+            if (slowdownOver) settings.TimedStartTime = settings.Time - 14400 * 1000L;
+            var selection = new ProxySelection(settings);
+            VtpSettings.Proxy connected = null;
+            for (int i = 0; i < picks; i++) connected = selection.getProxy();
+
+            selection.proxyAppearsUsable(connected);
+
+            Assert.Equal(failed, string.Join(" ", selection.getFailedProxies().ConvertAll(p => p.ServiceName)));
+        }
+
+        private static PasClientMessage DnsResponse(params string[] namesAndAddresses)
+        {
+            var message = new PasClientMessage();
+            message.ieMessageType.Present = true;
+            message.ieMessageType.m_eMessageType = PasClientMessage.MessageType.EMessageType.PasInfoResponse;
+            for (int i = 0; i < namesAndAddresses.Length / 2; i++)
+            {
+                message.ieDnsResponse[i].Present = true;
+                message.ieDnsResponse[i].Name = namesAndAddresses[2 * i];
+                message.ieDnsResponse[i].Addresses[0].IpAddress = namesAndAddresses[2 * i + 1];
+                message.ieDnsResponse[i].Addresses[0].Port = 443;
+            }
+            return message;
+        }
+
+        // A later response replaces the records of the names it carries and keeps the others.
+        [Fact]
+        public void ALaterDnsRecordReplacesTheEarlierOneOfItsName()
+        {
+            var selection = new ProxySelection(new Settings());
+            selection.savePasResponse(DnsResponse("gw", "10.1.2.3", "cs", "10.1.2.5"));
+
+            selection.savePasResponse(DnsResponse("gw", "10.1.2.4"));
+
+            Assert.Equal("10.1.2.4", Cynotor.Ng.Connections.Vtp.Private.IpAddress.IntToString(selection.getDnsRecord("gw").Endpoint.Address));
+            Assert.Equal("10.1.2.5", Cynotor.Ng.Connections.Vtp.Private.IpAddress.IntToString(selection.getDnsRecord("cs").Endpoint.Address));
+            Assert.Single(selection.VtpSettings.lDns, d => d.Name == "gw");
+        }
     }
 }

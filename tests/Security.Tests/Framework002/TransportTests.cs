@@ -7,6 +7,7 @@ using Cynotor.Ng.Connections.Vtp.messages;
 using Cynotor.Ng.Connections.Vtp.Private;
 using Cynotor.Ng.Connections.Vtp.proxy;
 using Xunit;
+using VtpClientProtocol = Cynotor.Ng.Connections.Vtp.VtpClientProtocol;
 using EMessageType = Cynotor.Ng.Connections.Vtp.messages.VtpClientMessage.MessageType.EMessageType;
 
 namespace Security.Tests.Framework002
@@ -43,7 +44,29 @@ namespace Security.Tests.Framework002
             public string RemoteEndPoint(object systemReference) { return null; }
         }
 
+        // A session on one VTP channel, opened by the given start, that keeps the sequence and
+        // timestamp of each RTP packet it receives.
+        private class ChannelSession : VtpSession
+        {
+            private readonly Func<VtpClientProtocol, object, ChannelInfo> start;
+            public List<(short, int)> Received = new List<(short, int)>();
+
+            public ChannelSession(VtpPrivate vtp, Func<VtpClientProtocol, object, ChannelInfo> start) : base(vtp, null, false)
+            {
+                this.start = start;
+            }
+            protected override ChannelInfo createSession() { return start(VtpClientProtocol, ConnectionReference); }
+            public override void vtpSessionConnected() { }
+            public override void vtpSessionConnectRefused() { }
+            public override void vtpSessionConnectError(string error) { }
+            public override void handleRtpData(byte[] buffer, int offset, int length, short sequenceNumber, int timestamp)
+            {
+                Received.Add((sequenceNumber, timestamp));
+            }
+        }
+
         private readonly Link link = new Link();
+        private object vtp;
         private readonly Client sslClient = cynotor.ng.connections.ssl.client;
         private readonly Connection sslConnection = cynotor.ng.connections.ssl.connection;
 
@@ -65,7 +88,6 @@ namespace Security.Tests.Framework002
         {
             var settings = ProxySelectionTests.WithProxies(proxies);
             settings.Options = options;
-            object vtp;
             cynotor.ng.connections.vtp.client.Start(null, null, out vtp, settings);
             return LinkUp();
         }
@@ -101,6 +123,91 @@ namespace Security.Tests.Framework002
                 read.AddRange(new ArraySegment<byte>(message.EncodedBuffer, 0, size));
             }
             return read.ToArray();
+        }
+
+        // A VTP control message from the proxy about one session, framed as read from the link.
+        private static byte[] SessionMessage(EMessageType type, short session)
+        {
+            var message = new VtpClientMessage();
+            message.ieMessageType.Present = true;
+            message.ieMessageType.m_eMessageType = type;
+            message.ieSessionNumber.Present = true;
+            message.ieSessionNumber.sessionNumber = session;
+            message.Encode();
+            int size = message.EncodedBufferSize;
+            var read = new List<byte> { 0, (byte)(size >> 24), (byte)(size >> 16), (byte)(size >> 8), (byte)size };
+            read.AddRange(new ArraySegment<byte>(message.EncodedBuffer, 0, size));
+            return read.ToArray();
+        }
+
+        // One read of one-byte RTP packets on a channel, one per sequence byte: the channel, the
+        // sequence, then (variable payload) the length in 2 bytes, most significant first.
+        private static byte[] RtpPackets(ChannelInfo channel, bool variablePayload, params byte[] sequences)
+        {
+            var read = new List<byte>();
+            foreach (byte sequence in sequences)
+            {
+                read.AddRange(new byte[] { (byte)channel.Channel, sequence });
+                if (variablePayload)
+                {
+                    read.AddRange(new byte[] { 0, 1 });
+                }
+                read.Add(0x55);
+            }
+            return read.ToArray();
+        }
+
+        // The sequence byte wrapping from 255 to 0 is one packet on: 160 samples more.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AnRtpSequenceByteThatWrapsIsOnePacketOn(bool variablePayload)
+        {
+            IConnection proxy = Connect(null);
+            var session = new ChannelSession((VtpPrivate)vtp, (protocol, reference) => variablePayload
+                ? protocol.txSessionStartRtpVarPayloadSessionRequest(reference, "10.0.0.1", 5000, 114, 160)
+                : protocol.txSessionStartRtpRequest(reference, "10.0.0.1", 5000, 0, 160, 1));
+            Assert.True(session.createVtpSession());
+            byte[] read = RtpPackets(session.Channel, variablePayload, 254, 255, 0, 1);
+            proxy.Data(link, null, read, 0, read.Length);
+
+            Assert.Equal(new[] { ((short)254, 254 * 160), ((short)255, 255 * 160), ((short)256, 256 * 160), ((short)257, 257 * 160) }, session.Received);
+        }
+
+        // A variable payload session opened by the generic start asks for 160 samples per frame,
+        // and its packets are stamped so.
+        [Fact]
+        public void AVariablePayloadSessionFromTheGenericStartStampsItsFrames()
+        {
+            IConnection proxy = Connect(null);
+            var session = new ChannelSession((VtpPrivate)vtp, (protocol, reference) =>
+                protocol.txSessionStart(reference, "10.0.0.1", 5000, ChannelInfo.ChannelTypeEnum.TYPE_RTP_VAR_PAYLOAD));
+            Assert.True(session.createVtpSession());
+            byte[] read = RtpPackets(session.Channel, true, 1, 2);
+            proxy.Data(link, null, read, 0, read.Length);
+
+            Assert.Equal(160, link.Sent[^1].ieRtpVarPayloadSessionInfo.samplesPerFrame.Value);
+            Assert.Equal(new[] { ((short)1, 160), ((short)2, 320) }, session.Received);
+        }
+
+        // A session the proxy refuses, or whose TCP connection fails, gives its channel back: more
+        // sessions than there are channels open one after another.
+        [Theory]
+        [InlineData(EMessageType.SessionRefused)]
+        [InlineData(EMessageType.VtpTcpConnectionFailed)]
+        public void ASessionThatFailsToOpenFreesItsChannel(EMessageType failure)
+        {
+            IConnection proxy = Connect(null);
+            for (int attempt = 0; attempt < 300; attempt++)
+            {
+                var session = new ChannelSession((VtpPrivate)vtp, (protocol, reference) =>
+                    protocol.txSessionStart(reference, "10.0.0.1", 80, ChannelInfo.ChannelTypeEnum.TYPE_TCP));
+                Assert.True(session.createVtpSession(), "attempt " + attempt);
+                byte[] read = SessionMessage(failure, session.Channel.Channel);
+                proxy.Data(link, null, read, 0, read.Length);
+            }
+
+            Assert.False(((VtpPrivate)vtp).areThereSessionsActive());
         }
 
         [Fact]

@@ -61,8 +61,8 @@ namespace Cynotor.Vccb.Session
         #region StateNull
 
         /// <summary>
-        /// Idle state. Only Start is overridden, so Cancel or a disconnect while idle throws
-        /// through the base class.
+        /// Idle state. Cancel has nothing to end here; a disconnect while idle throws through the
+        /// base class.
         /// </summary>
         private class StateNull : State
         {
@@ -90,6 +90,12 @@ namespace Cynotor.Vccb.Session
                 }
             }
             
+            internal override void Cancel(SendFeedback feedbackContext)
+            {
+                using (new CLogTrace())
+                {
+                }
+            }
         }
 
         #endregion

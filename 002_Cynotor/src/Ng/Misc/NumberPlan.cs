@@ -3303,7 +3303,7 @@ namespace Cynotor.Ng.Misc
         }
 
 
-        public static void CleanNationalDialingPrefix(string PhoneNumber, ECountry ACountry)
+        public static void CleanNationalDialingPrefix(ref string PhoneNumber, ECountry ACountry)
         {
             string NDP = String.Empty;
             string IDP = String.Empty;
@@ -3315,13 +3315,13 @@ namespace Cynotor.Ng.Misc
                         // Check for CC
                         if (PhoneNumber.StartsWith(CC))
                         {
-                            PhoneNumber.Remove(0, CC.Length);
+                            PhoneNumber = PhoneNumber.Remove(0, CC.Length);
                             // Check for NDP
                             if (PhoneNumber.StartsWith(NDP))
-                                PhoneNumber.Remove(0, NDP.Length);
+                                PhoneNumber = PhoneNumber.Remove(0, NDP.Length);
 
                             // Put the CC back in place
-                            PhoneNumber.Insert(0, CC);
+                            PhoneNumber = PhoneNumber.Insert(0, CC);
                         }
                         break;
                     }

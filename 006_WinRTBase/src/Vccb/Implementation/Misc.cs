@@ -155,12 +155,12 @@ namespace WinRTBase.Vccb.Implementation
     	{
             using (cynotor.ng.logtrace.FunctionEntry())
             {
-                // The device language is the first preferred language tag, cut to its first two
-                // characters, for example "en-US" becomes "en". The app language is always sent
-                // empty.
+                // The device language is the first preferred language tag in the three-letter
+                // format the type announces, for example "en-US" becomes "eng". The app language
+                // is always sent empty.
                 LanguageType = Messages.UserAccountMessage.Language.ELanguageType.ThreeLetterFormat;
                 AppLanguage = "";
-                DeviceLanguage = GlobalizationPreferences.Languages[0].Substring(0, 2);
+                DeviceLanguage = new System.Globalization.CultureInfo(GlobalizationPreferences.Languages[0]).ThreeLetterISOLanguageName;
             }
     	}
     }

@@ -11,9 +11,9 @@ namespace Cynotor.Vccb.Session.Call
     public class Voip : ICapture
     {
         /// <summary>
-        /// Shared by all calls. Every Voip instance changes it: it goes up on remote connect and
-        /// down on each path into StateEnded from Dialing, Ringing, Connected or waiting for the
-        /// summary.
+        /// Shared by all calls. Every Voip instance changes it: it goes up when the start message
+        /// has been sent and down on each path into StateEnded from Dialing, Ringing, Connected or
+        /// waiting for the summary.
         /// </summary>
         public static int NumberOfStartedCalls = 0;
 
@@ -176,6 +176,7 @@ namespace Cynotor.Vccb.Session.Call
                     // CallStarted already see Dialing. The event's sender is the state object, not
                     // the call.
                     context.state = StateDialing.Instance;
+                    NumberOfStartedCalls++;
                     if (Voip.CallStarted != null)
                         Voip.CallStarted(this, new VoipCallEventArgs(context));
                     return true;
@@ -328,7 +329,6 @@ namespace Cynotor.Vccb.Session.Call
                 {
                     context._ConnectStart = DateTime.Now;
                     context.state = StateConnected.Instance;
-                    NumberOfStartedCalls++;
                 }
             }
 
@@ -469,7 +469,6 @@ namespace Cynotor.Vccb.Session.Call
                 {
                     context._ConnectStart = DateTime.Now;
                     context.state = StateConnected.Instance;
-                    NumberOfStartedCalls++;
                 }
             }
 

@@ -221,7 +221,7 @@ namespace Cynotor.Ng.Connections.Vtp
 								byte sequence = recvBuffer[1];
 								short s = (short)(sequence - channel.rtp.previousSequence);
 								if(s <= 0)
-									s = (short)((sequence & 0xff) - channel.rtp.previousSequence);
+									s = (sbyte)(sequence - channel.rtp.previousSequence);
 								if(s < 0)
 									s = (short)(-s);
 								channel.rtp.emulatedSequence += s;
@@ -259,7 +259,7 @@ namespace Cynotor.Ng.Connections.Vtp
 							byte sequence1 = recvBuffer[1];
 							short s1 = (short)(sequence1 - channel.rtp.previousSequence);
 							if(s1 <= 0)
-								s1 = (short)((sequence1 & 0xff) - channel.rtp.previousSequence);
+								s1 = (sbyte)(sequence1 - channel.rtp.previousSequence);
 							if(s1 < 0)
 								s1 = (short)(-s1);
 							channel.rtp.emulatedSequence += s1;
@@ -389,6 +389,7 @@ namespace Cynotor.Ng.Connections.Vtp
 										decrementAndNotifyLast();
 										break;
 								}
+								refusedChannel.State = ChannelInfo.StateEnum.STATE_FREE;
 								break;
 
 							}
@@ -427,6 +428,7 @@ namespace Cynotor.Ng.Connections.Vtp
 			                            decrementAndNotifyLast();
 			                            break;
 			                    }
+								connectFailedChannel.State = ChannelInfo.StateEnum.STATE_FREE;
 			                    break;
 							}
 							else
@@ -790,6 +792,11 @@ namespace Cynotor.Ng.Connections.Vtp
 						txMessage.ieRtpVarPayloadSessionInfo.Present = true;
 						txMessage.ieRtpVarPayloadSessionInfo.payloadType = 114;
 						txMessage.ieRtpVarPayloadSessionInfo.samplesPerFrame = 160;
+						channel.rtp.previousSequence = 0;
+						channel.rtp.emulatedSequence = 0;
+						channel.rtp.samplesPerFrame = 160;
+						channel.rtp.previousEmulatedSequence = 0;
+						channel.rtp.emulatedTimestamp = 0;
 					}
 					sendMessage(txMessage, VTP_MESSAGE, connectionReference);
 

@@ -35,7 +35,8 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
 
         
         /// <summary>
-        /// Index in the normal list of the last usable proxy; 0 after an emergency proxy.
+        /// Index in the normal list of the last usable proxy; 0 after an emergency proxy and -1
+        /// after one that is not in the list.
         /// </summary>
         private int connectedPosition;
         
@@ -313,16 +314,15 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                 {
                     emergencyConnected = false;
 
-                    // selectPosition was already advanced by getProxy, so minus 1 gives the offset
-                    // of this proxy.
-                    connectedPosition = timedStartPosition + selectPosition - 1;
+                    // The index in the list, also after getProxy has already moved on to the next
+                    // group; -1 for an enforced or manual proxy, which is not in the list.
+                    connectedPosition = VtpSettings.lNormalProxies.IndexOf(proxy);
 
-                    // The group is searched by selectPosition alone, so timedStartPosition becomes
-                    // a multiple of groupSize near 0, not the group around connectedPosition. With
-                    // <=, an offset equal to i+groupSize matches the earlier group.
+                    // timedStartPosition becomes the start of the group that holds
+                    // connectedPosition.
                     for (int i = 0; i < VtpSettings.lNormalProxies.Count; i += groupSize)
                     {
-                        if (selectPosition - 1 >= i && selectPosition - 1 <= i + groupSize)
+                        if (connectedPosition >= i && connectedPosition < i + groupSize)
                         {
                             timedStartPosition = i;
                             timedStartTime = iSetting.GetTime();
@@ -404,8 +404,9 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                 if (message.ieDnsResponse.Present)
                 {
                     // save is never set back to true, so after one invalid address or port no
-                    // later entry in this response is stored. DNS entries go straight into the
-                    // live settings, not tmpSettings, and are never persisted.
+                    // later entry in this response is stored. DNS entries are collected in
+                    // tmpSettings, then replace the live entries of the same name; they are never
+                    // persisted.
                     bool save = true;
 
                     for (int c = 0; c < message.ieDnsResponse.Count; c++)
@@ -439,10 +440,12 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                             if (save)
                             {
                                 cynotor.ng.logtrace.FwTrace(Activity.Vtp, "  {0}:{1}", address.IpAddress.Value, address.Port.Value);
-                                VtpSettings.lDns.Add(new VtpSettings.Dns(message.ieDnsResponse[c].Name.Value, new VtpSettings.Dns.EndPoint(ip, (uint)address.Port.Value )));
+                                tmpSettings.lDns.Add(new VtpSettings.Dns(message.ieDnsResponse[c].Name.Value, new VtpSettings.Dns.EndPoint(ip, (uint)address.Port.Value )));
                             }
                         }
                     }
+                    VtpSettings.lDns.RemoveAll(d => tmpSettings.lDns.Exists(n => n.Name.Equals(d.Name)));
+                    VtpSettings.lDns.AddRange(tmpSettings.lDns);
                 }
                 if (message.ieOptionsList.Present)
                 {
@@ -546,9 +549,9 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
         }
 
         /// <summary>
-        /// Lists the normal proxies counted as failed before the connection: a whole group when the
-        /// connected proxy lies beyond the first group, or, after an emergency connection, every
-        /// proxy before timedStartPosition. Proxies are always taken from the start of the list.
+        /// Lists the normal proxies counted as failed before the connection: the groupSize proxies
+        /// just before the connected one when it lies beyond the first group, or, after an
+        /// emergency connection, every proxy before timedStartPosition.
         /// </summary>
         public List<VtpSettings.Proxy> getFailedProxies()
         {
@@ -557,13 +560,15 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                 List<VtpSettings.Proxy> failedProxies = new List<VtpSettings.Proxy>();
 
                 int numberOfFailures = 0;
-                // Example: groupSize 2 and connectedPosition 3 reports the proxies at indices 0
-                // and 1.
+                int firstFailure = 0;
+                // Example: groupSize 2 and connectedPosition 3 reports the proxies at indices 1
+                // and 2.
                 if (connectedPosition >= groupSize)
                 {
-                    // If connected position is in a different group then all the proxies in the previous
-                    // group failed
+                    // If connected position is in a different group then the groupSize proxies tried
+                    // before it failed
                     numberOfFailures = groupSize;
+                    firstFailure = connectedPosition - groupSize;
                 }
                 else if (emergencyConnected == true)
                 {
@@ -583,7 +588,7 @@ namespace Cynotor.Ng.Connections.Vtp.proxy {
                 {
                     if (VtpSettings.lNormalProxies != null)
                     {
-                        failedProxies.Add(VtpSettings.lNormalProxies[i]);
+                        failedProxies.Add(VtpSettings.lNormalProxies[firstFailure + i]);
                     }
                 }
 
