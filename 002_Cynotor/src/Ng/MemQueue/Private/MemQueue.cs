@@ -44,6 +44,12 @@ namespace Cynotor.Ng.MemQueue.Private
         /// </summary>
         private Object _itfClientRef;
 
+        public MemQueue()
+        {
+            // Without the reader thread no StartRead request is ever answered.
+            cynotor.ng.threadpool.StartThread("MemQueue", () => ReadThread());
+        }
+
         /// <summary>
         /// Instead of read last element of queue all remaining requests for messages will be informedd of
         /// stopped queue.
